@@ -1,0 +1,7 @@
+namespace DPA.Core.DataCollector
+{
+    public interface ICollectorControllerMode
+    {
+        CollectorControllerMode Mode { get; }
+    }
+}

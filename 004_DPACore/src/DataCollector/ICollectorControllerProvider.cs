@@ -1,0 +1,14 @@
+using JetBrains.Annotations;
+using JetBrains.Collections.Viewable;
+
+namespace DPA.Core.DataCollector
+{
+    /// <summary>
+    /// The controller may change or be absent, so watch the property, not a single value.
+    /// </summary>
+    public interface ICollectorControllerProvider
+    {
+        [NotNull]
+        IReadonlyProperty<IAsyncCollectorController> CollectorController { get; }
+    }
+}

@@ -1,0 +1,11 @@
+namespace DPA.Core.Processing
+{
+    /// <summary>
+    /// Processing becomes Ready when results are final.
+    /// </summary>
+    public enum ProcessingState
+    {
+        Processing,
+        Ready
+    }
+}

@@ -1,0 +1,11 @@
+namespace DPA.Core.Session
+{
+  /// <summary>
+  /// Reported through DpaRunCancelled when a run is not monitored.
+  /// </summary>
+  public enum DpaCancelReason
+  {
+    DpaDisabled,
+    Mono
+  }
+}

@@ -1,0 +1,15 @@
+using DPA.Core.Model.Session;
+using DPA.Core.Processing;
+using JetBrains.Collections.Viewable;
+
+namespace DPA.Core.Session
+{
+  /// <summary>
+  /// One stage of the suspicion pipeline, with the same shape as IInspection.
+  /// </summary>
+  public interface IAsyncMethodOwnerResolver
+  {
+    ISignal<Suspicion> OnSuspicion { get; }
+    IReadonlyProperty<ProcessingState> ProcessingState { get; }
+  }
+}

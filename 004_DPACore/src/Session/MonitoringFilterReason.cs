@@ -1,0 +1,12 @@
+namespace DPA.Core.Session
+{
+  /// <summary>
+  /// Reported through MonitoringProcessFiltered.
+  /// </summary>
+  public enum MonitoringFilterReason
+  {
+    ChildProcess,
+    NoRunMonitoring,
+    NoDebugMonitoring
+  }
+}

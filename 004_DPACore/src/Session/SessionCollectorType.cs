@@ -1,0 +1,11 @@
+namespace DPA.Core.Session
+{
+  /// <summary>
+  /// Records whether the collector is local or external.
+  /// </summary>
+  public enum SessionCollectorType
+  {
+    Local,
+    External
+  }
+}
