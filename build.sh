@@ -1,0 +1,31 @@
+#!/usr/bin/env bash
+# ./build.sh test            installs what is missing, builds every project, runs all tests
+# ./build.sh host FOLDER     starts the host example on a solution folder (commands on stdin)
+set -euo pipefail
+cd "$(dirname "$0")"
+
+install_missing() {
+  local missing=()
+  command -v ps >/dev/null || missing+=(procps)
+  if [ ${#missing[@]} -gt 0 ]; then
+    apt-get update -qq && DEBIAN_FRONTEND=noninteractive apt-get install -y -qq "${missing[@]}" >/dev/null
+  fi
+}
+
+case "${1:-test}" in
+  test)
+    install_missing
+    dotnet build All.sln -nologo -v q -clp:ErrorsOnly
+    dotnet test tests/Tests.csproj --no-build -nologo -v q --logger "console;verbosity=normal" | tee /tmp/test-output.txt
+    awk '$1 == "Passed:" { p += $2 } $1 == "Failed:" { f += $2 } END { printf "%d passed, %d failed\n", p, f }' /tmp/test-output.txt
+    ;;
+  host)
+    shift
+    dotnet build host/Host.csproj -nologo -v q -clp:ErrorsOnly
+    dotnet run --project host/Host.csproj --no-build -- "$@"
+    ;;
+  *)
+    echo "usage: ./build.sh test | ./build.sh host FOLDER" >&2
+    exit 2
+    ;;
+esac
