@@ -40,10 +40,10 @@ namespace Host
   public class HostCommands
   {
     private readonly Shell myShell;
-    private readonly Solution mySolution;
+    private readonly SolutionImpl mySolution;
     private readonly TextWriter myOut;
 
-    public HostCommands(Shell shell, Solution solution, TextWriter output)
+    public HostCommands(Shell shell, SolutionImpl solution, TextWriter output)
     {
       myShell = shell;
       mySolution = solution;

@@ -23,9 +23,9 @@ namespace JetBrains.ProjectModel
     string SolutionFilePath { get; }
   }
 
-  public class Solution : ISolution
+  public class SolutionImpl : ISolution
   {
-    public Solution(Lifetime lifetime, string directory, ComponentContainer shell)
+    public SolutionImpl(Lifetime lifetime, string directory, ComponentContainer shell)
     {
       SolutionDirectory = Path.GetFullPath(directory);
       Name = Path.GetFileName(SolutionDirectory.TrimEnd(Path.DirectorySeparatorChar));
@@ -63,9 +63,9 @@ namespace JetBrains.Application
     public IReadOnlyList<Assembly> Assemblies { get; }
     public ComponentContainer Container { get; }
 
-    public Solution OpenSolution(Lifetime lifetime, string directory)
+    public SolutionImpl OpenSolution(Lifetime lifetime, string directory)
     {
-      var solution = new Solution(lifetime, directory, Container);
+      var solution = new SolutionImpl(lifetime, directory, Container);
       solution.Container.RegisterParts<SolutionComponentAttribute>(Assemblies);
       solution.Container.ComposeAll();
       return solution;
