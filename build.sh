@@ -7,6 +7,7 @@ cd "$(dirname "$0")"
 install_missing() {
   local missing=()
   command -v ps >/dev/null || missing+=(procps)
+  command -v mono >/dev/null || missing+=(mono-devel)
   if [ ${#missing[@]} -gt 0 ]; then
     apt-get update -qq && DEBIAN_FRONTEND=noninteractive apt-get install -y -qq "${missing[@]}" >/dev/null
   fi
@@ -17,7 +18,13 @@ case "${1:-test}" in
     install_missing
     dotnet build All.sln -nologo -v q -clp:ErrorsOnly
     dotnet test tests/Tests.csproj --no-build -nologo -v q --logger "console;verbosity=normal" | tee /tmp/test-output.txt
-    awk '$1 == "Passed:" { p += $2 } $1 == "Failed:" { f += $2 } END { printf "%d passed, %d failed\n", p, f }' /tmp/test-output.txt
+    # part 019 (net48) runs under Mono; its summary line reads "Tests019  Total: N, Errors: N, Failed: N, Skipped: N"
+    dotnet build tests/Part019/Tests019.csproj -nologo -v q -clp:ErrorsOnly
+    mono "$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" \
+      tests/Part019/bin/Debug/net48/Tests019.dll | tee -a /tmp/test-output.txt
+    awk '$1 == "Passed:" { p += $2 } $1 == "Failed:" { f += $2 }
+      $2 == "Total:" { p += $3 - $5 - $7 - $9; f += $5 + $7 }
+      END { printf "%d passed, %d failed\n", p, f }' /tmp/test-output.txt
     ;;
   host)
     shift

@@ -49,4 +49,9 @@ public class OffscreenClipboard : IClipboard
 
   public Task<string[]> GetFormatsAsync() => Task.FromResult(Array.Empty<string>());
   public Task<object?> GetDataAsync(string format) => Task.FromResult<object?>(null);
+  public Task SetDataAsync(IAsyncDataTransfer? dataTransfer) => Task.CompletedTask;
+  public Task FlushAsync() => Task.CompletedTask;
+  public Task<IAsyncDataTransfer?> TryGetDataAsync() => Task.FromResult<IAsyncDataTransfer?>(null);
+  public Task<IDataObject?> TryGetInProcessDataObjectAsync() => Task.FromResult<IDataObject?>(null);
+  public Task<IAsyncDataTransfer?> TryGetInProcessDataAsync() => Task.FromResult<IAsyncDataTransfer?>(null);
 }

@@ -24,6 +24,8 @@ using static JetBrains.Util.Logging.LoggerStructuredEx;
 
 namespace JetBrains.Rider.Backend.MsClrProcessEnumerator.Worker
 {
+  using Platform = JetBrains.Util.PlatformUtil.Platform; // not the JetBrains.Platform namespace
+
   public static class ProcessInfoUtil
   {
     private static readonly ILogger ourLog = Logger.GetLogger(typeof(ProcessInfoUtil));

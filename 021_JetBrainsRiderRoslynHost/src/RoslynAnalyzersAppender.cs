@@ -18,7 +18,6 @@ using JetBrains.RdBackend.Common.Features.ProjectModel.View.Appenders;
 using JetBrains.RdBackend.Common.Features.ProjectModel.View.References;
 using JetBrains.RdBackend.Common.Features.ProjectModel.View.References.Impl;
 using JetBrains.RdBackend.Common.Features.ProjectModel.View.References.Managers;
-using JetBrains.RdBackend.Common.Features.Util.Tree;
 using JetBrains.ReSharper.Resources.Shell;
 using JetBrains.Rider.Backend.Env;
 using JetBrains.Roslyn.Host.Models;
@@ -199,10 +198,8 @@ namespace JetBrains.Rider.Roslyn.Host
       }
 
       var itemLifetime = rootLifetime.CreateNested();
-      // Registered under analyzer.DiagnosticId while the existence check above and
-      // UnsubscribeAnalyzerAndCleanup look up analyzerKey, so this only lines up when the map key
-      // equals the diagnostic id.
-      myAnalyzerToProjectsAdvises.Add(analyzer.DiagnosticId, itemLifetime);
+      // Registered under the same key the existence check above and UnsubscribeAnalyzerAndCleanup look up.
+      myAnalyzerToProjectsAdvises.Add(analyzerKey, itemLifetime);
 
       analyzer.Projects.Advise(itemLifetime.Lifetime, evt =>
       {

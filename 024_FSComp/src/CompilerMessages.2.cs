@@ -1,3 +1,4 @@
+namespace FSComp;
 internal partial class CompilerMessages {
 
     /// <summary>

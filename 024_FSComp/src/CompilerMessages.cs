@@ -1,4 +1,5 @@
 using System;
+namespace FSComp;
 
 internal partial class CompilerMessages
 {

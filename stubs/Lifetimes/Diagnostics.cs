@@ -25,6 +25,7 @@ namespace JetBrains.Diagnostics
     {
       if (IsEnabled(level))
         Console.Error.WriteLine($"{level} [{Category}] {message}{(exception == null ? "" : " " + exception)}");
+      LogManager.Instance.Publish(new LogEvent(Category, level, message, exception));
     }
   }
 
@@ -56,6 +57,9 @@ namespace JetBrains.Diagnostics
     }
 
     public static void Fail(string message) => throw new InvalidOperationException(message);
+
+    public static T NotNull<T>(T value, string name) where T : class =>
+      value ?? throw new ArgumentNullException(name);
   }
 
   public static class AssertionEx

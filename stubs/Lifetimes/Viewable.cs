@@ -21,6 +21,10 @@ namespace JetBrains.Collections.Viewable
   {
     private readonly List<Action<T>> myHandlers = new List<Action<T>>();
 
+    public Signal() { }
+    public Signal(string id) { }
+    public Signal(Lifetime lifetime, string id) { }
+
     public void Fire(T value)
     {
       Action<T>[] handlers;

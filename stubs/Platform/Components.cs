@@ -17,7 +17,8 @@ namespace JetBrains.Application.Parts
     ContainerAsyncAnyThreadSafe,
     ContainerAsyncAnyThreadUnsafe,
     ContainerAsyncPrimaryThread,
-    ContainerSyncPrimaryThread
+    ContainerSyncPrimaryThread,
+    Demand
   }
 
   /// <summary>Marks a class that a component container creates.</summary>
@@ -146,9 +147,12 @@ namespace JetBrains.Application.Components
         }
         if (definition == typeof(Lazy<>))
           return Activator.CreateInstance(type, CreateLazyFactory(argument));
+        if (definition == typeof(ILazy<>))
+          return Activator.CreateInstance(typeof(LazyComponent<>).MakeGenericType(argument), CreateLazyFactory(argument));
       }
       var resolved = Resolve(type);
       if (resolved != null) return resolved;
+      if (type == typeof(JetBrains.Util.ILogger)) return JetBrains.Util.Logging.Logger.GetLogger(owner);
       if (parameter.HasDefaultValue) return parameter.DefaultValue;
       throw new InvalidOperationException($"{owner} needs {type}, which {Id} does not have");
     }
@@ -160,6 +164,19 @@ namespace JetBrains.Application.Components
     }
 
     private T ResolveTyped<T>() => (T) Resolve(typeof(T));
+  }
+
+  /// <summary>A component created on its first use.</summary>
+  public interface ILazy<out T>
+  {
+    T Value { get; }
+  }
+
+  public class LazyComponent<T> : ILazy<T>
+  {
+    private readonly Lazy<T> myLazy;
+    public LazyComponent(Func<T> factory) { myLazy = new Lazy<T>(factory); }
+    public T Value => myLazy.Value;
   }
 
   public interface IComponentContainer

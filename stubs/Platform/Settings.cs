@@ -18,6 +18,7 @@ namespace JetBrains.Application.Settings
     public SettingsKeyAttribute(Type parent, Type resourceType, string descriptionResourceName) { Parent = parent; Description = descriptionResourceName; }
     public Type Parent { get; }
     public string Description { get; }
+    public string KeyNameOverride { get; set; }
   }
 
   [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
@@ -27,6 +28,7 @@ namespace JetBrains.Application.Settings
     public SettingsEntryAttribute(object defaultValue, Type resourceType, string descriptionResourceName) { DefaultValue = defaultValue; Description = descriptionResourceName; }
     public object DefaultValue { get; }
     public string Description { get; }
+    public string EntryNameOverride { get; set; }
   }
 
   public enum BindToContextFlags { Normal }
@@ -48,7 +50,7 @@ namespace JetBrains.Application.Settings
   {
     object GetValue(MemberInfo entry);
     void SetValue(MemberInfo entry, object value);
-    ISignal<MemberInfo> Changed { get; }
+    JetBrains.Collections.Viewable.ISignal<MemberInfo> Changed { get; }
   }
 
   public interface IContextBoundSettingsStoreLive : IContextBoundSettingsStore
@@ -61,7 +63,7 @@ namespace JetBrains.Application.Settings
   {
     private readonly Dictionary<MemberInfo, object> myValues = new Dictionary<MemberInfo, object>();
 
-    public ISignal<MemberInfo> Changed { get; } = new Signal<MemberInfo>();
+    public JetBrains.Collections.Viewable.ISignal<MemberInfo> Changed { get; } = new JetBrains.Collections.Viewable.Signal<MemberInfo>();
 
     public IContextBoundSettingsStoreLive BindToContextLive(Lifetime lifetime, ContextRange range) => this;
 

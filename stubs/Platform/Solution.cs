@@ -20,7 +20,7 @@ namespace JetBrains.ProjectModel
   {
     string Name { get; }
     string SolutionDirectory { get; }
-    string SolutionFilePath { get; }
+    JetBrains.Util.FileSystemPath SolutionFilePath { get; }
   }
 
   public class SolutionImpl : ISolution
@@ -29,13 +29,13 @@ namespace JetBrains.ProjectModel
     {
       SolutionDirectory = Path.GetFullPath(directory);
       Name = Path.GetFileName(SolutionDirectory.TrimEnd(Path.DirectorySeparatorChar));
-      SolutionFilePath = Directory.EnumerateFiles(SolutionDirectory, "*.sln").FirstOrDefault() ?? Path.Combine(SolutionDirectory, Name + ".sln");
+      SolutionFilePath = JetBrains.Util.FileSystemPath.Parse(Directory.EnumerateFiles(SolutionDirectory, "*.sln").FirstOrDefault() ?? Path.Combine(SolutionDirectory, Name + ".sln"));
       Container = new ComponentContainer(lifetime, "Solution " + Name, shell).RegisterValue(this);
     }
 
     public string Name { get; }
     public string SolutionDirectory { get; }
-    public string SolutionFilePath { get; }
+    public JetBrains.Util.FileSystemPath SolutionFilePath { get; }
     public ComponentContainer Container { get; }
 
     public T GetComponent<T>() where T : class => Container.GetComponent<T>();

@@ -53,7 +53,7 @@ public class SoftAppDomainEventsProcessor
       var resolver = (SoftDebuggerMethodResolver)MethodResolver;
       resolver.ResetCache(appDomain);
       Session.DebuggingHelper.RemoveAppDomain((ulong)appDomain.Id);
-      AppDomainsManager.RemoveAppDomianInfo(appDomain);
+      AppDomainsManager.RemoveAppDomainInfo(appDomain);
     }
     catch (Exception e)
     {

@@ -46,8 +46,11 @@ namespace Mono.Debugging.Win32.RuntimeEventProcessing
     private readonly Dictionary<ICorDebugThread, PinnedExceptionInfo> myActiveExceptionsByThread =
       new();
 
+    // Exception snapshots (Snapshot/*) need the front end's frame and value model: nothing raises them yet, they stay out with their classes.
+#if EXCEPTION_SNAPSHOTS
     private readonly Dictionary<string, List<ThreadsSnapshot>> mySavedProcessSnapshots =
       new();
+#endif
 
     public CorExceptionEventsProcessor(
       Lifetime lifetime,
@@ -102,6 +105,7 @@ namespace Mono.Debugging.Win32.RuntimeEventProcessing
       }
     }
 
+#if EXCEPTION_SNAPSHOTS
     private void OnExceptionSnapshot(CorExceptionSnapshotEventArgs eventArgs)
     {
       var activeThread = mySession.ThreadsManager.ActiveThread;
@@ -136,6 +140,7 @@ namespace Mono.Debugging.Win32.RuntimeEventProcessing
           new HandledExceptionTargetEventArgs(true, eventArgs.ExceptionSnapshot.IsExceptionInMyCode, null),
           eventArgs.ExceptionSnapshot.ActiveThread));
     }
+#endif
 
     /// <summary>
     /// Offset -1 on a catch-handler callback combined with NeedStopOnBreakpoint identifies this
@@ -423,6 +428,7 @@ namespace Mono.Debugging.Win32.RuntimeEventProcessing
       }
     }
     
+#if EXCEPTION_SNAPSHOTS
     private void OnHandledExceptionBeingSkipped(
       ICorDebugThread exceptionThread,
       ICorDebugFrame handlerFrame,
@@ -492,6 +498,7 @@ namespace Mono.Debugging.Win32.RuntimeEventProcessing
         ourLogger.Error(ex);
       }
     }
+#endif
 
     private bool ExceptionOccursInUserCode(CorEventArgs e)
     {
@@ -727,7 +734,9 @@ namespace Mono.Debugging.Win32.RuntimeEventProcessing
 
     public void OnObjectIdRemoved(string label)
     {
+#if EXCEPTION_SNAPSHOTS
       mySavedProcessSnapshots.Remove(label);
+#endif
     }
     
     /// <summary>

@@ -1209,6 +1209,11 @@ public class CorRuntimeEventProcessor : ICorDebugManagedCallbacks, IContinueHand
     var args = new CorException2EventArgs(ad, thread, frame, (int)offset, eventType, flags, ManagedCallbackType.ManagedCallbackType_OnException2);
     return QueueRuntimeTask(CorExceptionEventsProcessor.OnException2, args);
   }
+  public int ExceptionUnwind(ICorDebugAppDomain appDomain, ICorDebugThread thread, CorDebugExceptionUnwindCallbackType eventType, int flags)
+  {
+    var args = new CorExceptionUnwind2EventArgs(appDomain, thread, eventType, flags, ManagedCallbackType.ManagedCallbackType_OnExceptionUnwind2);
+    return QueueRuntimeTask(myOnExceptionUnwind2.Fire, args);
+  }
   public int FunctionRemapComplete(ICorDebugAppDomain appDomain, ICorDebugThread thread, ICorDebugFunction managedFunction)
   {
     var args = new CorFunctionRemapCompleteEventArgs(appDomain, thread, managedFunction, ManagedCallbackType.ManagedCallbackType_OnFunctionRemapComplete);

@@ -237,7 +237,7 @@ public abstract class OffscreenApplicationLauncher<TBackendAppModel, TRiderAppMo
     processReadinessModel.Ready.Fire(new ProcessIsReady(backendStartupWindows.ToArray()));
   }
 
-  private Application InitializeAvaloniaMachinery(WindowManagementModel model)
+  private Avalonia.Application InitializeAvaloniaMachinery(WindowManagementModel model)
   {
     AvaloniaLocator.CurrentMutable.Bind<IClipboard>().ToConstant(ClipboardFactory.Create(model));
     // Fails if a resource named ThemeLoader already exists, so this may run only once per

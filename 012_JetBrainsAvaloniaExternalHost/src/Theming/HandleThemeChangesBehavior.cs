@@ -11,7 +11,7 @@ namespace JetBrains.AvaloniaExternal.Host.Theming;
 /// Reloads the theme each time the loader's selected theme changes, for as long as it is attached
 /// to the application.
 /// </summary>
-public class HandleThemeChangesBehavior : Behavior<Application>
+public class HandleThemeChangesBehavior : Behavior<Avalonia.Application>
 {
   private readonly IThemeLoader _themeLoader;
   private LifetimeDefinition? _lifetimeDef;

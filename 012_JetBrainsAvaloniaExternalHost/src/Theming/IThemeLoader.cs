@@ -4,6 +4,7 @@ using JetBrains.DataFlow;
 using JetBrains.Rider.Model;
 using JetBrains.UI.Icons;
 using Avalonia;
+using JetBrains.UI.Avalonia.OldTheming;
 
 namespace JetBrains.AvaloniaExternal.Host.Theming;
 
@@ -15,9 +16,9 @@ public interface IThemeLoader
 {
   [PublicAPI]
   bool IsDark { get; }
-  IViewableProperty<ExternalAppTheme> ThemeSelected { get; }
+  IViewableProperty<SupportedThemes> ThemeSelected { get; }
   ISimpleSignal ThemeLoaded { get; }
-  void LoadTheme(Application application, ExternalAppTheme themeType);
+  void LoadTheme(SupportedThemes themeType);
   /// <summary>
   /// Returns false when the key maps to no icon; iconId is then not meaningful.
   /// </summary>

@@ -6,6 +6,7 @@ namespace FSComp
 
     internal partial class CompilerMessages
     {
+#if LEFT_OUT // the string overload this message formats through (its number and pattern) exists nowhere
         /// <summary>
         /// The error number for this rich-text diagnostic is not a literal here.
         /// RichMessage.numbered returns the (number, text) pair built from the IlLabelNotFoundError
@@ -13,6 +14,7 @@ namespace FSComp
         /// string.
         /// </summary>
         public static System.Tuple<int, Fantomas.FCS.Text.RichText> ilLabelNotFound(Fantomas.FCS.Text.RichText text) => RichMessage.numbered(new IlLabelNotFoundError(text));        
+#endif
         /// <summary>
         /// A numbered diagnostic pairs a fixed error number (973 here) with the formatted message,
         /// wrapped as a single TextTag.Text run. The array is written as new object[]{} because an

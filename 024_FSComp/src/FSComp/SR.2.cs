@@ -5,7 +5,7 @@ namespace FSComp
 {
     using System;
 
-    internal partial class SR
+    internal partial class CompilerMessages
     {
         /// <summary>
         /// Each nested class here is a closure over rich-text arguments: nothing is rendered until
@@ -107,6 +107,7 @@ namespace FSComp
             }
         }
 
+#if LEFT_OUT // these messages call SR methods that exist nowhere, and no message method builds them
         [Serializable]
         internal sealed class OverrideArityMismatchError : FSharpFunc<FSharpFunc<RichText, string>, Tuple<int, RichText>>
         {
@@ -374,6 +375,7 @@ namespace FSComp
                 return FSComp.SR.ilLabelNotFound(rich.Invoke(Text));
             }
         }
+#endif
 
         /// <summary>
         /// Unlike most builders in this file, this one produces a bare string rather than a

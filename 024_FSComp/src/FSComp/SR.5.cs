@@ -1,5 +1,6 @@
 namespace FSComp {
-  internal partial class SR {
+  internal partial class CompilerMessages {
+#if LEFT_OUT // these messages call SR methods that exist nowhere, and no message method builds them
     internal sealed partial class TcDowncastFromNullableToWithoutNullMessage : global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.FSharpFunc<global::Fantomas.FCS.Text.RichText, string>, global::System.Tuple<int, global::Fantomas.FCS.Text.RichText>> {
       /// <summary>
       /// The three parts go to rich one at a time, in the order First, Second, Third, because C#
@@ -428,6 +429,7 @@ namespace FSComp {
       }
     }
 
+#endif
     /// <summary>
     /// One part, and the result carries a number.
     /// </summary>

@@ -3,7 +3,7 @@ using System.Diagnostics;
 using Microsoft.FSharp.Core;
 namespace FSComp
 {
-  internal partial class SR
+  internal partial class CompilerMessages
   {
     internal sealed partial class RichTextHolder : FSharpFunc<FSharpFunc<Fantomas.FCS.Text.RichText,string>,Tuple<int,Fantomas.FCS.Text.RichText>>
     {
@@ -217,6 +217,7 @@ namespace FSComp
       }
     }
     
+#if LEFT_OUT // these messages call SR methods that exist nowhere, and no message method builds them
     /// <summary>
     /// This class holds a single rendered text, and the result is the numbered form.
     /// </summary>
@@ -729,6 +730,7 @@ namespace FSComp
         return SR.lexLineDirectiveMappingIsNotUnique(rich.Invoke(Text), rich.Invoke(SecondText));
       }
     }
+#endif
     
   }
   

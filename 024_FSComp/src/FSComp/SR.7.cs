@@ -6,8 +6,9 @@ using System.Resources;
 using Microsoft.FSharp.Collections;
 namespace FSComp
 {
-  internal partial class SR
+  internal partial class CompilerMessages
   {
+#if LEFT_OUT // these messages call SR methods that exist nowhere, and no message method builds them
         /// <summary>
         /// Deferred form of the language-version-out-of-support diagnostic: the two arguments are
         /// kept as rich text and are turned into plain strings only when a renderer is supplied, so
@@ -180,6 +181,7 @@ namespace FSComp
                 return global::FSComp.SR.tcGenericAttributesNotSupported(rich.Invoke(this.Text));
             }
         }
+#endif
         /// <summary>
         /// Record type definition case where a spread field shadows an explicitly declared field;
         /// it takes two arguments, whereas the record expression variant below takes one.

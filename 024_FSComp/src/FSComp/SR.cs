@@ -4,8 +4,9 @@ namespace FSComp
     using Microsoft.FSharp.Core;
     using Fantomas.FCS.Text;
 
-    internal partial class SR
+    internal partial class CompilerMessages
     {
+#if LEFT_OUT // these messages call SR methods that exist nowhere, and no message method builds them
         /// <summary>
         /// Holds the operand text until a renderer is available. Invoke applies the renderer once
         /// and passes the resulting plain string to the resource formatter. Unlike most classes
@@ -443,6 +444,7 @@ namespace FSComp
             }
         }
 
+#endif
         /// <summary>
         /// Forwards the rendered format-string text to its resource method.
         /// </summary>

@@ -6,13 +6,15 @@ using DPA.Core.DataCollector.Dal.Clr;
 using DPA.Core.DataCollector.Dal.Debugger;
 using DPA.Core.DataCollector.Dal.EventCounters;
 using DPA.Core.DataCollector.Dal.Metrics;
+using DPA.Core.DataCollector.Dal.Sampling;
 using DPA.Core.DataCollector.Dal.Sql;
-using DPA.Core.Utils;
+using DPA.Core.DataCollector.Dal.Win32k;
 using JetBrains.Annotations;
 using JetBrains.DataFlow;
 using JetBrains.Util;
 using JetBrains.Util.Collections;
 using JetBrains.Util.dataStructures;
+using JetBrains.Lifetimes;
 using JetBrains.Util.Logging;
 
 namespace DPA.Core.Session.Impl
@@ -33,6 +35,70 @@ namespace DPA.Core.Session.Impl
 
     private readonly EventGroup<DebuggerBreak> myDebuggerBreakEventGroup;
     private readonly EventGroup<DebuggerContinue> myDebuggerContinueEventGroup;
+
+    /// <summary>
+    /// Buffers every timestamped event of the source and fires it on the target in timestamp order:
+    /// a batch is released up to each sequence point, and all that is left when the events end.
+    /// Stacks of compound events are copied, because the source reuses their arrays.
+    /// </summary>
+    public ClrEventsArranger(Lifetime lifetime, ClrEvents target, IClrEvents source)
+    {
+      StreamingFinished = target.EventsFinished;
+      source.HeaderReceived.Advise(lifetime, target.HeaderReceived.Fire);
+      source.OnSessionStartInfo.Advise(lifetime, target.OnSessionStartInfo.Fire);
+      source.OnEventPipeSequencePoint.Advise(lifetime, OnEventPipeSequencePoint);
+      source.RundownFinished.Advise(lifetime, () =>
+      {
+        OnRundownFinished();
+        target.RundownFinished.Fire();
+      });
+      source.EventsFinished.Advise(lifetime, OnStreamingFinished);
+
+      Arrange(lifetime, source.OnModuleLoad, target.OnModuleLoad);
+      Arrange(lifetime, source.OnMethodLoad, target.OnMethodLoad);
+      Arrange(lifetime, source.OnMethodOffsets, target.OnMethodOffsets);
+      Arrange(lifetime, source.OnCompoundAllocationTick, target.OnCompoundAllocationTick, e => e.AllocatePooledCopy());
+      Arrange(lifetime, source.OnGcStart, target.OnGcStart);
+      Arrange(lifetime, source.OnGcStop, target.OnGcStop);
+      Arrange(lifetime, source.OnGcHeapStat, target.OnGcHeapStat);
+      Arrange(lifetime, source.OnSumEventCounter, target.OnSumEventCounter);
+      Arrange(lifetime, source.OnMeanEventCounter, target.OnMeanEventCounter);
+      Arrange(lifetime, source.OnCounterRateValuePublished, target.OnCounterRateValuePublished);
+      Arrange(lifetime, source.OnGaugeValuePublished, target.OnGaugeValuePublished);
+      Arrange(lifetime, source.OnHistogramValuePublished, target.OnHistogramValuePublished);
+      Arrange(lifetime, source.OnUpDownCounterRateValuePublished, target.OnUpDownCounterRateValuePublished);
+      Arrange(lifetime, source.OnCompoundCommandExecuting, target.OnCompoundCommandExecuting, e => e.AllocatePooledCopy());
+      Arrange(lifetime, source.OnCommandExecuted, target.OnCommandExecuted);
+      Arrange(lifetime, source.OnCompoundConnectionOpened, target.OnCompoundConnectionOpened, e => e.AllocatePooledCopy());
+      Arrange(lifetime, source.OnConnectionClosed, target.OnConnectionClosed);
+      Arrange(lifetime, source.OnCommandDataReaderDisposing, target.OnCommandDataReaderDisposing);
+      Arrange(lifetime, source.OnAspBeforeEvent, target.OnAspBeforeEvent);
+      Arrange(lifetime, source.OnAfterControllerActionMethod, target.OnAfterControllerActionMethod);
+      Arrange(lifetime, source.OnAfterHandlerMethod, target.OnAfterHandlerMethod);
+      Arrange(lifetime, source.OnAfterViewComponent, target.OnAfterViewComponent);
+      myDebuggerBreakEventGroup = Arrange(lifetime, source.OnDebuggerBreak, target.OnDebuggerBreak);
+      myDebuggerContinueEventGroup = Arrange(lifetime, source.OnDebuggerContinue, target.OnDebuggerContinue);
+      Arrange(lifetime, source.OnCompoundSample, target.OnCompoundSample, e => e.AllocatePooledCopy());
+      Arrange(lifetime, source.OnCompoundCSwitch, target.OnCompoundCSwitch, e => e.AllocatePooledCopy());
+      Arrange(lifetime, source.OnDebugIpcStart, target.OnDebugIpcStart);
+      Arrange(lifetime, source.OnDebugIpcStop, target.OnDebugIpcStop);
+      Arrange(lifetime, source.OnDebugExceptionStart, target.OnDebugExceptionStart);
+      Arrange(lifetime, source.OnDebugExceptionStop, target.OnDebugExceptionStop);
+      Arrange(lifetime, source.OnMessageCheckDelay, target.OnMessageCheckDelay);
+    }
+
+    private EventGroup<T> Arrange<T>(Lifetime lifetime, ISignalWithTimestamp<T> source, ISignalWithTimestamp<T> target)
+    {
+      var group = new EventGroup<T>(target, owner => new DelayedEvent<T>(owner));
+      source.AdviseWithTimestamp(lifetime, e => OnEvent(e.Timestamp, group.Allocate(e.Event)));
+      return group;
+    }
+
+    private void Arrange<T>(Lifetime lifetime, ISignalWithTimestamp<T> source, ISignalWithTimestamp<T> target, Func<T, T> copy) where T : IDisposable
+    {
+      var group = new EventGroup<T>(target, owner => new DisposableDelayedEvent<T>(owner));
+      source.AdviseWithTimestamp(lifetime, e => OnEvent(e.Timestamp, group.Allocate(copy(e.Event))));
+    }
 
     private void ProcessEvent(ulong currentTimestamp, IFireable fire)
     {

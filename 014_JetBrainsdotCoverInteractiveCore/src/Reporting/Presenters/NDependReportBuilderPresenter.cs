@@ -35,5 +35,10 @@ namespace JetBrains.dotCover.Interactive.Core.Reporting.Presenters
         {
             get { return Strings.FileExtension_Xml; }
         }
+
+        public void Build()
+        {
+            myStrategy.PerformBuild(this, (fileName, progressId, reportFeatures) => myBuilder.BuildReport(fileName, reportFeatures, progressId));
+        }
     }
 }

@@ -40,6 +40,8 @@ using Mono.Debugging.Evaluation.NewGen.Compilation.Cache;
 using Mono.Debugging.Evaluation.NewGen.Compilation.DFA;
 using Roslyn.Utilities;
 using ImportTargetKind = Microsoft.CodeAnalysis.Debugging.ImportTargetKind;
+using MethodSpecification = JetBrains.Metadata.Reader.API.MethodSpecification;
+using AssemblyNameInfo = JetBrains.Metadata.Utils.AssemblyNameInfo;
 
 namespace Mono.Debugging.Evaluation.NewGen.Compilation
 {
@@ -808,11 +810,12 @@ namespace Mono.Debugging.Evaluation.NewGen.Compilation
 
 			var isStaticCtx = false;
 			var hasSome = false;
-			// isStaticCtx and hasSome are overwritten by every group, so only the values from the
-			// last fixed tree reach the second compilation.
+			// isStaticCtx and hasSome gather the needs of every fixed tree for the second compilation.
 			foreach ((SyntaxTree s, IEnumerable<Diagnostic> v) in diags.GroupBy(x => x.Location.SourceTree))
 			{
-				var canBeFixed = CompilationFixer.TryFix(v.ToArray(), infoForDfa, out var fixedNode, out isStaticCtx, out hasSome);
+				var canBeFixed = CompilationFixer.TryFix(v.ToArray(), infoForDfa, out var fixedNode, out var needToLoadDFAHelperAssembly, out var needToAddAsMethodInTracker);
+				isStaticCtx |= needToLoadDFAHelperAssembly;
+				hasSome |= needToAddAsMethodInTracker;
 				myLogger.WhenTrace()?.Log($"We encountered some exceptions that can be fixed after syntax tree rewriting. Can we anything after rewriting? {(canBeFixed ? "Yes" : "No")}!");
 
 				if (canBeFixed)

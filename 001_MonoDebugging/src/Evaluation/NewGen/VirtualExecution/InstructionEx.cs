@@ -11,6 +11,13 @@ namespace Mono.Debugging.Evaluation.NewGen.VirtualExecution
     /// </summary>
     public static class InstructionEx
     {
+        /// <summary>The index of the instruction that starts at the offset; throws when none does.</summary>
+        public static int GetInstructionIndexByOffset(Instruction[] instructions, int offset)
+        {
+            var index = System.Array.FindIndex(instructions, x => x.Offset == offset);
+            return index >= 0 ? index : throw new System.InvalidOperationException($"No instruction at offset {offset}");
+        }
+
         public static Instruction GetInstructionWithSubstitutedGenerics(this Instruction instruction,
             IDictionary<IMetadataTypeParameter, IMetadataType> substitutions)
         {

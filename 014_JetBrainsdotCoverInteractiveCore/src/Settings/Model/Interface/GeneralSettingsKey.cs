@@ -2,6 +2,7 @@ using System;
 using System.Linq.Expressions;
 using JetBrains.Application.Settings;
 using JetBrains.dotCover.Interactive.Core.Resources;
+using WellKnownRootKeys = JetBrains.Application.Settings.WellKnownRootKeys;
 
 namespace JetBrains.dotCover.Interactive.Core.Settings.Model.Interface
 {

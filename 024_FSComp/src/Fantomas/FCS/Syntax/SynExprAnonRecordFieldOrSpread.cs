@@ -5,6 +5,7 @@ using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using Fantomas.FCS.Text;
 using Microsoft.FSharp.Core;
+using Range = Fantomas.FCS.Text.Range;
 
 namespace Fantomas.FCS.Syntax
 {

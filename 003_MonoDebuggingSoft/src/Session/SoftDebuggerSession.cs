@@ -1,0 +1,120 @@
+using System.Collections.Generic;
+using Autofac;
+using System.Linq;
+using JetBrains.Collections.Viewable;
+using JetBrains.Lifetimes;
+using Mono.Debugger.Soft;
+using Mono.Debugging.Autofac;
+using Mono.Debugging.Client;
+using Mono.Debugging.Client.Events;
+using Mono.Debugging.Soft.Breakpoints;
+using Mono.Debugging.Soft.RuntimeEvents;
+using Mono.Debugging.Soft.TypeLoadHelp;
+
+namespace Mono.Debugging.Soft
+{
+  /// <summary>The debugger kind of Mono's soft debugger.</summary>
+  public class SoftDebuggerType : DebuggerType
+  {
+  }
+
+  public class SoftDebuggerSessionOptions : DebuggerSessionOptions
+  {
+    public bool EnableHeuristicPathResolve { get; set; } = true;
+    public bool EnableExternalSourceDebug { get; set; }
+    public bool ExperimentalFullPdbSupport { get; set; }
+  }
+
+  /// <summary>
+  /// A session over a soft-debugger connection to a Mono runtime: the session components of parts
+  /// 001 and 003 for the soft debugger kind, and what they report to the front end.
+  /// </summary>
+  public class SoftDebuggerSession : DebuggerSession
+  {
+    /// <param name="userAssemblyNames">Names of the assemblies that are user code, null when all are.</param>
+    public SoftDebuggerSession(Lifetime lifetime, VirtualMachine virtualMachine, IEnumerable<string> userAssemblyNames = null)
+      : base(lifetime, new SoftDebuggerType(), new[] { typeof(DebuggerSession).Assembly, typeof(SoftDebuggerSession).Assembly },
+             builder => builder.RegisterType<HeuristicPathResolver>().SingleInstance())
+    {
+      VirtualMachine = virtualMachine;
+      UserAssemblyNames = userAssemblyNames?.ToHashSet();
+      Options = new SoftDebuggerSessionOptions { EvaluationOptions = base.Options.EvaluationOptions };
+    }
+
+    public VirtualMachine VirtualMachine { get; }
+    public new SoftDebuggerSessionOptions Options { get; }
+    public ISet<string> UserAssemblyNames { get; }
+    /// <summary>The loaded assemblies that are user code.</summary>
+    public List<AssemblyMirror> AssemblyFilters { get; } = new List<AssemblyMirror>();
+    public bool IsStarted { get; private set; }
+
+    public ISignal<string> DebuggerOutput { get; } = new Signal<string>();
+    public ISignal<ModuleLoadedEventArgs> ModuleLoaded { get; } = new Signal<ModuleLoadedEventArgs>();
+    public ISignal<ModuleLoadedEventArgs> ModuleUnloaded { get; } = new Signal<ModuleLoadedEventArgs>();
+
+    public SoftTypeLoadManager TypeLoadManager => GetComponent<SoftTypeLoadManager>();
+    public SoftBreakpointsManager BreakpointsManager => GetComponent<SoftBreakpointsManager>();
+    public SoftDebuggerAppDomainsInfo.SoftDebuggerAppDomainsManager AppDomainsManager => GetComponent<SoftDebuggerAppDomainsInfo.SoftDebuggerAppDomainsManager>();
+    public SoftRuntimeEventsManager SoftRuntimeEventsManager => GetComponent<SoftRuntimeEventsManager>();
+    public SoftDebuggingHelper DebuggingHelper => GetComponent<SoftDebuggingHelper>();
+
+    public void OnStarted() => IsStarted = true;
+
+    public void OnDebuggerOutput(bool isStdErr, string text) => DebuggerOutput.Fire(text);
+
+    public void RaiseModuleLoaded(ModuleLoadedEventArgs args) => ModuleLoaded.Fire(args);
+
+    public void RaiseModuleUnloaded(ModuleLoadedEventArgs args) => ModuleUnloaded.Fire(args);
+
+    public void RaiseTargetNotificationSent(NotificationEventArgs args) => RaiseTargetNotificationSent(args.Message, args.Type, args.Subject);
+
+    public bool IsExperimentalFullPdbSupportEnabled() => Options.ExperimentalFullPdbSupport;
+
+    /// <summary>
+    /// Adds the assembly to the user-code filters when it is user code; false when it is not, or
+    /// when no user assemblies are named.
+    /// </summary>
+    public bool UpdateAssemblyFilters(AssemblyMirror assembly)
+    {
+      if (UserAssemblyNames == null || !UserAssemblyNames.Contains(assembly.GetName().Name))
+        return false;
+      AssemblyFilters.Add(assembly);
+      return true;
+    }
+
+    public void UpdateTypeLoadFilters(IEnumerable<BreakEvent> breakEvents)
+    {
+      var builder = TypeLoadManager.CreateFilterBuilder();
+      foreach (var breakEvent in breakEvents)
+        builder.WithBreakEvent(breakEvent);
+      TypeLoadManager.UpdateTypeLoadFilters(builder.Build());
+    }
+  }
+
+  /// <summary>
+  /// Per app domain state of evaluations in the debuggee: the types resolved there by name.
+  /// </summary>
+  [DebuggerSessionComponent(typeof(SoftDebuggerType))]
+  public class SoftDebuggingHelper
+  {
+    private readonly Dictionary<ulong, Dictionary<string, TypeMirror>> myResolvedTypes = new Dictionary<ulong, Dictionary<string, TypeMirror>>();
+
+    public TypeMirror ResolveType(AppDomainMirror domain, string fullName)
+    {
+      lock (myResolvedTypes)
+      {
+        if (!myResolvedTypes.TryGetValue((ulong) domain.Id, out var types))
+          myResolvedTypes[(ulong) domain.Id] = types = new Dictionary<string, TypeMirror>();
+        if (!types.TryGetValue(fullName, out var type))
+          types[fullName] = type = domain.GetAssemblies().Select(a => a.GetType(fullName, false, false)).FirstOrDefault(t => t != null);
+        return type;
+      }
+    }
+
+    public void RemoveAppDomain(ulong id)
+    {
+      lock (myResolvedTypes)
+        myResolvedTypes.Remove(id);
+    }
+  }
+}

@@ -1,0 +1,31 @@
+namespace DPA.Core.Util
+{
+  /// <summary>
+  /// Hashes that stay the same from run to run, unlike string.GetHashCode, so they can be stored.
+  /// </summary>
+  public static class HashEx
+  {
+    /// <summary>
+    /// FNV-1a over the UTF-16 code units; null hashes to zero.
+    /// </summary>
+    public static int ComputeStringHash(string text)
+    {
+      if (text == null) return 0;
+      unchecked
+      {
+        var hash = (int) 2166136261;
+        foreach (var c in text)
+          hash = (hash ^ c) * 16777619;
+        return hash;
+      }
+    }
+
+    public static int AddHash(this int hash, int other)
+    {
+      unchecked
+      {
+        return hash * 397 ^ other;
+      }
+    }
+  }
+}

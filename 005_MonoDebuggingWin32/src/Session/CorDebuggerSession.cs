@@ -1,0 +1,264 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using Autofac;
+using Debugger.Common;
+using Debugger.Common.ManagedSymbols;
+using Debugger.Common.SymReaders;
+using JetBrains.Collections.Viewable;
+using JetBrains.Core;
+using JetBrains.Debugger.CorApi.ComInterop;
+using JetBrains.Debugger.CorApi.ComInterop.Eventing;
+using JetBrains.Lifetimes;
+using JetBrains.Util;
+using JetBrains.Util.Logging;
+using Mono.Debugging.Autofac;
+using Mono.Debugging.Backend.Threads;
+using Mono.Debugging.Client;
+using Mono.Debugging.Client.Events;
+using Mono.Debugging.ExternalProviders;
+using Mono.Debugging.Win32.Breakpoints;
+using Mono.Debugging.Win32.CorAppDomainsInfo;
+using Mono.Debugging.Win32.Enc;
+using Mono.Debugging.Win32.Steppers;
+using Mono.Debugging.Win32.Threads;
+
+namespace Mono.Debugging
+{
+  public static class DebuggerOptions
+  {
+    /// <summary>How the debugger drives the runtime: through its COM debugging interface, or over a dump.</summary>
+    public enum DebugKind
+    {
+      COM,
+      Dump
+    }
+  }
+}
+
+namespace Mono.Debugging.Win32
+{
+  /// <summary>The debugger kind of the .NET runtime's native debugging interface.</summary>
+  public class CorDebuggerType : DebuggerType
+  {
+  }
+
+  public class CorDebuggerSessionOptions : DebuggerSessionOptions
+  {
+    public DebuggerOptions.DebugKind DebugKind { get; set; } = DebuggerOptions.DebugKind.COM;
+    public bool DisableJitOptimizationOnModuleLoad { get; set; } = true;
+    public bool IgnorePrecompiledAssemblies { get; set; } = true;
+    public bool EnableHeuristicPathResolve { get; set; } = true;
+    public IViewableProperty<bool> ProcessExceptionsOutsideMyCode { get; } = new ViewableProperty<bool>(false);
+    public bool BreakOnUnhandledExceptions { get; set; } = true;
+    public bool BreakOnUserUnhandledExceptions { get; set; } = true;
+    public bool TrackHandledExceptionsInAsyncCode { get; set; }
+    public List<string> UserUnhandledExceptionsIgnoreList { get; } = new List<string>();
+  }
+
+  /// <summary>The results of evaluations the runtime reports go to the sinks of running evaluations.</summary>
+  public interface ICorEvalCallbacks
+  {
+    void OnComplete(object sender, CorEvalEventArgs e);
+    void OnException(object sender, CorEvalEventArgs e);
+  }
+
+  public class EvaluationInfo
+  {
+    public EvaluationInfo(string evalDescription) { EvalDescription = evalDescription; }
+    public string EvalDescription { get; }
+  }
+
+  /// <summary>
+  /// The debugger thread: runtime callbacks arrive on the runtime's threads and are handled here
+  /// one after another, in the order they came.
+  /// </summary>
+  public class CorQueuedTasks
+  {
+    private static readonly ILogger ourLogger = Logger.GetLogger<CorQueuedTasks>();
+    private readonly BlockingCollection<(string, Action)> myTasks = new BlockingCollection<(string, Action)>();
+    private readonly Thread myThread;
+    private int myPending;
+
+    public CorQueuedTasks(Lifetime lifetime)
+    {
+      myThread = new Thread(Run) { IsBackground = true, Name = "Debugger thread" };
+      myThread.Start();
+      lifetime.OnTermination(() => myTasks.CompleteAdding());
+    }
+
+    public bool IsMainThread() => Thread.CurrentThread == myThread;
+
+    public void QueueRuntimeEventToMainThread(string name, Action action)
+    {
+      Interlocked.Increment(ref myPending);
+      myTasks.Add((name, action));
+    }
+
+    /// <summary>Waits until every queued task has run.</summary>
+    public bool WaitForIdle(TimeSpan timeout) => SpinWait.SpinUntil(() => Volatile.Read(ref myPending) == 0, timeout);
+
+    private void Run()
+    {
+      foreach (var (name, action) in myTasks.GetConsumingEnumerable())
+      {
+        try
+        {
+          action();
+        }
+        catch (Exception e)
+        {
+          ourLogger.Error(e, $"Task {name} failed");
+        }
+        finally
+        {
+          Interlocked.Decrement(ref myPending);
+        }
+      }
+    }
+  }
+
+  /// <summary>
+  /// A session over the .NET runtime's native debugging interface: the session components of parts
+  /// 001 and 005 for this debugger kind, the process being debugged, and what the session reports to
+  /// the front end.
+  /// </summary>
+  public class CorDebuggerSession : DebuggerSession
+  {
+    private static readonly ILogger ourLogger = Logger.GetLogger<CorDebuggerSession>();
+    private readonly List<ICorEvalCallbacks> mySinks = new List<ICorEvalCallbacks>();
+    private readonly Dictionary<string, Catchpoint> myCatchpoints = new Dictionary<string, Catchpoint>();
+
+    public CorDebuggerSession(Lifetime lifetime, ICorDebugProcess process)
+      : base(lifetime, new CorDebuggerType(), new[] { typeof(DebuggerSession).Assembly, typeof(CorDebuggerSession).Assembly },
+             builder => builder.RegisterType<HeuristicPathResolver>().SingleInstance())
+    {
+      CorProcess = process;
+      QueuedTasks = new CorQueuedTasks(lifetime);
+      Options = new CorDebuggerSessionOptions { EvaluationOptions = base.Options.EvaluationOptions };
+      SymbolReaderFactory = new SymManagedReaderFactory(lifetime);
+    }
+
+    public ICorDebugProcess CorProcess { get; }
+    public new CorDebuggerSessionOptions Options { get; }
+    public CorQueuedTasks QueuedTasks { get; }
+    public IManagedSymbolReaderFactory SymbolReaderFactory { get; }
+    public DebugSymbolsKind SymbolsKind => DebugSymbolsKind.Any;
+    public IFileExistenceCache FileExistenceCache => null;
+
+    public bool IsStarted { get; private set; }
+    public bool IsRunning { get; private set; }
+    public bool HasExited { get; private set; }
+    public bool CanTerminateCorDebug { get; private set; }
+    public bool IsEvaluating => EvaluationInfos.Any();
+    public bool NeedStopOnBreakpoint { get; set; }
+    public bool IsEvalOnBreak { get; set; }
+    public List<EvaluationInfo> EvaluationInfos { get; } = new List<EvaluationInfo>();
+
+    public ISignal<string> DebuggerOutput { get; } = new Signal<string>();
+    public ISignal<TargetEventArgs> TargetEvent { get; } = new Signal<TargetEventArgs>();
+    public ISignal<ModuleLoadedEventArgs> ModuleLoaded { get; } = new Signal<ModuleLoadedEventArgs>();
+    public ISignal<ModuleLoadedEventArgs> ModuleUnloaded { get; } = new Signal<ModuleLoadedEventArgs>();
+    public ISignal<Unit> OnBreakOnEvaluation { get; } = new Signal<Unit>();
+    public ISignal<CorThread> CrossThreadDependencyNotified { get; } = new Signal<CorThread>();
+
+    public CorAppDomainsManager AppDomainsManager => GetComponent<CorAppDomainsManager>();
+    public CorBreakpointsManager BreakpointsManager => GetComponent<CorBreakpointsManager>();
+    public CorStepper Stepper => GetComponent<CorStepper>();
+    public EncDeltaApplier EncDeltaApplier => GetComponent<EncDeltaApplier>();
+    public ActiveStatementsRemappingManager ActiveStatementsRemappingManager => GetComponent<ActiveStatementsRemappingManager>();
+    public IThreadsManager<ICorThread> ThreadsManager => GetComponent<IThreadsManager<ICorThread>>();
+    public CorDebuggingHelper DebuggingHelper => GetComponent<CorDebuggingHelper>();
+
+    public void OnStarted() => IsStarted = IsRunning = true;
+
+    public void OnDebuggerOutput(bool isStdErr, string text) => DebuggerOutput.Fire(text);
+
+    public void OnTargetDebug(int level, string category, string message) => DebuggerOutput.Fire($"[{category}] {message}");
+
+    /// <summary>A stop, an exit or any other event of the debuggee; the debuggee is no longer running after it.</summary>
+    public void OnTargetEvent(TargetEventArgs args)
+    {
+      IsRunning = false;
+      HasExited |= args.Type == TargetEventType.TargetExited;
+      TargetEvent.Fire(args);
+    }
+
+    public void RaiseModuleLoaded(ModuleLoadedEventArgs args) => ModuleLoaded.Fire(args);
+    public void RaiseModuleUnloaded(ModuleLoadedEventArgs args) => ModuleUnloaded.Fire(args);
+
+    /// <summary>The front end's continue: the debuggee runs again, from the debugger thread.</summary>
+    public void Continue() => QueuedTasks.QueueRuntimeEventToMainThread("Continue", () =>
+    {
+      IsRunning = true;
+      ThreadsManager.ContinueWithTimeStamp();
+    });
+
+    public void StepOut() => ourLogger.Info("Step out is not offered by this backend");
+
+    public ProcessInfo GetProcessInfo() => new ProcessInfo(0, "debuggee");
+
+    public void ResetTimeStampHandlesAndThreads() => IncrementDebuggeeTimestamp();
+
+    public IEnumerable<ICorEvalCallbacks> GetSinks()
+    {
+      lock (mySinks) return mySinks.ToList();
+    }
+
+    public void SetCanTerminateCorDebug() => CanTerminateCorDebug = true;
+
+    public void NotifyExitDuringEvalIfNeeded()
+    {
+      if (IsEvaluating)
+        ourLogger.Warn("Debuggee exited during evaluation");
+    }
+
+    public void TerminateOnUnrecoverableError(TargetExitedErrorReport report) => OnTargetEvent(new TargetExitedEventArgs(-1, report, true));
+
+    public void AddCatchpoint(Catchpoint catchpoint) => myCatchpoints[catchpoint.ExceptionName] = catchpoint;
+
+    /// <summary>The catchpoint of the thread's current exception or of one of its base types.</summary>
+    public Catchpoint GetCatchpoint(CorThread thread, bool exceptionOccursInUserCode) =>
+      GetCurrentExceptionWithBaseTypes(thread).Select(name => myCatchpoints.TryGetValue(name, out var catchpoint) ? catchpoint : null).FirstOrDefault(c => c != null);
+
+    public ICorDebugValue GetCurrentException(CorThread thread) => thread.Thread.GetCurrentException();
+
+    /// <summary>The full names of the current exception's type and of its base types, most derived first.</summary>
+    public IEnumerable<string> GetCurrentExceptionWithBaseTypes(ICorThread thread)
+    {
+      var type = thread.Thread.GetCurrentException()?.GetExactType();
+      for (; type != null; type = type.GetBase())
+      {
+        var corClass = type.GetClass();
+        var name = AppDomainsManager.TryGetModuleInfo(corClass.GetModule())?.Metadata?.MetadataAssembly.GetTypes()
+          .FirstOrDefault(t => t.Token.Value == corClass.GetToken())?.FullyQualifiedName;
+        if (name == null)
+          yield break;
+        yield return name;
+      }
+    }
+  }
+
+  /// <summary>Per app domain state of evaluations in the debuggee.</summary>
+  [DebuggerSessionComponent(typeof(CorDebuggerType))]
+  public class CorDebuggingHelper
+  {
+    private readonly HashSet<ulong> myAppDomainsWithHelpers = new HashSet<ulong>();
+
+    public void RemoveAppDomain(ulong id)
+    {
+      lock (myAppDomainsWithHelpers)
+        myAppDomainsWithHelpers.Remove(id);
+    }
+  }
+
+  /// <summary>No build output is known unless the IDE tells it.</summary>
+  [DebuggerSessionComponent(typeof(CorDebuggerType))]
+  public class CorOutputAssembliesProvider : IOutputAssembliesProvider
+  {
+    public IOutputAssembliesInfo CachedOutputAssembliesInfo { get; set; }
+    public System.Threading.Tasks.Task<IOutputAssembliesInfo> GetOutputAssemblies() => System.Threading.Tasks.Task.FromResult(CachedOutputAssembliesInfo);
+  }
+}

@@ -1,0 +1,21 @@
+using Avalonia.Controls;
+
+namespace JetBrains.AvaloniaExternal.Host.BaseControls;
+
+/// <summary>
+/// A main view of the application, shown by the IDE as a tool window: its input arrives and its
+/// rendering leaves through the protocol links the window binder gives it.
+/// </summary>
+public class MainToolWindowControl : UserControl
+{
+  public MainToolWindowControl(string id)
+  {
+    Id = id;
+    InputProtocolLink = WindowToProtocolBinder.Current.GetInputLink(id);
+    ServerProtocolLink = WindowToProtocolBinder.Current.GetServerLink(id);
+  }
+
+  public string Id { get; }
+  public string InputProtocolLink { get; }
+  public string ServerProtocolLink { get; }
+}

@@ -1,0 +1,451 @@
+// Stand-in for the runtime's native debugging interfaces (JetBrains.Debugger.CorApi.ComInterop):
+// the ICorDebug* interfaces with the members the debugger calls, and plain in-memory objects that a
+// test or the example feed as the debuggee (threads with their debug state, app domains, modules).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace JetBrains.Debugger.CorApi.ComInterop
+{
+  public enum CorDebugThreadState { THREAD_RUN = 0, THREAD_SUSPEND = 1 }
+
+  public enum CorDebugStepReason { STEP_NORMAL = 0, STEP_RETURN = 1, STEP_CALL = 2, STEP_EXCEPTION_FILTER = 3, STEP_EXCEPTION_HANDLER = 4, STEP_INTERCEPT = 5, STEP_EXIT = 6 }
+
+  public enum CorDebugExceptionCallbackType
+  {
+    DEBUG_EXCEPTION_FIRST_CHANCE = 1,
+    DEBUG_EXCEPTION_USER_FIRST_CHANCE = 2,
+    DEBUG_EXCEPTION_CATCH_HANDLER_FOUND = 3,
+    DEBUG_EXCEPTION_UNHANDLED = 4
+  }
+
+  public enum CorDebugExceptionUnwindCallbackType { DEBUG_EXCEPTION_UNWIND_BEGIN = 1, DEBUG_EXCEPTION_INTERCEPTED = 2 }
+
+  [Flags]
+  public enum CorDebugJITCompilerFlags { CORDEBUG_JIT_DEFAULT = 1, CORDEBUG_JIT_DISABLE_OPTIMIZATION = 3, CORDEBUG_JIT_ENABLE_ENC = 7 }
+
+  public enum CorDebugMappingResult { MAPPING_PROLOG = 1, MAPPING_EPILOG = 2, MAPPING_NO_INFO = 4, MAPPING_UNMAPPED_ADDRESS = 8, MAPPING_EXACT = 16, MAPPING_APPROXIMATE = 32 }
+
+  public interface ICorDebugController { int Continue(int isOutOfBand); }
+
+  public interface ICorDebugProcess : ICorDebugController
+  {
+    ICorDebugThread[] GetThreads();
+    int SetAllThreadsDebugState(CorDebugThreadState state, ICorDebugThread exceptThisThread);
+    bool HasQueuedCallbacks(ICorDebugThread thread);
+    int EnableLogMessages(int enable);
+  }
+
+  public interface ICorDebugProcess2 { int SetDesiredNGENCompilerFlags(CorDebugJITCompilerFlags flags); }
+  public interface ICorDebugProcess8 { int EnableExceptionCallbacksOutsideOfMyCode(int enable); }
+
+  public interface ICorDebugAppDomain : ICorDebugController
+  {
+    uint GetID();
+    string GetName();
+    int Attach();
+    int GetProcess(out ICorDebugProcess process);
+    ICorDebugThread[] GetThreads();
+  }
+
+  public interface ICorDebugAssembly
+  {
+    string GetName();
+    ICorDebugAppDomain GetAppDomain();
+  }
+
+  public interface ICorDebugModule
+  {
+    string GetName();
+    ICorDebugAssembly GetAssembly();
+    Guid GetMvid();
+    bool IsInMemory();
+    ICorDebugFunction GetFunctionFromToken(uint token);
+    void SetJustMyCode(bool isJustMyCode);
+  }
+
+  public interface ICorDebugModule2 { int SetJITCompilerFlags(CorDebugJITCompilerFlags flags); }
+
+  public interface ICorDebugClass { ICorDebugModule GetModule(); uint GetToken(); }
+
+  public interface ICorDebugFunction
+  {
+    ICorDebugModule GetModule();
+    ICorDebugFunctionBreakpoint CreateBreakpoint(uint ilOffset);
+    uint GetToken();
+    uint GetVersionNumber();
+  }
+
+  public interface ICorDebugThread
+  {
+    uint GetThreadId();
+    int GetID(out int threadId);
+    CorDebugThreadState GetDebugState();
+    ICorDebugFrame GetActiveFrame();
+    ICorDebugValue GetCurrentException();
+    ICorDebugValue GetCurrentCustomDebuggerNotification();
+    ICorDebugProcess GetProcess();
+  }
+
+  public interface ICorDebugThread2 { int InterceptCurrentException(ICorDebugFrame frame); }
+
+  public interface ICorDebugFrame
+  {
+    ICorDebugFunction GetFunction();
+    ICorDebugFrame GetCaller();
+  }
+
+  public interface ICorDebugILFrame : ICorDebugFrame
+  {
+    int SetIP(uint offset);
+    int GetIP(out uint offset, out CorDebugMappingResult mappingResult);
+  }
+
+  public interface ICorDebugILFrame2 { int RemapFunction(uint newILOffset); }
+
+  public interface ICorDebugValue { ICorDebugType GetExactType(); }
+  public interface ICorDebugType
+  {
+    ICorDebugClass GetClass();
+    ICorDebugType GetBase();
+  }
+  public interface ICorDebugStepper { int Deactivate(); }
+  public interface ICorDebugBreakpoint { int Activate(int active); }
+  public interface ICorDebugFunctionBreakpoint : ICorDebugBreakpoint { ICorDebugFunction GetFunction(); uint GetOffset(); }
+  public interface ICorDebugMDA { }
+
+  public interface ICorDebugEval { int NewString(string value); }
+  public interface ICorDebugEval2 { int NewStringWithLength(string value, uint length); }
+
+  /// <summary>The runtime's callbacks to the debugger (ICorDebugManagedCallback 1 to 4).</summary>
+  public interface ICorDebugManagedCallbacks : IDisposable
+  {
+    int Breakpoint(ICorDebugAppDomain appDomain, ICorDebugThread thread, ICorDebugBreakpoint breakpoint);
+    int StepComplete(ICorDebugAppDomain appDomain, ICorDebugThread thread, ICorDebugStepper stepper, CorDebugStepReason stepReason);
+    int Break(ICorDebugAppDomain appDomain, ICorDebugThread thread);
+    int Exception(ICorDebugAppDomain appDomain, ICorDebugThread thread, int unhandled);
+    int EvalComplete(ICorDebugAppDomain appDomain, ICorDebugThread thread, ICorDebugEval eval);
+    int EvalException(ICorDebugAppDomain appDomain, ICorDebugThread thread, ICorDebugEval eval);
+    int CreateProcessW(ICorDebugProcess process);
+    int ExitProcess(ICorDebugProcess process);
+    int CreateThread(ICorDebugAppDomain appDomain, ICorDebugThread thread);
+    int ExitThread(ICorDebugAppDomain appDomain, ICorDebugThread thread);
+    int LoadModule(ICorDebugAppDomain appDomain, ICorDebugModule module);
+    int UnloadModule(ICorDebugAppDomain appDomain, ICorDebugModule module);
+    int LoadClass(ICorDebugAppDomain appDomain, ICorDebugClass c);
+    int UnloadClass(ICorDebugAppDomain appDomain, ICorDebugClass c);
+    int DebuggerError(ICorDebugProcess process, int errorHr, int errorCode);
+    int LogMessage(ICorDebugAppDomain appDomain, ICorDebugThread thread, int level, string logSwitchName, string message);
+    int LogSwitch(ICorDebugAppDomain appDomain, ICorDebugThread thread, int level, uint reason, string logSwitchName, string parentName);
+    int CreateAppDomain(ICorDebugProcess process, ICorDebugAppDomain appDomain);
+    int ExitAppDomain(ICorDebugProcess process, ICorDebugAppDomain appDomain);
+    int LoadAssembly(ICorDebugAppDomain appDomain, ICorDebugAssembly assembly);
+    int UnloadAssembly(ICorDebugAppDomain appDomain, ICorDebugAssembly assembly);
+    int ControlCTrap(ICorDebugProcess process);
+    int NameChange(ICorDebugAppDomain appDomain, ICorDebugThread thread);
+    int UpdateModuleSymbols(ICorDebugAppDomain appDomain, ICorDebugModule module, SharpGen.Runtime.Win32.IStream symbols);
+    int EditAndContinueRemap(ICorDebugAppDomain appDomain, ICorDebugThread thread, ICorDebugFunction function, int accurate);
+    int BreakpointSetError(ICorDebugAppDomain appDomain, ICorDebugThread thread, ICorDebugBreakpoint breakpoint, int error);
+    int FunctionRemapOpportunity(ICorDebugAppDomain appDomain, ICorDebugThread thread, ICorDebugFunction oldFunction, ICorDebugFunction newFunction, uint oldILOffset);
+    int CreateConnection(ICorDebugProcess process, int connectionId, string connectionName);
+    int ChangeConnection(ICorDebugProcess process, int connectionId);
+    int DestroyConnection(ICorDebugProcess process, int connectionId);
+    int Exception(ICorDebugAppDomain appDomain, ICorDebugThread thread, ICorDebugFrame frame, uint offset, CorDebugExceptionCallbackType eventType, int flags);
+    int ExceptionUnwind(ICorDebugAppDomain appDomain, ICorDebugThread thread, CorDebugExceptionUnwindCallbackType eventType, int flags);
+    int FunctionRemapComplete(ICorDebugAppDomain appDomain, ICorDebugThread thread, ICorDebugFunction function);
+    int MDANotification(ICorDebugController controller, ICorDebugThread thread, ICorDebugMDA mda);
+    int CustomNotification(ICorDebugThread thread, ICorDebugAppDomain appDomain);
+    int BeforeGarbageCollection(ICorDebugProcess process);
+    int AfterGarbageCollection(ICorDebugProcess process);
+    int DataBreakpoint(ICorDebugProcess process, ICorDebugThread thread, IntPtr context, uint contextSize);
+  }
+
+  /// <summary>Interface queries on the native objects: a stand-in object implements the interfaces it offers.</summary>
+  public static class ComInteropEx
+  {
+    public static T QI<T>(this object o) where T : class => o as T;
+    public static T QueryInterface<T>(this object o) where T : class => o as T ?? throw new InvalidCastException($"{o} is not {typeof(T).Name}");
+  }
+
+  public static class ICorDebugThreadEx
+  {
+    /// <summary>Null where the thread has no managed frame.</summary>
+    public static ICorDebugFrame TryGetActiveFrame(this ICorDebugThread thread)
+    {
+      try { return thread.GetActiveFrame(); }
+      catch (Exception) { return null; }
+    }
+  }
+
+  public static class ICorDebugModuleEx
+  {
+    public static string GetNameSafe(this ICorDebugModule module)
+    {
+      try { return module.GetName(); }
+      catch (Exception) { return "<unknown module>"; }
+    }
+  }
+
+  public static class ICorDebugClassEx
+  {
+    public static ICorDebugModule GetModule(this ICorDebugClass c) => c.GetModule();
+  }
+
+  public static class ICorDebugValueEx
+  {
+    public static ICorDebugType GetExactType(this ICorDebugValue value) => value.GetExactType();
+  }
+
+  public static class ICorDebugILFrameEx
+  {
+    public static (uint, CorDebugMappingResult) GetIPAndMappingResult(this ICorDebugILFrame frame)
+    {
+      frame.GetIP(out var ip, out var result);
+      return (ip, result);
+    }
+  }
+
+  // The debuggee the test or example feeds.
+
+  public class CorDebugProcess : ICorDebugProcess, ICorDebugProcess2, ICorDebugProcess8
+  {
+    public List<CorDebugThread> Threads { get; } = new List<CorDebugThread>();
+    public int ContinueCount { get; private set; }
+    public bool ExceptionCallbacksOutsideOfMyCode { get; private set; }
+    /// <summary>Threads the runtime still has callbacks queued for.</summary>
+    public HashSet<ICorDebugThread> ThreadsWithQueuedCallbacks { get; } = new HashSet<ICorDebugThread>();
+
+    public CorDebugThread AddThread(uint id)
+    {
+      var thread = new CorDebugThread(this, id);
+      Threads.Add(thread);
+      return thread;
+    }
+
+    public int Continue(int isOutOfBand)
+    {
+      ContinueCount++;
+      return 0;
+    }
+
+    public ICorDebugThread[] GetThreads() => Threads.ToArray<ICorDebugThread>();
+
+    public int SetAllThreadsDebugState(CorDebugThreadState state, ICorDebugThread exceptThisThread)
+    {
+      foreach (var thread in Threads.Where(t => t != exceptThisThread))
+        thread.DebugState = state;
+      return 0;
+    }
+
+    public bool HasQueuedCallbacks(ICorDebugThread thread) => ThreadsWithQueuedCallbacks.Contains(thread);
+    public int EnableLogMessages(int enable) => 0;
+    public int SetDesiredNGENCompilerFlags(CorDebugJITCompilerFlags flags) => 0;
+
+    public int EnableExceptionCallbacksOutsideOfMyCode(int enable)
+    {
+      ExceptionCallbacksOutsideOfMyCode = enable != 0;
+      return 0;
+    }
+  }
+
+  public class CorDebugAppDomain : ICorDebugAppDomain
+  {
+    private readonly CorDebugProcess myProcess;
+    private readonly uint myId;
+    private readonly string myName;
+
+    public CorDebugAppDomain(CorDebugProcess process, uint id, string name)
+    {
+      myProcess = process;
+      myId = id;
+      myName = name;
+    }
+
+    public bool IsAttached { get; private set; }
+    public uint GetID() => myId;
+    public string GetName() => myName;
+
+    public int Attach()
+    {
+      IsAttached = true;
+      return 0;
+    }
+
+    public int GetProcess(out ICorDebugProcess process)
+    {
+      process = myProcess;
+      return 0;
+    }
+
+    public ICorDebugThread[] GetThreads() => myProcess.GetThreads();
+    public int Continue(int isOutOfBand) => myProcess.Continue(isOutOfBand);
+  }
+
+  public class CorDebugThread : ICorDebugThread, ICorDebugThread2
+  {
+    private readonly CorDebugProcess myProcess;
+    private readonly uint myId;
+
+    public CorDebugThread(CorDebugProcess process, uint id)
+    {
+      myProcess = process;
+      myId = id;
+    }
+
+    public CorDebugThreadState DebugState { get; set; }
+    public ICorDebugFrame ActiveFrame { get; set; }
+    public ICorDebugValue CurrentException { get; set; }
+    public ICorDebugFrame InterceptedAt { get; private set; }
+
+    public uint GetThreadId() => myId;
+
+    public int GetID(out int threadId)
+    {
+      threadId = (int) myId;
+      return 0;
+    }
+
+    public CorDebugThreadState GetDebugState() => DebugState;
+    public ICorDebugFrame GetActiveFrame() => ActiveFrame;
+    public ICorDebugValue GetCurrentException() => CurrentException;
+    public ICorDebugValue GetCurrentCustomDebuggerNotification() => null;
+    public ICorDebugProcess GetProcess() => myProcess;
+
+    public int InterceptCurrentException(ICorDebugFrame frame)
+    {
+      InterceptedAt = frame;
+      return 0;
+    }
+
+    public override string ToString() => $"Thread {myId}";
+  }
+
+  public class CorDebugAssembly : ICorDebugAssembly
+  {
+    private readonly ICorDebugAppDomain myAppDomain;
+    private readonly string myName;
+
+    public CorDebugAssembly(ICorDebugAppDomain appDomain, string name)
+    {
+      myAppDomain = appDomain;
+      myName = name;
+    }
+
+    public string GetName() => myName;
+    public ICorDebugAppDomain GetAppDomain() => myAppDomain;
+  }
+
+  /// <summary>A module loaded from a file, or from memory when no path is given.</summary>
+  public class CorDebugModule : ICorDebugModule, ICorDebugModule2
+  {
+    private readonly ICorDebugAssembly myAssembly;
+    private readonly string myPath;
+    private readonly Dictionary<uint, CorDebugFunction> myFunctions = new Dictionary<uint, CorDebugFunction>();
+
+    public CorDebugModule(ICorDebugAssembly assembly, string path, Guid mvid)
+    {
+      myAssembly = assembly;
+      myPath = path;
+      Mvid = mvid;
+    }
+
+    public Guid Mvid { get; }
+    public bool IsJustMyCode { get; private set; }
+    public CorDebugJITCompilerFlags JitFlags { get; private set; }
+
+    public string GetName() => myPath ?? "<in memory>";
+    public ICorDebugAssembly GetAssembly() => myAssembly;
+    public Guid GetMvid() => Mvid;
+    public bool IsInMemory() => myPath == null;
+    public void SetJustMyCode(bool isJustMyCode) => IsJustMyCode = isJustMyCode;
+
+    public ICorDebugFunction GetFunctionFromToken(uint token)
+    {
+      if (!myFunctions.TryGetValue(token, out var function))
+        myFunctions[token] = function = new CorDebugFunction(this, token);
+      return function;
+    }
+
+    public int SetJITCompilerFlags(CorDebugJITCompilerFlags flags)
+    {
+      JitFlags = flags;
+      return 0;
+    }
+  }
+
+  public class CorDebugFunction : ICorDebugFunction
+  {
+    private readonly ICorDebugModule myModule;
+    private readonly uint myToken;
+
+    public CorDebugFunction(ICorDebugModule module, uint token)
+    {
+      myModule = module;
+      myToken = token;
+    }
+
+    public List<CorDebugFunctionBreakpoint> Breakpoints { get; } = new List<CorDebugFunctionBreakpoint>();
+    public ICorDebugModule GetModule() => myModule;
+    public uint GetToken() => myToken;
+    public uint GetVersionNumber() => 1;
+
+    public ICorDebugFunctionBreakpoint CreateBreakpoint(uint offset)
+    {
+      var breakpoint = new CorDebugFunctionBreakpoint(this, offset);
+      Breakpoints.Add(breakpoint);
+      return breakpoint;
+    }
+  }
+
+  public class CorDebugFunctionBreakpoint : ICorDebugFunctionBreakpoint
+  {
+    private readonly ICorDebugFunction myFunction;
+    private readonly uint myOffset;
+
+    public CorDebugFunctionBreakpoint(ICorDebugFunction function, uint offset)
+    {
+      myFunction = function;
+      myOffset = offset;
+    }
+
+    public bool IsActive { get; private set; }
+    public ICorDebugFunction GetFunction() => myFunction;
+    public uint GetOffset() => myOffset;
+
+    public int Activate(int active)
+    {
+      IsActive = active != 0;
+      return 0;
+    }
+  }
+
+  /// <summary>An IL frame of a function at an IL offset.</summary>
+  public class CorDebugILFrame : ICorDebugILFrame
+  {
+    private readonly ICorDebugFunction myFunction;
+
+    public CorDebugILFrame(ICorDebugFunction function, uint ip)
+    {
+      myFunction = function;
+      IP = ip;
+    }
+
+    public uint IP { get; private set; }
+    public ICorDebugFrame Caller { get; set; }
+    public ICorDebugFunction GetFunction() => myFunction;
+    public ICorDebugFrame GetCaller() => Caller;
+
+    public int SetIP(uint offset)
+    {
+      IP = offset;
+      return 0;
+    }
+
+    public int GetIP(out uint offset, out CorDebugMappingResult mappingResult)
+    {
+      offset = IP;
+      mappingResult = CorDebugMappingResult.MAPPING_EXACT;
+      return 0;
+    }
+  }
+}

@@ -1,0 +1,35 @@
+// Stand-in for the lifetimes library helpers the runtime-analysis core calls (JetBrains.Lifetimes,
+// JetBrains.Threading): running an action only while a lifetime is alive, and fire-and-forget tasks
+// whose failures are logged instead of lost.
+using System;
+using System.Threading.Tasks;
+using JetBrains.Diagnostics;
+
+namespace JetBrains.Lifetimes
+{
+  public static class LifetimeTryEx
+  {
+    public static LifetimeExecuteCookie TryExecute(this Lifetime lifetime, Action action)
+    {
+      if (!lifetime.IsAlive) return new LifetimeExecuteCookie(false);
+      action();
+      return new LifetimeExecuteCookie(true);
+    }
+  }
+}
+
+namespace JetBrains.Threading
+{
+  public static class TaskEx
+  {
+    private static readonly ILog ourLog = Log.GetLog("TaskEx");
+
+    public static void NoAwait(this Task task) =>
+      task?.ContinueWith(t => ourLog.Error(t.Exception, "Not awaited task failed"), TaskContinuationOptions.OnlyOnFaulted);
+
+    public static bool IsSucceededEx(this Task task) => task.Status == TaskStatus.RanToCompletion;
+
+    public static bool IsCancelledEx(this Task task) => task.IsCanceled ||
+                                                        task.IsFaulted && task.Exception?.GetBaseException() is OperationCanceledException;
+  }
+}

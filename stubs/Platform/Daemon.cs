@@ -1,0 +1,56 @@
+// Stand-in for the code analysis daemon (JetBrains.ReSharper.Feature.Services.Daemon,
+// JetBrains.ReSharper.Daemon): invalidation
+// re-runs highlighting (counted and announced here), and solution-wide analysis can be paused for
+// as long as a lifetime lives.
+using System.Collections.Generic;
+using JetBrains.Collections.Viewable;
+using JetBrains.Lifetimes;
+using JetBrains.ProjectModel;
+
+namespace JetBrains.ReSharper.Feature.Services.Daemon
+{
+  public interface IDaemon
+  {
+    void Invalidate();
+    void Invalidate(string reason);
+  }
+
+  [SolutionComponent]
+  public class Daemon : IDaemon
+  {
+    public ISignal<string> Invalidated { get; } = new Signal<string>();
+    public int InvalidationCount { get; private set; }
+
+    public void Invalidate() => Invalidate("");
+
+    public void Invalidate(string reason)
+    {
+      InvalidationCount++;
+      Invalidated.Fire(reason);
+    }
+  }
+}
+
+namespace JetBrains.ReSharper.Daemon
+{
+  [SolutionComponent]
+  public class SolutionAnalysisConfiguration
+  {
+    private readonly List<string> myPauseReasons = new List<string>();
+
+    public IViewableProperty<bool> Paused { get; } = new ViewableProperty<bool>(false);
+    public IReadOnlyList<string> PauseReasons => myPauseReasons;
+
+    public void Pause(Lifetime lifetime, string reason)
+    {
+      if (lifetime.IsNotAlive) return;
+      myPauseReasons.Add(reason);
+      Paused.Value = true;
+      lifetime.OnTermination(() =>
+      {
+        myPauseReasons.Remove(reason);
+        Paused.Value = myPauseReasons.Count > 0;
+      });
+    }
+  }
+}

@@ -1,0 +1,68 @@
+// Stand-in for the platform's options dialog (JetBrains.Application.UI.Options, JetBrains.IDE.UI.Options):
+// options pages are found by their attribute and created with the dialog's context and the settings.
+using System;
+using JetBrains.Application.Settings;
+using JetBrains.Lifetimes;
+
+namespace JetBrains.Application.UI.Options
+{
+  [AttributeUsage(AttributeTargets.Class)]
+  public sealed class OptionsPageAttribute : Attribute
+  {
+    public OptionsPageAttribute(string id, string name, Type icon)
+    {
+      Id = id;
+      Name = name;
+      Icon = icon;
+    }
+
+    public string Id { get; }
+    public string Name { get; }
+    public Type Icon { get; }
+    public string ParentId { get; set; }
+    public double Sequence { get; set; }
+    public string HelpKeyword { get; set; }
+  }
+
+  public class OptionsDialog
+  {
+    public class OptionsPageContext
+    {
+    }
+  }
+
+  public class OptionsSettingsSmartContext
+  {
+    public OptionsSettingsSmartContext(ISettingsStore store)
+    {
+      Store = store.BindToContextTransient(ContextRange.ApplicationWide);
+    }
+
+    public IContextBoundSettingsStore Store { get; }
+  }
+}
+
+namespace JetBrains.IDE.UI.Options
+{
+  using JetBrains.Application.UI.Options;
+
+  public class BeSimpleOptionsPage
+  {
+    public BeSimpleOptionsPage(Lifetime lifetime, OptionsDialog.OptionsPageContext optionsPageContext,
+      OptionsSettingsSmartContext optionsSettingsSmartContext, bool wrapInScrollablePanel = false)
+    {
+      Lifetime = lifetime;
+      OptionsSettingsSmartContext = optionsSettingsSmartContext;
+    }
+
+    public Lifetime Lifetime { get; }
+    public OptionsSettingsSmartContext OptionsSettingsSmartContext { get; }
+  }
+}
+
+namespace JetBrains.Application.UI.Options.OptionPages.CommonOptions { internal static class NamespaceMarker { } }
+namespace JetBrains.ProjectModel.UI.Controls.OptionComments { internal static class NamespaceMarker { } }
+namespace JetBrains.TextControl.DocumentMarkup.Adornments.Impl { internal static class NamespaceMarker { } }
+namespace JetBrains.UI.Controls { internal static class NamespaceMarker { } }
+namespace JetBrains.IDE.UI.Extensions { internal static class NamespaceMarker { } }
+namespace JetBrains.Application.UI.Components { internal static class NamespaceMarker { } }

@@ -1,0 +1,69 @@
+// Stand-in for the platform's progress and task executors (JetBrains.Application.Progress,
+// JetBrains.Application.UI.Progress): a task runs at once on the calling thread with a progress
+// indicator that records its state.
+using System;
+
+namespace JetBrains.Application.Progress
+{
+  public enum TaskCancelable { Yes, No }
+
+  public interface IProgressIndicator : IDisposable
+  {
+    string TaskName { get; set; }
+    string CurrentItemText { get; set; }
+    double Fraction { get; set; }
+    bool IsCanceled { get; }
+    void Cancel();
+  }
+
+  public class ProgressIndicator : IProgressIndicator
+  {
+    public string TaskName { get; set; }
+    public string CurrentItemText { get; set; }
+    public double Fraction { get; set; }
+    public bool IsCanceled { get; private set; }
+    public bool IsDisposed { get; private set; }
+    public void Cancel() => IsCanceled = true;
+    public void Dispose() => IsDisposed = true;
+  }
+
+  public static class NullProgressIndicator
+  {
+    public static IProgressIndicator Create() => new ProgressIndicator();
+  }
+}
+
+namespace JetBrains.Application.UI.Progress
+{
+  using JetBrains.Application.Progress;
+
+  public enum TaskThreadAffinity { Default, DispatcherThreadAsync }
+
+  public interface ITaskExecutor
+  {
+    /// <summary>Runs the task; false when it was cancelled.</summary>
+    bool ExecuteTask(string title, TaskCancelable cancelable, Action<IProgressIndicator> task);
+  }
+
+  [ShellComponent]
+  public class UITaskExecutor : ITaskExecutor
+  {
+    public ITaskExecutor FreeThreaded => this;
+    public ITaskExecutor SingleThreaded => this;
+
+    public bool ExecuteTask(string title, TaskCancelable cancelable, Action<IProgressIndicator> task)
+    {
+      var progress = new ProgressIndicator { TaskName = title };
+      task(progress);
+      return !progress.IsCanceled;
+    }
+  }
+
+  [ShellComponent]
+  public class UITaskExecutorSwitchingImplementation
+  {
+    private readonly UITaskExecutor myExecutor;
+    public UITaskExecutorSwitchingImplementation(UITaskExecutor executor) { myExecutor = executor; }
+    public ITaskExecutor CreateExecutor(TaskThreadAffinity affinity) => myExecutor;
+  }
+}

@@ -1,0 +1,96 @@
+// Stand-in for the platform's host folders, solution caches and file system tracker
+// (JetBrains.Application, JetBrains.Application.BuildScript, JetBrains.ProjectModel.Caches,
+// JetBrains.Application.FileSystemTracker): the host keeps its folders under the temporary folder.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using JetBrains.Lifetimes;
+using JetBrains.ProjectModel;
+using JetBrains.Util;
+
+namespace JetBrains.Application
+{
+  public enum HostFolderLifetime { BASE, Version }
+
+  public interface IApplicationHost
+  {
+    FileSystemPath GetHostFolder(HostFolderLifetime lifetime, BuildScript.ApplicationHostDetails details);
+  }
+
+  [ShellComponent]
+  public class ApplicationHost : IApplicationHost
+  {
+    public FileSystemPath Root { get; set; } = FileSystemPath.Parse(Path.Combine(Path.GetTempPath(), "JetBrainsHost"));
+
+    public FileSystemPath GetHostFolder(HostFolderLifetime lifetime, BuildScript.ApplicationHostDetails details) => Root / details.Name;
+  }
+}
+
+namespace JetBrains.Application.BuildScript
+{
+  public class ApplicationHostDetails
+  {
+    public static readonly ApplicationHostDetails DotCover = new ApplicationHostDetails("dotCover");
+    public ApplicationHostDetails(string name) { Name = name; }
+    public string Name { get; }
+  }
+}
+
+namespace JetBrains.ProjectModel.Caches
+{
+  public interface ISolutionCaches
+  {
+    FileSystemPath GetCacheFolder();
+  }
+
+  [SolutionComponent]
+  public class SolutionCaches : ISolutionCaches
+  {
+    private readonly ISolution mySolution;
+    public SolutionCaches(ISolution solution) { mySolution = solution; }
+    public FileSystemPath GetCacheFolder() => FileSystemPath.Parse(Path.Combine(Path.GetTempPath(), "JetBrainsHost", "SolutionCaches", mySolution.Name));
+  }
+}
+
+namespace JetBrains.Application.FileSystemTracker
+{
+  public interface IFileSystemTracker
+  {
+    void IgnoreChangesInFolder(Lifetime lifetime, VirtualFileSystemPath folder);
+  }
+
+  [ShellComponent]
+  public class FileSystemTracker : IFileSystemTracker
+  {
+    private readonly List<string> myIgnored = new List<string>();
+
+    public IReadOnlyList<string> IgnoredFolders => myIgnored;
+
+    public void IgnoreChangesInFolder(Lifetime lifetime, VirtualFileSystemPath folder)
+    {
+      lock (myIgnored) myIgnored.Add(folder.FullPath);
+      lifetime.OnTermination(() => { lock (myIgnored) myIgnored.Remove(folder.FullPath); });
+    }
+  }
+}
+
+namespace JetBrains.Util
+{
+  public static class HashCodeEx
+  {
+    /// <summary>The same on every platform and run: FNV-1a over the characters.</summary>
+    public static int GetPlatformIndependentHashCode(this string text)
+    {
+      unchecked
+      {
+        var hash = (int) 2166136261;
+        foreach (var c in text) hash = (hash ^ c) * 16777619;
+        return hash;
+      }
+    }
+  }
+}
+
+namespace JetBrains.ProjectModel.Constraints { internal static class NamespaceMarker { } }
+namespace JetBrains.ProjectModel.Properties { internal static class NamespaceMarker { } }
+namespace JetBrains.ProjectModel.Properties.Managed { internal static class NamespaceMarker { } }

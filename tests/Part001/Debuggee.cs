@@ -1,0 +1,138 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using Debugger.Common.ManagedSymbols.PdbSymbols;
+using Debugger.Common.PathResolution;
+using JetBrains.Lifetimes;
+using JetBrains.Metadata.Debug;
+using JetBrains.Metadata.Reader.API;
+using JetBrains.Util;
+using Microsoft.CodeAnalysis;
+using Microsoft.CodeAnalysis.CSharp;
+using Microsoft.CodeAnalysis.Emit;
+using Mono.Debugging;
+using Mono.Debugging.Autofac;
+using Mono.Debugging.Client;
+using Mono.Debugging.Client.CallStacks;
+using Mono.Debugging.Client.ManagedSymbols.PdbSymbols.Roslyn;
+using Mono.Debugging.Evaluation.NewGen.Compilation;
+using Xunit;
+
+namespace Tests.Part001
+{
+  public class TestDebuggerType : DebuggerType { }
+
+  /// <summary>A debuggee assembly built from source, with its portable PDB beside it.</summary>
+  public class Debuggee
+  {
+    public const string Source = @"using System;
+namespace App
+{
+  public class Calc
+  {
+    public int myField = 40;
+    public int Run(int a)
+    {
+      int local = a * 2;
+      return local + myField;
+    }
+    public static int Loop(int n)
+    {
+      int sum = 0;
+      for (int i = 0; i < n; i++) sum += i % 3 == 0 ? Math.Max(i, 1) : 1;
+      return sum;
+    }
+  }
+  public class Box<T> { public U Get<U>(U u) { return u; } }
+}";
+
+    public Debuggee()
+    {
+      var directory = Directory.CreateTempSubdirectory("part001").FullName;
+      DllPath = Path.Combine(directory, "App.dll");
+      SourcePath = Path.Combine(directory, "Calc.cs");
+      var tree = CSharpSyntaxTree.ParseText(Source, path: SourcePath, encoding: System.Text.Encoding.UTF8);
+      var compilation = CSharpCompilation.Create("App", new[] {tree}, Runtime.Select(p => MetadataReference.CreateFromFile(p)),
+        new CSharpCompilationOptions(OutputKind.DynamicallyLinkedLibrary, optimizationLevel: OptimizationLevel.Debug));
+      using (var dll = File.Create(DllPath))
+      using (var pdb = new MemoryStream())
+      {
+        var result = compilation.Emit(dll, pdb, options: new EmitOptions(debugInformationFormat: DebugInformationFormat.PortablePdb));
+        Assert.True(result.Success, string.Join("\n", result.Diagnostics));
+        Pdb = pdb.ToArray();
+      }
+      Loader = new MetadataLoader();
+      Assembly = Loader.LoadFrom(DllPath);
+      DebugData = ExtendedData();
+    }
+
+    public static IEnumerable<string> Runtime =>
+      ((string) AppContext.GetData("TRUSTED_PLATFORM_ASSEMBLIES")).Split(Path.PathSeparator)
+      .Where(p => Path.GetFileName(p) is "System.Private.CoreLib.dll" or "System.Runtime.dll" or "System.Console.dll" or "System.Linq.dll" or "netstandard.dll");
+
+    public string DllPath { get; }
+    public string SourcePath { get; }
+    public byte[] Pdb { get; }
+    public MetadataLoader Loader { get; }
+    public IMetadataAssembly Assembly { get; }
+    public ExtendedDebugData DebugData { get; }
+    public Guid Mvid => Assembly.Id.Mvid;
+
+    public ExtendedDebugData ExtendedData() =>
+      new ExtendedDebugData(JetBrains.Metadata.Debug.DebugData.ReadPortablePdb(Pdb), "host", Assembly.Id, FileSystemPath.Parse(DllPath));
+
+    public IMetadataMethod Method(string type, string name) =>
+      Assembly.GetTypeInfoFromQualifiedName(type, true).GetMethods().Single(m => m.Name == name);
+
+    public static DebuggerSession Session(Lifetime lifetime, Action<Autofac.ContainerBuilder> register = null) =>
+      new DebuggerSession(lifetime, new TestDebuggerType(), new[] {typeof(DebugDataProvider).Assembly, typeof(Debuggee).Assembly}, register);
+  }
+
+  /// <summary>A paused frame of the debuggee: only its session and app domain are asked for.</summary>
+  public class TestFrame : IStackFrame
+  {
+    public TestFrame(IDebuggerSession session) { DebuggerSession = session; }
+    public IDebuggerSession DebuggerSession { get; }
+    public int GetAppDomainId() => 1;
+  }
+
+  /// <summary>The debuggee's assembly and the runtime's, as compiler references.</summary>
+  public class TestReferences : IRoslynReferencesProvider
+  {
+    private readonly MetadataReferenceForRoslyn myCurrent;
+    private readonly MetadataReferenceForRoslyn[] myAll;
+
+    public TestReferences(Debuggee debuggee)
+    {
+      myCurrent = new MetadataReferenceForRoslyn(MetadataReference.CreateFromFile(debuggee.DllPath));
+      myAll = Debuggee.Runtime.Select(p => new MetadataReferenceForRoslyn(MetadataReference.CreateFromFile(p))).Append(myCurrent).ToArray();
+    }
+
+    public bool HasReferences(IStackFrame frame) => true;
+    public IReadOnlyCollection<MetadataReferenceForRoslyn> GetReferences(IStackFrame frame) => myAll;
+
+    public IReadOnlyCollection<MetadataReferenceForRoslyn> GetStaticReferences(IStackFrame frame, out MetadataReferenceForRoslyn currentAssembly)
+    {
+      currentAssembly = myCurrent;
+      return myAll.Where(r => r != myCurrent).ToList();
+    }
+  }
+
+  /// <summary>The IDE's debug data source: answers with the debuggee's PDB, counting the questions.</summary>
+  public class TestTypeDebugInfoProvider : ITypeDebugInfoProvider
+  {
+    public Func<ExtendedDebugData> Answer { get; set; }
+    public int Requests { get; private set; }
+
+    public Task<ExtendedDebugData> GetTypeDebugInfoFromToken(FileSystemPath modulePath, uint token) => Ask();
+    public Task<ExtendedDebugData> GetTypeDebugInfoFromDocument(IUserDebugPath userPath) => Ask();
+
+    private Task<ExtendedDebugData> Ask()
+    {
+      Requests++;
+      return Task.Run(Answer);
+    }
+  }
+}

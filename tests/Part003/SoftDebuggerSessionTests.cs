@@ -1,0 +1,121 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using Debugger.Common.ManagedSymbols;
+using JetBrains.Lifetimes;
+using JetBrains.Util;
+using Mono.Cecil;
+using Mono.Cecil.Mdb;
+using Mono.Debugger.Soft;
+using Mono.Debugging.Client;
+using Mono.Debugging.Soft;
+using Mono.Debugging.Soft.Exceptions;
+using Mono.Debugging.Soft.HeapView;
+using Mono.Debugging.Soft.MdbSymbols;
+using Mono.Debugging.Soft.RuntimeEvents;
+using Xunit;
+
+namespace Tests.Part003
+{
+  public class SoftDebuggerSessionTests : IDisposable
+  {
+    private readonly LifetimeDefinition myLifetime = Lifetime.Define();
+    private readonly VirtualMachine myVm = new VirtualMachine(new VersionInfo(2, 16));
+    private readonly SoftDebuggerSession mySession;
+
+    public SoftDebuggerSessionTests()
+    {
+      mySession = new SoftDebuggerSession(myLifetime.Lifetime, myVm, new[] { "Tests" });
+    }
+
+    public void Dispose() => myLifetime.Terminate();
+
+    private static string ThisFile([CallerFilePath] string path = null) => path;
+    private static int ThisLine([CallerLineNumber] int line = 0) => line;
+    public static int BreakpointTarget() => ThisLine();
+
+    [Fact]
+    public void AssemblyLoadRaisesModuleLoadedPrintsTheLineAndBindsThePendingBreakpoint()
+    {
+      var breakpoint = new Breakpoint(ThisFile(), BreakpointTarget());
+      mySession.BreakpointsManager.Add(breakpoint);
+      var output = new List<string>();
+      var modules = new List<string>();
+      mySession.DebuggerOutput.Advise(myLifetime.Lifetime, output.Add);
+      mySession.ModuleLoaded.Advise(myLifetime.Lifetime, args => modules.Add(args.AssemblyName.Name));
+
+      myVm.RootDomain.LoadAssembly("mscorlib", "/runtime/mscorlib.dll");
+      var location = typeof(SoftDebuggerSessionTests).Assembly.Location;
+      var assembly = myVm.RootDomain.LoadAssembly("Tests", location);
+      var method = assembly.DefineType(typeof(SoftDebuggerSessionTests).FullName).DefineMethod(nameof(BreakpointTarget));
+      method.MetadataToken = typeof(SoftDebuggerSessionTests).GetMethod(nameof(BreakpointTarget)).MetadataToken;
+      mySession.GetComponent<SoftAssemblyEventsProcessor>().HandleAssemblyLoadEvents(new AssemblyLoadEvent(assembly));
+
+      Assert.Equal(new[] { "Tests", "mscorlib" }, modules);
+      Assert.Contains("Loaded assembly: " + location + "\n", output);
+      Assert.Contains("Loaded assembly: /runtime/mscorlib.dll [External]\n", output);
+      Assert.Equal(method, myVm.EnabledRequests.OfType<BreakpointEventRequest>().Single().Method);
+      Assert.True(mySession.BreakpointsManager.GetBreakEventInfo(breakpoint).IsBound);
+    }
+
+    [Fact]
+    public void AppDomainCreateBuildsTheTypeLoadFilterFromTheQueuedKnownBreakEvents()
+    {
+      var known = new Catchpoint("System.InvalidOperationException");
+      mySession.BreakpointsManager.Add(known);
+      var processor = mySession.GetComponent<SoftAppDomainEventsProcessor>();
+      processor.QueueBreakEventForTypeLoadFilter(known);
+      processor.QueueBreakEventForTypeLoadFilter(new Catchpoint("System.ArgumentException"));
+
+      processor.HandleAppDomainCreateEvents(new AppDomainCreateEvent(myVm.CreateAppDomain("second")));
+
+      var request = myVm.EnabledRequests.OfType<TypeLoadEventRequest>().Single();
+      Assert.Equal(new[] { "System.InvalidOperationException" }, request.TypeNameFilter);
+
+      processor.HandleAppDomainCreateEvents(new AppDomainCreateEvent(myVm.CreateAppDomain("third")));
+      Assert.Empty(myVm.EnabledRequests.OfType<TypeLoadEventRequest>().Single().TypeNameFilter);
+    }
+
+    [Fact]
+    public void ThreadAbortFilterContinuesOnlyOnAThreadAbort()
+    {
+      var corlib = myVm.RootDomain.LoadAssembly("mscorlib", "/runtime/mscorlib.dll");
+      var handler = mySession.GetComponents<ISoftDebuggerUnhandledExceptionHandler>().OfType<ThreadAbortedExceptionHandler>().Single();
+
+      Assert.True(handler.ShouldContinueOnException(new ObjectMirror(corlib.DefineType("System.Threading.ThreadAbortException"))));
+      Assert.False(handler.ShouldContinueOnException(new ObjectMirror(corlib.DefineType("System.InvalidOperationException"))));
+    }
+
+    [Fact]
+    public void HeapViewIsUnsupported()
+    {
+      var heapView = mySession.GetComponent<SoftHeapView>();
+      Assert.False(heapView.IsSupported);
+      Assert.Throws<NotSupportedException>(() => heapView.GetInstances("System.String", 0, 1, CancellationToken.None));
+    }
+
+    [Fact]
+    public void SymbolFactoryReadsThePdbElseTheMdbBesideTheAssembly()
+    {
+      var factory = new SoftDebuggerManagedSymbolReaderFactory(myLifetime.Lifetime);
+      var tests = typeof(SoftDebuggerSessionTests).Assembly.Location;
+      var pdb = factory.CreateManagedSymbolReaderForAssembly(myLifetime.Lifetime, FileSystemPath.Parse(tests), DebugSymbolsKind.Any, null, null, null);
+      Assert.Equal(SymbolsType.PortablePdb, pdb.Type);
+      Assert.Contains(pdb.Reader.GetDocuments(), d => d.Url == ThisFile());
+
+      var directory = Directory.CreateTempSubdirectory().FullName;
+      var copy = Path.Combine(directory, "Tests.dll");
+      using (var module = ModuleDefinition.ReadModule(tests, new ReaderParameters { ReadSymbols = true }))
+        module.Write(copy, new WriterParameters { WriteSymbols = true, SymbolWriterProvider = new MdbWriterProvider() });
+
+      var mdb = factory.CreateManagedSymbolReaderForAssembly(myLifetime.Lifetime, FileSystemPath.Parse(copy), DebugSymbolsKind.Any, null, null, null);
+      Assert.Equal(SymbolsType.Mdb, mdb.Type);
+      Assert.Contains(mdb.Reader.GetDocuments(), d => d.Url == ThisFile());
+      Assert.Null(factory.CreateManagedSymbolReaderForAssembly(myLifetime.Lifetime, FileSystemPath.Parse(copy), DebugSymbolsKind.Pdb, null, null, null));
+      Assert.Null(factory.CreateManagedSymbolReader(myLifetime.Lifetime, new byte[] { 1, 2, 3 }, DebugSymbolsKind.Any, null, null));
+    }
+  }
+}

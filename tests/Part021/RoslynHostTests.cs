@@ -1,0 +1,121 @@
+using System.IO;
+using System.Linq;
+using JetBrains.Application;
+using JetBrains.Lifetimes;
+using JetBrains.ProjectModel;
+using JetBrains.RdBackend.Common.Features.ProjectModel.View;
+using JetBrains.RdBackend.Common.Features.ProjectModel.View.References;
+using JetBrains.ReSharper.Daemon;
+using JetBrains.ReSharper.Feature.Services.Protocol;
+using JetBrains.Rider.Backend.Env;
+using JetBrains.Rider.Model;
+using JetBrains.Roslyn.Host.Models;
+using Xunit;
+
+namespace Tests.Part021
+{
+  public class RoslynHostTests : System.IDisposable
+  {
+    private readonly LifetimeDefinition myLifetime = Lifetime.Define();
+    private readonly SolutionImpl mySolution;
+    private readonly RiderWorkerHost myWorkerHost;
+    private readonly RoslynFrontendModel myFrontend;
+    private readonly IProject myProject;
+
+    public RoslynHostTests()
+    {
+      var folder = Directory.CreateTempSubdirectory().FullName;
+      File.WriteAllText(Path.Combine(folder, "App.csproj"),
+        "<Project><PropertyGroup><TargetFramework>net8.0</TargetFramework></PropertyGroup><ItemGroup><Analyzer Include='lib/Checks.dll' /></ItemGroup></Project>");
+      var shell = Host.Program.StartShell(myLifetime.Lifetime);
+      mySolution = shell.OpenSolution(myLifetime.Lifetime, folder);
+      myWorkerHost = mySolution.GetComponent<RiderWorkerHost>();
+      myFrontend = shell.Container.GetComponent<ProtocolHost>().FrontendSolutionModel.GetCurrentSolution().GetRoslynFrontendModel();
+      myProject = mySolution.GetAllProjects().Single();
+      // Enabling from the front end reaches the worker end: a worker is connected.
+      myFrontend.RoslynAnalyzersEnabled.Value = true;
+    }
+
+    public void Dispose() => myLifetime.Terminate();
+
+    private RoslynProjectSession OpenWorkerSession()
+    {
+      var session = new RoslynProjectSession();
+      myWorkerHost.WorkerModel.Session.Value = session;
+      var project = new RoslynProjectModel(myProject.Guid);
+      session.Projects.Add("App", project);
+      var content = new RoslynProjectContentModel();
+      project.Content.Add("net8.0", content);
+      content.LoadComplete.Value = true;
+      return session;
+    }
+
+    [Fact]
+    public void WorkerReadinessPausesAndResumesAnalysis()
+    {
+      Assert.True(myWorkerHost.RoslynEnabled.Value);
+      Assert.Equal(System.Environment.ProcessId, myFrontend.CurrentRoslynProcessPid.Value);
+      var analysis = mySolution.GetComponent<SolutionAnalysisConfiguration>();
+      var session = OpenWorkerSession();
+      Assert.True(analysis.Paused.Value);
+      Assert.False(myFrontend.RoslynReady.Value);
+
+      session.ChangeState.Value = ChangeState.Ready;
+      session.ApplyingChangeState.Value = ApplyingChangeState.Ready;
+      Assert.True(myFrontend.RoslynReady.Value);
+      Assert.False(analysis.Paused.Value);
+      Assert.Equal(new RoslynStatusIcon(false, false, "RoslynFrontendHost_RoslynAnalyzersArePresentInSolution"), myFrontend.StatusBarIcon.Value);
+
+      session.ChangeState.Value = ChangeState.Scheduled;
+      Assert.False(myFrontend.RoslynReady.Value);
+      Assert.True(analysis.Paused.Value);
+      Assert.True(myFrontend.StatusBarIcon.Value.IsBusy);
+    }
+
+    [Fact]
+    public void LoadMessagesReachTheFrontEndUnderTheProjectName()
+    {
+      var content = OpenWorkerSession().Projects["App"].Content["net8.0"];
+      content.LoadMessages.Add(new RoslynLoadMessage("Missing SDK", RoslynSeverity.Error));
+      Assert.Equal(new[] { new RoslynBackendToFrontendError("App", "Missing SDK", true) }, myFrontend.RoslynErrors);
+      Assert.True(myFrontend.StatusBarIcon.Value.HasIssues);
+      content.LoadMessages.Clear();
+      Assert.Empty(myFrontend.RoslynErrors);
+    }
+
+    [Fact]
+    public void WorkerExitShowsTheIssueAndClearsThePid()
+    {
+      OpenWorkerSession();
+      myWorkerHost.KillWorker();
+      Assert.Null(myFrontend.CurrentRoslynProcessPid.Value);
+      Assert.Equal(new RoslynStatusIcon(false, true, "RoslynFrontendHost_RoslynWorkerExitedUnexpectedly"), myFrontend.StatusBarIcon.Value);
+    }
+
+    [Fact]
+    public void AnalyzerDiagnosticsFollowTheWorkerAnalyzerMapUnderTheSameKey()
+    {
+      var session = OpenWorkerSession();
+      var view = mySolution.GetComponent<ProjectModelViewHost>();
+      var reference = myProject.GetAnalyzerReferences().Single();
+      RoslynAnalyzer Analyzer()
+      {
+        var analyzer = new RoslynAnalyzer("CHK001", "Checks", "Title", "Description", "https://example.org/CHK001");
+        analyzer.Projects.Add(new RoslynProjectToTargetFramework(myProject.Guid, "App", "net8.0"));
+        return analyzer;
+      }
+      string[] Diagnostics() => view.GetChildrenItems(reference).OfType<IRoslynAnalyzerDiagnostic>().Select(d => d.Name).ToArray();
+
+      // The map key differs from the diagnostic id: removing and adding again must still line up.
+      session.Analyzers.Add("Checks:CHK001", Analyzer());
+      Assert.Equal(new[] { "CHK001" }, Diagnostics());
+      session.Analyzers.Remove("Checks:CHK001");
+      Assert.Empty(Diagnostics());
+      session.Analyzers.Add("Checks:CHK001", Analyzer());
+      Assert.Equal(new[] { "CHK001" }, Diagnostics());
+      // Switching the worker off removes every diagnostic from the tree.
+      myWorkerHost.SetRoslynEnabled(false);
+      Assert.Empty(Diagnostics());
+    }
+  }
+}
