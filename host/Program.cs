@@ -25,6 +25,7 @@ using JetBrains.RdBackend.Common.Features.ProjectModel.View;
 using JetBrains.RdBackend.Common.Features.ProjectModel.View.References;
 using JetBrains.ReSharper.Daemon;
 using JetBrains.Rider.Backend.Env;
+using JetBrains.Rider.Frontend;
 using JetBrains.Roslyn.Host.Models;
 
 namespace Host
@@ -44,13 +45,14 @@ namespace Host
       return 0;
     }
 
-    /// <summary>The shell over every part and stand-in assembly beside the host.</summary>
+    /// <summary>The shell over every part library and stand-in assembly beside the host.</summary>
     public static Shell StartShell(Lifetime lifetime)
     {
       var directory = Path.GetDirectoryName(typeof(Program).Assembly.Location);
       var assemblies = Directory.GetFiles(directory, "*.dll")
         .Where(path => char.IsDigit(Path.GetFileName(path)[0]) || path.EndsWith(".Stub.dll"))
-        .Select(path => Assembly.Load(AssemblyName.GetAssemblyName(path)));
+        .Select(path => Assembly.Load(AssemblyName.GetAssemblyName(path)))
+        .Where(assembly => assembly.EntryPoint == null); // programs of their own (007, 020) compose their own shell
       return new Shell(lifetime, assemblies);
     }
   }
@@ -102,6 +104,9 @@ namespace Host
             break;
           case "worker":
             RunWorker(line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries));
+            break;
+          case "dotmemory":
+            RunDotMemory();
             break;
           default:
             myOut.WriteLine($"Unknown command '{words[0]}'");
@@ -243,6 +248,27 @@ namespace Host
       foreach (var reference in mySolution.GetAllProjects().SelectMany(p => p.GetAnalyzerReferences()))
         foreach (var diagnostic in view.GetChildrenItems(reference).OfType<IRoslynAnalyzerDiagnostic>())
           myOut.WriteLine($"{reference.GetProject().Name}/{reference.TargetFrameworkId}/{reference.Name}: {diagnostic.Name}");
+    }
+
+    /// <summary>Plays the IDE front end for the memory profiler's UI process: starts the process
+    /// against the front end's loopback ports, prints the windows it reports ready, and asks the
+    /// process to terminate.</summary>
+    private void RunDotMemory()
+    {
+      using var definition = Lifetime.Define(myShell.Lifetime);
+      var frontend = new ExternalAppFrontend(definition.Lifetime, "dotMemory");
+      var directory = Path.GetDirectoryName(typeof(Program).Assembly.Location);
+      var arguments = frontend.Arguments;
+      using var process = System.Diagnostics.Process.Start("dotnet", $"exec --runtimeconfig \"{Path.Combine(directory, "Host.runtimeconfig.json")}\" " +
+        $"\"{Path.Combine(directory, "007_JetBrainsProfilersRider.dll")}\" --AppName={arguments.AppName} --BackendProtocolPort={arguments.BackendProtocolPort} " +
+        $"--RiderProtocolPort={arguments.RiderProtocolPort} --RenderProtocolPort={arguments.RenderProtocolPort}");
+      var ready = new System.Threading.ManualResetEventSlim();
+      frontend.Ready.Advise(definition.Lifetime, value => { if (value != null) ready.Set(); });
+      if (!ready.Wait(TimeSpan.FromSeconds(60))) throw new TimeoutException("The memory profiler did not report ready");
+      foreach (var window in frontend.Ready.Value.Windows)
+        myOut.WriteLine($"Window '{window.Id}' ready: input {window.InputProtocolLink}, render {window.ServerProtocolLink}");
+      frontend.Readiness.TerminateLifetime.Fire(Unit.Instance);
+      myOut.WriteLine(process.WaitForExit(30000) ? $"The memory profiler exited with {process.ExitCode}" : "The memory profiler did not exit");
     }
 
     private static string Show(object value)

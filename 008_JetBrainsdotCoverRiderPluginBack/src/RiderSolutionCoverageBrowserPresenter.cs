@@ -118,7 +118,7 @@ namespace JetBrains.dotCover.RiderPlugin.Backend.UnitTesting.SolutionCoverage
         });
 
       activator.ActivationRequested.Advise(lifetime,
-        () => dotCoverModel.SolutionCoverageBrowser.ActivationRequested());
+        _ => dotCoverModel.SolutionCoverageBrowser.ActivationRequested.Fire());
 
       // This counts the operation notifications that are currently live. Each one adds 1 and
       // removes 1 when its lifetime ends. For example, two overlapping saves give 2, and IsBusy
@@ -226,7 +226,7 @@ namespace JetBrains.dotCover.RiderPlugin.Backend.UnitTesting.SolutionCoverage
     }
 
     private void WhenStatisticsTypeIs(RdDotCoverCoverageTreeStatisticsType statisticsType, Lifetime statisticsTypeLifetime,
-      ILightContainer snapshotContainer)
+      JetBrains.dotCover.Core.ComponentContainers.IReadOnlySimpleContainer snapshotContainer)
     {
       var unitTestsCoverageTreeConfigurator = snapshotContainer.GetComponent<IUnitTestsCoverageTreeConfigurator>();
 

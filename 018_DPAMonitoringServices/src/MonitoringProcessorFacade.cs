@@ -67,7 +67,7 @@ namespace DPA.Monitoring.Services
       if (isChild)
       {
         ourLogger.Verbose($"Don't monitor childs {nameof(sessionId)}: {sessionId}");
-        sessionStatistics.MonitoringProcessFiltered(MonitoringFilterReason.NotInTargetFrameworks);
+        sessionStatistics.MonitoringProcessFiltered(MonitoringFilterReason.ChildProcess);
         return default;
       }
 
@@ -82,8 +82,8 @@ namespace DPA.Monitoring.Services
         // The recorded reason depends only on underDebug, not on which start mode caused the
         // filtering.
         sessionStatistics.MonitoringProcessFiltered(underDebug
-          ? MonitoringFilterReason.UnderDebug
-          : MonitoringFilterReason.CounterRate);
+          ? MonitoringFilterReason.NoDebugMonitoring
+          : MonitoringFilterReason.NoRunMonitoring);
         return default;
       }
 

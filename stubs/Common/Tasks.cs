@@ -1,7 +1,7 @@
 // Stand-in for the task helpers of the profilers' common library (JetBrains.Common.Util.Tasks,
 // JetBrains.Common.Util.Tasks.Impl): a lifetime for asynchronous work that cancels a token when it
 // ends, and a priority scheduler whose groups share a limited number of running tasks, the group
-// created last being served first.
+// created last being served first; and a property that takes one value (JetBrains.Common.Util.Threading).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -108,5 +108,37 @@ namespace JetBrains.Common.Util.Tasks.Impl
         lock (myOwner.myGroups) return Queue.ToArray();
       }
     }
+  }
+}
+
+namespace JetBrains.Common.Util.Threading
+{
+  using System;
+  using JetBrains.Collections.Viewable;
+
+  /// <summary>
+  /// A property that takes one value; setting it again fails.
+  /// </summary>
+  public class WriteOnceProperty<T> : IViewableProperty<T>
+  {
+    private readonly ViewableProperty<T> myProperty = new ViewableProperty<T>();
+
+    public bool HasValue => myProperty.HasValue;
+    public ISource<T> Change => myProperty.Change;
+
+    public T Value
+    {
+      get => myProperty.Value;
+      set
+      {
+        lock (myProperty)
+        {
+          if (myProperty.HasValue) throw new InvalidOperationException("The property already has a value");
+          myProperty.Value = value;
+        }
+      }
+    }
+
+    public void Advise(Lifetime lifetime, Action<T> handler) => myProperty.Advise(lifetime, handler);
   }
 }

@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using JetBrains.UI.Interop;
 
 namespace JetBrains.Debugger.CorApi.ComInterop
 {
@@ -85,6 +86,7 @@ namespace JetBrains.Debugger.CorApi.ComInterop
     ICorDebugValue GetCurrentException();
     ICorDebugValue GetCurrentCustomDebuggerNotification();
     ICorDebugProcess GetProcess();
+    ICorDebugStepper CreateStepper();
   }
 
   public interface ICorDebugThread2 { int InterceptCurrentException(ICorDebugFrame frame); }
@@ -109,13 +111,64 @@ namespace JetBrains.Debugger.CorApi.ComInterop
     ICorDebugClass GetClass();
     ICorDebugType GetBase();
   }
-  public interface ICorDebugStepper { int Deactivate(); }
+  public struct COR_DEBUG_STEP_RANGE
+  {
+    public uint startOffset;
+    public uint endOffset;
+  }
+
+  public interface ICorDebugStepper
+  {
+    int Step(int stepIn);
+    int StepRange(int stepIn, COR_DEBUG_STEP_RANGE[] ranges, uint count);
+    int StepOut_();
+    int Deactivate();
+  }
+
+  public static class ICorDebugStepperEx
+  {
+    public static int StepRange(this ICorDebugStepper stepper, bool stepIn, params COR_DEBUG_STEP_RANGE[] ranges) =>
+      stepper.StepRange(stepIn ? 1 : 0, ranges, (uint) ranges.Length);
+  }
   public interface ICorDebugBreakpoint { int Activate(int active); }
   public interface ICorDebugFunctionBreakpoint : ICorDebugBreakpoint { ICorDebugFunction GetFunction(); uint GetOffset(); }
   public interface ICorDebugMDA { }
 
-  public interface ICorDebugEval { int NewString(string value); }
-  public interface ICorDebugEval2 { int NewStringWithLength(string value, uint length); }
+  public enum CorElementType
+  {
+    ELEMENT_TYPE_BOOLEAN = 0x02, ELEMENT_TYPE_CHAR = 0x03, ELEMENT_TYPE_I4 = 0x08, ELEMENT_TYPE_I8 = 0x0A, ELEMENT_TYPE_R8 = 0x0D,
+    ELEMENT_TYPE_STRING = 0x0E, ELEMENT_TYPE_VALUETYPE = 0x11, ELEMENT_TYPE_CLASS = 0x12, ELEMENT_TYPE_OBJECT = 0x1C
+  }
+
+  public interface ICorDebugEval
+  {
+    int NewString(string value);
+    int NewArray(CorElementType elementType, ICorDebugClass elementClass, uint rank, uint size, uint lowBound);
+    ICorDebugValue GetResult();
+  }
+
+  public interface ICorDebugEval2
+  {
+    int NewStringWithLength(string value, uint length);
+    int NewParameterizedArray(ICorDebugType elementType, uint rank, uint size, uint lowBound);
+    int CallParameterizedFunction(ICorDebugFunction function, uint typeArgCount, ICorDebugType[] typeArgs, uint argCount, ICorDebugValue[] args);
+    int NewParameterizedObject(ICorDebugFunction constructor, uint typeArgCount, ICorDebugType[] typeArgs, uint argCount, ICorDebugValue[] args);
+    int NewParameterizedObjectNoConstructor(ICorDebugClass c, uint typeArgCount, ICorDebugType[] typeArgs);
+  }
+
+  public static class ICorDebugEvalEx
+  {
+    private static ICorDebugEval2 Eval2(ICorDebugEval eval) => eval.QueryInterface<ICorDebugEval2>();
+
+    public static void CallParameterizedFunction(this ICorDebugEval eval, ICorDebugFunction function, ICorDebugType[] typeArgs, ICorDebugValue[] args) =>
+      Eval2(eval).CallParameterizedFunction(function, (uint) typeArgs.Length, typeArgs, (uint) args.Length, args).AssertSucceeded("Could not call the function.");
+
+    public static void NewParameterizedObject(this ICorDebugEval eval, ICorDebugFunction constructor, ICorDebugType[] typeArgs, ICorDebugValue[] args) =>
+      Eval2(eval).NewParameterizedObject(constructor, (uint) typeArgs.Length, typeArgs, (uint) args.Length, args).AssertSucceeded("Could not create the object.");
+
+    public static void NewParameterizedObjectNoConstructor(this ICorDebugEval eval, ICorDebugClass c, ICorDebugType[] typeArgs) =>
+      Eval2(eval).NewParameterizedObjectNoConstructor(c, (uint) typeArgs.Length, typeArgs).AssertSucceeded("Could not create the object.");
+  }
 
   /// <summary>The runtime's callbacks to the debugger (ICorDebugManagedCallback 1 to 4).</summary>
   public interface ICorDebugManagedCallbacks : IDisposable
@@ -310,6 +363,14 @@ namespace JetBrains.Debugger.CorApi.ComInterop
     public ICorDebugValue GetCurrentException() => CurrentException;
     public ICorDebugValue GetCurrentCustomDebuggerNotification() => null;
     public ICorDebugProcess GetProcess() => myProcess;
+    public List<CorDebugStepper> Steppers { get; } = new List<CorDebugStepper>();
+
+    public ICorDebugStepper CreateStepper()
+    {
+      var stepper = new CorDebugStepper();
+      Steppers.Add(stepper);
+      return stepper;
+    }
 
     public int InterceptCurrentException(ICorDebugFrame frame)
     {
@@ -445,6 +506,115 @@ namespace JetBrains.Debugger.CorApi.ComInterop
     {
       offset = IP;
       mappingResult = CorDebugMappingResult.MAPPING_EXACT;
+      return 0;
+    }
+  }
+
+  /// <summary>Records the step it was asked to make.</summary>
+  public class CorDebugStepper : ICorDebugStepper
+  {
+    public string LastStep { get; private set; }
+    public COR_DEBUG_STEP_RANGE[] LastRanges { get; private set; }
+    public bool IsActive { get; private set; }
+
+    public int Step(int stepIn) => Record(stepIn != 0 ? "into" : "over");
+
+    public int StepRange(int stepIn, COR_DEBUG_STEP_RANGE[] ranges, uint count)
+    {
+      LastRanges = ranges;
+      return Record(stepIn != 0 ? "range into" : "range over");
+    }
+
+    public int StepOut_() => Record("out");
+
+    public int Deactivate()
+    {
+      IsActive = false;
+      return 0;
+    }
+
+    private int Record(string step)
+    {
+      LastStep = step;
+      IsActive = true;
+      return 0;
+    }
+  }
+
+  /// <summary>An object of the debuggee, of a class of a loaded module.</summary>
+  public class CorDebugValue : ICorDebugValue
+  {
+    private readonly ICorDebugType myType;
+
+    public CorDebugValue(ICorDebugType type)
+    {
+      myType = type;
+    }
+
+    public ICorDebugType GetExactType() => myType;
+  }
+
+  public class CorDebugType : ICorDebugType
+  {
+    private readonly ICorDebugClass myClass;
+    private readonly ICorDebugType myBase;
+
+    public CorDebugType(ICorDebugClass corClass, ICorDebugType baseType = null)
+    {
+      myClass = corClass;
+      myBase = baseType;
+    }
+
+    public ICorDebugClass GetClass() => myClass;
+    public ICorDebugType GetBase() => myBase;
+  }
+
+  public class CorDebugClass : ICorDebugClass
+  {
+    private readonly ICorDebugModule myModule;
+    private readonly uint myToken;
+
+    public CorDebugClass(ICorDebugModule module, uint token)
+    {
+      myModule = module;
+      myToken = token;
+    }
+
+    public ICorDebugModule GetModule() => myModule;
+    public uint GetToken() => myToken;
+  }
+
+  /// <summary>An evaluation: records what the debugger asked the debuggee to run; the result is set by the test or example.</summary>
+  public class CorDebugEval : ICorDebugEval, ICorDebugEval2
+  {
+    public string Request { get; private set; }
+    public ICorDebugFunction Function { get; private set; }
+    public ICorDebugType[] TypeArgs { get; private set; }
+    public ICorDebugValue[] Args { get; private set; }
+    public ICorDebugValue Result { get; set; }
+
+    public ICorDebugValue GetResult() => Result;
+
+    public int NewString(string value) => Record("new string " + value, null, null, null);
+    public int NewStringWithLength(string value, uint length) => Record("new string " + value.Substring(0, (int) length), null, null, null);
+    public int NewArray(CorElementType elementType, ICorDebugClass elementClass, uint rank, uint size, uint lowBound) => Record($"new {elementType}[{size}]", null, null, null);
+    public int NewParameterizedArray(ICorDebugType elementType, uint rank, uint size, uint lowBound) => Record($"new array[{size}]", null, new[] { elementType }, null);
+
+    public int CallParameterizedFunction(ICorDebugFunction function, uint typeArgCount, ICorDebugType[] typeArgs, uint argCount, ICorDebugValue[] args) =>
+      Record("call", function, typeArgs.Take((int) typeArgCount).ToArray(), args.Take((int) argCount).ToArray());
+
+    public int NewParameterizedObject(ICorDebugFunction constructor, uint typeArgCount, ICorDebugType[] typeArgs, uint argCount, ICorDebugValue[] args) =>
+      Record("new object", constructor, typeArgs.Take((int) typeArgCount).ToArray(), args.Take((int) argCount).ToArray());
+
+    public int NewParameterizedObjectNoConstructor(ICorDebugClass c, uint typeArgCount, ICorDebugType[] typeArgs) =>
+      Record("new object without constructor", null, typeArgs.Take((int) typeArgCount).ToArray(), null);
+
+    private int Record(string request, ICorDebugFunction function, ICorDebugType[] typeArgs, ICorDebugValue[] args)
+    {
+      Request = request;
+      Function = function;
+      TypeArgs = typeArgs;
+      Args = args;
       return 0;
     }
   }

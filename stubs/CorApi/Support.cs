@@ -6,12 +6,12 @@ using System.Runtime.InteropServices;
 
 namespace JetBrains.Interop.WinApi
 {
-  public enum HResults : uint
+  public enum HResults
   {
     S_OK = 0,
     S_FALSE = 1,
-    E_NOTIMPL = 0x80004001,
-    E_FAIL = 0x80004005
+    E_NOTIMPL = unchecked((int) 0x80004001),
+    E_FAIL = unchecked((int) 0x80004005)
   }
 
   public static class HResultHelpers
@@ -34,6 +34,26 @@ namespace JetBrains.UI.Interop
     {
       var exception = hr.GetExceptionIfFailed(message);
       if (exception != null) throw exception;
+    }
+  }
+}
+
+namespace JetBrains.Debugger.CorApi.ComInterop
+{
+  public static class StreamEx
+  {
+    /// <summary>Reads the stream from its current position to its end.</summary>
+    public static unsafe byte[] ToByteArray(this SharpGen.Runtime.Win32.IStream stream)
+    {
+      var result = new System.IO.MemoryStream();
+      var buffer = new byte[4096];
+      fixed (byte* pointer = buffer)
+      {
+        uint read;
+        while ((read = stream.Read((System.IntPtr) pointer, (uint) buffer.Length)) > 0)
+          result.Write(buffer, 0, (int) read);
+      }
+      return result.ToArray();
     }
   }
 }

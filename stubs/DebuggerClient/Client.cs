@@ -24,18 +24,6 @@ namespace Mono.Debugging.Client
     /// <summary>The evaluation options are kept in one place, the session options.</summary>
     IEvaluationOptions EvaluationOptions => Options.EvaluationOptions;
   }
-
-  /// <summary>Evaluation needs to run code in the debuggee, which the options forbid.</summary>
-  public class TargetInvokeDisabledException : Exception
-  {
-    public TargetInvokeDisabledException() : base("Target invoke is disabled") { }
-  }
-
-  /// <summary>An evaluation failed in a way the user is told about.</summary>
-  public class EvaluatorException : Exception
-  {
-    public EvaluatorException(string message, Exception inner = null) : base(message, inner) { }
-  }
 }
 
 namespace Mono.Debugging.Client.Events
@@ -125,6 +113,18 @@ namespace Mono.Debugging.Client.Values
 
 namespace Mono.Debugging.Client.Values.Render
 {
+  /// <summary>Evaluation needs to run code in the debuggee, which the options forbid.</summary>
+  public class TargetInvokeDisabledException : Exception
+  {
+    public TargetInvokeDisabledException() : base("Target invoke is disabled") { }
+  }
+
+  /// <summary>An evaluation failed in a way the user is told about.</summary>
+  public class EvaluatorException : Exception
+  {
+    public EvaluatorException(string message, Exception inner = null) : base(message, inner) { }
+  }
+
   public class InterpreterOptions
   {
     /// <summary>Data-flow analysis mode: the generated helper calls act as identity conversions.</summary>
@@ -215,6 +215,8 @@ namespace Mono.Debugging.Client.DebuggerOptions
     public bool AllowCachingCompilationResult { get; set; } = true;
     public bool AllowTargetInvoke { get; set; }
     public IReadOnlyList<ExtraAssemblyInfo> ExtraAssemblyInfos { get; set; } = Array.Empty<ExtraAssemblyInfo>();
+    /// <summary>Milliseconds an evaluation in the debuggee may run.</summary>
+    public int EvaluationTimeout { get; set; } = 5000;
   }
 
   public static class IEvaluationOptionsEx

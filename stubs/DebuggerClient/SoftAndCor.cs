@@ -59,6 +59,8 @@ namespace Mono.Debugging.Client
 
     public long Id { get; }
     public string Name { get; }
+    /// <summary>Whether this debugger runs as a 64-bit process, the default for the debuggee's bitness.</summary>
+    public static bool Is64BitProcess => Environment.Is64BitProcess;
   }
 
   public class TargetEventArgs : EventArgs
@@ -195,5 +197,23 @@ namespace Mono.Debugging.Client.ObjectId
   public interface IObjectIdListener
   {
     void OnObjectIdRemoved(string label);
+  }
+}
+
+namespace Mono.Debugging.Client.Steppers
+{
+  /// <summary>A stepper that may make a step itself, in place of the plain step of the engine.</summary>
+  public interface IAdditionalStepper<TThread, TStepContext>
+  {
+    int Priority { get; }
+    bool TryStepInto(TStepContext stepContext);
+    bool TryStepOver(TStepContext stepContext);
+    bool TryStepOut(TStepContext stepContext);
+  }
+
+  /// <summary>Sees a completed step first; true when it keeps stepping instead of stopping.</summary>
+  public interface IStepHandler<TThread, TAfterStepState, TStepContext>
+  {
+    bool TryStepComplete(TAfterStepState state);
   }
 }

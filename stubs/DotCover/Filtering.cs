@@ -85,12 +85,6 @@ namespace JetBrains.dotCover.Core.ProfilerConfigurator
 
 namespace JetBrains.dotCover.ClientCore.Filtering.Model.Interface
 {
-  public interface IFiltersProvider
-  {
-    CoverageFilterSet GetCoverageFilters();
-    AttributeFilterSet GetAttributeFilters();
-  }
-
   public interface ISystemModuleFiltersProvider
   {
     IEnumerable<CoverageFilter> GetSystemModuleFilters();
@@ -182,5 +176,29 @@ namespace JetBrains.dotCover.Workspace.Contract.SolutionBasedCoverageTree
     public ProjectNodeChangedArgs(ProjectNode node) { Node = node; }
     public string Id => Node.Id;
     public ProjectNode Node { get; }
+  }
+}
+
+namespace JetBrains.dotCover.Core.CommentFilters
+{
+  public enum DotCoverCommentKind { Disable, Enable }
+
+  /// <summary>
+  /// Coverage comments switch coverage off and on in the code between them: "dotCover disable"
+  /// and "dotCover enable" (any case), alone in a comment; end-of-line ones may be followed by more words.
+  /// </summary>
+  public static class DotCoverCommentsDetector
+  {
+    public static bool IsDotCoverComment(string commentText, bool isEndOfLineComment, out DotCoverCommentKind kind)
+    {
+      kind = DotCoverCommentKind.Disable;
+      var words = (commentText ?? "").Split((char[]) null, StringSplitOptions.RemoveEmptyEntries);
+      if (words.Length < 2 || !words[0].Equals("dotCover", StringComparison.OrdinalIgnoreCase) || (words.Length > 2 && !isEndOfLineComment))
+        return false;
+      if (words[1].Equals("disable", StringComparison.OrdinalIgnoreCase))
+        return true;
+      kind = DotCoverCommentKind.Enable;
+      return words[1].Equals("enable", StringComparison.OrdinalIgnoreCase);
+    }
   }
 }

@@ -57,7 +57,7 @@ namespace JetBrains.dotCover.Workspace
       myContainer = new ComponentContainer(lifetime, "Workspace " + context.Name, parent)
         .RegisterValue(this).RegisterValue(WorkspaceId.NewId()).RegisterValue(context)
         .RegisterValue(new WorkspaceHealthTracker()).RegisterValue(new WorkspaceProgressTracker())
-        .RegisterValue(new WorkspacePresentableNameManager(context.Name));
+        .RegisterValue(new WorkspacePresentableNameManager(context.Name)).RegisterValue(new Contract.UnitTesting.CumulativeSnapshotUpdater(this));
       lifetime.OnTermination(() => SnapshotContainer.SetValue(null));
     }
 
@@ -81,7 +81,8 @@ namespace JetBrains.dotCover.Workspace
   public static class SnapshotServices
   {
     public static IEnumerable<object> Create(CoverageSnapshot snapshot, CoverageWorkspace workspace) =>
-      new object[] { new Contract.Reporting.ReportBuilder(snapshot), new SnapshotSaver(snapshot), new Contract.Filtering.ManualNodesFilterConfigurator(snapshot) };
+      new object[] { new Contract.Reporting.ReportBuilder(snapshot), new SnapshotSaver(snapshot), new Contract.Filtering.ManualNodesFilterConfigurator(snapshot),
+        new Contract.UnitTesting.UnitTestsCoverageTreeConfigurator(), new Contract.CoverageAnalysis.CoverageDetailsProvider(snapshot) };
   }
 }
 

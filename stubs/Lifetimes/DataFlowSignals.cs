@@ -13,6 +13,7 @@ namespace JetBrains.DataFlow
     public Signal() { }
     public Signal(string id) { Id = id; }
     public Signal(string id, ILog log) : this(id) { }
+    public Signal(JetBrains.Lifetimes.Lifetime lifetime, string id) : this(id) { }
     public string Id { get; }
     public override string ToString() => Id;
   }

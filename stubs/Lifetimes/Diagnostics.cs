@@ -60,6 +60,9 @@ namespace JetBrains.Diagnostics
 
     public static T NotNull<T>(T value, string name) where T : class =>
       value ?? throw new ArgumentNullException(name);
+
+    public static T NotNull<T>(T? value, string name = null) where T : struct =>
+      value ?? throw new ArgumentNullException(name ?? "value");
   }
 
   public static class AssertionEx

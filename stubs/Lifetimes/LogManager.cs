@@ -7,7 +7,7 @@ using JetBrains.Lifetimes;
 namespace JetBrains.Diagnostics
 {
   /// <summary>Where the failure that an exception reports came from.</summary>
-  public enum ExceptionOrigin { Algorithmic, OuterWorld, Frontend }
+  public enum ExceptionOrigin { Algorithmic, OuterWorld, Frontend, NonUserCode, ExternalSymbol }
 
   public class LogEvent
   {

@@ -19,6 +19,7 @@ namespace JetBrains.Metadata.Utils
     public AssemblyNameInfo(string fullName) : this(new AssemblyName(fullName)) { }
 
     public static AssemblyNameInfo Parse(string fullName) => new AssemblyNameInfo(new AssemblyName(fullName));
+    public static explicit operator AssemblyNameInfo(string fullName) => Parse(fullName);
     public static AssemblyNameInfo Create(AssemblyName name) => new AssemblyNameInfo(name);
 
     public string Name => myName.Name;

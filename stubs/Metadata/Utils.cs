@@ -100,6 +100,37 @@ namespace JetBrains.Metadata.Utils
     }
   }
 
+}
+
+namespace JetBrains.Metadata.Reader.Impl
+{
+  internal static class NamespaceMarker { }
+}
+
+namespace JetBrains.Metadata.Reader.Impl.CustomDebugInformation
+{
+  internal static class NamespaceMarker { }
+}
+
+namespace JetBrains.Metadata.Reader.Impl.Tables
+{
+  /// <summary>A row of the method definition table.</summary>
+  public readonly struct MethodInfo
+  {
+    public MethodInfo(uint rid) { Rid = rid; }
+    public uint Rid { get; }
+  }
+}
+
+namespace JetBrains.Metadata.Reader.Impl.CollectionReaders { internal static class NamespaceMarker { } }
+namespace JetBrains.Metadata.Reader.Impl.CollectionReadersHolders { internal static class NamespaceMarker { } }
+namespace JetBrains.Metadata.Reader.Impl.Coders { internal static class NamespaceMarker { } }
+
+namespace JetBrains.Metadata.Reader.API
+{
+  using JetBrains.Metadata.Utils;
+
+  /// <summary>The type questions the callers ask: value type, primitive, inheritance, generic substitution, element types and sizes.</summary>
   public static class MetadataTypeEx
   {
     internal static string WellKnownName(ElementType type)
@@ -114,6 +145,10 @@ namespace JetBrains.Metadata.Utils
         default: return type.ToPrimitiveType()?.FullName ?? throw new ArgumentOutOfRangeException(nameof(type), type, null);
       }
     }
+
+    public static IMetadataArrayType MakeArrayType(this IMetadataType elementType, uint rank = 1) => new ArrayType(elementType, rank);
+    public static IMetadataPointerType MakePointerType(this IMetadataType type) => new PointerType(type);
+    public static IMetadataReferenceType MakeReferenceType(this IMetadataType type) => new ReferenceType(type);
 
     public static IMetadataClassType ToClassType(this IMetadataTypeInfo type) =>
       new ClassType(type, type.TypeParameters.Select(p => (IMetadataType) new TypeParameterReferenceType(p)).ToArray());
@@ -169,6 +204,8 @@ namespace JetBrains.Metadata.Utils
     }
 
     public static bool IsValueType(this IMetadataType type) => Info(type)?.IsValueType ?? false;
+    public static bool IsValueType(this IMetadataTypeInfo type) => (type as CecilTypeInfo)?.IsValueType ?? false;
+    public static bool IsEnum(this IMetadataTypeInfo type) => (type as CecilTypeInfo)?.IsEnum ?? false;
     public static bool IsEnum(this IMetadataType type) => Info(type)?.IsEnum ?? false;
     public static bool IsPrimitive(this IMetadataType type) => type.ToElementType().IsSimplePrimitive();
     public static bool IsPrimitiveOrEnum(this IMetadataType type) => type.IsPrimitive() || type.IsEnum();
@@ -217,8 +254,8 @@ namespace JetBrains.Metadata.Utils
     public static bool CanBeDefAs(this IMetadataType type, IMetadataType asType) =>
       type.IsEqualTo(asType) || type.GetPrimitiveTypeSize() is int size && size == asType.GetPrimitiveTypeSize();
 
-    public static IMetadataClassType GetFirstCharFieldType(this IMetadataType stringType) =>
-      (IMetadataClassType) ((IMetadataClassType) stringType).Type.GetFields().First(f => f.Name is "_firstChar" or "m_firstChar").Type;
+    public static IMetadataField GetFirstCharFieldType(this IMetadataType stringType) =>
+      ((IMetadataClassType) stringType).Type.GetFields().First(f => f.Name is "_firstChar" or "m_firstChar");
 
     public static bool IsEqualTo(this IMetadataType left, IMetadataType right)
     {
@@ -301,6 +338,9 @@ namespace JetBrains.Metadata.Utils
       return type.SubstituteGenericArguments(map);
     }
 
+    public static IMetadataClassType SubstituteGenericArguments(this IMetadataClassType type, IDictionary<IMetadataTypeParameter, IMetadataType> substitution) =>
+      (IMetadataClassType) ((IMetadataType) type).SubstituteGenericArguments(substitution);
+
     public static IMetadataType SubstituteGenericArguments(this IMetadataType type, IDictionary<IMetadataTypeParameter, IMetadataType> substitution)
     {
       if (substitution == null || substitution.Count == 0) return type;
@@ -339,15 +379,4 @@ namespace JetBrains.Metadata.Utils
     }
 
     public static string ToInvariantString(this object value) => Convert.ToString(value, CultureInfo.InvariantCulture);
-  }
-}
-
-namespace JetBrains.Metadata.Reader.Impl
-{
-  internal static class NamespaceMarker { }
-}
-
-namespace JetBrains.Metadata.Reader.Impl.CustomDebugInformation
-{
-  internal static class NamespaceMarker { }
-}
+  }}

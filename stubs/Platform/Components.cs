@@ -100,10 +100,13 @@ namespace JetBrains.Application.Components
     {
       var value = myValues.LastOrDefault(type.IsInstanceOfType);
       if (value != null) return value;
-      var part = myTypes.FirstOrDefault(type.IsAssignableFrom);
+      var part = myTypes.Where(type.IsAssignableFrom).FirstOrDefault(t => !IsHidden(t));
       if (part != null) return GetInstance(part);
       return myParent?.Resolve(type);
     }
+
+    private bool IsHidden(Type part) =>
+      myTypes.Any(t => t.GetInterfaces().Any(i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(IHideImplementation<>) && i.GetGenericArguments()[0] == part));
 
     public IEnumerable<object> ResolveAll(Type type)
     {
@@ -164,6 +167,11 @@ namespace JetBrains.Application.Components
     }
 
     private T ResolveTyped<T>() => (T) Resolve(typeof(T));
+  }
+
+  /// <summary>Replaces the component T: where both are registered, T is not used.</summary>
+  public interface IHideImplementation<T>
+  {
   }
 
   /// <summary>A component created on its first use.</summary>

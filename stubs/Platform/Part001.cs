@@ -57,6 +57,7 @@ namespace JetBrains.Util
 {
   public static class DebuggerCollectionEx
   {
+    public static T[] ToArray<T>(this T[] source) => (T[]) source.Clone();
     public static IReadOnlyList<T> ToIReadOnlyList<T>(this IEnumerable<T> source) => source as IReadOnlyList<T> ?? source.ToList();
     public static T FirstNotNull<T>(this IEnumerable<T> source) where T : class => source.FirstOrDefault(x => x != null);
     public static IEnumerable<TResult> SelectNotNull<T, TResult>(this IEnumerable<T> source, Func<T, TResult> selector) where TResult : class =>

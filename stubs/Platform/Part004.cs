@@ -1,7 +1,8 @@
 // Stand-in for the platform helpers the runtime-analysis core calls (JetBrains.Util,
 // JetBrains.Util.dataStructures, JetBrains.Util.Collections, JetBrains.Application.Threading,
 // JetBrains.Application.Settings): formatted logging, clonable values, collection helpers, a small
-// frugal list and an object pool, main-thread starts, timed actions and indexed settings entries.
+// frugal list and an object pool, tasks of wait handles, main-thread starts, timed actions and indexed
+// settings entries.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -140,6 +141,30 @@ namespace JetBrains.Util.Collections
     public void ReturnObject(T item)
     {
       lock (myFree) myFree.Push(item);
+    }
+  }
+}
+
+namespace JetBrains.Util.Threading
+{
+  public static class WaitHandleEx
+  {
+    /// <summary>A task that completes when the handle is signalled, or is cancelled by the token or the timeout.</summary>
+    public static Task ToTask(this WaitHandle handle, TimeSpan? timeout, CancellationToken cancellationToken)
+    {
+      var completion = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
+      var registration = ThreadPool.RegisterWaitForSingleObject(handle, (_, timedOut) =>
+      {
+        if (timedOut) completion.TrySetCanceled();
+        else completion.TrySetResult(true);
+      }, null, timeout ?? Timeout.InfiniteTimeSpan, true);
+      var cancellation = cancellationToken.Register(() => completion.TrySetCanceled());
+      completion.Task.ContinueWith(_ =>
+      {
+        registration.Unregister(null);
+        cancellation.Dispose();
+      });
+      return completion.Task;
     }
   }
 }

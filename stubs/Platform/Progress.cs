@@ -16,11 +16,18 @@ namespace JetBrains.Application.Progress
     void Cancel();
   }
 
+  /// <summary>Its name, step text and fraction are also properties to watch.</summary>
   public class ProgressIndicator : IProgressIndicator
   {
-    public string TaskName { get; set; }
-    public string CurrentItemText { get; set; }
-    public double Fraction { get; set; }
+    public ProgressIndicator() { }
+    public ProgressIndicator(JetBrains.Lifetimes.Lifetime lifetime) { }
+
+    public JetBrains.DataFlow.IProperty<string> Name { get; } = new JetBrains.DataFlow.Property<string>("Name");
+    public JetBrains.DataFlow.IProperty<string> StepName { get; } = new JetBrains.DataFlow.Property<string>("StepName");
+    public JetBrains.DataFlow.IProperty<double> Fraction { get; } = new JetBrains.DataFlow.Property<double>("Fraction");
+    public string TaskName { get => Name.Value; set => Name.Value = value; }
+    public string CurrentItemText { get => StepName.Value; set => StepName.Value = value; }
+    double IProgressIndicator.Fraction { get => Fraction.Value; set => Fraction.Value = value; }
     public bool IsCanceled { get; private set; }
     public bool IsDisposed { get; private set; }
     public void Cancel() => IsCanceled = true;

@@ -59,6 +59,17 @@ namespace JetBrains.Application
       Container.ComposeAll();
     }
 
+    /// <summary>A shell whose components also get the given values, and the container itself.</summary>
+    public Shell(Lifetime lifetime, IEnumerable<Assembly> assemblies, params object[] values)
+    {
+      Lifetime = lifetime;
+      Assemblies = assemblies.ToList();
+      Container = new ComponentContainer(lifetime, "Shell").RegisterValue(this).RegisterParts<ShellComponentAttribute>(Assemblies);
+      Container.RegisterValue(Container);
+      foreach (var value in values) Container.RegisterValue(value);
+      Container.ComposeAll();
+    }
+
     public Lifetime Lifetime { get; }
     public IReadOnlyList<Assembly> Assemblies { get; }
     public ComponentContainer Container { get; }

@@ -94,3 +94,24 @@ namespace JetBrains.Util
 namespace JetBrains.ProjectModel.Constraints { internal static class NamespaceMarker { } }
 namespace JetBrains.ProjectModel.Properties { internal static class NamespaceMarker { } }
 namespace JetBrains.ProjectModel.Properties.Managed { internal static class NamespaceMarker { } }
+
+namespace JetBrains.Application.Processes
+{
+  using System.Diagnostics;
+
+  /// <summary>Adjusts how a process is started (its environment, say) before it starts.</summary>
+  public interface IProcessStartInfoPatcher
+  {
+    ProcessStartInfo Patch(ProcessStartInfo startInfo);
+  }
+
+  public interface ISolutionProcessStartInfoPatcher : IProcessStartInfoPatcher
+  {
+  }
+
+  [SolutionComponent]
+  public class SolutionProcessStartInfoPatcher : ISolutionProcessStartInfoPatcher
+  {
+    public ProcessStartInfo Patch(ProcessStartInfo startInfo) => startInfo;
+  }
+}

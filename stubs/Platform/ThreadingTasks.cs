@@ -20,6 +20,7 @@ namespace JetBrains.Application.Threading
   [ShellComponent]
   public class ShellThreading : ShellLocks, IThreading
   {
+    public ShellThreading() { ReentrancyGuard.Instance.MarkMainThread(); }
     public GroupingEventHosts GroupingEvents { get; } = new GroupingEventHosts();
   }
 
@@ -29,11 +30,16 @@ namespace JetBrains.Application.Threading
     private readonly object myLock = new object();
     private readonly AsyncLocal<int> myDepth = new AsyncLocal<int>();
 
+    [ThreadStatic] private static bool ourIsMainThread;
+
     public bool IsGuarded => myDepth.Value > 0;
+
+    /// <summary>The thread that started a shell works as the IDE's main thread, which holds the guard.</summary>
+    public void MarkMainThread() => ourIsMainThread = true;
 
     public void AssertGuarded()
     {
-      if (!IsGuarded) throw new InvalidOperationException("Must run under the reentrancy guard");
+      if (!IsGuarded && !ourIsMainThread) throw new InvalidOperationException("Must run under the reentrancy guard");
     }
 
     public void Execute(string name, Action action)
@@ -196,7 +202,7 @@ namespace JetBrains.Util.Threading.Tasks { internal static class NamespaceMarker
 
 namespace JetBrains.ReSharper.Resources.Shell
 {
-  public static class ShellLifetimes
+  public static partial class ShellLifetimes
   {
     public static Task StartBackgroundAsync(Lifetime lifetime, Func<Task> action) =>
       lifetime.IsAlive ? Task.Run(action) : Task.CompletedTask;

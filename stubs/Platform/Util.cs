@@ -43,6 +43,7 @@ namespace JetBrains.Util
     public FileSystemPath Combine(string relative) => Parse(Path.Combine(FullPath, relative.Replace('\\', '/')));
     public FileSystemPath Combine(RelativePath relative) => Combine(relative.Path);
     public static FileSystemPath operator /(FileSystemPath path, string relative) => path.Combine(relative);
+    public static FileSystemPath operator /(FileSystemPath path, RelativePath relative) => path.Combine(relative);
     public FileSystemPath ChangeExtension(string extension) => Parse(Path.ChangeExtension(FullPath, extension));
     public FileSystemPath AddSuffix(string suffix) => Parse(FullPath + suffix);
     public bool IsValidAndExistFile() => ExistsFile;
@@ -67,6 +68,7 @@ namespace JetBrains.Util
     private RelativePath(string path) { Path = path; }
     public string Path { get; }
     public static RelativePath Parse(string path) => new RelativePath(path.Replace('\\', '/').Trim('/'));
+    public static explicit operator RelativePath(string path) => Parse(path);
     public override string ToString() => Path;
   }
 
@@ -114,11 +116,13 @@ namespace JetBrains.Util
   public static class EmptySet<T>
   {
     public static readonly ISet<T> InstanceSet = new HashSet<T>();
+    public static readonly ISet<T> Instance = InstanceSet;
   }
 
   public static class EmptyDictionary<TKey, TValue>
   {
     public static readonly IDictionary<TKey, TValue> InstanceDictionary = new ReadOnlyDictionary<TKey, TValue>(new Dictionary<TKey, TValue>());
+    public static readonly IDictionary<TKey, TValue> Instance = InstanceDictionary;
   }
 
   public static class JetFunc<T>

@@ -84,3 +84,19 @@ namespace JetBrains.Util
     public static void InfoFormat(this ILogger logger, string format, params object[] args) => logger.Info(string.Format(format, args));
   }
 }
+
+namespace JetBrains.Util
+{
+  public sealed class Pair<TFirst, TSecond>
+  {
+    public Pair(TFirst first, TSecond second)
+    {
+      First = first;
+      Second = second;
+    }
+
+    public TFirst First { get; }
+    public TSecond Second { get; }
+    public override string ToString() => $"({First}, {Second})";
+  }
+}

@@ -89,8 +89,8 @@ namespace JetBrains.ReSharper.UnitTestFramework.Session
 {
   public class ContinuousTestingMode
   {
+    private static readonly Dictionary<int, ContinuousTestingMode> ourModes = new Dictionary<int, ContinuousTestingMode>();
     public static readonly ContinuousTestingMode Off = new ContinuousTestingMode(0, "Off");
-    private static readonly Dictionary<int, ContinuousTestingMode> ourModes = new Dictionary<int, ContinuousTestingMode> { { 0, Off } };
 
     public ContinuousTestingMode(int id, string presentableName)
     {
@@ -132,6 +132,7 @@ namespace JetBrains.ReSharper.UnitTestFramework.Session
       Criterion = new Property<IUnitTestElementCriterion>("UnitTestSession.Criterion", criterion ?? TestElementCriterion.From(new IUnitTestElement[0]));
       Criterion.Change.Advise(lifetime, args => Refresh());
       Launch.Change.Advise(lifetime, args => IsIdle.SetValue(args.New == null));
+      Refresh();
     }
 
     public Guid Id { get; }
@@ -218,26 +219,3 @@ namespace JetBrains.ReSharper.UnitTestFramework.Criteria
   }
 }
 
-namespace JetBrains.ReSharper.UnitTestFramework.Execution.Launch
-{
-  public enum UnitTestLaunchStageStatus { Created, Building, Executing, Finishing, Disposed }
-
-  [Flags]
-  public enum UnitTestLaunchStatus { None = 0, Initializing = 1, Running = 2, Finishing = 4, Aborted = 8, Finished = 16 }
-
-  public interface IUnitTestLaunch
-  {
-    Lifetime Lifetime { get; }
-    IProperty<UnitTestLaunchStageStatus> StageStatus { get; }
-    IProperty<UnitTestLaunchStatus> Status { get; }
-    void Abort();
-  }
-}
-
-namespace JetBrains.ReSharper.UnitTestFramework.Execution.Hosting
-{
-  public interface IHostProvider
-  {
-    string ID { get; }
-  }
-}

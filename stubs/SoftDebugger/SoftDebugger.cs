@@ -41,6 +41,7 @@ namespace Mono.Debugger.Soft
 
     public VersionInfo Version { get; }
     public AppDomainMirror RootDomain { get; }
+    public List<Invocation> Invocations { get; } = new List<Invocation>();
     public IReadOnlyList<AppDomainMirror> AppDomains => myDomains;
 
     internal long NextId() => ++myNextId;
@@ -137,6 +138,27 @@ namespace Mono.Debugger.Soft
       return assembly;
     }
 
+    /// <summary>Loads an assembly file with its types and methods, as the runtime does for Assembly.LoadFrom.</summary>
+    public AssemblyMirror LoadAssemblyFrom(string location)
+    {
+      using (var module = Mono.Cecil.ModuleDefinition.ReadModule(location))
+      {
+        var assembly = LoadAssembly(module.Assembly.Name.FullName, location);
+        foreach (var typeDefinition in module.Types)
+        {
+          var type = assembly.DefineType(typeDefinition.FullName);
+          foreach (var methodDefinition in typeDefinition.Methods)
+            type.DefineMethod(methodDefinition.Name, methodDefinition.Parameters.Select(p => TypeByName(p.ParameterType.FullName)).ToArray())
+              .MetadataToken = methodDefinition.MetadataToken.ToInt32();
+        }
+        return assembly;
+      }
+    }
+
+    /// <summary>A type of this domain by its full name; the corlib gets the types that no assembly has.</summary>
+    public TypeMirror TypeByName(string fullName) =>
+      myAssemblies.Select(a => a.GetType(fullName, false, false)).FirstOrDefault(t => t != null) ?? Corlib.DefineType(fullName);
+
     public void UnloadAssembly(AssemblyMirror assembly) => myAssemblies.Remove(assembly);
   }
 
@@ -211,6 +233,13 @@ namespace Mono.Debugger.Soft
 
     public MethodMirror[] GetMethods() => myMethods.ToArray();
 
+    /// <summary>Runs a static method of the type on the thread; the stand-in records it and gives an object of the type back.</summary>
+    public Value InvokeMethod(ThreadMirror thread, MethodMirror method, IList<Value> arguments)
+    {
+      VirtualMachine.Invocations.Add(new Invocation(thread, method, arguments.ToArray()));
+      return new ObjectMirror(this);
+    }
+
     public MethodMirror DefineMethod(string name, params TypeMirror[] parameterTypes)
     {
       var method = new MethodMirror(this, name, parameterTypes);
@@ -257,12 +286,78 @@ namespace Mono.Debugger.Soft
 
   public class ThreadMirror : Mirror
   {
+    private readonly List<StackFrame> myFrames = new List<StackFrame>();
+
     public ThreadMirror(VirtualMachine vm, string name) : base(vm, vm.NextId())
     {
       Name = name;
     }
 
     public string Name { get; }
+
+    /// <summary>The frames of the thread, the top one first.</summary>
+    public StackFrame[] GetFrames() => myFrames.ToArray();
+
+    /// <summary>The thread calls the method and stops at its start.</summary>
+    public StackFrame Enter(MethodMirror method, AppDomainMirror domain)
+    {
+      var frame = new StackFrame(this, method, domain);
+      myFrames.Insert(0, frame);
+      return frame;
+    }
+  }
+
+  public class StackFrame : Mirror
+  {
+    internal StackFrame(ThreadMirror thread, MethodMirror method, AppDomainMirror domain) : base(thread.VirtualMachine, thread.VirtualMachine.NextId())
+    {
+      Thread = thread;
+      Method = method;
+      Domain = domain;
+    }
+
+    public ThreadMirror Thread { get; }
+    public MethodMirror Method { get; }
+    public AppDomainMirror Domain { get; }
+  }
+
+  public class PrimitiveValue : Value
+  {
+    private readonly TypeMirror myType;
+
+    public PrimitiveValue(AppDomainMirror domain, object value) : base(domain.VirtualMachine, domain.VirtualMachine.NextId())
+    {
+      Value = value;
+      myType = domain.TypeByName(value.GetType().FullName);
+    }
+
+    public object Value { get; }
+    public override TypeMirror Type => myType;
+  }
+
+  public class StringMirror : ObjectMirror
+  {
+    public StringMirror(AppDomainMirror domain, string value) : base(domain.TypeByName("System.String"))
+    {
+      Value = value;
+    }
+
+    public string Value { get; }
+  }
+
+  /// <summary>A method the debugger ran in the debuggee, with its arguments.</summary>
+  public class Invocation
+  {
+    public Invocation(ThreadMirror thread, MethodMirror method, Value[] arguments)
+    {
+      Thread = thread;
+      Method = method;
+      Arguments = arguments;
+    }
+
+    public ThreadMirror Thread { get; }
+    public MethodMirror Method { get; }
+    public Value[] Arguments { get; }
   }
 
   public abstract class EventRequest

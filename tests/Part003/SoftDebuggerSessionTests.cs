@@ -11,9 +11,11 @@ using Mono.Cecil;
 using Mono.Cecil.Mdb;
 using Mono.Debugger.Soft;
 using Mono.Debugging.Client;
+using Mono.Debugging.HotReload;
 using Mono.Debugging.Soft;
 using Mono.Debugging.Soft.Exceptions;
 using Mono.Debugging.Soft.HeapView;
+using Mono.Debugging.Soft.HotReload;
 using Mono.Debugging.Soft.MdbSymbols;
 using Mono.Debugging.Soft.RuntimeEvents;
 using Xunit;
@@ -59,6 +61,25 @@ namespace Tests.Part003
       Assert.Contains("Loaded assembly: /runtime/mscorlib.dll [External]\n", output);
       Assert.Equal(method, myVm.EnabledRequests.OfType<BreakpointEventRequest>().Single().Method);
       Assert.True(mySession.BreakpointsManager.GetBreakEventInfo(breakpoint).IsBound);
+    }
+
+    [Fact]
+    public void AssemblyUnloadIsReportedOnlyForProcessedAssembliesAndDropsTheUserFilter()
+    {
+      var unloaded = new List<string>();
+      mySession.ModuleUnloaded.Advise(myLifetime.Lifetime, args => unloaded.Add(args.AssemblyName.Name));
+      var processor = mySession.GetComponent<SoftAssemblyEventsProcessor>();
+      myVm.RootDomain.LoadAssembly("mscorlib", "/runtime/mscorlib.dll");
+      var user = myVm.RootDomain.LoadAssembly("Tests", "/app/Tests.dll");
+      var generated = myVm.RootDomain.LoadAssembly("___GeneratedEvaluationAssembly___1", "/tmp/eval.dll");
+      processor.HandleAssemblyLoadEvents(new AssemblyLoadEvent(user));
+      processor.HandleAssemblyLoadEvents(new AssemblyLoadEvent(generated));
+      Assert.Equal(new[] { user }, mySession.AssemblyFilters);
+
+      processor.HandleAssemblyUnloadEvents(new AssemblyUnloadEvent(generated));
+      processor.HandleAssemblyUnloadEvents(new AssemblyUnloadEvent(user));
+      Assert.Equal(new[] { "Tests" }, unloaded);
+      Assert.Empty(mySession.AssemblyFilters);
     }
 
     [Fact]
@@ -116,6 +137,35 @@ namespace Tests.Part003
       Assert.Contains(mdb.Reader.GetDocuments(), d => d.Url == ThisFile());
       Assert.Null(factory.CreateManagedSymbolReaderForAssembly(myLifetime.Lifetime, FileSystemPath.Parse(copy), DebugSymbolsKind.Pdb, null, null, null));
       Assert.Null(factory.CreateManagedSymbolReader(myLifetime.Lifetime, new byte[] { 1, 2, 3 }, DebugSymbolsKind.Any, null, null));
+    }
+
+    [Fact]
+    public void HotReloadBreaksAtTheEntryPointOnceItLoadsAndStartsTheAgentThere()
+    {
+      var hotReload = mySession.Options.HotReload;
+      hotReload.IsEnabled = true;
+      hotReload.Port = 5123;
+      hotReload.EntryPoints.Add(new EntryPoint("App.Program", "Main", "System.String[]"));
+      var manager = mySession.GetComponent<SoftHotReloadManager>();
+      var processor = mySession.GetComponent<SoftAssemblyEventsProcessor>();
+      var corlib = myVm.RootDomain.LoadAssembly("mscorlib", "/runtime/mscorlib.dll");
+      processor.HandleVmStartEvents();
+
+      var main = myVm.RootDomain.LoadAssembly("App", "/app/App.exe").DefineType("App.Program").DefineMethod("Main", corlib.DefineType("System.String[]"));
+      Assert.Empty(myVm.EnabledRequests.OfType<BreakpointEventRequest>());
+      processor.HandleTypeLoadEvents(new TypeLoadEvent(main.DeclaringType, null), out _);
+      var entry = myVm.EnabledRequests.OfType<BreakpointEventRequest>().Single();
+      Assert.Equal(main, entry.Method);
+
+      var thread = new ThreadMirror(myVm, "main");
+      thread.Enter(main, myVm.RootDomain);
+      Assert.True(manager.HandleBreakpoint(new BreakpointEvent(entry, thread)));
+      Assert.True(manager.HandleBreakpoint(new BreakpointEvent(entry, thread)));
+
+      var create = myVm.Invocations.Single();
+      Assert.Equal("JetBrains.HotReloadAgent.HotReloadAgent:Create", create.Method.FullName);
+      Assert.Equal(5123, ((PrimitiveValue) create.Arguments[0]).Value);
+      Assert.Equal("127.0.0.1", ((StringMirror) create.Arguments[1]).Value);
     }
   }
 }

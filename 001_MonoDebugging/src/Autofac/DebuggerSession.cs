@@ -80,6 +80,7 @@ namespace Mono.Debugging.Autofac
     public DebuggerType DebuggerType { get; }
     public IEnumerable<Type> ComponentTypes => myComponentTypes;
     public DebuggerSessionOptions Options { get; } = new DebuggerSessionOptions();
+    public Client.DebuggerOptions.IEvaluationOptions EvaluationOptions => Options.EvaluationOptions;
     public virtual IPathResolutionManager PathResolutionManager { get; } = new PathResolutionManager();
     public long DebuggeeTimestamp => System.Threading.Interlocked.Read(ref myDebuggeeTimestamp);
     public ISignal<TargetNotificationEventArgs> TargetNotificationSent { get; } = new Signal<TargetNotificationEventArgs>();

@@ -6,7 +6,9 @@ using JetBrains.Lifetimes;
 using Mono.Debugger.Soft;
 using Mono.Debugging.Autofac;
 using Mono.Debugging.Client;
+using Mono.Debugging.Client.CallStacks;
 using Mono.Debugging.Client.Events;
+using Mono.Debugging.HotReload;
 using Mono.Debugging.Soft.Breakpoints;
 using Mono.Debugging.Soft.RuntimeEvents;
 using Mono.Debugging.Soft.TypeLoadHelp;
@@ -20,6 +22,7 @@ namespace Mono.Debugging.Soft
 
   public class SoftDebuggerSessionOptions : DebuggerSessionOptions
   {
+    public HotReloadOptions HotReload { get; } = new HotReloadOptions();
     public bool EnableHeuristicPathResolve { get; set; } = true;
     public bool EnableExternalSourceDebug { get; set; }
     public bool ExperimentalFullPdbSupport { get; set; }
@@ -29,7 +32,7 @@ namespace Mono.Debugging.Soft
   /// A session over a soft-debugger connection to a Mono runtime: the session components of parts
   /// 001 and 003 for the soft debugger kind, and what they report to the front end.
   /// </summary>
-  public class SoftDebuggerSession : DebuggerSession
+  public class SoftDebuggerSession : DebuggerSession, IHotReloadSession
   {
     /// <param name="userAssemblyNames">Names of the assemblies that are user code, null when all are.</param>
     public SoftDebuggerSession(Lifetime lifetime, VirtualMachine virtualMachine, IEnumerable<string> userAssemblyNames = null)
@@ -57,6 +60,9 @@ namespace Mono.Debugging.Soft
     public SoftDebuggerAppDomainsInfo.SoftDebuggerAppDomainsManager AppDomainsManager => GetComponent<SoftDebuggerAppDomainsInfo.SoftDebuggerAppDomainsManager>();
     public SoftRuntimeEventsManager SoftRuntimeEventsManager => GetComponent<SoftRuntimeEventsManager>();
     public SoftDebuggingHelper DebuggingHelper => GetComponent<SoftDebuggingHelper>();
+    public SoftThreadsManager ThreadsManager => GetComponent<SoftThreadsManager>();
+    public SoftTypeUniverse TypeUniverse => GetComponent<SoftTypeUniverse>();
+    HotReloadOptions IHotReloadSession.HotReload => Options.HotReload;
 
     public void OnStarted() => IsStarted = true;
 
@@ -95,8 +101,16 @@ namespace Mono.Debugging.Soft
   /// Per app domain state of evaluations in the debuggee: the types resolved there by name.
   /// </summary>
   [DebuggerSessionComponent(typeof(SoftDebuggerType))]
-  public class SoftDebuggingHelper
+  public class SoftDebuggingHelper : IDebuggingHelper<Value>
   {
+    /// <summary>Loads the assembly file into the frame's app domain, like Assembly.LoadFrom there.</summary>
+    public Value LoadAssembly(IStackFrame frame, string path)
+    {
+      var domain = ((SoftStackFrame) frame).Frame.Domain;
+      domain.LoadAssemblyFrom(path);
+      return new ObjectMirror(domain.TypeByName("System.Reflection.Assembly"));
+    }
+
     private readonly Dictionary<ulong, Dictionary<string, TypeMirror>> myResolvedTypes = new Dictionary<ulong, Dictionary<string, TypeMirror>>();
 
     public TypeMirror ResolveType(AppDomainMirror domain, string fullName)

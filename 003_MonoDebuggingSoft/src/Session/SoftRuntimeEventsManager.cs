@@ -2,6 +2,7 @@ using JetBrains.Collections.Viewable;
 using JetBrains.Core;
 using Mono.Debugger.Soft;
 using Mono.Debugging.Autofac;
+using Mono.Debugging.HotReload;
 
 namespace Mono.Debugging.Soft
 {
@@ -20,9 +21,10 @@ namespace Mono.Debugging.Soft.RuntimeEvents
   /// Runtime events other session components listen to.
   /// </summary>
   [DebuggerSessionComponent(typeof(SoftDebuggerType))]
-  public class SoftRuntimeEventsManager
+  public class SoftRuntimeEventsManager : IHotReloadRuntimeEvents
   {
     public ISignal<Unit> ProcessStarted { get; } = new Signal<Unit>();
+    ISource<Unit> IHotReloadRuntimeEvents.ProcessStarted => ProcessStarted;
     public ISignal<TypeMirror> TypeLoaded { get; } = new Signal<TypeMirror>();
   }
 }

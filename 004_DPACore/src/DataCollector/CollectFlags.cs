@@ -24,6 +24,7 @@ namespace DPA.Core.DataCollector
         CollectDebugger = DispatchDebugger | WriteDebugger,
         RuntimeMetadata = 1 << 3,
         RundownMetadata = 1 << 4,
+        EventPipe = 1 << 5,
         AllocationSampling = 1 << 8,
         EfSqlCommandExecuting = 1 << 9,
         EfSqlCommandExecuted = 1 << 10,

@@ -1,6 +1,7 @@
 using DPA.Core.Model.Session;
 using DPA.Core.Processing;
-using JetBrains.Collections.Viewable;
+using JetBrains.Common.Util.DataPipes;
+using JetBrains.DataFlow;
 
 namespace DPA.Core.Session
 {
@@ -10,6 +11,6 @@ namespace DPA.Core.Session
   public interface IAsyncMethodOwnerResolver
   {
     ISignal<Suspicion> OnSuspicion { get; }
-    IReadonlyProperty<ProcessingState> ProcessingState { get; }
+    IAsyncDataProvider<ProcessingState> ProcessingState { get; }
   }
 }

@@ -4,6 +4,8 @@ using DPA.Core.DataCollector.Dal.Sql;
 using DPA.Core.Session.Impl.Inspections.MemoryAllocations;
 using DPA.Core.Session.Impl.Inspections.Sql;
 using JetBrains.DataFlow;
+using CommandExecuting = DPA.Core.Session.Impl.Inspections.Sql.CommandExecuting;
+using ConnectionOpened = DPA.Core.Session.Impl.Inspections.Sql.ConnectionOpened;
 
 namespace DPA.Core.Session
 {

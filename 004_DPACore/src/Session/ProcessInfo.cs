@@ -23,9 +23,18 @@ namespace DPA.Core.Session
       myProcessId = processId;
     }
 
+    public ProcessInfo(string exePath, int? processId, System.DateTime? processStartTime) : this(exePath, processId) {
+      ProcessStartTime = processStartTime;
+    }
+
     public int? ProcessId => myProcessId;
 
     public string ExePath { get; }
+
+    /// <summary>
+    /// Null when unknown; together with the id it names the process uniquely.
+    /// </summary>
+    public System.DateTime? ProcessStartTime { get; }
 
     public override string ToString() {
       return $"{ProcessId} ({ExePath})";

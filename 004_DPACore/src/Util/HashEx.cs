@@ -20,6 +20,20 @@ namespace DPA.Core.Util
       }
     }
 
+    /// <summary>
+    /// 64-bit FNV-1a over the bytes.
+    /// </summary>
+    public static long ComputeBytesHash(byte[] bytes)
+    {
+      unchecked
+      {
+        var hash = (long) 14695981039346656037;
+        foreach (var b in bytes)
+          hash = (hash ^ b) * 1099511628211;
+        return hash;
+      }
+    }
+
     public static int AddHash(this int hash, int other)
     {
       unchecked

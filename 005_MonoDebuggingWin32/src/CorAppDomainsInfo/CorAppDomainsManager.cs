@@ -19,11 +19,13 @@ namespace Mono.Debugging.Win32.CorAppDomainsInfo
   public class CorAppDomainsManager
   {
     private readonly Lifetime myLifetime;
+    private readonly CorDebuggerSession mySession;
     private readonly Dictionary<uint, CorAppDomainInfo> myDomains = new Dictionary<uint, CorAppDomainInfo>();
 
-    public CorAppDomainsManager(Lifetime lifetime)
+    public CorAppDomainsManager(Lifetime lifetime, CorDebuggerSession session)
     {
       myLifetime = lifetime;
+      mySession = session;
     }
 
     public IEnumerable<CorAppDomainInfo> AppDomains
@@ -37,10 +39,17 @@ namespace Mono.Debugging.Win32.CorAppDomainsInfo
       {
         var id = appDomain.GetID();
         if (!myDomains.TryGetValue(id, out var info))
-          myDomains[id] = info = new CorAppDomainInfo(appDomain, myLifetime);
+          myDomains[id] = info = new CorAppDomainInfo(appDomain, myLifetime, ReadSymbols);
         return info;
       }
     }
+
+    /// <summary>The symbols beside the module's file; a module loaded from memory gets its symbols later.</summary>
+    [CanBeNull]
+    private IManagedSymbolReader ReadSymbols(CorModuleInfo moduleInfo) =>
+      moduleInfo.Module.IsInMemory() ? null :
+        mySession.SymbolReaderFactory.CreateManagedSymbolReaderForAssembly(moduleInfo.Lifetime, FileSystemPath.TryParse(moduleInfo.Module.GetNameSafe()),
+          mySession.SymbolsKind, moduleInfo, mySession.PathResolutionManager, mySession.FileExistenceCache)?.Reader;
 
     [CanBeNull]
     public CorAppDomainInfo TryGetAppDomainInfo(ICorDebugAppDomain appDomain)
@@ -82,11 +91,13 @@ namespace Mono.Debugging.Win32.CorAppDomainsInfo
   public class CorAppDomainInfo : IDisposable
   {
     private readonly LifetimeDefinition myLifetime;
+    private readonly Func<CorModuleInfo, IManagedSymbolReader> myReadSymbols;
     private readonly Dictionary<ICorDebugAssembly, CorAssemblyInfo> myAssemblies = new Dictionary<ICorDebugAssembly, CorAssemblyInfo>();
     private readonly Dictionary<ICorDebugModule, CorModuleInfo> myModules = new Dictionary<ICorDebugModule, CorModuleInfo>();
 
-    public CorAppDomainInfo(ICorDebugAppDomain appDomain, Lifetime lifetime)
+    public CorAppDomainInfo(ICorDebugAppDomain appDomain, Lifetime lifetime, Func<CorModuleInfo, IManagedSymbolReader> readSymbols)
     {
+      myReadSymbols = readSymbols;
       AppDomain = appDomain;
       Id = appDomain.GetID();
       myLifetime = lifetime.CreateNested();
@@ -110,7 +121,10 @@ namespace Mono.Debugging.Win32.CorAppDomainsInfo
       lock (myModules)
       {
         if (!myModules.TryGetValue(module, out var info))
+        {
           myModules[module] = info = new CorModuleInfo(module, myLifetime.Lifetime.CreateNested());
+          info.Reader = myReadSymbols(info);
+        }
         return info;
       }
     }
@@ -207,6 +221,16 @@ namespace Mono.Debugging.Win32.CorAppDomainsInfo
       lifetime.OnTermination(loader);
       var assembly = loader.TryLoadFrom(location.ToVirtualFileSystemPath(), _ => false, false, null);
       return assembly == null ? null : new CorModuleMetadata(assembly, location);
+    }
+  }
+
+  public static class CorAppDomainsInfoUtilEx
+  {
+    extension(Mono.Debugging.Client.AppDomainsInfo.AppDomainsInfoUtil)
+    {
+      /// <summary>The modules of every app domain that were loaded from the assembly with this mvid.</summary>
+      public static IEnumerable<CorModuleInfo> GetModulesForMvid(CorAppDomainsManager manager, Guid mvid) =>
+        manager.AppDomains.SelectMany(domain => domain.GetAllModules()).Where(module => module.Mvid == mvid);
     }
   }
 

@@ -308,7 +308,7 @@ public class CorRuntimeEventProcessor : ICorDebugManagedCallbacks, IContinueHand
     string name = appDomain.GetName();
     // Helper state is dropped even when the domain is missing from the map.
     Session.DebuggingHelper.RemoveAppDomain(id);
-    if (!AppDomainsManager.RemoveAppDomianInfo(appDomain))
+    if (!AppDomainsManager.RemoveAppDomainInfo(appDomain))
     {
       Logger.Trace("Failed to unload app domain {0} (id {1}) because it's not found in map. Possibly already unloaded.",
         name, id);
@@ -334,7 +334,7 @@ public class CorRuntimeEventProcessor : ICorDebugManagedCallbacks, IContinueHand
     string filename = assembly.GetName();
     Session.OnDebuggerOutput(false, "Unloaded Module '" + filename + "'\n");
 
-    CorAppDomainsInfoUntil.RemoveAssemblyInfo(AppDomainsManager, assembly);
+    CorAppDomainsInfoUtil.RemoveAssemblyInfo(AppDomainsManager, assembly);
 
     e.Continue = true;
   }
@@ -589,7 +589,7 @@ public class CorRuntimeEventProcessor : ICorDebugManagedCallbacks, IContinueHand
       }
     }
 
-    CorAppDomainsInfoUntil.RemoveModuleInfo(appDomainInfo, corDebugModule);
+    CorAppDomainsInfoUtil.RemoveModuleInfo(appDomainInfo, corDebugModule);
   }
 
   public void OnCreateThread(CorThreadEventArgs e)

@@ -9,7 +9,7 @@ using Mono.Debugging.Win32;
 using Mono.Debugging.Win32.CorAppDomainsInfo;
 using Mono.Debugging.Win32.CorDebugThreadTools;
 
-namespace Mono.Debugging.Backend.CallStacks
+namespace Mono.Debugging.Win32.CorDebugThreadTools
 {
   /// <summary>The engine frames of a thread, top first.</summary>
   public interface IFrameEnumerator<TFrame>
@@ -17,7 +17,10 @@ namespace Mono.Debugging.Backend.CallStacks
     IReadOnlyList<TFrame> EnumerateFrames();
     TFrame GetTopFrame();
   }
+}
 
+namespace Mono.Debugging.Backend.CallStacks
+{
   /// <summary>Makes the front end's frame of an engine frame.</summary>
   public interface IStackFrameServicesFacade<TFrame>
   {

@@ -11,7 +11,9 @@ using JetBrains.Collections.Viewable;
 using JetBrains.Core;
 using JetBrains.Debugger.CorApi.ComInterop;
 using JetBrains.Debugger.CorApi.ComInterop.Eventing;
+using JetBrains.Annotations;
 using JetBrains.Lifetimes;
+using JetBrains.Metadata.Reader.API;
 using JetBrains.Util;
 using JetBrains.Util.Logging;
 using Mono.Debugging.Autofac;
@@ -24,6 +26,7 @@ using Mono.Debugging.Win32.CorAppDomainsInfo;
 using Mono.Debugging.Win32.Enc;
 using Mono.Debugging.Win32.Steppers;
 using Mono.Debugging.Win32.Threads;
+using Mono.Debugging.Win32.Utils;
 
 namespace Mono.Debugging
 {
@@ -51,6 +54,8 @@ namespace Mono.Debugging.Win32
     public bool DisableJitOptimizationOnModuleLoad { get; set; } = true;
     public bool IgnorePrecompiledAssemblies { get; set; } = true;
     public bool EnableHeuristicPathResolve { get; set; } = true;
+    public bool EnableExternalSourceDebug { get; set; }
+    public bool StepOverPropertiesAndOperators { get; set; } = true;
     public IViewableProperty<bool> ProcessExceptionsOutsideMyCode { get; } = new ViewableProperty<bool>(false);
     public bool BreakOnUnhandledExceptions { get; set; } = true;
     public bool BreakOnUserUnhandledExceptions { get; set; } = true;
@@ -207,6 +212,16 @@ namespace Mono.Debugging.Win32
       lock (mySinks) return mySinks.ToList();
     }
 
+    public void AddSink(ICorEvalCallbacks sink)
+    {
+      lock (mySinks) mySinks.Add(sink);
+    }
+
+    public void RemoveSink(ICorEvalCallbacks sink)
+    {
+      lock (mySinks) mySinks.Remove(sink);
+    }
+
     public void SetCanTerminateCorDebug() => CanTerminateCorDebug = true;
 
     public void NotifyExitDuringEvalIfNeeded()
@@ -216,6 +231,17 @@ namespace Mono.Debugging.Win32
     }
 
     public void TerminateOnUnrecoverableError(TargetExitedErrorReport report) => OnTargetEvent(new TargetExitedEventArgs(-1, report, true));
+
+    /// <summary>Made by the compiler: the method or its type is marked CompilerGenerated.</summary>
+    public bool IsCompilerGenerated([CanBeNull] CorMethodInfo methodInfo) =>
+      methodInfo != null && (IsCompilerGenerated(methodInfo.Method.CustomAttributes) || IsCompilerGenerated(methodInfo.Method.DeclaringType.CustomAttributes));
+
+    private static bool IsCompilerGenerated(IEnumerable<IMetadataCustomAttribute> attributes) =>
+      attributes.Any(a => a.TypeName == "System.Runtime.CompilerServices.CompilerGeneratedAttribute");
+
+    public bool IsPropertyOrOperatorMethod([CanBeNull] CorMethodInfo methodInfo) =>
+      methodInfo != null && methodInfo.Method.IsSpecialName &&
+      (methodInfo.Method.Name.StartsWith("get_") || methodInfo.Method.Name.StartsWith("set_") || methodInfo.Method.Name.StartsWith("op_"));
 
     public void AddCatchpoint(Catchpoint catchpoint) => myCatchpoints[catchpoint.ExceptionName] = catchpoint;
 

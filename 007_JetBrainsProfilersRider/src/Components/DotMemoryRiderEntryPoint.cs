@@ -53,7 +53,7 @@ namespace JetBrains.Profilers.Rider.Components
             shutdowner.ShutdownRequested();
           });
 
-        riderDotMemory.Launch(processArguments);
+        riderDotMemory.Launch(processArguments, globalLifetime.Lifetime);
       }
       catch
       {

@@ -6,7 +6,7 @@ namespace JetBrains.Profilers.Rider.Gui
   /// <summary>
   /// Avalonia application that loads the theme, styles and rich-text template declared in App.xaml.
   /// </summary>
-  public class App : Application
+  public class App : Avalonia.Application
   {
     public override void Initialize()
     {

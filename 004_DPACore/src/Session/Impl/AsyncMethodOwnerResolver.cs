@@ -14,6 +14,7 @@ using JetBrains.DataFlow;
 using JetBrains.Diagnostics.StringInterpolation;
 using JetBrains.Lifetimes;
 using JetBrains.Metadata.Access;
+using JetBrains.Util;
 using JetBrains.Util.DataStructures;
 using JetBrains.Util.Logging;
 
@@ -28,7 +29,7 @@ namespace DPA.Core.Session.Impl
     private static readonly ILogger ourLogger = Logger.GetLogger<AsyncMethodOwnerResolver>();
 
     [NotNull] private readonly IProcessingStatisticsCollector myProcessingStatisticsCollector;
-    private readonly IAsyncDataController<ProcessingState> myProcessingStateController = DataProviders.CreateAsync(ProcessingState.Processing);
+    private readonly IAsyncDataController<ProcessingState> myProcessingStateController = DataProviders.CreateAsync(Processing.ProcessingState.Processing);
     private readonly Queue<Suspicion> mySuspicions = new Queue<Suspicion>();
 
 
@@ -37,7 +38,7 @@ namespace DPA.Core.Session.Impl
       myProcessingStatisticsCollector = processingStatisticsCollector ?? throw new ArgumentNullException(nameof(processingStatisticsCollector));
       inspector.OnSuspicion.Advise(lifetime, OnIncomingSuspicion);
       // Resolution runs once, the first time the inspector reports Ready.
-      inspector.ProcessingState.SubscribeFirst(lifetime, f => f == ProcessingState.Ready, _ => OnSuspicionsFinished());
+      inspector.ProcessingState.SubscribeFirst(lifetime, f => f == Processing.ProcessingState.Ready, _ => OnSuspicionsFinished());
     }
 
 
@@ -186,7 +187,7 @@ namespace DPA.Core.Session.Impl
       // Owners must be set before the queued suspicions fire, and Ready is published only after
       // all of them have been delivered.
       RaiseSuspicions();
-      myProcessingStateController.Value = ProcessingState.Ready;
+      myProcessingStateController.Value = Processing.ProcessingState.Ready;
     }
 
     private void RaiseSuspicions()

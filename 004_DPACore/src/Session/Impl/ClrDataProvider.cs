@@ -142,7 +142,7 @@ public class ClrDataProvider : IClrDataProvider
 
         StreamingFinished = new SimpleSignal(nameof(StreamingFinished));
         RundownFinished = new SimpleSignal(nameof(RundownFinished));
-        OnEventPipeSequencePoint = new Signal<ulong>(nameof(OnEventPipeSequencePoint));
+        OnEventPipeSequencePoint = new JetBrains.DataFlow.Signal<ulong>(nameof(OnEventPipeSequencePoint));
 
         var streamingLifetimeDefinition = Lifetime.Define($"Session {mediatorSessionId} streaming");
         var dataAccessLifetimeDefinition = Lifetime.Define($"Session {mediatorSessionId} dataAccess");
@@ -271,11 +271,20 @@ public class ClrDataProvider : IClrDataProvider
         });
     }
 
+    /// <summary>
+    /// The process is going away: a header it never wrote is waited for no longer.
+    /// </summary>
+    public void OnProcessTerminating()
+    {
+        ILoggerEx.Verbose(myLogger, "Process terminating, header waiting cancelled");
+        myHeaderWaitCancellationTokenSource.Cancel();
+    }
+
     public ISimpleSignal StreamingFinished { get; }
     public IReadonlyProperty<CollectorSessionStopReason?> StopReason => myStopReason;
     public ISimpleSignal RundownFinished { get; }
 
-    public ISignal<ulong> OnEventPipeSequencePoint { get; }
+    public JetBrains.DataFlow.ISignal<ulong> OnEventPipeSequencePoint { get; }
 
     public IReadonlyProperty<SessionHeader?> SessionHeader => mySessionHeader;
 
@@ -636,7 +645,7 @@ public class ClrDataProvider : IClrDataProvider
     private SessionHeader ProcessHeader()
     {
         // Null means the collector has not written the header yet; the caller polls again.
-        var header = myGlobalSection!.TryReadHeader<SessionHeader>(SessionHeader.Read);
+        var header = myGlobalSection!.TryReadHeader<SessionHeader>(DataCollector.Dal.SessionHeader.Read);
         if (header != null)
         {
             myPid = header.ProcessId;

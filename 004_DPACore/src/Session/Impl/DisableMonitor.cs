@@ -62,7 +62,7 @@ namespace DPA.Core.Session.Impl
         clrDataProvider.StreamingFinished.Advise(lifetime, _ => eventLifetimeDefinition.Terminate());
 
       if (clrDataProvider is not null)
-        clrDataProvider.OnSessionHeader.Advise(lifetime, header =>
+        clrDataProvider.SessionHeader.Advise(lifetime, header =>
        {
          // The session header decides whether a disable must wait for rundown to finish.
          myRundownWaitRequired = header.WithRundown;

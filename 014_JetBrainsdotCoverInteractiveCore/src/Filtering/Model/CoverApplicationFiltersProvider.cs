@@ -5,8 +5,19 @@ using JetBrains.dotCover.ClientCore.Filtering.Model.Interface;
 using JetBrains.dotCover.Core.ProfilerConfigurator;
 using JetBrains.dotCover.Interactive.Core.FilterManagement.Model.Interface;
 
+namespace JetBrains.dotCover.Interactive.Core.Filtering.Model.Interface
+{
+  public interface IFiltersProvider
+  {
+    CoverageFilterSet GetCoverageFilters();
+    AttributeFilterSet GetAttributeFilters();
+  }
+}
+
 namespace JetBrains.dotCover.Interactive.Core.Filtering.Model
 {
+  using JetBrains.dotCover.Interactive.Core.Filtering.Model.Interface;
+
   /// <summary>
   /// Filters for covering an application: its modules are included by the default masks, and the
   /// user's exclude filters and the runtime's modules are left out.

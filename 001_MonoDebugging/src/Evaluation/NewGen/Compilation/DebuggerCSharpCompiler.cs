@@ -872,7 +872,7 @@ namespace Mono.Debugging.Evaluation.NewGen.Compilation
 				var trackerNodeCount = infoForDfa.LastNodeId;
 				// Tracker methods are generated for each node id. The As<T> conversion is added
 				// only when the rewrite asked for it.
-				ts.Add(addTrackerWithAsMethod ? SyntaxFactory.ParseSyntaxTree(GetTrackerText(trackerNodeCount, GetCurrentFileCSharpFqn())) : SyntaxFactory.ParseSyntaxTree(GetTrackerText(trackerNodeCount, null)));
+				ts.Add(addTrackerWithAsMethod ? ParseSyntaxTree(GetTrackerText(trackerNodeCount, GetCurrentFileCSharpFqn())) : ParseSyntaxTree(GetTrackerText(trackerNodeCount, null)));
 
 				// The helper assembly and the current assembly are always granted non-public
 				// access, along with any InternalsVisibleTo assemblies.

@@ -99,7 +99,7 @@ namespace Mono.Debugging.Evaluation.NewGen.VirtualExecution
 				// The reference points at element 0, with the stride taken from the element type's
 				// size.
 				var pointer = AddressStackValue.CreateArrayElementValue(szArray,
-					elementIndex: 0,
+					offset: 0,
 					(int)hooks.SizeOf(szArray.ElementType),
 					hooks.myInterpreterContext);
 				return pointer;
@@ -114,9 +114,9 @@ namespace Mono.Debugging.Evaluation.NewGen.VirtualExecution
 				var address = Convert.ToInt64(((PrimitiveStackValue)thisValue).Value);
 
 				var retVal = AddressStackValue.CreateValueWithAddress(
-					typeOnStackVal: hooks.Interpreter.KnownTypesProvider.GetKnownType(ElementType.I),
+					pointerType: hooks.Interpreter.KnownTypesProvider.GetKnownType(ElementType.I),
 					hooks.myInterpreterContext,
-					valueAddress: address);
+					address: address);
 
 				return retVal;
 			}

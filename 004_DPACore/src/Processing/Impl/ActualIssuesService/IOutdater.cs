@@ -1,6 +1,5 @@
 using System;
 using DPA.Core.Model.Session;
-using DPA.Core.Model.Session.MethodInfoDependent;
 using DPA.Core.Session.Metadata;
 using JetBrains.DataFlow;
 

@@ -13,6 +13,7 @@ using JetBrains.DataFlow;
 using JetBrains.Lifetimes;
 using JetBrains.Util;
 using JetBrains.Util.Logging;
+using ConnectionOpened = DPA.Core.Session.Impl.Inspections.Sql.ConnectionOpened;
 
 namespace DPA.Core.Session.Impl.Inspections
 {
@@ -53,7 +54,7 @@ namespace DPA.Core.Session.Impl.Inspections
       dataEventsProvider.OnConnectionOpened.Advise(lifetime, OnConnectionOpened);
 
       myProcessingStateDataController = DataProviders
-        .CreateAsync(ProcessingState.Processing, asyncDataControllerGroup);
+        .CreateAsync(Processing.ProcessingState.Processing, asyncDataControllerGroup);
 
       // The signal is bound to the same lifetime as the event subscriptions, so no suspicion can
       // fire after the session ends.
@@ -79,7 +80,7 @@ namespace DPA.Core.Session.Impl.Inspections
 
       // This is set only after all suspicions are fired, so anything waiting on Ready sees the
       // complete set.
-      myProcessingStateDataController.Value = ProcessingState.Ready;
+      myProcessingStateDataController.Value = Processing.ProcessingState.Ready;
     }
 
     private void ProceedSuspicion(

@@ -13,6 +13,7 @@ using JetBrains.DataFlow;
 using JetBrains.Lifetimes;
 using JetBrains.Util;
 using JetBrains.Util.Logging;
+using CommandExecuting = DPA.Core.Session.Impl.Inspections.Sql.CommandExecuting;
 
 namespace DPA.Core.Session.Impl.Inspections
 {
@@ -53,13 +54,13 @@ namespace DPA.Core.Session.Impl.Inspections
       mySessionId = sessionId;
       // The threshold comes from the allocation-amount table under the SqlRecordCount key. The
       // indexer throws if that key is absent.
-      myThreshold = inspectingRelevanceThreshold.GetAllocationTotalAmountThresholds()[IssueType.SqlRecordCount];
+      myThreshold = inspectingRelevanceThreshold.GetThresholds()[IssueType.SqlRecordCount];
       myCallstackForest = callstackForest ?? throw new ArgumentNullException("callstackForest");
       myExecutingCommandCache = executingCommandCache ?? throw new ArgumentNullException("executingCommandCache");
       dataEventsProvider.OnCommandDataReaderDisposing.Advise(lifetime, OnCommandDataReaderDisposing);
 
       myProcessingStateDataController = DataProviders
-        .CreateAsync(ProcessingState.Processing, asyncDataControllerGroup);
+        .CreateAsync(Processing.ProcessingState.Processing, asyncDataControllerGroup);
 
       OnSuspicion = new Signal<Suspicion>(lifetime, "OnSuspicion" + GetType().Name);
       dataEventsProvider.StreamingFinished.Advise(lifetime, FinalizeInspection);
@@ -80,7 +81,7 @@ namespace DPA.Core.Session.Impl.Inspections
       ourLogger.Info("SessionId: {0} inspection generate {1} suspicions containing {2} with user frames",
         mySessionId, myTotalSuspicionCount, myTotalSuspicionWithUserFrameCount);
 
-      myProcessingStateDataController.Value = ProcessingState.Ready;
+      myProcessingStateDataController.Value = Processing.ProcessingState.Ready;
     }
 
     private void ProceedSuspicion(CommandStatistics type, CallstackForest.NodeEntry leafNodeEntry, RecordCounts recordCounts)

@@ -5,6 +5,7 @@ using DPA.Core.Session.Impl.Stacktrace;
 using JetBrains.Annotations;
 using JetBrains.Common.Util.DataPipes;
 using JetBrains.Lifetimes;
+using AllocationTick = DPA.Core.Session.Impl.Inspections.MemoryAllocations.AllocationTick;
 
 namespace DPA.Core.Session.Impl.Inspections
 {
@@ -28,7 +29,7 @@ namespace DPA.Core.Session.Impl.Inspections
     {
       var tick = allocationTick.Tick;
       // Types with "<>c_" in their name are excluded from the matches.
-      return tick.AllocationKind == AllocationTick.SohAllocationKind && !tick.TypeName.Contains("<>c_");
+      return tick.AllocationKind == DataCollector.Dal.Clr.AllocationTick.SohAllocationKind && !tick.TypeName.Contains("<>c_");
     }
 
     protected override IssueType Type => IssueType.AllocationTopSoh;

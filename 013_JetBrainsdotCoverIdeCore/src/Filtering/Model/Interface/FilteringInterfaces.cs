@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using JetBrains.DataFlow;
-using JetBrains.dotCover.ClientCore.Filtering.Model.Interface;
+using JetBrains.dotCover.Interactive.Core.Filtering.Model.Interface;
 
 namespace JetBrains.dotCover.Ide.Core.Filtering.Model.Interface
 {

@@ -26,6 +26,7 @@ using JetBrains.ReSharper.UnitTestFramework.Execution.Launch;
 using JetBrains.UI.Icons;
 using JetBrains.Util;
 using JetBrains.Util.Logging;
+using Strings = JetBrains.dotCover.Ide.Core.Resources.Strings;
 
 namespace JetBrains.dotCover.Ide.Core.UnitTesting.Model.HostProvider
 {

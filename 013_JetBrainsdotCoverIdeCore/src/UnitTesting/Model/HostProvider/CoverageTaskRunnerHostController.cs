@@ -232,7 +232,7 @@ namespace JetBrains.dotCover.Ide.Core.UnitTesting.Model.HostProvider
       // the analysis was aborted. In that aborted case no entry exists and the indexer throws for
       // this run id.
       if (!myDebugModeOptions.KeepIntermediateData)
-        mySnapshotProcessingTasksByRunId[run.Id]
+        (mySnapshotProcessingTasksByRunId.TryGetValue(run.Id, out var processingTask) ? processingTask : Task.CompletedTask)
           .ContinueWith(_ => snapshots.ForEach(f => myCoverageSnapshotManager.TryDelete(new FileSystemStorageDescriptor(f))),
             CancellationToken.None, TaskContinuationOptions.LongRunning, myThreading.Tasks.Scheduler)
           .LogOnFaulted(Logger, localOnly: false);
@@ -556,6 +556,14 @@ namespace JetBrains.dotCover.Ide.Core.UnitTesting.Model.HostProvider
       }
 
       public void Log(LoggingLevel level, string message, Exception exception = null) => myInner.Log(level, message, exception);
+
+      public void Trace(string message) => Log(LogEvent.CreateWithMessage(LoggingLevel.TRACE, Category, message));
+      public void Verbose(string message) => Log(LogEvent.CreateWithMessage(LoggingLevel.VERBOSE, Category, message));
+      public void Info(string message) => Log(LogEvent.CreateWithMessage(LoggingLevel.INFO, Category, message));
+      public void Warn(string message) => Log(LogEvent.CreateWithMessage(LoggingLevel.WARN, Category, message));
+      public void Warn(Exception exception, string message = null) => Warn(message ?? exception.Message);
+      public void Error(string message) => Log(LogEvent.CreateWithMessage(LoggingLevel.ERROR, Category, message));
+      public void Error(Exception exception, string message = null) => Error(message ?? exception.Message);
     }
   }
 }

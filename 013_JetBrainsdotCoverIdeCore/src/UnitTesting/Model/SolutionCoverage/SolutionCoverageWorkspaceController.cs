@@ -14,7 +14,7 @@ using JetBrains.ReSharper.UnitTestFramework.Session;
 namespace JetBrains.dotCover.Ide.Core.UnitTesting.Model.SolutionCoverage
 {
   /// <summary>
-  /// Binds the solution coverage workspace when the solution opens. Its snapshot starts from the
+  /// Binds the solution coverage workspace on the first request. Its snapshot starts from the
   /// coverage data kept in the solution's data folder and is written back there on every change.
   /// </summary>
   [SolutionComponent]
@@ -27,12 +27,11 @@ namespace JetBrains.dotCover.Ide.Core.UnitTesting.Model.SolutionCoverage
     private readonly object myLock = new object();
     private IWorkspace myWorkspace;
 
-    public SolutionCoverageWorkspaceController(Lifetime lifetime, ISolution solution, ISolutionCoverageDataLocationProvider dataLocationProvider, IWorkspaceFactory workspaceFactory)
+    public SolutionCoverageWorkspaceController(Lifetime lifetime, ISolution solution, ISolutionCoverageDataLocationProvider dataLocationProvider)
     {
       myLifetime = lifetime;
       mySolution = solution;
       myDataLocationProvider = dataLocationProvider;
-      BindToWorkspaceAsync(workspaceFactory);
     }
 
     public ISignal<IWorkspace> BoundToWorkspace { get; } = new Signal<IWorkspace>(nameof(SolutionCoverageWorkspaceController) + "." + nameof(BoundToWorkspace));
@@ -114,5 +113,21 @@ namespace JetBrains.dotCover.Ide.Core.UnitTesting.Model.SolutionCoverage
       });
       return covered;
     }
+  }
+}
+
+namespace JetBrains.dotCover.Ide.Core.UnitTesting.Model.SolutionCoverage
+{
+  using System.Collections.Generic;
+  using JetBrains.ReSharper.UnitTestFramework.Elements;
+
+  /// <summary>
+  /// Coverage is analyzed for the tests themselves, not for the elements that group them.
+  /// </summary>
+  [SolutionComponent]
+  internal class SolutionCoverageAnalyzableElementsProvider : ISolutionCoverageAnalyzableElementsProvider
+  {
+    public IEnumerable<IUnitTestElement> GetAnalyzableElements(IEnumerable<IUnitTestElement> elements) =>
+      elements.Where(element => element.IsOfKind(UnitTestElementKind.Test));
   }
 }

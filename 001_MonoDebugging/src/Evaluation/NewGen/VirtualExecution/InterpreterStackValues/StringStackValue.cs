@@ -72,7 +72,7 @@ namespace Mono.Debugging.Evaluation.NewGen.VirtualExecution.InterpreterStackValu
 
     public long Address
     {
-      get { return myInterpreterContext.GetReferenceAddress(this); }
+      get { return (long) myInterpreterContext.GetReferenceAddress(this); }
     }
 
     public override AddressStackValue GetFieldAddress(FieldSpecification field)

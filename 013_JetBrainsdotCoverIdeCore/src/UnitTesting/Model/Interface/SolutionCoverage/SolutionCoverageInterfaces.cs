@@ -70,3 +70,17 @@ namespace JetBrains.dotCover.Ide.Core.UnitTesting.Model.Interface.SolutionCovera
     public static bool IsSolutionCoverageWorkspace(this IWorkspaceContext context) => context.Kind == SolutionCoverageWorkspaceKind;
   }
 }
+
+namespace JetBrains.dotCover.Ide.Core.UnitTesting.Model.Interface.SolutionCoverage
+{
+  using System.Collections.Generic;
+  using JetBrains.ReSharper.UnitTestFramework.Elements;
+
+  /// <summary>
+  /// The tests whose coverage can be analyzed.
+  /// </summary>
+  public interface ISolutionCoverageAnalyzableElementsProvider
+  {
+    IEnumerable<IUnitTestElement> GetAnalyzableElements(IEnumerable<IUnitTestElement> elements);
+  }
+}

@@ -1,0 +1,150 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Mono.Debugger.Soft;
+using Mono.Debugging.Autofac;
+using Mono.Debugging.Client;
+using Mono.Debugging.Client.CallStacks;
+using Mono.Debugging.Client.DebuggerOptions;
+using Mono.Debugging.HotReload;
+using Mono.Debugging.MetadataLite.API;
+using Mono.Debugging.Soft.MetadataLite;
+
+namespace Mono.Debugging.Soft.MetadataLite
+{
+  public class SoftMetadataTypeLite : IMetadataTypeLite
+  {
+    public SoftMetadataTypeLite(TypeMirror type)
+    {
+      Type = type;
+    }
+
+    public TypeMirror Type { get; }
+    public string Name => Type.Name;
+    public string FullName => Type.FullName;
+    public string AssemblyQualifiedName => Type.FullName + ", " + Type.Assembly.GetName().FullName;
+    public IMetadataTypeLite[] GenericArguments => new IMetadataTypeLite[0];
+    public bool IsGeneratedType() => Type.Name.StartsWith("<");
+  }
+
+  public class SoftMetadataParameterLite
+  {
+    public SoftMetadataParameterLite(ParameterInfoMirror parameter)
+    {
+      Type = new SoftMetadataTypeLite(parameter.ParameterType);
+    }
+
+    public IMetadataTypeLite Type { get; }
+  }
+
+  public class SoftMetadataMethodLite : IMetadataMethodLite
+  {
+    public SoftMetadataMethodLite(MethodMirror method)
+    {
+      Method = method;
+      Parameters = method.GetParameters().Select(p => new SoftMetadataParameterLite(p)).ToArray();
+    }
+
+    public MethodMirror Method { get; }
+    public SoftMetadataParameterLite[] Parameters { get; }
+    public string Name => Method.Name;
+    public IMetadataTypeLite OwnerType => new SoftMetadataTypeLite(Method.DeclaringType);
+    public bool IsGeneratedMethod() => Method.Name.StartsWith("<");
+  }
+
+  public static class SoftMetadataLiteEx
+  {
+    public static IMetadataTypeLite ToLite(this TypeMirror type) => new SoftMetadataTypeLite(type);
+
+    extension(IMetadataMethodLite method)
+    {
+      /// <summary>The parameters of a method of the soft debugger's runtime; other methods have none to show.</summary>
+      public SoftMetadataParameterLite[] Parameters => (method as SoftMetadataMethodLite)?.Parameters ?? new SoftMetadataParameterLite[0];
+    }
+  }
+}
+
+namespace Mono.Debugging.MetadataLite.Services
+{
+  public static class MetadataTypeLiteServices
+  {
+    public static bool IsInt32(this IMetadataTypeLite type) => type.FullName == "System.Int32";
+    public static bool IsString(this IMetadataTypeLite type) => type.FullName == "System.String";
+  }
+}
+
+namespace Mono.Debugging.Soft
+{
+  /// <summary>A frame of a thread of the soft debugger's runtime.</summary>
+  public class SoftStackFrame : IStackFrame
+  {
+    public SoftStackFrame(StackFrame frame, SoftDebuggerSession session)
+    {
+      Frame = frame;
+      DebuggerSession = session;
+    }
+
+    public StackFrame Frame { get; }
+    public IDebuggerSession DebuggerSession { get; }
+    public int GetAppDomainId() => (int) Frame.Domain.Id;
+  }
+
+  public class SoftThread : ICallStack
+  {
+    public SoftThread(ThreadMirror thread, SoftDebuggerSession session)
+    {
+      Thread = thread;
+      Frames = thread.GetFrames().Select(frame => (IStackFrame) new SoftStackFrame(frame, session)).ToList();
+    }
+
+    public ThreadMirror Thread { get; }
+    public ICallStack CallStack => this;
+    public IReadOnlyList<IStackFrame> Frames { get; }
+    public IStackFrame TopFrame => Frames.FirstOrDefault();
+  }
+
+  [DebuggerSessionComponent(typeof(SoftDebuggerType))]
+  public class SoftThreadsManager
+  {
+    private readonly SoftDebuggerSession mySession;
+
+    public SoftThreadsManager(SoftDebuggerSession session)
+    {
+      mySession = session;
+    }
+
+    /// <summary>The thread as it is now: its frames are read on each call.</summary>
+    public SoftThread GetThread(ThreadMirror thread) => thread == null ? null : new SoftThread(thread, mySession);
+  }
+
+  /// <summary>A type of the debuggee, loaded in an app domain, whose static methods can be run there.</summary>
+  public class SoftReifiedType
+  {
+    public SoftReifiedType(TypeMirror type)
+    {
+      Type = type;
+    }
+
+    public TypeMirror Type { get; }
+
+    /// <summary>Runs the first static method the selector picks on the frame's thread; null when there is none.</summary>
+    public Value CallStaticMethod(IStackFrame frame, IEvaluationOptions options, Func<IMetadataMethodLite, bool> selector, params Value[] args)
+    {
+      var method = Type.GetMethods().Select(m => new SoftMetadataMethodLite(m)).FirstOrDefault(m => selector(m))?.Method;
+      return method == null ? null : Type.InvokeMethod(((SoftStackFrame) frame).Frame.Thread, method, args);
+    }
+  }
+
+  [DebuggerSessionComponent(typeof(SoftDebuggerType))]
+  public class SoftTypeUniverse
+  {
+    public SoftReifiedType GetReifiedType(long appDomainId, IMetadataTypeLite type) => new SoftReifiedType(((SoftMetadataTypeLite) type).Type);
+  }
+
+  [DebuggerSessionComponent(typeof(SoftDebuggerType))]
+  public class SoftValueFactory : IValueFactory<Value>
+  {
+    public Value CreatePrimitive(IStackFrame frame, IEvaluationOptions options, object value) => new PrimitiveValue(((SoftStackFrame) frame).Frame.Domain, value);
+    public Value CreateString(IStackFrame frame, IEvaluationOptions options, string value) => new StringMirror(((SoftStackFrame) frame).Frame.Domain, value);
+  }
+}

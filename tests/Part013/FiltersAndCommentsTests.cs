@@ -1,0 +1,56 @@
+using System.IO;
+using System.Linq;
+using JetBrains.dotCover.Ide.Core.Filtering.Model.Interface;
+using JetBrains.Lifetimes;
+using JetBrains.ReSharper.Feature.Services.Daemon;
+using Xunit;
+
+namespace Tests.Part013
+{
+  public class FiltersAndCommentsTests
+  {
+    private static string Solution(params (string Project, string ProjectXml, string Code)[] projects)
+    {
+      var folder = Directory.CreateTempSubdirectory().FullName;
+      foreach (var (project, xml, code) in projects)
+      {
+        Directory.CreateDirectory(Path.Combine(folder, project));
+        File.WriteAllText(Path.Combine(folder, project, project + ".csproj"), $"<Project Sdk=\"Microsoft.NET.Sdk\">{xml}</Project>");
+        File.WriteAllText(Path.Combine(folder, project, "Code.cs"), code);
+      }
+      return folder;
+    }
+
+    [Fact]
+    public void StartupProjectFiltersIncludeOnlyTheSolutionAssembliesWhenAsked()
+    {
+      using var definition = Lifetime.Define();
+      var shell = Host.Program.StartShell(definition.Lifetime);
+      var solution = shell.OpenSolution(definition.Lifetime, Solution(("App", "<PropertyGroup><AssemblyName>Calc</AssemblyName></PropertyGroup>", ""), ("Lib", "", "")));
+      var provider = solution.GetComponent<ICoverStartupProjectFiltersProvider>();
+      var commands = new Host.HostCommands(shell, solution, new StringWriter());
+
+      Assert.Equal(new[] { "*" }, provider.GetCoverageFilters().IncludeFilters.Select(f => f.ModuleMask));
+      commands.Run("set FilteringSettings.ExcludeNonSolutionAssemblies true");
+      var filters = provider.GetCoverageFilters();
+      Assert.Equal(new[] { "Calc", "Lib" }, filters.IncludeFilters.Select(f => f.ModuleMask).OrderBy(m => m));
+      Assert.True(filters.IsCovered("Lib", "Lib.Parser", "Parse"));
+      Assert.False(filters.IsCovered("System.Runtime", "System.Object", "ToString"));
+    }
+
+    [Fact]
+    public void CoverageCommentIsFlaggedOnlyWhereTheProjectLacksThePackage()
+    {
+      const string code = "class C\n{\n  // dotCover disable\n  void M() { } /* dotCover enable */ // dotcover disable\n  /// dotCover disable\n  // not dotCover disable\n}\n";
+      using var definition = Lifetime.Define();
+      var folder = Solution(("App", "", code), ("Lib", "<ItemGroup><PackageReference Include=\"JetBrains.dotCover.MSBuild\" Version=\"1.0\" /></ItemGroup>", code));
+      var solution = Host.Program.StartShell(definition.Lifetime).OpenSolution(definition.Lifetime, folder);
+      var daemon = solution.GetComponent<CSharpDaemon>();
+
+      var lines = daemon.Highlight(Path.Combine(folder, "App", "Code.cs")).Select(h => h.Range.StartOffset.ToDocumentCoords().Line.Value);
+      Assert.Equal(new[] { 2, 3 }, lines);
+      Assert.Empty(daemon.Highlight(Path.Combine(folder, "Lib", "Code.cs")));
+      Assert.Empty(daemon.Highlight(Path.Combine(folder, "App", "Code.cs"), DaemonProcessKind.GLOBAL_WARNINGS));
+    }
+  }
+}
