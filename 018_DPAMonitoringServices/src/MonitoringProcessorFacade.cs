@@ -12,6 +12,7 @@ using JetBrains.Annotations;
 using JetBrains.Application.Components;
 using JetBrains.Application.Parts;
 using JetBrains.Application.Threading;
+using JetBrains.Application.Threading.Tasks;
 using JetBrains.Collections.Viewable;
 using JetBrains.Diagnostics.StringInterpolation;
 using JetBrains.Lifetimes;

@@ -22,3 +22,10 @@ namespace JetBrains.Annotations
     public string Contract { get; }
   }
 }
+
+namespace JetBrains.Annotations
+{
+  /// <summary>Marks a type whose members may be called from any thread.</summary>
+  [AttributeUsage(AttributeTargets.Class | AttributeTargets.Struct | AttributeTargets.Method)]
+  public sealed class ThreadSafeAttribute : Attribute { }
+}

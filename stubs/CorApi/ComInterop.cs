@@ -62,12 +62,18 @@ namespace JetBrains.Debugger.CorApi.ComInterop
     Guid GetMvid();
     bool IsInMemory();
     ICorDebugFunction GetFunctionFromToken(uint token);
+    ICorDebugClass GetClassFromToken(uint token);
     void SetJustMyCode(bool isJustMyCode);
   }
 
   public interface ICorDebugModule2 { int SetJITCompilerFlags(CorDebugJITCompilerFlags flags); }
 
-  public interface ICorDebugClass { ICorDebugModule GetModule(); uint GetToken(); }
+  public interface ICorDebugClass
+  {
+    ICorDebugModule GetModule();
+    uint GetToken();
+    ICorDebugType GetParameterizedType(CorElementType elementType, ICorDebugType[] typeArgs);
+  }
 
   public interface ICorDebugFunction
   {
@@ -420,6 +426,8 @@ namespace JetBrains.Debugger.CorApi.ComInterop
     public bool IsInMemory() => myPath == null;
     public void SetJustMyCode(bool isJustMyCode) => IsJustMyCode = isJustMyCode;
 
+    public ICorDebugClass GetClassFromToken(uint token) => new CorDebugClass(this, token);
+
     public ICorDebugFunction GetFunctionFromToken(uint token)
     {
       if (!myFunctions.TryGetValue(token, out var function))
@@ -582,6 +590,7 @@ namespace JetBrains.Debugger.CorApi.ComInterop
 
     public ICorDebugModule GetModule() => myModule;
     public uint GetToken() => myToken;
+    public ICorDebugType GetParameterizedType(CorElementType elementType, ICorDebugType[] typeArgs) => new CorDebugType(this);
   }
 
   /// <summary>An evaluation: records what the debugger asked the debuggee to run; the result is set by the test or example.</summary>

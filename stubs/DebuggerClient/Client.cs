@@ -21,6 +21,7 @@ namespace Mono.Debugging.Client
   public interface IDebuggerSession
   {
     DebuggerSessionOptions Options { get; }
+    AppDomainsInfo.IAppDomainsManager AppDomainsManager { get; }
     /// <summary>The evaluation options are kept in one place, the session options.</summary>
     IEvaluationOptions EvaluationOptions => Options.EvaluationOptions;
   }
@@ -260,6 +261,18 @@ namespace Mono.Debugging.Client.ManagedSymbols.PdbSymbols.Roslyn
 
 namespace Mono.Debugging.Client.AppDomainsInfo
 {
+  /// <summary>An app domain of the debuggee and what its loaded assemblies declare.</summary>
+  public interface IAppDomainInfo
+  {
+    IEnumerable<JetBrains.Metadata.Reader.API.IMetadataCustomAttribute> GetAssemblyAttributes(string attributeTypeName);
+  }
+
+  public interface IAppDomainsManager
+  {
+    /// <summary>Null for an app domain not known (yet).</summary>
+    IAppDomainInfo GetAppDomainInfoById(int id);
+  }
+
   public interface IAssemblyInfo<TAssembly, TModule>
   {
     TAssembly Assembly { get; }
@@ -277,4 +290,9 @@ namespace Mono.Debugging.Client.AppDomainsInfo
       IAppDomainsManager<TAppDomain, TAssembly, TModule> manager, TAppDomain domain) =>
       manager.GetAssemblies(domain).Select(a => a.MetadataReferenceForRoslyn).Where(r => r != null && !r.IsEmpty);
   }
+}
+
+namespace Mono.Debugging.Client.Values.DelegateSubscribers
+{
+  internal static class NamespaceMarker { }
 }

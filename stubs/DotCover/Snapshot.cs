@@ -48,6 +48,13 @@ namespace JetBrains.dotCover.Workspace.Contract.SnapshotCore
 
     public StatementCoverage Add(string module, string type, string method, int index, long hits, IEnumerable<string> tests)
     {
+      var statement = AddCore(module, type, method, index, hits, tests);
+      Changed.Fire(Unit.Instance);
+      return statement;
+    }
+
+    private StatementCoverage AddCore(string module, string type, string method, int index, long hits, IEnumerable<string> tests)
+    {
       lock (myStatements)
       {
         if (!myStatements.TryGetValue((module, type, method, index), out var statement))
@@ -75,7 +82,7 @@ namespace JetBrains.dotCover.Workspace.Contract.SnapshotCore
       foreach (var parts in lines)
       {
         var tests = parts.Length > 5 ? parts[5].Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries) : new string[0];
-        Add(parts[0], parts[1], parts[2], int.Parse(parts[3]), long.Parse(parts[4]), tests.Select(mapTest ?? (t => t)));
+        AddCore(parts[0], parts[1], parts[2], int.Parse(parts[3]), long.Parse(parts[4]), tests.Select(mapTest ?? (t => t)));
       }
       Changed.Fire(Unit.Instance);
     }

@@ -90,8 +90,10 @@ namespace JetBrains.DataFlow
 {
   using JetBrains.Collections.Viewable;
 
-  public interface ICollectionEvents<T> : IViewableSet<T>
+  public interface ICollectionEvents<T> : IViewableSet<T>, IReadonlyCollectionEvents<T>
   {
+    bool Add(T item);
+    bool Remove(T item);
   }
 
   public class CollectionEvents<T> : ViewableSet<T>, ICollectionEvents<T>

@@ -1,6 +1,7 @@
 // Stand-in for the platform's reactive dictionary (JetBrains.DataFlow): a dictionary whose adds and
 // removes reach its subscribers (a new subscriber first gets the present items as acknowledging
-// adds), the forwarding of one signal into another and the helpers of parameterless signals.
+// adds), a list of items with the same events as a collection, the forwarding of one signal into
+// another and the helpers of parameterless signals.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -36,6 +37,8 @@ namespace JetBrains.DataFlow
   public interface IDictionaryEvents<TKey, TValue> : IDictionary<TKey, TValue>
   {
     ISource<AddRemoveEventArgs<KeyValuePair<TKey, TValue>>> AddRemove { get; }
+    void AddRange(IEnumerable<KeyValuePair<TKey, TValue>> items);
+    TValue GetOrCreateValue(TKey key, Func<TValue> factory);
   }
 
   public class DictionaryEvents<TKey, TValue> : IDictionaryEvents<TKey, TValue>, ISource<AddRemoveEventArgs<KeyValuePair<TKey, TValue>>>
@@ -164,6 +167,12 @@ namespace JetBrains.DataFlow
     }
 
     IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+  }
+
+  /// <summary>A collection whose adds and removes reach its viewers; an item is in it once.</summary>
+  public class ListEvents<T> : CollectionEvents<T>
+  {
+    public ListEvents(Lifetime lifetime, string id) : base(id) { }
   }
 
   public static class SignalFlowEx

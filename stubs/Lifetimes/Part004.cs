@@ -1,6 +1,6 @@
 // Stand-in for the lifetimes library helpers the runtime-analysis core calls (JetBrains.Lifetimes,
-// JetBrains.Threading): running an action only while a lifetime is alive, and fire-and-forget tasks
-// whose failures are logged instead of lost.
+// JetBrains.Threading, JetBrains.Util.Special): running an action only while a lifetime is alive,
+// adjusting its definition, and fire-and-forget tasks whose failures are logged instead of lost.
 using System;
 using System.Threading.Tasks;
 using JetBrains.Diagnostics;
@@ -31,5 +31,20 @@ namespace JetBrains.Threading
 
     public static bool IsCancelledEx(this Task task) => task.IsCanceled ||
                                                         task.IsFaulted && task.Exception?.GetBaseException() is OperationCanceledException;
+  }
+}
+
+namespace JetBrains.Util.Special
+{
+  using JetBrains.Lifetimes;
+
+  public static class LifetimeWithEx
+  {
+    /// <summary>Lets the caller adjust the lifetime's definition, as naming it, and returns the lifetime.</summary>
+    public static Lifetime With(this Lifetime lifetime, Action<LifetimeDefinition> adjust)
+    {
+      adjust(lifetime.Def);
+      return lifetime;
+    }
   }
 }

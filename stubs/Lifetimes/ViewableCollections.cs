@@ -63,6 +63,8 @@ namespace JetBrains.Collections.Viewable
     TValue this[TKey key] { get; }
     bool TryGetValue(TKey key, out TValue value);
     void View(Lifetime lifetime, Action<Lifetime, TKey, TValue> handler);
+    void Add(TKey key, TValue value);
+    bool Remove(TKey key);
   }
 
   public static class ViewablePropertyEx

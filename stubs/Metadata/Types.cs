@@ -53,6 +53,8 @@ namespace JetBrains.Metadata.Reader.API
   {
     string TypeName { get; }
     object[] ConstructorArguments { get; }
+    /// <summary>Field and property values set by name; type values are given as type names.</summary>
+    IReadOnlyDictionary<string, object> NamedArguments { get; }
     IMetadataAssembly Assembly { get; }
   }
 
@@ -297,9 +299,13 @@ namespace JetBrains.Metadata.Reader.API
     public CecilAttribute(CustomAttribute attribute, IMetadataAssembly assembly)
     {
       TypeName = attribute.AttributeType.FullName;
-      ConstructorArguments = attribute.ConstructorArguments.Select(a => a.Value is TypeReference t ? t.FullName : a.Value).ToArray();
+      ConstructorArguments = attribute.ConstructorArguments.Select(a => Value(a.Value)).ToArray();
+      NamedArguments = attribute.Properties.Concat(attribute.Fields).ToDictionary(a => a.Name, a => Value(a.Argument.Value));
       Assembly = assembly;
     }
+
+    private static object Value(object value) => value is TypeReference type ? type.FullName.Replace('/', '+') : value;
+    public IReadOnlyDictionary<string, object> NamedArguments { get; }
 
     public string TypeName { get; }
     public object[] ConstructorArguments { get; }

@@ -104,7 +104,94 @@ namespace JetBrains.Metadata.Utils
 
 namespace JetBrains.Metadata.Reader.Impl
 {
-  internal static class NamespaceMarker { }
+  using JetBrains.Metadata.Utils;
+
+  /// <summary>Type names parsed from text, not looked up in any assembly: "N.T`1+U[[A, asm]][], asm".</summary>
+  public static class TypeNamesUtil
+  {
+    /// <summary>Null when the text is not a type name.</summary>
+    public static IMetadataType ParseTypeName(string text)
+    {
+      try
+      {
+        var position = 0;
+        var type = Parse(text, ref position);
+        return position == text.Length ? type : null;
+      }
+      catch (Exception e) when (e is ArgumentException || e is IndexOutOfRangeException || e is FormatException)
+      {
+        return null;
+      }
+    }
+
+    private static IMetadataType Parse(string text, ref int position)
+    {
+      var name = new System.Text.StringBuilder();
+      while (position < text.Length && text[position] != '[' && text[position] != ',' && text[position] != ']') name.Append(text[position++]);
+      var arguments = new List<IMetadataType>();
+      if (position + 1 < text.Length && text[position] == '[' && text[position + 1] == '[')
+      {
+        position++;
+        while (text[position] == '[')
+        {
+          position++;
+          arguments.Add(Parse(text, ref position));
+          position++;
+          if (text[position] == ',') position++;
+        }
+        position++;
+      }
+      var ranks = new List<uint>();
+      while (position < text.Length && text[position] == '[')
+      {
+        var end = text.IndexOf(']', position);
+        ranks.Add((uint) (end - position));
+        position = end + 1;
+      }
+      string assembly = null;
+      if (position < text.Length && text[position] == ',')
+      {
+        var end = text.IndexOf(']', position);
+        if (end < 0) end = text.Length;
+        assembly = text.Substring(position + 1, end - position - 1).Trim();
+        position = end;
+      }
+      var fullName = name.ToString().Trim();
+      if (fullName.Length == 0) throw new FormatException("Empty type name");
+      IMetadataType type = new ClassType(new UnresolvedTypeInfo(fullName, assembly == null ? null : new AssemblyNameInfo(assembly)), arguments.ToArray());
+      foreach (var rank in ranks) type = new ArrayType(type, rank);
+      return type;
+    }
+  }
+
+  /// <summary>A type known only by its name and, maybe, its assembly's name.</summary>
+  public class UnresolvedTypeInfo : IMetadataTypeInfo
+  {
+    public UnresolvedTypeInfo(string fullName, AssemblyNameInfo assemblyName)
+    {
+      FullyQualifiedName = fullName;
+      DeclaringAssemblyName = assemblyName;
+    }
+
+    public Access.MetadataToken Token => new Access.MetadataToken(0);
+    public IMetadataAssembly Assembly => null;
+    public string Name => FullyQualifiedName.Substring(FullyQualifiedName.LastIndexOfAny(new[] {'.', '+'}) + 1);
+    public string NamespaceName => FullyQualifiedName.Contains('.') ? FullyQualifiedName.Substring(0, FullyQualifiedName.LastIndexOf('.')) : "";
+    public string FullyQualifiedName { get; }
+    public AssemblyNameInfo DeclaringAssemblyName { get; }
+    public IMetadataTypeInfo DeclaringType => null;
+    public IMetadataClassType Base => null;
+    public IMetadataClassType[] Interfaces => new IMetadataClassType[0];
+    public IMetadataTypeParameter[] TypeParameters => new IMetadataTypeParameter[0];
+    public bool IsBeforeFieldInit => false;
+    public bool IsInterface => false;
+    public bool IsAbstract => false;
+    public bool IsSealed => false;
+    public IMetadataMethod[] GetMethods() => new IMetadataMethod[0];
+    public IMetadataField[] GetFields() => new IMetadataField[0];
+    public IEnumerable<IMetadataCustomAttribute> CustomAttributes => new IMetadataCustomAttribute[0];
+    public override string ToString() => FullyQualifiedName;
+  }
 }
 
 namespace JetBrains.Metadata.Reader.Impl.CustomDebugInformation

@@ -2,7 +2,8 @@
 // JetBrains.Util.dataStructures, JetBrains.Util.Collections, JetBrains.Application.Threading,
 // JetBrains.Application.Settings): formatted logging, clonable values, collection helpers, a small
 // frugal list and an object pool, tasks of wait handles, main-thread starts, timed actions and indexed
-// settings entries.
+// settings entries; text ranges, the registration of highlighters (JetBrains.TextControl.DocumentMarkup)
+// and the code analysis zone.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -216,5 +217,79 @@ namespace JetBrains.Application.Settings
   {
     public SettingsIndexedEntryAttribute(Type resourceType, string descriptionResourceName) { Description = descriptionResourceName; }
     public string Description { get; }
+  }
+}
+
+namespace JetBrains.Util.Interop { internal static class NamespaceMarker { } }
+
+namespace JetBrains.Util
+{
+  /// <summary>A range of offsets in a text, the end excluded.</summary>
+  public readonly struct TextRange
+  {
+    public TextRange(int startOffset, int endOffset)
+    {
+      StartOffset = startOffset;
+      EndOffset = endOffset;
+    }
+
+    public int StartOffset { get; }
+    public int EndOffset { get; }
+    public int Length => EndOffset - StartOffset;
+    public override string ToString() => $"({StartOffset}-{EndOffset})";
+  }
+}
+
+namespace JetBrains.TextControl.DocumentMarkup
+{
+  public enum EffectType { TEXT, SOLID_BACKGROUND, GUTTER_MARK, FRAME, WAVE }
+
+  public static class HighlighterGroupPriority
+  {
+    public const int CODE_SETTINGS = 0;
+    public const int EDITOR_HIGHLIGHTER = 100;
+  }
+
+  /// <summary>Declares a group of highlighters the settings show together.</summary>
+  [AttributeUsage(AttributeTargets.Class | AttributeTargets.Assembly, AllowMultiple = true)]
+  public sealed class RegisterHighlighterGroupAttribute : Attribute
+  {
+    public RegisterHighlighterGroupAttribute(string id, string presentableName, int priority)
+    {
+      Id = id;
+      PresentableName = presentableName;
+      Priority = priority;
+    }
+
+    public string Id { get; }
+    public string PresentableName { get; }
+    public int Priority { get; }
+    public Type RiderNamesProviderType { get; set; }
+  }
+
+  /// <summary>Declares a highlighter: how text it marks looks.</summary>
+  [AttributeUsage(AttributeTargets.Class | AttributeTargets.Assembly, AllowMultiple = true)]
+  public sealed class RegisterHighlighterAttribute : Attribute
+  {
+    public RegisterHighlighterAttribute(string id) { Id = id; }
+
+    public string Id { get; }
+    public string BackgroundColor { get; set; }
+    public string DarkBackgroundColor { get; set; }
+    public EffectType EffectType { get; set; }
+    public bool TransmitUpdates { get; set; }
+    public Type GutterMarkType { get; set; }
+    public Type RiderPresentableNameResourceType { get; set; }
+    public string RiderPresentableNameResourceName { get; set; }
+  }
+}
+
+namespace JetBrains.ReSharper.Resources.Shell
+{
+  using JetBrains.Application.BuildScript.Application.Zones;
+
+  /// <summary>The zone of the code analysis features.</summary>
+  public interface PsiFeaturesImplZone : IZone
+  {
   }
 }

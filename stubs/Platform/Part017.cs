@@ -4,7 +4,6 @@
 // hand, and indexed settings entries (one value per key) with their change notification.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Linq.Expressions;
 using System.Reflection;
 using System.Threading;
@@ -50,35 +49,148 @@ namespace JetBrains.Application.Settings
 
   public static class IndexedSettingsEx
   {
-    public static MemberInfo GetIndexedEntry<TKey, TIndex, TValue>(this SettingsSchema schema, Expression<Func<TKey, IIndexedEntry<TIndex, TValue>>> expression) =>
-      SettingsStoreEx.GetEntry(expression);
+    public static SettingsIndexedEntry GetIndexedEntry<TKey, TIndex, TValue>(this SettingsSchema schema, Expression<Func<TKey, IIndexedEntry<TIndex, TValue>>> expression) =>
+      new SettingsIndexedEntry(SettingsStoreEx.GetEntry(expression));
 
-    public static MemberInfo GetScalarEntry<TKey, TValue>(this SettingsSchema schema, Expression<Func<TKey, TValue>> expression) =>
-      SettingsStoreEx.GetEntry(expression);
+    public static SettingsScalarEntry GetScalarEntry<TKey, TValue>(this SettingsSchema schema, Expression<Func<TKey, TValue>> expression) =>
+      new SettingsScalarEntry(SettingsStoreEx.GetEntry(expression));
 
     /// <summary>The keys and values of an indexed entry; none when nothing is stored.</summary>
-    public static IEnumerable<KeyValuePair<object, object>> EnumIndexedValues(this IContextBoundSettingsStore store, MemberInfo entry, IDictionary<object, object> keyIndices)
+    public static IEnumerable<KeyValuePair<object, object>> EnumIndexedValues(this IContextBoundSettingsStore store, SettingsIndexedEntry entry, IDictionary<object, object> keyIndices)
     {
-      object stored;
-      try { stored = store.GetValue(entry); }
-      catch (ArgumentException) { yield break; }
-      if (!(stored is System.Collections.IDictionary values)) yield break;
-      foreach (System.Collections.DictionaryEntry pair in values) yield return new KeyValuePair<object, object>(pair.Key, pair.Value);
+      try { return store.EnumIndexedValues(entry); }
+      catch (ArgumentException) { return new Dictionary<object, object>(); }
     }
 
     public static void SetIndexedValue<TKey, TIndex, TValue>(this IContextBoundSettingsStore store, Expression<Func<TKey, IIndexedEntry<TIndex, TValue>>> expression, TIndex index, TValue value)
     {
-      var entry = SettingsStoreEx.GetEntry(expression);
+      var entry = new SettingsIndexedEntry(SettingsStoreEx.GetEntry(expression));
       var values = new IndexedEntry<TIndex, TValue>();
       foreach (var pair in store.EnumIndexedValues(entry, null)) values[(TIndex) pair.Key] = (TValue) pair.Value;
       values[index] = value;
-      store.SetValue(entry, values);
+      store.SetValue(entry.Member, values);
     }
 
     extension(MemberInfo changed)
     {
       /// <summary>The entries a change notification names.</summary>
-      public IReadOnlyCollection<MemberInfo> ChangedEntries => new[] { changed };
+      public ChangedEntries ChangedEntries => new ChangedEntries(changed);
     }
+  }
+
+  public class ChangedEntries
+  {
+    private readonly MemberInfo myChanged;
+
+    public ChangedEntries(MemberInfo changed) { myChanged = changed; }
+
+    public bool Contains(SettingsScalarEntry entry) => Equals(entry.Member, myChanged);
+  }
+}
+
+namespace JetBrains.Application.Threading
+{
+  /// <summary>Where settings notifications are delivered; here on the thread that changes the value.</summary>
+  public class ApartmentForNotifications
+  {
+    public static ApartmentForNotifications Primary(IShellLocks locks) => new ApartmentForNotifications();
+  }
+}
+
+namespace JetBrains.Application.Settings
+{
+  public static class SettingsPart017Ex
+  {
+    public static DataFlow.IProperty<TValue> GetValueProperty2<TKey, TValue>(this IContextBoundSettingsStore store, Lifetime lifetime, Expression<Func<TKey, TValue>> expression, Threading.ApartmentForNotifications apartment) =>
+      store.GetValueProperty(lifetime, expression);
+  }
+}
+
+namespace JetBrains.ProjectModel.SolutionStructure.SolutionConfigurations
+{
+  public interface ISolutionConfigurationAndPlatform
+  {
+    string Uid { get; }
+  }
+
+  /// <summary>A solution configuration and platform, such as Debug and Any CPU.</summary>
+  public class SolutionConfigurationAndPlatform : ISolutionConfigurationAndPlatform
+  {
+    public SolutionConfigurationAndPlatform(string configuration, string platform)
+    {
+      Configuration = configuration;
+      Platform = platform;
+    }
+
+    public string Configuration { get; }
+    public string Platform { get; }
+    public string Uid => Configuration + "|" + Platform;
+  }
+
+  /// <summary>Stands for no configuration.</summary>
+  public class MissingSolutionConfigurationAndPlatform : ISolutionConfigurationAndPlatform
+  {
+    public static readonly MissingSolutionConfigurationAndPlatform Instance = new MissingSolutionConfigurationAndPlatform();
+    public string Uid => "";
+  }
+}
+
+namespace JetBrains.Util
+{
+  public static class ExceptionPart017Ex
+  {
+    public static void AddSimpleData<TException>(this TException exception, string key, object value) where TException : Exception =>
+      exception.Data[key] = value;
+  }
+}
+
+namespace JetBrains.IDE.UI.Extensions
+{
+  using JetBrains.Collections.Viewable;
+  using JetBrains.DataFlow;
+
+  /// <summary>Joins a backend property to a protocol property: one way (FlowIntoRd) or both ways (Bind).</summary>
+  public static class RdPropertyPart017Ex
+  {
+    public static void FlowIntoRd<T>(this IProperty<T> source, Lifetime lifetime, IViewableProperty<T> target)
+    {
+      target.Value = source.Value;
+      source.Change.Advise(lifetime, args => target.Value = args.New);
+    }
+
+    public static void Bind<T>(this IProperty<T> source, Lifetime lifetime, IViewableProperty<T> target)
+    {
+      source.FlowIntoRd(lifetime, target);
+      target.Change.Advise(lifetime, value => source.SetValue(value));
+    }
+  }
+}
+
+namespace JetBrains.ProjectModel.SolutionStructure.SolutionConfigurations
+{
+  public interface IActiveConfigurationManager
+  {
+    DataFlow.IProperty<ISolutionConfigurationAndPlatform> ActiveConfigurationAndPlatform { get; }
+  }
+
+  /// <summary>The solution's active configuration: Debug | Any CPU until the user picks another.</summary>
+  [SolutionComponent]
+  public class ActiveConfigurationManager : IActiveConfigurationManager
+  {
+    public DataFlow.IProperty<ISolutionConfigurationAndPlatform> ActiveConfigurationAndPlatform { get; } =
+      new DataFlow.Property<ISolutionConfigurationAndPlatform>("ActiveConfigurationAndPlatform", new SolutionConfigurationAndPlatform("Debug", "Any CPU"));
+  }
+}
+
+namespace JetBrains.Util
+{
+  public static class Pair
+  {
+    public static Pair<TFirst, TSecond> Of<TFirst, TSecond>(TFirst first, TSecond second) => new Pair<TFirst, TSecond>(first, second);
+  }
+
+  public static class EnumerablePart017Ex
+  {
+    public static List<TResult> ToList<T, TResult>(this IEnumerable<T> items, Func<T, TResult> map) => System.Linq.Enumerable.ToList(System.Linq.Enumerable.Select(items, map));
   }
 }

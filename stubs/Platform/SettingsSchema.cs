@@ -1,4 +1,4 @@
-// Stand-in for more of the platform's settings (JetBrains.Application.Settings(.Wiring)): the root keys
+// Stand-in for more of the platform's settings (JetBrains.Application.Settings): the root keys
 // that settings keys hang under, the schema's view of an entry, indexed entries, and change notification
 // for one entry.
 using System;
@@ -54,12 +54,11 @@ namespace JetBrains.Application.Settings
       return result;
     }
 
+    public static IContextBoundSettingsStoreLive BindToContextLive(this ISettingsStore store, Lifetime lifetime, ContextRange range, BindToContextFlags flags) =>
+      store.BindToContextLive(lifetime, range);
+
     /// <summary>The value property of an indexed entry's key; a null key stands for the scalar entry.</summary>
     public static JetBrains.DataFlow.IProperty<TValue> GetValueProperty<TKey, TValue>(this IContextBoundSettingsStore store, Lifetime lifetime, Expression<Func<TKey, TValue>> expression, object keyValue) =>
-      store.GetValueProperty(lifetime, expression);
-
-    /// <summary>The value property whose changes are delivered in the apartment.</summary>
-    public static JetBrains.DataFlow.IProperty<TValue> GetValueProperty2<TKey, TValue>(this IContextBoundSettingsStore store, Lifetime lifetime, Expression<Func<TKey, TValue>> expression, Wiring.ApartmentForNotifications apartment) =>
       store.GetValueProperty(lifetime, expression);
 
     /// <summary>Calls the handler after each change of the entry.</summary>
@@ -71,11 +70,4 @@ namespace JetBrains.Application.Settings
   }
 }
 
-namespace JetBrains.Application.Settings.Wiring
-{
-  /// <summary>Where settings notifications are delivered; here on the thread that changes the value.</summary>
-  public class ApartmentForNotifications
-  {
-    public static ApartmentForNotifications Primary(JetBrains.Application.Threading.IShellLocks locks) => new ApartmentForNotifications();
-  }
-}
+namespace JetBrains.Application.Settings.Wiring { internal static class NamespaceMarker { } }

@@ -115,3 +115,5 @@ namespace JetBrains.Application.Processes
     public ProcessStartInfo Patch(ProcessStartInfo startInfo) => startInfo;
   }
 }
+namespace JetBrains.Util.FileSystem { internal static class NamespaceMarker { } }
+namespace JetBrains.Metadata.Utils { internal static class NamespaceMarker { } }

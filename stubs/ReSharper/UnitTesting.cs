@@ -73,6 +73,12 @@ namespace JetBrains.ReSharper.UnitTestFramework.Elements
     public bool IsSupported(Execution.Hosting.IHostProvider hostProvider, IProject project, TargetFrameworkId targetFrameworkId) => true;
   }
 
+  public static class UnitTestElementEx
+  {
+    /// <summary>The id the coverage data knows the test by.</summary>
+    public static Int32<IUnitTestElement> GetTestId(this IUnitTestElement element) => element.Id;
+  }
+
   public static class TargetFrameworkIdEx
   {
     extension(TargetFrameworkId id)

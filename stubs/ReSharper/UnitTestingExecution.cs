@@ -318,12 +318,16 @@ namespace JetBrains.ReSharper.UnitTestFramework.Execution.Hosting
     public UnitTestHost(Lifetime lifetime, Shell shell)
     {
       myProviders = new ComponentContainer(lifetime, "Unit test host providers", shell.Container).RegisterParts<UnitTestHostProviderAttribute>(shell.Assemblies);
+      myProviders.ComposeAll();
       Instance = this;
     }
 
     public static UnitTestHost Instance { get; private set; }
 
-    public IHostProvider GetProvider(string id) => myProviders.GetComponents<IHostProvider>().FirstOrDefault(p => p.ID == id);
+    public IHostProvider GetProvider(string id)
+    {
+      lock (myProviders) return myProviders.GetComponents<IHostProvider>().FirstOrDefault(p => p.ID == id);
+    }
   }
 
   /// <summary>The plain host: runs the tests without profiling them.</summary>

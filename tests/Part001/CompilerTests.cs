@@ -11,6 +11,15 @@ using Mono.Debugging.Autofac;
 using Mono.Debugging.Backend.DFA;
 using Mono.Debugging.Client.DebuggerOptions;
 using Mono.Debugging.Evaluation.NewGen.Compilation;
+using System;
+using JetBrains.Util.Logging;
+using Mono.Debugging.Backend.CallStacks;
+using Mono.Debugging.Backend.TypeArguments;
+using Mono.Debugging.Client.CallStacks;
+using Mono.Debugging.Client.Values.Render;
+using Mono.Debugging.MetadataLite.API;
+using Mono.Debugging.MetadataLite.JetMetadataLite;
+using Mono.Debugging.TypeSystem;
 using Xunit;
 
 namespace Tests.Part001
@@ -51,15 +60,39 @@ namespace Tests.Part001
       Assert.Contains("'missing'", failed.ErrorMessage);
     }
 
+    private class Adapter : IFramePhysicalAdapter, ICompilationInfoProvider
+    {
+      public MethodInfoForCompilation Info;
+      public IMetadataMethod Method => null;
+      public IReifiedType ContainingType => null;
+      public IReadOnlyList<IReifiedType> TypeGenericArguments { get; set; }
+      public IReadOnlyList<IReifiedType> MethodGenericArguments { get; set; }
+      public MethodInfoForCompilation GetFrameInfo(IStackFrame frame, IValueFetchOptions options) => Info;
+    }
+
+    private class Reified : IReifiedType
+    {
+      public Reified(IMetadataType type) { MetadataType = type.ToLite(); }
+      public IMetadataTypeLite MetadataType { get; }
+    }
+
     [Fact]
-    public void GetsTypeArgumentsOfGenericContext()
+    public void TypeVariablesPairCompilerNamesWithRuntimeTypes()
     {
       var debuggee = new Debuggee();
       using var definition = Lifetime.Define();
       var (session, frame, info) = Paused(debuggee, definition.Lifetime, "App.Box`1", "Get");
-      var arguments = session.GetComponent<IRoslynDataProvider>().GetTypeArguments(frame, info, session.EvaluationOptions);
-      Assert.Equal(new[] {"T"}, arguments.TypeTypeArgs);
-      Assert.Equal(new[] {"U"}, arguments.MethodTypeArgs);
+      var known = debuggee.Loader;
+      var adapter = new Adapter {Info = info, TypeGenericArguments = new[] {new Reified(known.GetWellKnownType(ElementType.I4).ToClassType())}};
+      frame.PhysicalAdapter = adapter;
+      var group = new TypeVariablesGroupEntity(frame, session.GetComponent<IRoslynDataProvider>(), adapter, Logger.GetLogger("test"));
+      var options = new ValueFetchOptions();
+
+      adapter.MethodGenericArguments = new IReifiedType[0];
+      Assert.Throws<InvalidOperationException>(() => group.GetChildren(options).ToList());
+      adapter.MethodGenericArguments = new[] {new Reified(known.GetWellKnownType(ElementType.STRING).ToClassType())};
+      var children = group.GetChildren(options).Select(c => $"{c.SimpleName}={c.GetValuePresentation(options).Text}");
+      Assert.Equal(new[] {"T=int", "U=string"}, children);
     }
 
     [Fact]

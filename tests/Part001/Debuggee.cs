@@ -38,6 +38,14 @@ namespace App
       int local = a * 2;
       return local + myField;
     }
+    public static int SafeDiv(int a, int b)
+    {
+      int result;
+      try { result = a / b; }
+      catch (DivideByZeroException) { result = -1; }
+      finally { a = 0; }
+      return checked(result * 1000000);
+    }
     public static int Loop(int n)
     {
       int sum = 0;
@@ -46,6 +54,9 @@ namespace App
     }
   }
   public class Box<T> { public U Get<U>(U u) { return u; } }
+  [System.Diagnostics.DebuggerTypeProxy(typeof(BagView))]
+  public class Bag { public int[] items = { 1, 2, 3 }; }
+  public class BagView { public int Count; public BagView(Bag bag) { Count = bag.items.Length; } }
 }";
 
     public Debuggee()
@@ -91,10 +102,11 @@ namespace App
   }
 
   /// <summary>A paused frame of the debuggee: only its session and app domain are asked for.</summary>
-  public class TestFrame : IStackFrame
+  public class TestFrame : Mono.Debugging.Backend.CallStacks.IStackFrameInternal
   {
     public TestFrame(IDebuggerSession session) { DebuggerSession = session; }
     public IDebuggerSession DebuggerSession { get; }
+    public Mono.Debugging.Backend.CallStacks.IFramePhysicalAdapter PhysicalAdapter { get; set; }
     public int GetAppDomainId() => 1;
   }
 

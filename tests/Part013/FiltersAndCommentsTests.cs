@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using JetBrains.dotCover.Ide.Core.FilterManagement.Options;
 using JetBrains.dotCover.Ide.Core.Filtering.Model.Interface;
 using JetBrains.Lifetimes;
 using JetBrains.ReSharper.Feature.Services.Daemon;
@@ -36,6 +37,16 @@ namespace Tests.Part013
       Assert.Equal(new[] { "Calc", "Lib" }, filters.IncludeFilters.Select(f => f.ModuleMask).OrderBy(m => m));
       Assert.True(filters.IsCovered("Lib", "Lib.Parser", "Parse"));
       Assert.False(filters.IsCovered("System.Runtime", "System.Object", "ToString"));
+    }
+
+    [Fact]
+    public void FilterDialogDataRoundTripsTheMasksAndStartsEmptyOnABadString()
+    {
+      using var definition = Lifetime.Define();
+      var data = FilterOptionPageHelper.CreateDialogData(definition.Lifetime, "-:module=App;process=App.exe;class=App.Calc;function=Add");
+      Assert.Equal(("App", "App.Calc", "Add"), (data.AssemblyName.Value, data.ClassName.Value, data.MethodName.Value));
+      Assert.Equal("+:module=App;process=*;class=App.Calc;function=Add", data.GetStringFromFilterData());
+      Assert.Equal("", FilterOptionPageHelper.CreateDialogData(definition.Lifetime, "module=App").AssemblyName.Value);
     }
 
     [Fact]

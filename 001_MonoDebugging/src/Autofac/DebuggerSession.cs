@@ -82,6 +82,8 @@ namespace Mono.Debugging.Autofac
     public DebuggerSessionOptions Options { get; } = new DebuggerSessionOptions();
     public Client.DebuggerOptions.IEvaluationOptions EvaluationOptions => Options.EvaluationOptions;
     public virtual IPathResolutionManager PathResolutionManager { get; } = new PathResolutionManager();
+    /// <summary>The session's app domains component, or one that knows no app domain.</summary>
+    public virtual Client.AppDomainsInfo.IAppDomainsManager AppDomainsManager => TryGetComponent<Client.AppDomainsInfo.IAppDomainsManager>() ?? NoAppDomains.Instance;
     public long DebuggeeTimestamp => System.Threading.Interlocked.Read(ref myDebuggeeTimestamp);
     public ISignal<TargetNotificationEventArgs> TargetNotificationSent { get; } = new Signal<TargetNotificationEventArgs>();
 
@@ -102,6 +104,12 @@ namespace Mono.Debugging.Autofac
 
     public void RaiseTargetNotificationSent(string message, NotificationType type, NotificationSubject subject) =>
       TargetNotificationSent.Fire(new TargetNotificationEventArgs(message, type, subject));
+
+    private class NoAppDomains : Client.AppDomainsInfo.IAppDomainsManager
+    {
+      public static readonly NoAppDomains Instance = new NoAppDomains();
+      public Client.AppDomainsInfo.IAppDomainInfo GetAppDomainInfoById(int id) => null;
+    }
 
     private bool IsComponentFor(Type type)
     {

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using JetBrains.Annotations;
 using System.Linq;
 using System.Text;
 using JetBrains.Metadata.Reader.API;
@@ -19,11 +20,28 @@ namespace Mono.Debugging.MetadataLite.API
     bool IsGeneratedType();
   }
 
+  public interface IMetadataAssemblyLite
+  {
+    string FullName { get; }
+  }
+
+  public interface IMetadataParameterLite
+  {
+    IMetadataTypeLite Type { get; }
+  }
+
   public interface IMetadataMethodLite
   {
     string Name { get; }
     IMetadataTypeLite OwnerType { get; }
     bool IsGeneratedMethod();
+  }
+
+  /// <summary>An attribute as metadata gives it.</summary>
+  public interface IMetadataAttributeLite
+  {
+    /// <summary>The attribute object for attributes the debugger understands, else null.</summary>
+    System.Attribute TryParseKnownAttribute();
   }
 }
 
@@ -102,6 +120,35 @@ namespace Mono.Debugging.MetadataLite.JetMetadataLite
     public string FullName => Type.FullName;
     public string AssemblyQualifiedName => Type.AssemblyQualifiedName;
     public IMetadataTypeLite[] GenericArguments => (Type as IMetadataClassType)?.Arguments.Select(a => (IMetadataTypeLite) new JetMetadataTypeLite(a)).ToArray() ?? new IMetadataTypeLite[0];
+    public IMetadataAssemblyLite Assembly => (Type as IMetadataClassType)?.Type.Assembly?.ToLite();
+    public int GenericParameterCount => (Type as IMetadataClassType)?.Type.TypeParameters.Length ?? 0;
+    public bool IsGenericTypeDefinition => GenericParameterCount > 0 && ((IMetadataClassType) Type).Arguments.All(a => a is IMetadataTypeParameterReferenceType);
+    public IMetadataTypeLite MakeGenericType(IMetadataTypeLite[] arguments) =>
+      ((IMetadataClassType) Type).Type.ToClassType().SubstituteGenericArguments(((IMetadataClassType) Type).Type.TypeParameters
+        .Zip(arguments, (p, a) => (p, a: ((JetMetadataTypeLite) a).Type)).ToDictionary(x => x.p, x => x.a)).ToLite();
+    public IMetadataTypeLite GetGenericTypeDefinition() => Type.GetGenericTypeDefinition().ToLite();
+    public IEnumerable<IMetadataMethodLite> GetMethods() =>
+      (Type as IMetadataClassType)?.Type.GetMethods().Select(m => m.ToLite((IMetadataClassType) Type)) ?? Enumerable.Empty<IMetadataMethodLite>();
+    public bool EqualsOrDerivesFrom(IMetadataTypeLite baseType) =>
+      baseType is JetMetadataTypeLite other && (other.Type.IsBaseOf(Type) || other.Type.IsImplementedBy(Type));
+    public bool IsSubstitutedType() => Mentions(Type);
+    public bool IsFullyNotSubstitutedType() => !Mentions(Type);
+
+    private static bool Mentions(IMetadataType type) => type switch
+    {
+      IMetadataTypeParameterReferenceType _ => true,
+      IMetadataClassType classType => classType.Arguments.Any(Mentions),
+      IMetadataArrayType array => Mentions(array.ElementType),
+      IMetadataPointerType pointer => Mentions(pointer.Type),
+      IMetadataReferenceType reference => Mentions(reference.Type),
+      _ => false
+    };
+
+    public IEnumerable<System.Attribute> GetKnownAttributes(bool inherit)
+    {
+      var types = inherit ? new[] {Type}.Concat(Type.GetBaseTypes()) : new[] {Type};
+      return types.OfType<IMetadataClassType>().SelectMany(t => t.Type.CustomAttributes).Select(a => a.ToLite().TryParseKnownAttribute()).Where(a => a != null).ToList();
+    }
     /// <summary>Compiler-generated types have names C# cannot write, such as &lt;&gt;c__DisplayClass0_0.</summary>
     public bool IsGeneratedType() => Name.Contains("<");
     public override bool Equals(object obj) => obj is JetMetadataTypeLite other && other.Type.IsEqualTo(Type);
@@ -121,13 +168,81 @@ namespace Mono.Debugging.MetadataLite.JetMetadataLite
     public IMetadataClassType Owner { get; }
     public string Name => Method.Name;
     public IMetadataTypeLite OwnerType => new JetMetadataTypeLite(Owner);
+    public bool IsConstructor => Method.IsConstructor() && !Method.IsStatic;
+    public IMetadataParameterLite[] Parameters => Method.Parameters.Select(p => (IMetadataParameterLite) new Parameter(p.Type.SubstituteGenericArguments(Owner).ToLite())).ToArray();
+    public uint MetadataToken => Method.Token.Value;
+
+    private class Parameter : IMetadataParameterLite
+    {
+      public Parameter(IMetadataTypeLite type) { Type = type; }
+      public IMetadataTypeLite Type { get; }
+    }
     /// <summary>Lambdas and local functions are compiled to methods named like &lt;Main&gt;b__0_0.</summary>
     public bool IsGeneratedMethod() => Name.Contains("<");
     public override string ToString() => $"{Owner.FullName}.{Name}";
   }
 
+  /// <summary>
+  /// What the type proxy renderer asks of lite types and methods read by the metadata reader;
+  /// types and methods of other readers have no attributes, methods or parameters to give.
+  /// </summary>
+  public static class JetMetadataLiteEx
+  {
+    extension(IMetadataTypeLite type)
+    {
+      public IMetadataAssemblyLite Assembly => (type as JetMetadataTypeLite)?.Assembly;
+      public int GenericParameterCount => (type as JetMetadataTypeLite)?.GenericParameterCount ?? 0;
+      public bool IsGenericTypeDefinition => (type as JetMetadataTypeLite)?.IsGenericTypeDefinition ?? false;
+      public IMetadataTypeLite MakeGenericType(IMetadataTypeLite[] arguments) => ((JetMetadataTypeLite) type).MakeGenericType(arguments);
+      public IMetadataTypeLite GetGenericTypeDefinition() => (type as JetMetadataTypeLite)?.GetGenericTypeDefinition() ?? type;
+      public IEnumerable<IMetadataMethodLite> GetMethods() => (type as JetMetadataTypeLite)?.GetMethods() ?? Enumerable.Empty<IMetadataMethodLite>();
+      /// <summary>The attributes the debugger understands (debugger display, type proxy), as attribute objects.</summary>
+      public IEnumerable<System.Attribute> GetKnownAttributes(bool inherit) => (type as JetMetadataTypeLite)?.GetKnownAttributes(inherit) ?? Enumerable.Empty<System.Attribute>();
+      public bool EqualsOrDerivesFrom(IMetadataTypeLite baseType) => (type as JetMetadataTypeLite)?.EqualsOrDerivesFrom(baseType) ?? Equals(type, baseType);
+      /// <summary>Whether the type is written with type parameters, such as List&lt;T&gt;.</summary>
+      public bool IsSubstitutedType() => (type as JetMetadataTypeLite)?.IsSubstitutedType() ?? false;
+      public bool IsFullyNotSubstitutedType() => (type as JetMetadataTypeLite)?.IsFullyNotSubstitutedType() ?? true;
+    }
+
+    extension(IMetadataMethodLite method)
+    {
+      public bool IsConstructor => (method as JetMetadataMethodLite)?.IsConstructor ?? false;
+      public IMetadataParameterLite[] Parameters => (method as JetMetadataMethodLite)?.Parameters ?? new IMetadataParameterLite[0];
+      public uint MetadataToken => (method as JetMetadataMethodLite)?.MetadataToken ?? 0;
+    }
+  }
+
+  public class JetMetadataAssemblyLite : IMetadataAssemblyLite
+  {
+    public JetMetadataAssemblyLite(IMetadataAssembly assembly) { Assembly = assembly; }
+    public IMetadataAssembly Assembly { get; }
+    public string FullName => Assembly.AssemblyName.FullName;
+  }
+
+  public class JetMetadataAttributeLite : IMetadataAttributeLite
+  {
+    private readonly IMetadataCustomAttribute myAttribute;
+    public JetMetadataAttributeLite(IMetadataCustomAttribute attribute) { myAttribute = attribute; }
+
+    public System.Attribute TryParseKnownAttribute()
+    {
+      var arguments = myAttribute.ConstructorArguments;
+      var named = myAttribute.NamedArguments;
+      switch (myAttribute.TypeName)
+      {
+        case "System.Diagnostics.DebuggerTypeProxyAttribute" when arguments.Length == 1 && arguments[0] is string proxy:
+          return new System.Diagnostics.DebuggerTypeProxyAttribute(proxy) {TargetTypeName = (named.GetValueOrDefault("Target") ?? named.GetValueOrDefault("TargetTypeName")) as string};
+        case "System.Diagnostics.DebuggerDisplayAttribute" when arguments.Length == 1 && arguments[0] is string display:
+          return new System.Diagnostics.DebuggerDisplayAttribute(display) {Name = named.GetValueOrDefault("Name") as string, TargetTypeName = named.GetValueOrDefault("Target") as string};
+      }
+      return null;
+    }
+  }
+
   public static class JetMetadataToLite
   {
+    public static IMetadataAssemblyLite ToLite(this IMetadataAssembly assembly) => assembly == null ? null : new JetMetadataAssemblyLite(assembly);
+    public static IMetadataAttributeLite ToLite(this IMetadataCustomAttribute attribute) => new JetMetadataAttributeLite(attribute);
     public static IMetadataTypeLite ToLite(this IMetadataType type) => type == null ? null : new JetMetadataTypeLite(type);
     public static IMetadataMethodLite ToLite(this IMetadataMethod method, IMetadataClassType owner = null) => new JetMetadataMethodLite(method, owner);
   }

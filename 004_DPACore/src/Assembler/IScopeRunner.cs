@@ -16,7 +16,7 @@ namespace DPA.Core.Assembler
         /// <summary>
         /// Returns a signal that re-raises the source signal's values on the main thread.
         /// </summary>
-        JetBrains.Collections.Viewable.ISignal<T> GetMainThreadSignal<T>(JetBrains.Collections.Viewable.ISignal<T> sourceSignal);
+        global::JetBrains.Collections.Viewable.ISignal<T> GetMainThreadSignal<T>(global::JetBrains.Collections.Viewable.ISignal<T> sourceSignal);
 
         IViewableProperty<T> GetMainThreadProperty<T>(IViewableProperty<T> sourceProperty);
 

@@ -8,6 +8,7 @@ using DPA.Core.Processing;
 using DPA.Core.Processing.Impl.CodebaseFilterService;
 using DPA.Core.Processing.Impl.SuspicionMatcherService;
 using DPA.Core.Session;
+using DPA.Core.Session.Impl.Inspections;
 using DPA.Core.Session.Impl.Inspections.Asp;
 using DPA.Core.Session.Impl.Inspections.MemoryAllocations;
 using DPA.Core.Session.Impl.Inspections.Sql;

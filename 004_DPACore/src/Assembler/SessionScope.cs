@@ -16,7 +16,7 @@ using JetBrains.Lifetimes;
 namespace DPA.Core.Assembler
 {
   using System.Collections.Immutable;
-  using JetBrains.Collections.Viewable;
+  using global::JetBrains.Collections.Viewable;
   using DPA.Core.Model;
   using DPA.Core.Model.Session;
   
@@ -45,7 +45,7 @@ namespace DPA.Core.Assembler
       Builder.Treat<ISessionStatistics>().AsInstance(sessionStatistics);
       Builder.Treat<IInspector>().AsCreated<Inspector>().AsSingleton(lifetime);
       Builder.Treat<ISuspicionFilterService>().AsCreated<SuspicionFilterService>().AsSingleton(lifetime);
-      Builder.Treat<IAsyncMethodOwnerResolver>().AsCreated<AsyncMethodResolver>().AsSingleton(lifetime);
+      Builder.Treat<IAsyncMethodOwnerResolver>().AsCreated<AsyncMethodOwnerResolver>().AsSingleton(lifetime);
       Builder.Treat<IClrEvents>().AsInstance(clrEvents);
       Builder.Treat<IDataEventsProvider>().AsCreated<DataEventsProvider>().AsSingleton(lifetime);
       Builder.Treat<IExecutingCommandCache>().AsCreated<ExecutingCommandCache>().AsSingleton(lifetime);

@@ -35,7 +35,7 @@ namespace DPA.Core.Assembler
   public sealed class SolutionScope : ScopeWithIssueTypeSubScopes, ISolutionScope, IProcessingScopeContainer,
     IPresentationScopeFactory, IProcessorFacade
   {
-    private static readonly ILogger ourLogger = JetBrains.Util.Logging.Logger.GetLogger<SolutionScope>();
+    private static readonly ILogger ourLogger = global::JetBrains.Util.Logging.Logger.GetLogger<SolutionScope>();
 
     private readonly Dictionary<BuildConfigurationId, ProcessingScope> myBuildConfigurationIdToCachedScopeMap =
       new Dictionary<BuildConfigurationId, ProcessingScope>();

@@ -30,7 +30,7 @@ namespace DPA.Core.Assembler
       [CanBeNull]
       public string DetachEventName;
 
-      public JetBrains.Rider.Model.CollectorSessionArgs CollectorSessionArgs;
+      public global::JetBrains.Rider.Model.CollectorSessionArgs CollectorSessionArgs;
       public int StatisticsActivityId;
     }
 }

@@ -6,6 +6,7 @@ namespace DPA.Core.Session
   public enum DpaCancelReason
   {
     DpaDisabled,
-    Mono
+    Mono,
+    EtwSessionIsNoMoreAvailable
   }
 }

@@ -20,7 +20,7 @@ namespace DPA.Core.ShellComponents
       System.TimeSpan cleaning
       );
 
-    void SessionDataStatistics(DPA.Core.Session.SessionDataStatistics statistics, StatisticsSessionId id);
+    void SessionDataStatistics(Session.SessionDataStatistics statistics, StatisticsSessionId id);
 
     void RunInitiated(ExecutionType type, ExecutionMode executionMode, StatisticsSessionId id);
     void DpaRunCancelled(ExecutionType type, Session.DpaCancelReason dpaCancelReason);

@@ -109,6 +109,11 @@ namespace Mono.Debugging.Win32.CallStacks
     public int GetAppDomainId() => (int) Frame.GetFunction().GetModule().GetAssembly().GetAppDomain().GetID();
   }
 
+  public static class CorStackFrameEx
+  {
+    public static ICorDebugFrame CorFrame(this IStackFrame frame) => ((CorStackFrame) frame).Frame;
+  }
+
   [DebuggerSessionComponent(typeof(CorDebuggerType))]
   public class CorStackFrameServicesFacade : Backend.CallStacks.IStackFrameServicesFacade<ICorDebugFrame>
   {

@@ -269,7 +269,7 @@ namespace Mono.Debugging.Win32
 
   /// <summary>Per app domain state of evaluations in the debuggee.</summary>
   [DebuggerSessionComponent(typeof(CorDebuggerType))]
-  public class CorDebuggingHelper
+  public class CorDebuggingHelper : Mono.Debugging.TypeSystem.IDebuggingHelper
   {
     private readonly HashSet<ulong> myAppDomainsWithHelpers = new HashSet<ulong>();
 

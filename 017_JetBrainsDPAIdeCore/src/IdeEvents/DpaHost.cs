@@ -58,14 +58,14 @@ namespace JetBrains.DPA.Ide.Core.IdeEvents
 
             switch (state)
             {
-                case global::DPA.Core.Processing.ProcessingState.Running:
+                case global::DPA.Core.Processing.ProcessingState.Processing:
                     // While the analysis is running, the text switches from "in progress" to the
                     // issue count as soon as at least one issue exists. The icon stays the
                     // animation.
                     return (issuesCount > 0 ? IssuesFound(issuesCount) : InProgress(),
                         DpaIndicatorRoundImages.ourProgressAnimationImages,
                         StatusBarState.IN_PROGRESS);
-                case global::DPA.Core.Processing.ProcessingState.Done:
+                case global::DPA.Core.Processing.ProcessingState.Ready:
                     // Once the analysis is done, a stopped collector host takes priority over any
                     // issue count.
                     if (!etwHostIsRunning)

@@ -1,5 +1,6 @@
 using JetBrains.Application.Parts;
 using JetBrains.ProjectModel;
+using JetBrains.ReSharper.Feature.Services.Protocol;
 using JetBrains.Rider.Model;
 
 namespace JetBrains.DPA.Ide.Core.SolutionComponents
@@ -10,6 +11,11 @@ namespace JetBrains.DPA.Ide.Core.SolutionComponents
   [SolutionComponent(Instantiation.ContainerAsyncAnyThreadSafe)]
   public class DpaModelContainer
   {
+    public DpaModelContainer(ISolution solution)
+    {
+      Model = solution.GetProtocolSolution().GetDpaModel();
+    }
+
     /// <summary>
     /// Only a derived type can assign the model; the entry point reads it and assumes it is already
     /// set by then.

@@ -58,7 +58,7 @@ namespace Mono.Debugging.Backend.TypeArguments
       // Example: in Foo<T>.Bar<U>, this yields [type of T, type of U], matched against the names
       // ["T", "U"].
       IReifiedType[] allTypeParameters = runtimeTypeTypeParameters.Concat(runtimeMethodTypeParameters).ToArray();
-      TypeArguments typeArguments = myDataProvider.GetTypeArguments(myStackFrame, frameInfo, myStackFrame.DebuggerSession.Options.EvaluationOptions);
+      var typeArguments = myDataProvider.GetTypeArguments(myStackFrame, frameInfo, myStackFrame.DebuggerSession.Options.EvaluationOptions);
       string[] compilerTypeTypeParameterNames = typeArguments.TypeTypeArgs;
       string[] compilerMethodTypeParameterNames = typeArguments.MethodTypeArgs;
       string[] allTypeArgumentNames = compilerTypeTypeParameterNames.Concat(compilerMethodTypeParameterNames).ToArray();

@@ -34,7 +34,7 @@ namespace DPA.Core.DataCollector.Etw
     private LifetimeDefinition? myEtwCollectorProtocolLifetimeDefinition;
     private int myCollectorPid;
 
-    public JetBrains.DataFlow.IProperty<bool> IsAvailable { get; }
+    public global::JetBrains.DataFlow.IProperty<bool> IsAvailable { get; }
 
     private readonly ViewableProperty<bool> myIsStopped = new ViewableProperty<bool>(false);
     public IReadonlyProperty<bool> IsStopped => myIsStopped;
@@ -47,7 +47,7 @@ namespace DPA.Core.DataCollector.Etw
     {
       myLifetime = lifetime;
       myEtwCollectorHost = etwCollectorHost;
-      IsAvailable = new JetBrains.DataFlow.Property<bool>($"{nameof(AsyncEtwCollectorController)}.IsAvailable", false);
+      IsAvailable = new global::JetBrains.DataFlow.Property<bool>($"{nameof(AsyncEtwCollectorController)}.IsAvailable", false);
       ConnectAsync().NoAwait();
       // Ending the owning lifetime stops the collector and releases the pipe.
       lifetime.OnTermination(() => StopAsync().NoAwait());

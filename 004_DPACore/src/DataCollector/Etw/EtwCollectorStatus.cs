@@ -1,7 +1,6 @@
 using System;
 using System.IO.Pipes;
 using DPA.Core.Assembler;
-using DPA.Core.DataCollector.Etw.Impl;
 using JetBrains.Annotations;
 using JetBrains.Application.Threading;
 using JetBrains.Common.Util.DataPipes;

@@ -7,6 +7,7 @@ using JetBrains;
 using JetBrains.Annotations;
 using JetBrains.DataFlow;
 using JetBrains.Lifetimes;
+using JetBrains.ProjectModel;
 using JetBrains.Rider.Model;
 using JetBrains.Util;
 
@@ -17,10 +18,12 @@ namespace DPA.Core.Presentation.Impl
   {
     private readonly IToolWindowActivator           myToolWindowActivator;
     private readonly SequencePointAggregator        mySequencePointAggregator;
+    private readonly ISolution                      mySolution;
 
     public FilterBySequencePoint(Lifetime lifetime,
-      IToolWindowActivator toolWindowActivator, SequencePointAggregator sequencePointAggregator)
+      IToolWindowActivator toolWindowActivator, SequencePointAggregator sequencePointAggregator, ISolution solution)
     {
+      mySolution = solution;
       myToolWindowActivator = toolWindowActivator;
       mySequencePointAggregator = sequencePointAggregator;
       Applied = new Property<IEnumerable<SequencePointId>>(lifetime, "DPA Issues Filter");
@@ -46,7 +49,7 @@ namespace DPA.Core.Presentation.Impl
     /// </summary>
     public void Apply(IEnumerable<SequencePointId> sequencePointIds, IssueToolWindow issueToolWindow)
     {
-      myToolWindowActivator.Activate(issueToolWindow);
+      myToolWindowActivator.Activate((ToolWindowTab) issueToolWindow, mySolution);
       Applied.Value = sequencePointIds;
     }
   }

@@ -68,6 +68,14 @@ namespace DPA.Core.Presentation.Impl
       }
 
       public int Count => myDictionary.Count;
+
+      private ISet<T> Snapshot() => new HashSet<T>(myDictionary.Keys, myDictionary.Comparer);
+      public bool IsProperSubsetOf(IEnumerable<T> other) => Snapshot().IsProperSubsetOf(other);
+      public bool IsProperSupersetOf(IEnumerable<T> other) => Snapshot().IsProperSupersetOf(other);
+      public bool IsSubsetOf(IEnumerable<T> other) => Snapshot().IsSubsetOf(other);
+      public bool IsSupersetOf(IEnumerable<T> other) => Snapshot().IsSupersetOf(other);
+      public bool Overlaps(IEnumerable<T> other) => Snapshot().Overlaps(other);
+      public bool SetEquals(IEnumerable<T> other) => Snapshot().SetEquals(other);
     }
 
     public DictionaryEvents<SequencePoint, IReadOnlySet<Issue>> SequencePointToIssues { get; }

@@ -142,7 +142,7 @@ public class ClrDataProvider : IClrDataProvider
 
         StreamingFinished = new SimpleSignal(nameof(StreamingFinished));
         RundownFinished = new SimpleSignal(nameof(RundownFinished));
-        OnEventPipeSequencePoint = new JetBrains.DataFlow.Signal<ulong>(nameof(OnEventPipeSequencePoint));
+        OnEventPipeSequencePoint = new global::JetBrains.DataFlow.Signal<ulong>(nameof(OnEventPipeSequencePoint));
 
         var streamingLifetimeDefinition = Lifetime.Define($"Session {mediatorSessionId} streaming");
         var dataAccessLifetimeDefinition = Lifetime.Define($"Session {mediatorSessionId} dataAccess");
@@ -195,7 +195,7 @@ public class ClrDataProvider : IClrDataProvider
                 myRuntimeTimerResolution.Value.ToTimeSpan(myLastEventTimestamp - myFirstEventTimestamp);
         }
 
-        myDataStatistic.Log(myLogger, JetBrains.Diagnostics.LoggingLevel.TRACE);
+        myDataStatistic.Log(myLogger, global::JetBrains.Diagnostics.LoggingLevel.TRACE);
         myStatistics?.SessionDataStatistics(myDataStatistic);
     }
 
@@ -284,7 +284,7 @@ public class ClrDataProvider : IClrDataProvider
     public IReadonlyProperty<CollectorSessionStopReason?> StopReason => myStopReason;
     public ISimpleSignal RundownFinished { get; }
 
-    public JetBrains.DataFlow.ISignal<ulong> OnEventPipeSequencePoint { get; }
+    public global::JetBrains.DataFlow.ISignal<ulong> OnEventPipeSequencePoint { get; }
 
     public IReadonlyProperty<SessionHeader?> SessionHeader => mySessionHeader;
 

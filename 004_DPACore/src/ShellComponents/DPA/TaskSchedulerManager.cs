@@ -1,3 +1,4 @@
+using System;
 using JetBrains.Application;
 using JetBrains.Application.Parts;
 using JetBrains.Application.Threading;
@@ -24,7 +25,7 @@ public class TaskSchedulerManager : ITaskSchedulerManager {
       ConcurrencyLevel, shellLocks.Tasks.Scheduler, false);
   }
 
-  public ITaskScheduler CreateTaskScheduler(Lifetime lifetime, [JetBrains.Annotations.CanBeNull] Func<IDisposable>? taskBracketsFactory, string? moniker) {
+  public ITaskScheduler CreateTaskScheduler(Lifetime lifetime, [global::JetBrains.Annotations.CanBeNull] Func<IDisposable>? taskBracketsFactory, string? moniker) {
     // The group ends with the caller's lifetime, not the component's.
     var asyncLifetime = new AsyncLifetime(lifetime, "TaskScheduler");
 

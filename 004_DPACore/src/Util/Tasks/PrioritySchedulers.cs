@@ -30,7 +30,7 @@ namespace DPA.Core.Util.Tasks
     private static ITaskScheduler AddSchedulerWithHighestPriority(Lifetime lifetime, ITaskSchedulerManager manager, string moniker, [CanBeNull] Func<IDisposable> taskBracketsFactory)
     {
       // The scheduler is tied to an async lifetime built from the nested lifetime and the moniker.
-      return manager.CreateTaskScheduler(new JetBrains.Common.Util.Tasks.AsyncLifetime(lifetime, moniker), taskBracketsFactory);
+      return manager.CreateTaskScheduler(new global::JetBrains.Common.Util.Tasks.AsyncLifetime(lifetime, moniker), taskBracketsFactory);
     }
   }
 }

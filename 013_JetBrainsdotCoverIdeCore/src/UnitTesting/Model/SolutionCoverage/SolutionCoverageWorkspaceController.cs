@@ -9,6 +9,7 @@ using JetBrains.dotCover.Workspace;
 using JetBrains.dotCover.Workspace.Contract.SnapshotCore;
 using JetBrains.Lifetimes;
 using JetBrains.ProjectModel;
+using JetBrains.ReSharper.UnitTestFramework.Elements;
 using JetBrains.ReSharper.UnitTestFramework.Session;
 
 namespace JetBrains.dotCover.Ide.Core.UnitTesting.Model.SolutionCoverage
@@ -102,15 +103,13 @@ namespace JetBrains.dotCover.Ide.Core.UnitTesting.Model.SolutionCoverage
       snapshot.Changed.Advise(workspace.Lifetime, _ => CoverageInfoExists.SetValue(snapshot.TotalStatements > 0));
     }
 
-    public bool IsSessionCovered(IUnitTestSession session)
+    public bool IsSessionCovered(IUnitTestSession session) => session.Elements.Where(e => e.IsOfKind(UnitTestElementKind.Test)).All(IsCovered);
+
+    public bool IsCovered(IUnitTestElement element)
     {
       var covered = false;
       myWorkspaceController.TryExecuteWithWorkspace(workspace =>
-      {
-        var snapshot = workspace.SnapshotContainer.Value?.GetComponent<CoverageSnapshot>();
-        var tests = snapshot?.Statements.SelectMany(s => s.Tests).ToHashSet();
-        covered = tests != null && session.Elements.All(element => tests.Contains(element.Id.ToString()));
-      });
+        covered = workspace.SnapshotContainer.Value?.GetComponent<CoverageSnapshot>().Statements.Any(s => s.Tests.Contains(element.Id.ToString())) == true);
       return covered;
     }
   }

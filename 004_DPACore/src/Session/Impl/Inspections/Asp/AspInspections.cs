@@ -31,7 +31,7 @@ namespace DPA.Core.Session.Impl.Inspections.Asp
       myType = type;
       myThreshold = TimeSpan.FromTicks(inspectingRelevanceThreshold.GetThresholds().GetValueOrDefault(type, long.MaxValue));
       myProcessingStateDataController = DataProviders.CreateAsync(Processing.ProcessingState.Processing, asyncDataControllerGroup);
-      OnSuspicion = new JetBrains.DataFlow.Signal<Suspicion>("OnSuspicion" + GetType().Name);
+      OnSuspicion = new global::JetBrains.DataFlow.Signal<Suspicion>("OnSuspicion" + GetType().Name);
       ExecutingMap = executingMap;
       StackframeResolver = stackframeResolver;
       Subscribe(lifetime, clrEvents);
@@ -47,7 +47,7 @@ namespace DPA.Core.Session.Impl.Inspections.Asp
     private ExecutingMap ExecutingMap { get; }
     private IStackframeResolver StackframeResolver { get; }
 
-    public JetBrains.DataFlow.ISignal<Suspicion> OnSuspicion { get; }
+    public global::JetBrains.DataFlow.ISignal<Suspicion> OnSuspicion { get; }
 
     public IAsyncDataProvider<ProcessingState> ProcessingState => myProcessingStateDataController;
 

@@ -8,6 +8,7 @@ using JetBrains.Lifetimes;
 using JetBrains.ReSharper.UnitTestFramework.Session;
 using JetBrains.Util;
 using JetBrains.Util.Logging;
+using StandardPreconditions = JetBrains.DataFlow.StandardPreconditions;
 
 namespace JetBrains.dotCover.Ide.Core.UnitTesting.Model.ContinuousTesting.Triggers
 {

@@ -27,6 +27,7 @@ namespace JetBrains.dotCover.Ide.Core.UnitTesting.Model.Interface.SolutionCovera
     IProperty<bool> CoverageInfoExists { get; }
     /// <summary>Every test of the session has covered something.</summary>
     bool IsSessionCovered(IUnitTestSession session);
+    bool IsCovered(JetBrains.ReSharper.UnitTestFramework.Elements.IUnitTestElement element);
   }
 
   public interface ISolutionCoverageDataLocationProvider
