@@ -19,11 +19,11 @@ namespace JetBrains.DPA.Ide.Core
     /// </summary>
     public static string PresentDescription(this IssueType type) {
       switch (type) {
-        case IssueType.ClosureAllocation:
+        case IssueType.AllocationClosure:
           return Strings.IssueTypeDescription_ClosureAllocation;
-        case IssueType.LohAllocation:
+        case IssueType.AllocationLoh:
           return Strings.IssueTypeDescription_LohAllocation;
-        case IssueType.SohAllocation:
+        case IssueType.AllocationTopSoh:
           return Strings.IssueTypeDescription_SohAllocation;
         case IssueType.SqlCommandCount:
           return Strings.IssueTypeDescription_SqlCommandCount;
@@ -33,12 +33,12 @@ namespace JetBrains.DPA.Ide.Core
           return Strings.IssueTypeDescription_SqlConnectionCount;
         case IssueType.SqlCommandDuration:
           return Strings.IssueTypeDescription_SqlCommandDuration;
-        case IssueType.ControllerActionDuration:
+        case IssueType.AspControllerActionDuration:
           // The ASP.NET kinds use resource keys with an Asp prefix that the enum names lack.
           return Strings.IssueTypeDescription_AspControllerActionDuration;
-        case IssueType.HandlerDuration:
+        case IssueType.AspHandlerDuration:
           return Strings.IssueTypeDescription_AspHandlerDuration;
-        case IssueType.ViewComponentDuration:
+        case IssueType.AspViewComponentDuration:
           return Strings.IssueTypeDescription_AspViewComponentDuration;
         default:
           throw new ArgumentOutOfRangeException(nameof (type), (object) type, (string) null);
@@ -50,11 +50,11 @@ namespace JetBrains.DPA.Ide.Core
     /// </summary>
     public static HelpId HelpKeyword(this IssueType type) {
       switch (type) {
-        case IssueType.ClosureAllocation:
+        case IssueType.AllocationClosure:
           return HelpId.DpaHelp_ClosureAllocation;
-        case IssueType.LohAllocation:
+        case IssueType.AllocationLoh:
           return HelpId.DpaHelp_LohAllocation;
-        case IssueType.SohAllocation:
+        case IssueType.AllocationTopSoh:
           return HelpId.DpaHelp_SohAllocation;
         case IssueType.SqlCommandCount:
           return HelpId.DpaHelp_SqlCommandCount;
@@ -64,11 +64,11 @@ namespace JetBrains.DPA.Ide.Core
           return HelpId.DpaHelp_SqlConnectionCount;
         case IssueType.SqlCommandDuration:
           return HelpId.DpaHelp_SqlCommandDuration;
-        case IssueType.ControllerActionDuration:
+        case IssueType.AspControllerActionDuration:
           return HelpId.DpaHelp_AspControllerActionDuration;
-        case IssueType.HandlerDuration:
+        case IssueType.AspHandlerDuration:
           return HelpId.DpaHelp_AspHandlerDuration;
-        case IssueType.ViewComponentDuration:
+        case IssueType.AspViewComponentDuration:
           return HelpId.DpaHelp_AspViewComponentDuration;
         default:
           throw new ArgumentOutOfRangeException(nameof (type), (object) type, (string) null);
@@ -80,11 +80,11 @@ namespace JetBrains.DPA.Ide.Core
     /// </summary>
     public static IconId IconId(this IssueType type) {
       switch (type) {
-        case IssueType.ClosureAllocation:
+        case IssueType.AllocationClosure:
           return DpaCoreThemedIcons.Closure.Id;
-        case IssueType.LohAllocation:
+        case IssueType.AllocationLoh:
           return DpaCoreThemedIcons.Loh.Id;
-        case IssueType.SohAllocation:
+        case IssueType.AllocationTopSoh:
           return DpaCoreThemedIcons.Soh.Id;
         case IssueType.SqlCommandCount:
           return DpaCoreThemedIcons.SqlCommandCount.Id;
@@ -94,11 +94,11 @@ namespace JetBrains.DPA.Ide.Core
           return DpaCoreThemedIcons.SqlConnectionCount.Id;
         case IssueType.SqlCommandDuration:
           return DpaCoreThemedIcons.SqlCommandDuration.Id;
-        case IssueType.ControllerActionDuration:
+        case IssueType.AspControllerActionDuration:
           return DpaCoreThemedIcons.AspControllerActionDuration.Id;
-        case IssueType.HandlerDuration:
+        case IssueType.AspHandlerDuration:
           return DpaCoreThemedIcons.AspHandlerDuration.Id;
-        case IssueType.ViewComponentDuration:
+        case IssueType.AspViewComponentDuration:
           return DpaCoreThemedIcons.AspViewComponentDuration.Id;
         default:
           throw new ArgumentOutOfRangeException(nameof (type), (object) type, (string) null);

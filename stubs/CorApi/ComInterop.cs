@@ -107,9 +107,23 @@ namespace JetBrains.Debugger.CorApi.ComInterop
   {
     int SetIP(uint offset);
     int GetIP(out uint offset, out CorDebugMappingResult mappingResult);
+    int GetLocalVariable(uint index, out ICorDebugValue value);
+    int GetArgument(uint index, out ICorDebugValue value);
+    int EnumerateLocalVariables(out ICorDebugValue[] values);
   }
 
-  public interface ICorDebugILFrame2 { int RemapFunction(uint newILOffset); }
+  /// <summary>A value of a primitive type (bool, char, integers, floats) copied out of the debuggee.</summary>
+  public interface ICorDebugGenericValue : ICorDebugValue
+  {
+    int GetValue(out object value);
+  }
+
+  public interface ICorDebugILFrame2
+  {
+    int RemapFunction(uint newILOffset);
+    /// <summary>The frame's type arguments: its class's, then its method's.</summary>
+    int EnumerateTypeParameters(out ICorDebugType[] typeParameters);
+  }
 
   public interface ICorDebugValue { ICorDebugType GetExactType(); }
   public interface ICorDebugType
@@ -489,7 +503,7 @@ namespace JetBrains.Debugger.CorApi.ComInterop
   }
 
   /// <summary>An IL frame of a function at an IL offset.</summary>
-  public class CorDebugILFrame : ICorDebugILFrame
+  public class CorDebugILFrame : ICorDebugILFrame, ICorDebugILFrame2
   {
     private readonly ICorDebugFunction myFunction;
 
@@ -514,6 +528,33 @@ namespace JetBrains.Debugger.CorApi.ComInterop
     {
       offset = IP;
       mappingResult = CorDebugMappingResult.MAPPING_EXACT;
+      return 0;
+    }
+
+    public ICorDebugType[] TypeParameters { get; set; } = new ICorDebugType[0];
+    public ICorDebugValue[] Arguments { get; set; } = new ICorDebugValue[0];
+    public ICorDebugValue[] Locals { get; set; } = new ICorDebugValue[0];
+
+    public int GetLocalVariable(uint index, out ICorDebugValue value) => Get(Locals, index, out value);
+    public int GetArgument(uint index, out ICorDebugValue value) => Get(Arguments, index, out value);
+
+    public int EnumerateLocalVariables(out ICorDebugValue[] values)
+    {
+      values = Locals;
+      return 0;
+    }
+
+    private static int Get(ICorDebugValue[] values, uint index, out ICorDebugValue value)
+    {
+      value = index < values.Length ? values[index] : null;
+      return value == null ? (int) JetBrains.Interop.WinApi.HResults.E_FAIL : 0;
+    }
+
+    public int RemapFunction(uint newILOffset) => SetIP(newILOffset);
+
+    public int EnumerateTypeParameters(out ICorDebugType[] typeParameters)
+    {
+      typeParameters = TypeParameters;
       return 0;
     }
   }
@@ -560,6 +601,24 @@ namespace JetBrains.Debugger.CorApi.ComInterop
     }
 
     public ICorDebugType GetExactType() => myType;
+  }
+
+  public class CorDebugGenericValue : ICorDebugGenericValue
+  {
+    private readonly object myValue;
+
+    public CorDebugGenericValue(object value)
+    {
+      myValue = value;
+    }
+
+    public ICorDebugType GetExactType() => null;
+
+    public int GetValue(out object value)
+    {
+      value = myValue;
+      return 0;
+    }
   }
 
   public class CorDebugType : ICorDebugType

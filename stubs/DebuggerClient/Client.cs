@@ -218,6 +218,8 @@ namespace Mono.Debugging.Client.DebuggerOptions
     public IReadOnlyList<ExtraAssemblyInfo> ExtraAssemblyInfos { get; set; } = Array.Empty<ExtraAssemblyInfo>();
     /// <summary>Milliseconds an evaluation in the debuggee may run.</summary>
     public int EvaluationTimeout { get; set; } = 5000;
+    /// <summary>Milliseconds a data-flow analysis may run.</summary>
+    public int DFATimeout { get; set; } = 5000;
   }
 
   public static class IEvaluationOptionsEx

@@ -1,5 +1,6 @@
 // Stand-in for the debugger client API (Mono.Debugging.Client) as parts 003 and 005 use it: break
-// events, the target events a session reports to the front end, module and notification events.
+// events, the target events a session reports to the front end, module and notification events,
+// the heuristic path resolver, object id listeners and the additional stepper contracts.
 using System;
 using System.Collections.Generic;
 using System.Reflection;

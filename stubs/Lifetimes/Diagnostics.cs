@@ -39,6 +39,27 @@ namespace JetBrains.Diagnostics
   public static class LogEx
   {
     public static bool IsTraceEnabled(this ILog log) => log.IsEnabled(LoggingLevel.TRACE);
+
+    /// <summary>Logs at trace level how long the work took, when the returned cookie is disposed.</summary>
+    public static IDisposable PerformanceCookie(this ILog log, string name)
+    {
+      var watch = System.Diagnostics.Stopwatch.StartNew();
+      return new Cookie(() => log.Trace($"{name}: {watch.ElapsedMilliseconds} ms"));
+    }
+
+    private class Cookie : IDisposable
+    {
+      private readonly Action myOnDispose;
+      public Cookie(Action onDispose) { myOnDispose = onDispose; }
+      public void Dispose() => myOnDispose();
+    }
+
+    /// <summary>Runs the action; its exception is logged as a warning and not rethrown.</summary>
+    public static void CatchWarn(this ILog log, Action action)
+    {
+      try { action(); }
+      catch (Exception e) { log.Warn(e); }
+    }
     public static bool IsVerboseEnabled(this ILog log) => log.IsEnabled(LoggingLevel.VERBOSE);
     public static void Trace(this ILog log, string message) => log.Log(LoggingLevel.TRACE, message);
     public static void Verbose(this ILog log, string message) => log.Log(LoggingLevel.VERBOSE, message);

@@ -91,6 +91,11 @@ namespace JetBrains.Metadata.IL
     {
     }
 
+    public Instruction(Instruction instruction, object operand, JetBrains.Metadata.Access.MetadataToken operandToken)
+      : this(instruction, operand, (int) operandToken.Value)
+    {
+    }
+
     public OpCode Code { get; }
     public int Offset { get; }
     public object Operand { get; }

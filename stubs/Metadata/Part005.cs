@@ -114,5 +114,8 @@ namespace JetBrains.Metadata.Reader.API
     public static IMetadataType CreatePointerType(IMetadataType underlyingType, IMetadataTypeModifier[] modifiers, bool pinned) => new PointerType(underlyingType);
 
     public static IMetadataType CreateReferenceType(IMetadataType underlyingType, IMetadataTypeModifier[] modifiers, bool pinned) => new ReferenceType(underlyingType);
+
+    public static IMetadataType CreateTypeParameterReferenceType(IMetadataTypeParameter parameter, IMetadataTypeModifier[] modifiers, bool pinned) =>
+      new TypeParameterReferenceType(parameter);
   }
 }

@@ -186,7 +186,7 @@ namespace JetBrains.Metadata.Reader.API
     object ConstantValue { get; }
   }
 
-  public interface ILocalVariable
+  public interface ILocalVariable : IMethodBodyLocalVariable
   {
     int Index { get; }
     IMetadataType Type { get; }
@@ -296,8 +296,11 @@ namespace JetBrains.Metadata.Reader.API
 
   internal class CecilAttribute : IMetadataCustomAttribute
   {
+    internal readonly CustomAttribute Attribute;
+
     public CecilAttribute(CustomAttribute attribute, IMetadataAssembly assembly)
     {
+      Attribute = attribute;
       TypeName = attribute.AttributeType.FullName;
       ConstructorArguments = attribute.ConstructorArguments.Select(a => Value(a.Value)).ToArray();
       NamedArguments = attribute.Properties.Concat(attribute.Fields).ToDictionary(a => a.Name, a => Value(a.Argument.Value));

@@ -30,6 +30,8 @@ namespace JetBrains.Metadata.Utils
 {
   public static class AssemblyFileEx
   {
+    public static FileSystemPath FindAssemblyFile(this FileSystemPath directory, AssemblyNameInfo name) => directory.FindAssemblyFile(name, true);
+
     /// <summary>The file NAME.dll or NAME.exe of the assembly in this directory, or null.</summary>
     public static FileSystemPath FindAssemblyFile(this FileSystemPath directory, AssemblyNameInfo name, bool checkVersion)
     {

@@ -39,6 +39,12 @@ namespace JetBrains.Util
 
     public static FileSystemPath GetPath(this System.Reflection.Assembly assembly) => FileSystemPath.Parse(assembly.Location);
 
+    public static void AddRange<T>(this ICollection<T> collection, IEnumerable<T> items)
+    {
+      foreach (var item in items)
+        collection.Add(item);
+    }
+
     public static void RemoveRange<T>(this ICollection<T> collection, IEnumerable<T> items)
     {
       foreach (var item in items)

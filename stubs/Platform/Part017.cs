@@ -194,3 +194,21 @@ namespace JetBrains.Util
     public static List<TResult> ToList<T, TResult>(this IEnumerable<T> items, Func<T, TResult> map) => System.Linq.Enumerable.ToList(System.Linq.Enumerable.Select(items, map));
   }
 }
+
+namespace JetBrains.Application.Help
+{
+  /// <summary>The help topics the IDE opens; here those of the runtime analysis issues.</summary>
+  public enum HelpId
+  {
+    DpaHelp_ClosureAllocation,
+    DpaHelp_LohAllocation,
+    DpaHelp_SohAllocation,
+    DpaHelp_SqlCommandCount,
+    DpaHelp_SqlRecordCount,
+    DpaHelp_SqlConnectionCount,
+    DpaHelp_SqlCommandDuration,
+    DpaHelp_AspControllerActionDuration,
+    DpaHelp_AspHandlerDuration,
+    DpaHelp_AspViewComponentDuration
+  }
+}

@@ -11,7 +11,7 @@ namespace Tests.Part009
     {
       using var definition = Lifetime.Define();
       var shell = Host.Program.StartShell(definition.Lifetime);
-      var solution = shell.OpenSolution(definition.Lifetime, Path.GetTempPath());
+      var solution = shell.OpenSolution(definition.Lifetime, Directory.CreateTempSubdirectory().FullName);
       var output = new StringWriter();
       new Host.HostCommands(shell, solution, output).Run("options");
       Assert.Contains("Options page 'dotTrace' (dotTrace)", output.ToString());

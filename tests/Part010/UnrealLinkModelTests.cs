@@ -20,7 +20,7 @@ namespace Tests.Part010
     {
       using var definition = Lifetime.Define();
       var shell = Host.Program.StartShell(definition.Lifetime);
-      var solution = shell.OpenSolution(definition.Lifetime, Path.GetTempPath());
+      var solution = shell.OpenSolution(definition.Lifetime, Directory.CreateTempSubdirectory().FullName);
       var output = new StringWriter();
       var host = new Host.HostCommands(shell, solution, output);
       var model = solution.GetProtocolSolution().GetRdRiderModel();

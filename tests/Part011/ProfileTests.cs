@@ -30,7 +30,7 @@ namespace Tests.Part011
       using var definition = JetBrains.Lifetimes.Lifetime.Define();
       var shell = Host.Program.StartShell(definition.Lifetime);
       var output = new System.IO.StringWriter();
-      var commands = new Host.HostCommands(shell, shell.OpenSolution(definition.Lifetime, System.IO.Path.GetTempPath()), output);
+      var commands = new Host.HostCommands(shell, shell.OpenSolution(definition.Lifetime, System.IO.Directory.CreateTempSubdirectory().FullName), output);
       commands.Run("config Profile true");
       Assert.Equal(new[] { "Profile", "  NetProfile", "  Mono", "    MonoLoadPdb = True (disabled)", "  Unity" },
         output.ToString().TrimEnd().Split(System.Environment.NewLine));

@@ -35,7 +35,7 @@ namespace Tests.Part013
     public void SimpleTooltipCountsCoveredAndUncoveredStatements()
     {
       using var definition = Lifetime.Define();
-      var solution = Host.Program.StartShell(definition.Lifetime).OpenSolution(definition.Lifetime, Path.GetTempPath());
+      var solution = Host.Program.StartShell(definition.Lifetime).OpenSolution(definition.Lifetime, Directory.CreateTempSubdirectory().FullName);
       var builder = solution.GetComponent<ISimpleCoverageMarkerTooltipBuilder>();
 
       Assert.Equal("LineMarkerTooltip_OneStatementCovered, LineMarkerTooltip_SomeStatementsUncovered", builder.BuildTooltip(1, 3, true).ToString());
@@ -48,7 +48,7 @@ namespace Tests.Part013
     public void UnitTestTooltipListsAtMostFiveStatementsAndItsTests()
     {
       using var definition = Lifetime.Define();
-      var solution = Host.Program.StartShell(definition.Lifetime).OpenSolution(definition.Lifetime, Path.GetTempPath());
+      var solution = Host.Program.StartShell(definition.Lifetime).OpenSolution(definition.Lifetime, Directory.CreateTempSubdirectory().FullName);
       var builder = solution.GetComponent<IUnitTestsCoverageMarkerTooltipBuilder>();
       StatementCoverageInfo<IUnitTestsCoverageDetails> Statement(StatementRangeStatus status, int tests, int failed = 0) =>
         new StatementCoverageInfo<IUnitTestsCoverageDetails>(new StatementInfo(status), new UnitTestsCoverageDetails(tests, failed, 0, false));

@@ -58,7 +58,7 @@ namespace Tests.Part014
     public void GeneralSettingsAreRegisteredWithTheirDefaults()
     {
       using var definition = Lifetime.Define();
-      var (commands, _, output) = Start(definition.Lifetime, Path.GetTempPath());
+      var (commands, _, output) = Start(definition.Lifetime, Directory.CreateTempSubdirectory().FullName);
       commands.Run("get GeneralSettingsKey.WorkspaceHostInitializationTimeout");
       commands.Run("set GeneralSettingsKey.UseNGenImages false");
       Assert.Contains("GeneralSettingsKey.WorkspaceHostInitializationTimeout = 16000", output.ToString());

@@ -13,7 +13,7 @@ namespace Tests.Part015
     public void TextsFallBackToTheirNamesAndIconsAreFoundByTheirAttribute()
     {
       using var definition = Lifetime.Define();
-      Host.Program.StartShell(definition.Lifetime).OpenSolution(definition.Lifetime, Path.GetTempPath());
+      Host.Program.StartShell(definition.Lifetime).OpenSolution(definition.Lifetime, Directory.CreateTempSubdirectory().FullName);
       Assert.Equal("DummyText", JetBrains.dotCover.Model.Interface.Resources.Strings.DummyText);
 
       var icons = CompiledIconCsId.FindIcons(typeof(DotCoverThemedIcons).Assembly).ToList();

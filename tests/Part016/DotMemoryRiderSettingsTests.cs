@@ -13,7 +13,7 @@ namespace Tests.Part016
     {
       using var definition = Lifetime.Define();
       var shell = Host.Program.StartShell(definition.Lifetime);
-      var solution = shell.OpenSolution(definition.Lifetime, Path.GetTempPath());
+      var solution = shell.OpenSolution(definition.Lifetime, Directory.CreateTempSubdirectory().FullName);
       var store = solution.GetComponent<ISettingsStore>().BindToContextLive(definition.Lifetime, ContextRange.ApplicationWide);
       var property = store.GetValueProperty(definition.Lifetime, (DotMemoryRiderSettings s) => s.UseGpuRenderer);
       Assert.True(property.Value);

@@ -234,6 +234,8 @@ namespace Mono.Debugging.MetadataLite.JetMetadataLite
           return new System.Diagnostics.DebuggerTypeProxyAttribute(proxy) {TargetTypeName = (named.GetValueOrDefault("Target") ?? named.GetValueOrDefault("TargetTypeName")) as string};
         case "System.Diagnostics.DebuggerDisplayAttribute" when arguments.Length == 1 && arguments[0] is string display:
           return new System.Diagnostics.DebuggerDisplayAttribute(display) {Name = named.GetValueOrDefault("Name") as string, TargetTypeName = named.GetValueOrDefault("Target") as string};
+        case "System.Runtime.CompilerServices.InternalsVisibleToAttribute" when arguments.Length == 1 && arguments[0] is string friend:
+          return new System.Runtime.CompilerServices.InternalsVisibleToAttribute(friend);
       }
       return null;
     }

@@ -18,6 +18,7 @@ using Mono.Debugging.Client.Values.Render;
 using Mono.Debugging.HotReload;
 using Mono.Debugging.MetadataLite;
 using Mono.Debugging.MetadataLite.API;
+using Mono.Debugging.MetadataLite.JetMetadataLite;
 using Mono.Debugging.MetadataLite.Services;
 using Mono.Debugging.Soft.Breakpoints;
 using Mono.Debugging.Soft.MetadataLite;

@@ -57,7 +57,7 @@ namespace Mono.Debugging.Soft
 
     public SoftTypeLoadManager TypeLoadManager => GetComponent<SoftTypeLoadManager>();
     public SoftBreakpointsManager BreakpointsManager => GetComponent<SoftBreakpointsManager>();
-    public SoftDebuggerAppDomainsInfo.SoftDebuggerAppDomainsManager AppDomainsManager => GetComponent<SoftDebuggerAppDomainsInfo.SoftDebuggerAppDomainsManager>();
+    public new SoftDebuggerAppDomainsInfo.SoftDebuggerAppDomainsManager AppDomainsManager => GetComponent<SoftDebuggerAppDomainsInfo.SoftDebuggerAppDomainsManager>();
     public SoftRuntimeEventsManager SoftRuntimeEventsManager => GetComponent<SoftRuntimeEventsManager>();
     public SoftDebuggingHelper DebuggingHelper => GetComponent<SoftDebuggingHelper>();
     public SoftThreadsManager ThreadsManager => GetComponent<SoftThreadsManager>();

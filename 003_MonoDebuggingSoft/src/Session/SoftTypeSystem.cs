@@ -7,12 +7,16 @@ using Mono.Debugging.Client;
 using Mono.Debugging.Client.CallStacks;
 using Mono.Debugging.Client.DebuggerOptions;
 using Mono.Debugging.HotReload;
+using JetBrains.Metadata.Reader.API;
+using JetBrains.Util;
 using Mono.Debugging.MetadataLite.API;
+using Mono.Debugging.MetadataLite.JetMetadataLite;
 using Mono.Debugging.Soft.MetadataLite;
 
 namespace Mono.Debugging.Soft.MetadataLite
 {
-  public class SoftMetadataTypeLite : IMetadataTypeLite
+  /// <summary>A type of the soft debugger's runtime, as a key to its runtime type.</summary>
+  public class SoftMetadataTypeLite
   {
     public SoftMetadataTypeLite(TypeMirror type)
     {
@@ -20,47 +24,12 @@ namespace Mono.Debugging.Soft.MetadataLite
     }
 
     public TypeMirror Type { get; }
-    public string Name => Type.Name;
     public string FullName => Type.FullName;
-    public string AssemblyQualifiedName => Type.FullName + ", " + Type.Assembly.GetName().FullName;
-    public IMetadataTypeLite[] GenericArguments => new IMetadataTypeLite[0];
-    public bool IsGeneratedType() => Type.Name.StartsWith("<");
-  }
-
-  public class SoftMetadataParameterLite
-  {
-    public SoftMetadataParameterLite(ParameterInfoMirror parameter)
-    {
-      Type = new SoftMetadataTypeLite(parameter.ParameterType);
-    }
-
-    public IMetadataTypeLite Type { get; }
-  }
-
-  public class SoftMetadataMethodLite : IMetadataMethodLite
-  {
-    public SoftMetadataMethodLite(MethodMirror method)
-    {
-      Method = method;
-      Parameters = method.GetParameters().Select(p => new SoftMetadataParameterLite(p)).ToArray();
-    }
-
-    public MethodMirror Method { get; }
-    public SoftMetadataParameterLite[] Parameters { get; }
-    public string Name => Method.Name;
-    public IMetadataTypeLite OwnerType => new SoftMetadataTypeLite(Method.DeclaringType);
-    public bool IsGeneratedMethod() => Method.Name.StartsWith("<");
   }
 
   public static class SoftMetadataLiteEx
   {
-    public static IMetadataTypeLite ToLite(this TypeMirror type) => new SoftMetadataTypeLite(type);
-
-    extension(IMetadataMethodLite method)
-    {
-      /// <summary>The parameters of a method of the soft debugger's runtime; other methods have none to show.</summary>
-      public SoftMetadataParameterLite[] Parameters => (method as SoftMetadataMethodLite)?.Parameters ?? new SoftMetadataParameterLite[0];
-    }
+    public static SoftMetadataTypeLite ToLite(this TypeMirror type) => new SoftMetadataTypeLite(type);
   }
 }
 
@@ -127,18 +96,26 @@ namespace Mono.Debugging.Soft
 
     public TypeMirror Type { get; }
 
-    /// <summary>Runs the first static method the selector picks on the frame's thread; null when there is none.</summary>
+    /// <summary>
+    /// Runs the first static method the selector picks, by the metadata of the type's assembly file,
+    /// on the frame's thread; null when there is none.
+    /// </summary>
     public Value CallStaticMethod(IStackFrame frame, IEvaluationOptions options, Func<IMetadataMethodLite, bool> selector, params Value[] args)
     {
-      var method = Type.GetMethods().Select(m => new SoftMetadataMethodLite(m)).FirstOrDefault(m => selector(m))?.Method;
-      return method == null ? null : Type.InvokeMethod(((SoftStackFrame) frame).Frame.Thread, method, args);
+      using (var loader = new MetadataLoader(new VirtualFileSystemPath[0]))
+      {
+        var typeInfo = loader.TryLoadFrom(new VirtualFileSystemPath(Type.Assembly.Location), _ => false, false, null)?.GetTypeInfoFromQualifiedName(Type.FullName, true);
+        var selected = typeInfo?.GetMethods().FirstOrDefault(m => selector(m.ToLite()));
+        var method = selected == null ? null : Type.GetMethods().FirstOrDefault(m => m.MetadataToken == (int) selected.Token.Value);
+        return method == null ? null : Type.InvokeMethod(((SoftStackFrame) frame).Frame.Thread, method, args);
+      }
     }
   }
 
   [DebuggerSessionComponent(typeof(SoftDebuggerType))]
   public class SoftTypeUniverse
   {
-    public SoftReifiedType GetReifiedType(long appDomainId, IMetadataTypeLite type) => new SoftReifiedType(((SoftMetadataTypeLite) type).Type);
+    public SoftReifiedType GetReifiedType(long appDomainId, SoftMetadataTypeLite type) => new SoftReifiedType(type.Type);
   }
 
   [DebuggerSessionComponent(typeof(SoftDebuggerType))]

@@ -9,6 +9,7 @@ using JetBrains.Lifetimes;
 using JetBrains.Metadata.Reader.API;
 using JetBrains.Util;
 using Mono.Debugging.Autofac;
+using Mono.Debugging.Client.AppDomainsInfo;
 
 namespace Mono.Debugging.Win32.CorAppDomainsInfo
 {
@@ -16,7 +17,7 @@ namespace Mono.Debugging.Win32.CorAppDomainsInfo
   /// What the debugger knows of the debuggee's app domains and the modules loaded into them.
   /// </summary>
   [DebuggerSessionComponent(typeof(CorDebuggerType))]
-  public class CorAppDomainsManager
+  public class CorAppDomainsManager : IAppDomainsManager
   {
     private readonly Lifetime myLifetime;
     private readonly CorDebuggerSession mySession;
@@ -65,6 +66,9 @@ namespace Mono.Debugging.Win32.CorAppDomainsInfo
         return myDomains.TryGetValue((uint) id, out var info) ? info : null;
     }
 
+    public CorAppDomainInfo GetAppDomainInfoById(int id) => GetAppDomainInfoById((ulong) id);
+    IAppDomainInfo IAppDomainsManager.GetAppDomainInfoById(int id) => GetAppDomainInfoById((ulong) id);
+
     public bool RemoveAppDomainInfo(ICorDebugAppDomain appDomain)
     {
       lock (myDomains)
@@ -88,7 +92,7 @@ namespace Mono.Debugging.Win32.CorAppDomainsInfo
       TryGetAppDomainInfo(module.GetAssembly().GetAppDomain())?.TryGetModuleInfo(module);
   }
 
-  public class CorAppDomainInfo : IDisposable
+  public class CorAppDomainInfo : IAppDomainInfo, IDisposable
   {
     private readonly LifetimeDefinition myLifetime;
     private readonly Func<CorModuleInfo, IManagedSymbolReader> myReadSymbols;
@@ -135,6 +139,10 @@ namespace Mono.Debugging.Win32.CorAppDomainsInfo
       lock (myModules)
         return myModules.TryGetValue(module, out var info) ? info : null;
     }
+
+    /// <summary>The attributes of this type on the loaded assemblies that have metadata.</summary>
+    public IEnumerable<IMetadataCustomAttribute> GetAssemblyAttributes(string attributeTypeName) =>
+      GetAllModules().Where(m => m.Metadata != null).SelectMany(m => m.Metadata.MetadataAssembly.CustomAttributes).Where(a => a.TypeName == attributeTypeName);
 
     public IReadOnlyList<CorModuleInfo> GetAllModules()
     {

@@ -136,6 +136,10 @@ namespace Mono.Debugging.Win32
         .FirstOrDefault(t => t.Token.Value == corClass.GetToken())?.ToClassType();
 
     public static IMetadataType GetMetadataType(ICorDebugType type, CorDebuggerSession session) => GetMetadataType(type.GetClass(), session);
+
+    public static IMetadataMethod GetMetadataMethod(CorDebuggerSession session, ICorDebugModule module, uint token) =>
+      session.AppDomainsManager.TryGetModuleInfo(module)?.Metadata?.MetadataAssembly.GetTypes().SelectMany(t => t.GetMethods())
+        .FirstOrDefault(m => m.Token.Value == token);
   }
 
   public static class CorDebuggerSessionEx

@@ -92,7 +92,7 @@ namespace Mono.Debugging.Win32.CorDebugThreadTools
 namespace Mono.Debugging.Win32.CallStacks
 {
   /// <summary>A frame of the debuggee's call stack as the front end sees it.</summary>
-  public class CorStackFrame : IStackFrame
+  public class CorStackFrame : Backend.CallStacks.IStackFrameInternal
   {
     public CorStackFrame(ICorDebugFrame frame, int index, CorDebuggerSession session)
     {
@@ -105,6 +105,7 @@ namespace Mono.Debugging.Win32.CallStacks
     public int Index { get; }
     public CorDebuggerSession Session { get; }
     public IDebuggerSession DebuggerSession => Session;
+    public Backend.CallStacks.IFramePhysicalAdapter PhysicalAdapter => new CorFramePhysicalAdapter(this);
 
     public int GetAppDomainId() => (int) Frame.GetFunction().GetModule().GetAssembly().GetAppDomain().GetID();
   }
@@ -112,6 +113,7 @@ namespace Mono.Debugging.Win32.CallStacks
   public static class CorStackFrameEx
   {
     public static ICorDebugFrame CorFrame(this IStackFrame frame) => ((CorStackFrame) frame).Frame;
+    public static ICorDebugILFrame CorILFrame(this IStackFrame frame) => frame.CorFrame() as ICorDebugILFrame;
   }
 
   [DebuggerSessionComponent(typeof(CorDebuggerType))]

@@ -105,22 +105,33 @@ namespace Mono.Debugging.Win32
     /// <summary>Waits until every queued task has run.</summary>
     public bool WaitForIdle(TimeSpan timeout) => SpinWait.SpinUntil(() => Volatile.Read(ref myPending) == 0, timeout);
 
+    /// <summary>On the debugger thread, runs the queued tasks for up to the time given; elsewhere that thread runs them itself.</summary>
+    public void PumpWhilePossible(TimeSpan time)
+    {
+      var deadline = DateTime.UtcNow + time;
+      while (IsMainThread() && DateTime.UtcNow < deadline && myTasks.TryTake(out var task))
+        Execute(task.Item1, task.Item2);
+    }
+
     private void Run()
     {
       foreach (var (name, action) in myTasks.GetConsumingEnumerable())
+        Execute(name, action);
+    }
+
+    private void Execute(string name, Action action)
+    {
+      try
       {
-        try
-        {
-          action();
-        }
-        catch (Exception e)
-        {
-          ourLogger.Error(e, $"Task {name} failed");
-        }
-        finally
-        {
-          Interlocked.Decrement(ref myPending);
-        }
+        action();
+      }
+      catch (Exception e)
+      {
+        ourLogger.Error(e, $"Task {name} failed");
+      }
+      finally
+      {
+        Interlocked.Decrement(ref myPending);
       }
     }
   }
@@ -169,7 +180,7 @@ namespace Mono.Debugging.Win32
     public ISignal<Unit> OnBreakOnEvaluation { get; } = new Signal<Unit>();
     public ISignal<CorThread> CrossThreadDependencyNotified { get; } = new Signal<CorThread>();
 
-    public CorAppDomainsManager AppDomainsManager => GetComponent<CorAppDomainsManager>();
+    public new CorAppDomainsManager AppDomainsManager => GetComponent<CorAppDomainsManager>();
     public CorBreakpointsManager BreakpointsManager => GetComponent<CorBreakpointsManager>();
     public CorStepper Stepper => GetComponent<CorStepper>();
     public EncDeltaApplier EncDeltaApplier => GetComponent<EncDeltaApplier>();

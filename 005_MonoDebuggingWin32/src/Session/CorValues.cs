@@ -68,8 +68,9 @@ namespace Mono.Debugging.Backend.ObjectId
     void RegisterObjectIdListener(IObjectIdListener listener, Lifetime lifetime);
   }
 
+  /// <summary>Object ids are the objects the user made in the session: compiled expressions may name them.</summary>
   [DebuggerSessionComponent(typeof(CorDebuggerType))]
-  public class CorObjectIdManager : IObjectIdManager<ICorValue>
+  public class CorObjectIdManager : IObjectIdManager<ICorValue>, Mono.Debugging.Evaluation.NewGen.Compilation.IUserObjects<ICorValue>
   {
     private readonly Dictionary<string, IValueReference> myIds = new Dictionary<string, IValueReference>();
     private readonly List<IObjectIdListener> myListeners = new List<IObjectIdListener>();
@@ -88,6 +89,12 @@ namespace Mono.Debugging.Backend.ObjectId
         foreach (var listener in myListeners.ToList())
           listener.OnObjectIdRemoved(label);
     }
+
+    public IEnumerable<IValueReference<ICorValue>> GetAllObjects(Mono.Debugging.Client.Values.Render.IValueFetchOptions options) =>
+      myIds.Values.OfType<IValueReference<ICorValue>>();
+
+    public IValueReference<ICorValue> GetObject(string name, Mono.Debugging.Client.DebuggerOptions.IEvaluationOptions options) =>
+      myIds.TryGetValue(name, out var value) ? value as IValueReference<ICorValue> : null;
 
     public void RegisterObjectIdListener(IObjectIdListener listener, Lifetime lifetime)
     {

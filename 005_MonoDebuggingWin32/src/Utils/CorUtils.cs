@@ -17,6 +17,9 @@ namespace Mono.Debugging.Win32.Utils
     [CanBeNull]
     public static IManagedSymbolMethod GetSymbolMethod(ICorDebugFunction function, CorDebuggerSession session, bool canGetInfoFromHost) =>
       session.AppDomainsManager.TryGetModuleInfo(function.GetModule())?.Reader?.GetMethod(function.GetToken());
+
+    [CanBeNull]
+    public static IManagedSymbolMethod GetSymbolMethod(this ICorDebugFunction function, CorDebuggerSession session) => GetSymbolMethod(function, session, false);
   }
 
   public static class CorFunctionBodyEx

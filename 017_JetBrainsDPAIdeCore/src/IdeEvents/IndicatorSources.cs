@@ -65,3 +65,30 @@ namespace JetBrains.DPA.Ide.Core.IdeEvents
     public IDataProvider<ProcessingState> ProcessingState { get; }
   }
 }
+
+namespace JetBrains.DPA.Ide.Core
+{
+  /// <summary>
+  /// The processing state of the presentation scope: that of its actual issues.
+  /// </summary>
+  [UsedImplicitly]
+  public class ScopeProcessingState
+  {
+    public ScopeProcessingState(IActualIssuesOverThreshold actualIssues)
+    {
+      State = actualIssues.State;
+    }
+
+    public IDataProvider<ProcessingState> State { get; }
+  }
+
+  /// <summary>
+  /// Shows the analysis notifications in the IDE.
+  /// </summary>
+  public interface INotificationsPublisher
+  {
+    void ShowIssuesNotification(bool allocationIssues, bool sqlIssues, bool aspIssues);
+    void ShowNoEtwHostNotification();
+    void ShowInsufficientResourceEtwNotification();
+  }
+}

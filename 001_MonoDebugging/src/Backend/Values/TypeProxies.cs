@@ -9,6 +9,7 @@ using Mono.Debugging.Client.CallStacks;
 using Mono.Debugging.Client.Values;
 using Mono.Debugging.Client.Values.Render;
 using Mono.Debugging.MetadataLite.API;
+using Mono.Debugging.MetadataLite.JetMetadataLite;
 using Mono.Debugging.MetadataLite.Services;
 
 namespace Mono.Debugging.MetadataLite.Services

@@ -401,7 +401,7 @@ public class DFAInterpreterDiagnostics : NullInterpreterDiagnostics
       {
         ReadMethodArgs(
           frame, out var nodeIds, out var loopNodeId, out var sl,
-          out var sc, out var el, out var ec);
+          out var sc, out var el, out int ec);
         if (nodeIds.Any(nodeId => myBannedNodeIds.Contains(nodeId)))
           break;
         
@@ -424,7 +424,7 @@ public class DFAInterpreterDiagnostics : NullInterpreterDiagnostics
       {
         ReadMethodArgs(
           frame, out var nodeIds, out var loopNodeId, out var sl,
-          out var sc, out var el, out var ec);
+          out var sc, out var el, out int ec);
         if (nodeIds.Any(nodeId => myBannedNodeIds.Contains(nodeId)))
           break;
 
@@ -530,7 +530,7 @@ public class DFAInterpreterDiagnostics : NullInterpreterDiagnostics
       {
         ReadMethodArgs(
           frame, out var nodeIds, out var sl, out var sc, out var el, out var ec,
-          out var value);
+          out IInterpreterStackValue value);
         TryResolveAssumptions(nodeIds);
         if (nodeIds.Any(nodeId => myBannedNodeIds.Contains(nodeId)))
           break;
@@ -550,7 +550,7 @@ public class DFAInterpreterDiagnostics : NullInterpreterDiagnostics
       case "GrayOutRestOfLoopReturnTrue":
       {
         ReadMethodArgs(
-          frame, out var nodeIds, out var nodeId, out var sl, out var sc, out var el, out var ec);
+          frame, out var nodeIds, out var nodeId, out var sl, out var sc, out var el, out int ec);
         TryResolveAssumptions(nodeIds);
         if (nodeIds.Any(nodeId => myBannedNodeIds.Contains(nodeId)))
           break;
@@ -566,7 +566,7 @@ public class DFAInterpreterDiagnostics : NullInterpreterDiagnostics
       case "AddGrayOutRestOfLoopAssumption":
       {
         ReadMethodArgs(
-          frame, out var nodeIds, out var loopNodeId, out var sl, out var sc, out var el, out var ec);
+          frame, out var nodeIds, out var loopNodeId, out var sl, out var sc, out var el, out int ec);
         if (nodeIds.Any(nodeId => myBannedNodeIds.Contains(nodeId)))
           break;
 
@@ -579,7 +579,7 @@ public class DFAInterpreterDiagnostics : NullInterpreterDiagnostics
       case "DropGrayOutRestOfLoopAssumption":
       {
         ReadMethodArgs(
-          frame, out var nodeIds, out var loopNodeId, out var sl, out var sc, out var el, out var ec);
+          frame, out var nodeIds, out var loopNodeId, out var sl, out var sc, out var el, out int ec);
         if (nodeIds.Any(nodeId => myBannedNodeIds.Contains(nodeId)))
           break;
 

@@ -70,7 +70,7 @@ namespace DPA.Core.Session.Impl
     }
 
     /// <summary>
-    /// Creates the process's profiler-attached event and a property that turns true once a profiler
+    /// Creates the process's profiler-attached event and a property that gets true once a profiler
     /// sets it. False, with no property, when the event exists already: a profiler got there first.
     /// </summary>
     public static bool TryGetProfilerAttachedEvent(Lifetime lifetime, int processId, ILogger logger, out IReadonlyProperty<bool> profilerAttached)
@@ -83,7 +83,8 @@ namespace DPA.Core.Session.Impl
         profilerAttached = null;
         return false;
       }
-      var property = new ViewableProperty<bool>(false);
+      // No value until a profiler attaches, so that watching it waits for the attach.
+      var property = new ViewableProperty<bool>();
       profilerAttached = new ProfilerEventMonitor(property).IsDpaDisableRequested;
       lifetime.OnTermination(close);
       Poll(lifetime, isSet, property);

@@ -11,6 +11,7 @@ using Debugger.Common.ManagedSymbols;
 using Debugger.Common.Utils;
 using JetBrains.Debugger.CorApi;
 using Mono.Debugging.Win32.CallStacks;
+using Mono.Debugging.Win32.Utils;
 using JetBrains.Diagnostics;
 using Mono.Debugging.Evaluation;
 using Mono.Debugging.MetadataLite;
@@ -384,7 +385,7 @@ namespace Mono.Debugging.Win32.DFA.TypeReplace
         return currentMethod.OwnerType.Type.DeclaringType.GetMethods()
           .Where(x => x.HasCustomAttribute("System.Runtime.CompilerServices.IteratorStateMachineAttribute"))
           .Single(x => x.GetCustomAttributes("System.Runtime.CompilerServices.IteratorStateMachineAttribute").Any(
-            xx => ((IMetadataClassType) xx.ConstructorArguments.Single().Value).IsEqualTo(currentMethod.OwnerType)));
+            xx => (string) xx.ConstructorArguments.Single() == currentMethod.OwnerType.Type.FullyQualifiedName));
       }
       return currentMethod.Method;
     }

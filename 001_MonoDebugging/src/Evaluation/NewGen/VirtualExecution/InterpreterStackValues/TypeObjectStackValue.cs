@@ -34,7 +34,7 @@ namespace Mono.Debugging.Evaluation.NewGen.VirtualExecution.InterpreterStackValu
     public override IInterpreterStackValue Clone() { return this; }
   }
 
-  public class RealTypeObjectStackValue<TValue> : TypeObjectStackValue, IRealInterpreterStackValue<TValue>
+  public class RealTypeObjectStackValue<TValue> : TypeObjectStackValue, IRealInterpreterStackValue<TValue> where TValue : class
   {
     private readonly IInterpreterContext myContext;
     public TValue RealValue { get; }

@@ -1,0 +1,219 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using JetBrains.Debugger.CorApi.ComInterop;
+using JetBrains.Lifetimes;
+using Mono.Debugging.Client;
+using Mono.Debugging.Client.Values.Render;
+using Mono.Debugging.Win32;
+using Mono.Debugging.Win32.CallStacks;
+using Mono.Debugging.Win32.CorMethodCalls;
+using Mono.Debugging.Win32.TypeResolution;
+using Mono.Debugging.Win32.TypeSystem;
+using Mono.Debugging.Win32.RuntimeEventProcessing;
+using Mono.Debugging.Win32.Threads;
+using Xunit;
+
+namespace Tests.Part005
+{
+  public class IgnoredByTestsException : Exception
+  {
+  }
+
+  public class CorDebuggerSessionTests : IDisposable
+  {
+    private readonly LifetimeDefinition myLifetime = Lifetime.Define();
+    private readonly CorDebugProcess myProcess = new CorDebugProcess();
+    private readonly CorDebugThread myThread;
+    private readonly CorDebugAppDomain myAppDomain;
+    private readonly CorDebugModule myUserModule;
+    private readonly CorDebuggerSession mySession;
+    private readonly CorRuntimeEventProcessor myProcessor;
+    private readonly List<TargetEventArgs> myEvents = new List<TargetEventArgs>();
+
+    public CorDebuggerSessionTests()
+    {
+      myThread = myProcess.AddThread(7);
+      myAppDomain = new CorDebugAppDomain(myProcess, 1, "root");
+      myUserModule = new CorDebugModule(new CorDebugAssembly(myAppDomain, "Tests"), typeof(CorDebuggerSessionTests).Assembly.Location, Guid.NewGuid());
+      mySession = new CorDebuggerSession(myLifetime.Lifetime, myProcess);
+      mySession.TargetEvent.Advise(myLifetime.Lifetime, myEvents.Add);
+      myProcessor = mySession.GetComponent<CorRuntimeEventProcessor>();
+      myProcessor.CreateProcessW(myProcess);
+      myProcessor.CreateAppDomain(myProcess, myAppDomain);
+    }
+
+    public void Dispose() => myLifetime.Terminate();
+
+    private void WaitForDebuggerThread() => Assert.True(mySession.QueuedTasks.WaitForIdle(TimeSpan.FromSeconds(10)));
+
+    private static string ThisFile([CallerFilePath] string path = null) => path;
+    private static int ThisLine([CallerLineNumber] int line = 0) => line;
+    public static int BreakpointTarget() => ThisLine();
+
+    private ICorDebugFunction UserFunction(string name) =>
+      myUserModule.GetFunctionFromToken((uint) typeof(CorDebuggerSessionTests).GetMethod(name).MetadataToken);
+
+    [Fact]
+    public void BreakpointOnASuspendedThreadIsPostponedAndDeliveredOnTheNextContinue()
+    {
+      var breakpoint = new Breakpoint(ThisFile(), BreakpointTarget());
+      mySession.BreakpointsManager.Add(breakpoint);
+      myProcessor.LoadModule(myAppDomain, myUserModule);
+      WaitForDebuggerThread();
+      var functionBreakpoint = ((CorDebugFunction) UserFunction(nameof(BreakpointTarget))).Breakpoints.Single();
+
+      myThread.DebugState = CorDebugThreadState.THREAD_SUSPEND;
+      myProcessor.Breakpoint(myAppDomain, myThread, functionBreakpoint);
+      WaitForDebuggerThread();
+      Assert.Empty(myEvents);
+
+      mySession.Continue();
+      WaitForDebuggerThread();
+      Assert.Empty(myEvents);
+
+      myThread.DebugState = CorDebugThreadState.THREAD_RUN;
+      var continues = myProcess.ContinueCount;
+      mySession.Continue();
+      WaitForDebuggerThread();
+      var hit = myEvents.Single();
+      Assert.Equal(TargetEventType.TargetHitBreakpoint, hit.Type);
+      Assert.Same(breakpoint, hit.BreakEvent);
+      Assert.Equal(7, hit.Thread.Id);
+      Assert.Equal(continues, myProcess.ContinueCount);
+    }
+
+    public static void Thrower() => throw new IgnoredByTestsException();
+
+    /// <summary>
+    /// The exception is thrown in user code (this module has symbols) and caught in a module
+    /// without symbols.
+    /// </summary>
+    private void ThrowCaughtOutsideUserCode()
+    {
+      myProcessor.LoadModule(myAppDomain, myUserModule);
+      var external = new CorDebugModule(new CorDebugAssembly(myAppDomain, "External"), null, Guid.NewGuid());
+      var handler = new CorDebugILFrame(external.GetFunctionFromToken(0x06000001), 0);
+      myThread.ActiveFrame = new CorDebugILFrame(UserFunction(nameof(Thrower)), 5) { Caller = handler };
+      var exceptionClass = new CorDebugClass(myUserModule, (uint) typeof(IgnoredByTestsException).MetadataToken);
+      myThread.CurrentException = new CorDebugValue(new CorDebugType(exceptionClass));
+      myProcessor.Exception(myAppDomain, myThread, handler, 0, CorDebugExceptionCallbackType.DEBUG_EXCEPTION_CATCH_HANDLER_FOUND, 0);
+      WaitForDebuggerThread();
+      myProcessor.ExceptionUnwind(myAppDomain, myThread, CorDebugExceptionUnwindCallbackType.DEBUG_EXCEPTION_INTERCEPTED, 0);
+      WaitForDebuggerThread();
+    }
+
+    [Fact]
+    public void ExceptionFromUserCodeUnhandledThereBreaksAtTheThrowOnceUnwound()
+    {
+      ThrowCaughtOutsideUserCode();
+
+      var stop = Assert.IsType<HandledExceptionTargetEventArgs>(myEvents.Single());
+      Assert.True(stop.IsUserUnhandled);
+      Assert.Same(myThread.ActiveFrame, myThread.InterceptedAt);
+      Assert.Equal(7, stop.Thread.Id);
+    }
+
+    [Fact]
+    public void ExceptionContinuesWhenUserUnhandledBreaksAreOffOrItsTypeIsIgnored()
+    {
+      mySession.Options.BreakOnUserUnhandledExceptions = false;
+      ThrowCaughtOutsideUserCode();
+      Assert.Empty(myEvents);
+
+      mySession.Options.BreakOnUserUnhandledExceptions = true;
+      mySession.Options.UserUnhandledExceptionsIgnoreList.Add(typeof(IgnoredByTestsException).FullName);
+      ThrowCaughtOutsideUserCode();
+      Assert.Empty(myEvents);
+      Assert.Null(myThread.InterceptedAt);
+    }
+
+    public static int Sum(int[] values)
+    {
+      var sum = 0;
+      foreach (var value in values)
+        sum += value;
+      return sum;
+    }
+
+    [Fact]
+    public void SteppingOverAHiddenSequencePointStopsOnTheNextVisibleOne()
+    {
+      myProcessor.LoadModule(myAppDomain, myUserModule);
+      WaitForDebuggerThread();
+      var function = UserFunction(nameof(Sum));
+      var points = mySession.AppDomainsManager.GetOrCreateModuleInfo(myUserModule).Reader.GetMethod(function.GetToken()).SequencePoints;
+      var hidden = points.First(p => p.IsHidden);
+      var visible = points.First(p => !p.IsHidden && p.IlOffset > hidden.IlOffset);
+      var frame = new CorDebugILFrame(function, (uint) hidden.IlOffset);
+      myThread.ActiveFrame = frame;
+
+      myProcessor.StepComplete(myAppDomain, myThread, myThread.CreateStepper(), CorDebugStepReason.STEP_NORMAL);
+      WaitForDebuggerThread();
+      Assert.Empty(myEvents);
+      Assert.Equal("range over", myThread.Steppers.Last().LastStep);
+
+      frame.SetIP((uint) visible.IlOffset);
+      myProcessor.StepComplete(myAppDomain, myThread, myThread.Steppers.Last(), CorDebugStepReason.STEP_NORMAL);
+      WaitForDebuggerThread();
+      Assert.Equal(TargetEventType.TargetStopped, myEvents.Single().Type);
+    }
+
+    private CorParameterizedMethodCall CallSum(CorDebugEval eval, ICorDebugValue[] args)
+    {
+      myProcessor.LoadModule(myAppDomain, myUserModule);
+      WaitForDebuggerThread();
+      var thread = mySession.ThreadsManager.GetThread(CorThread.Create(myThread));
+      var call = new CorParameterizedMethodCall(mySession, UserFunction(nameof(Sum)), new ICorDebugType[0], new ICorDebugType[0], args, thread,
+        new ValueFetchOptions(), eval);
+      mySession.QueuedTasks.QueueRuntimeEventToMainThread("Evaluate", call.Invoke);
+      WaitForDebuggerThread();
+      return call;
+    }
+
+    [Fact]
+    public void MethodCallRunsTheFunctionWithTheArgumentValuesUntilTheRuntimeCompletesIt()
+    {
+      var argument = new CorDebugValue(new CorDebugType(new CorDebugClass(myUserModule, (uint) typeof(IgnoredByTestsException).MetadataToken)));
+      var eval = new CorDebugEval { Result = new CorDebugValue(null) };
+      var call = CallSum(eval, new ICorDebugValue[] { argument });
+
+      Assert.Equal("Tests.Part005.CorDebuggerSessionTests.Sum(Tests.Part005.IgnoredByTestsException)", call.Description);
+      Assert.Equal("call", eval.Request);
+      Assert.Same(UserFunction(nameof(Sum)), eval.Function);
+      Assert.Same(argument, eval.Args.Single());
+      Assert.True(mySession.IsEvaluating);
+
+      myProcessor.EvalComplete(myAppDomain, myThread, eval);
+      Assert.Same(eval.Result, call.WaitForResult(TimeSpan.FromSeconds(10)));
+      Assert.False(mySession.IsEvaluating);
+    }
+
+    [Fact]
+    public void MethodCallThatThrowsInTheDebuggeeFails()
+    {
+      var eval = new CorDebugEval();
+      var call = CallSum(eval, new ICorDebugValue[0]);
+      myProcessor.EvalException(myAppDomain, myThread, eval);
+      Assert.Throws<InvalidOperationException>(() => call.WaitForResult(TimeSpan.FromSeconds(10)));
+    }
+
+    [Fact]
+    public void TypeLookupFindsTypesOfTheFramesModuleAndMakesTheirRuntimeTypes()
+    {
+      myProcessor.LoadModule(myAppDomain, myUserModule);
+      WaitForDebuggerThread();
+      var frame = new CorStackFrame(new CorDebugILFrame(UserFunction(nameof(Sum)), 0), 0, mySession);
+      var universe = mySession.GetComponent<CorTypeUniverse>();
+
+      var type = mySession.GetComponent<CorDebuggerEvaluatorTypeResolver>().ResolveType(frame, typeof(IgnoredByTestsException).FullName);
+      Assert.Equal(typeof(IgnoredByTestsException).FullName, type.FullName);
+      Assert.Null(universe.GetTypeByFullName(frame, "Tests.Part005.NoSuchType"));
+
+      var reified = (CorReifiedType) universe.GetReifiedType(1, type);
+      Assert.Equal((uint) typeof(IgnoredByTestsException).MetadataToken, reified.CorType.GetClass().GetToken());
+      Assert.Throws<InvalidOperationException>(() => universe.GetReifiedType(2, type));
+    }
+  }
+}
