@@ -213,5 +213,17 @@ namespace Tests.Part017
 
       Assert.Equal(new[] { "ShowInsufficientResourceEtwNotification()", "ShowNoEtwHostNotification()" }, ((Recorder) (object) publisher).Calls);
     }
+
+    [Fact]
+    public void EveryIssueKindHasATextHelpTopicAndIcon()
+    {
+      foreach (var type in Enum.GetValues<IssueType>())
+      {
+        type.HelpKeyword();
+        Assert.NotNull(type.PresentDescription());
+        Assert.NotNull(type.IconId());
+      }
+      Assert.Throws<ArgumentOutOfRangeException>(() => ((IssueType) 0).IconId());
+    }
   }
 }
