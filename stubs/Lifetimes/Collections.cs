@@ -15,7 +15,7 @@ namespace JetBrains.Collections.Viewable
     void View(Lifetime lifetime, Action<Lifetime, T> handler);
   }
 
-  public class ViewableSet<T> : IViewableSet<T>
+  public class ViewableSet<T> : IViewableSet<T>, IReadOnlyCollection<T>
   {
     private readonly List<T> myItems = new List<T>();
     private readonly Dictionary<T, List<LifetimeDefinition>> myItemLifetimes = new Dictionary<T, List<LifetimeDefinition>>();

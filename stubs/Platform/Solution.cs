@@ -79,6 +79,7 @@ namespace JetBrains.Application
       var solution = new SolutionImpl(lifetime, directory, Container);
       solution.Container.RegisterParts<SolutionComponentAttribute>(Assemblies);
       solution.Container.ComposeAll();
+      JetBrains.ProjectModel.Tasks.SolutionLoadTasks.RunLateListeners(solution, lifetime);
       return solution;
     }
   }

@@ -73,7 +73,7 @@ namespace JetBrains.Application.Threading
       myInterval = interval;
       Outgoing = new SimpleSignal(name + ".Outgoing");
       if (action != null) Outgoing.Advise(lifetime, _ => action());
-      myTimer = new Timer(_ => { if (myLifetime.IsAlive) Outgoing.Fire(JetBrains.Core.Unit.Instance); });
+      myTimer = new Timer(_ => { myPending = 0; if (myLifetime.IsAlive) Outgoing.Fire(JetBrains.Core.Unit.Instance); });
       lifetime.OnTermination(myTimer.Dispose);
     }
 
@@ -82,6 +82,22 @@ namespace JetBrains.Application.Threading
     public void FireIncoming()
     {
       if (myLifetime.IsAlive) myTimer.Change(myInterval, Timeout.InfiniteTimeSpan);
+      myPending = 1;
+    }
+
+    private int myPending;
+
+    /// <summary>Starts the interval unless one is already running: a stream of changes does not delay the action.</summary>
+    public void FireIncomingDontProlongate()
+    {
+      if (myLifetime.IsAlive && Interlocked.Exchange(ref myPending, 1) == 0) myTimer.Change(myInterval, Timeout.InfiniteTimeSpan);
+    }
+
+    /// <summary>Drops the running interval, if any.</summary>
+    public void CancelIncoming()
+    {
+      if (myLifetime.IsAlive) myTimer.Change(Timeout.InfiniteTimeSpan, Timeout.InfiniteTimeSpan);
+      myPending = 0;
     }
 
     public void FireIncoming<T>(T _) => FireIncoming();

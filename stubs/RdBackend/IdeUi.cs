@@ -5,6 +5,7 @@ using JetBrains.UI.Icons;
 
 namespace JetBrains.IDE.UI
 {
+  [JetBrains.Application.ShellComponent]
   public class IconHostBase
   {
     public IconModel Transform(IconId icon) => icon == null ? null : new IconModel(icon.Name);

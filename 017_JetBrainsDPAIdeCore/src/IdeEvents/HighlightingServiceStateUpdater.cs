@@ -15,7 +15,7 @@ namespace JetBrains.DPA.Ide.Core.IdeEvents
             {
                 // Highlightings count as ready only in the Done state. Every other state,
                 // including Running, clears the flag.
-                model.IsHighlightingsReady.Value = state == global::DPA.Core.Processing.ProcessingState.Done;
+                model.IsHighlightingsReady.Value = state == global::DPA.Core.Processing.ProcessingState.Ready;
             });
         }
     }

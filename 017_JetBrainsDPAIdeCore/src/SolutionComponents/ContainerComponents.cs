@@ -21,11 +21,12 @@ using JetBrains.ReSharper.Psi.Caches;
 using JetBrains.ReSharper.Resources.Shell;
 using JetBrains.TextControl;
 using JetBrains.TextControl.DocumentMarkup;
-using JetBrains.Application.UI.Options.OptionsDialog;
+using JetBrains.Application.UI.Options;
 using DPA.Core.Session;
 using DPA.Core.SolutionComponents;
 using DPA.Core.SolutionComponents.DPA;
 using DPA.Core.ShellComponents;
+using DPA.Core.Util.Tasks;
 
 namespace JetBrains.DPA.Ide.Core.SolutionComponents
 {

@@ -1,0 +1,81 @@
+using DPA.Core.Assembler;
+using DPA.Core.Processing;
+using DPA.Core.Processing.Impl;
+using DPA.Core.ShellComponents;
+using DPA.Core.Util.Tasks;
+using JetBrains.Application.Parts;
+using JetBrains.DPA.Ide.Core.IdeEvents;
+using JetBrains.Common.ArmatureExtension;
+using JetBrains.Lifetimes;
+using JetBrains.ProjectModel;
+using JetBrains.UsageStatistics.FUS.EventLog.Fus;
+using JetBrains.Util;
+using JetBrains.Util.Logging;
+
+namespace JetBrains.DPA.Ide.Core.SolutionComponents
+{
+  /// <summary>
+  /// The analysis usage counters of the solution.
+  /// </summary>
+  [SolutionComponent(Instantiation.DemandAnyThreadSafe)]
+  public class IdeDpaUsagesCollector : DpaUsagesCollector
+  {
+    public IdeDpaUsagesCollector(FeatureUsageLogger featureUsageLogger) : base(featureUsageLogger)
+    {
+    }
+  }
+
+  [SolutionComponent(Instantiation.DemandAnyThreadSafe)]
+  public class IdeSolutionStatistics : DpaSolutionStatistics
+  {
+    public IdeSolutionStatistics(IDpaUsagesCollector collector) : base(collector)
+    {
+    }
+  }
+
+  /// <summary>
+  /// Shows the analysis notifications; the host has no balloons, so they go to the log.
+  /// </summary>
+  [SolutionComponent(Instantiation.DemandAnyThreadSafe)]
+  public class IdeNotificationsPublisher : INotificationsPublisher
+  {
+    private static readonly ILogger ourLogger = Logger.GetLogger<IdeNotificationsPublisher>();
+
+    public void ShowIssuesNotification(bool allocationIssues, bool sqlIssues, bool aspIssues) =>
+      ourLogger.Info($"Dynamic program analysis found issues (allocations: {allocationIssues}, database: {sqlIssues}, ASP.NET: {aspIssues})");
+
+    public void ShowNoEtwHostNotification() => ourLogger.Info("Dynamic program analysis cannot start its collector host");
+
+    public void ShowInsufficientResourceEtwNotification() => ourLogger.Info("Dynamic program analysis has too few system resources for its collector");
+  }
+
+  /// <summary>
+  /// What the product adds to the scopes beside the IDE services: the shell's scheduler manager,
+  /// the priority schedulers and the suspicion cache.
+  /// </summary>
+  [SolutionComponent(Instantiation.DemandAnyThreadSafe)]
+  public class IdeDpaScopeConfigurator : IDpaScopeConfigurator
+  {
+    private readonly ITaskSchedulerManager myTaskSchedulerManager;
+
+    public IdeDpaScopeConfigurator(ITaskSchedulerManager taskSchedulerManager)
+    {
+      myTaskSchedulerManager = taskSchedulerManager;
+    }
+
+    public void SetupSolutionScope(SolutionScope scope, Lifetime lifetime)
+    {
+      scope.Builder.Treat<ITaskSchedulerManager>().AsInstance(myTaskSchedulerManager);
+      scope.Builder.Treat<PrioritySchedulers>().AsIs().AsSingleton(lifetime);
+      scope.Builder.Treat<ISuspicionCache>().AsCreated<SuspicionCache>().AsSingleton(lifetime);
+    }
+
+    public void SetupProcessingScope(ProcessingScope scope, Lifetime lifetime)
+    {
+    }
+
+    public void SetupPresentationScope(PresentationScope scope, Lifetime lifetime)
+    {
+    }
+  }
+}

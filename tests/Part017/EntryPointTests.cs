@@ -1,0 +1,57 @@
+using System;
+using System.IO;
+using System.Threading;
+using DPA.Core.Settings;
+using DPA.Core.SolutionComponents;
+using DPA.Core.SolutionComponents.DPA;
+using JetBrains.Application.Settings;
+using JetBrains.Application.Threading;
+using JetBrains.DataFlow;
+using JetBrains.DPA.Ide.Core.IdeEvents;
+using JetBrains.Lifetimes;
+using Xunit;
+
+namespace Tests.Part017
+{
+  public class EntryPointTests
+  {
+    private static void WaitFor(Func<bool> condition)
+    {
+      for (var i = 0; i < 200 && !condition(); i++) Thread.Sleep(50);
+      Assert.True(condition());
+    }
+
+    [Fact]
+    public void OpeningTheSolutionRunsTheAnalysisScopeAndSwitchingItOffEndsIt()
+    {
+      using var definition = Lifetime.Define();
+      var shell = Host.Program.StartShell(definition.Lifetime);
+      var solution = shell.OpenSolution(definition.Lifetime, Directory.CreateTempSubdirectory().FullName);
+      var facade = solution.GetComponent<DpaProcessorFacadeProvider>().ProcessorFacade;
+      var settings = solution.GetComponent<ISettingsStore>().BindToContextLive(definition.Lifetime, ContextRange.ApplicationWide);
+
+      WaitFor(() => facade.Value != null);
+      Assert.Same(facade.Value, solution.GetComponent<SolutionScopeComponent>().SolutionScope);
+
+      settings.SetValue(DpaSettings.IsEnabledExpr, false);
+      WaitFor(() => facade.Value == null);
+    }
+
+    [Fact]
+    public void IssueCountCrossingZeroIsPublishedAtOnceOtherChangesAfterTheInterval()
+    {
+      using var definition = Lifetime.Define();
+      var issues = new CollectionEvents<string>("Issues");
+      var count = issues.ThrottlingCountController(definition.Lifetime, new ShellLocks(), TimeSpan.FromMilliseconds(300));
+
+      issues.Add("first");
+      Assert.Equal(1, count.Value);
+      issues.Add("second");
+      Assert.Equal(1, count.Value);
+      WaitFor(() => count.Value == 2);
+      issues.Remove("first");
+      issues.Remove("second");
+      Assert.Equal(0, count.Value);
+    }
+  }
+}
