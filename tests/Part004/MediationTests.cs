@@ -14,9 +14,13 @@ using DPA.Core.Processing;
 using DPA.Core.Processing.Impl;
 using DPA.Core.Processing.Impl.ProcessTree;
 using DPA.Core.Session;
+using DPA.Core.Settings;
+using DPA.Core.SolutionComponents.DPA;
+using JetBrains.DPA.Ide.Core.SolutionComponents;
 using DPA.Core.ShellComponents;
 using DPA.Core.Util.Tasks;
 using JetBrains.Application;
+using JetBrains.Application.Settings;
 using JetBrains.Application.Threading;
 using JetBrains.Collections.Viewable;
 using JetBrains.Common.ArmatureExtension;
@@ -40,7 +44,7 @@ namespace Tests.Part004
     {
       public FeatureUsageLogger UsageLogger;
       public Shell Shell;
-      public readonly CollectionEvents<ISession> Sessions = new("Sessions");
+      public readonly IActiveSessionsEvents Active = new ActiveSessionsEvents();
       public ISolutionStatistics Statistics;
 
       public void SetupSolutionScope(SolutionScope scope, Lifetime lifetime)
@@ -55,10 +59,12 @@ namespace Tests.Part004
 
       public void SetupProcessingScope(ProcessingScope scope, Lifetime lifetime)
       {
-        scope.Builder.Treat<IProcessFilterService>().AsInstance(new ProcessFilter());
+        var settings = Shell.Container.GetComponent<ISettingsStore>();
+        settings.BindToContextLive(lifetime, ContextRange.ApplicationWide).SetIndexedValue(DpaSettings.ExcludeFiltersExpr, "excluded.*", true);
+        scope.Builder.Treat<IProcessFilterService>().AsInstance(new ProcessFilterService(lifetime, settings));
         scope.Builder.Treat<ICollectorParametersService>().AsInstance(new ParametersService());
         scope.Builder.Treat<IInspectingRelevanceThreshold>().AsInstance(new Thresholds());
-        scope.Builder.Treat<IActiveSessionsEvents>().AsInstance(new ActiveSessions(Sessions));
+        scope.Builder.Treat<IActiveSessionsEvents>().AsInstance(Active);
         scope.Builder.Treat<ProcessingScope.SessionScopeFactory>().AsInstance((processInfo, inspections, statistics, clrEvents, controlEvents, sessionLifetime) =>
           new SessionScope(sessionLifetime, scope.Builder, processInfo, inspections, statistics, clrEvents, controlEvents));
       }
@@ -66,11 +72,6 @@ namespace Tests.Part004
       public void SetupPresentationScope(PresentationScope scope, Lifetime lifetime)
       {
       }
-    }
-
-    private sealed class ProcessFilter : IProcessFilterService
-    {
-      public bool PassFilter(string processName) => processName != "Excluded.exe";
     }
 
     private sealed class ParametersService : ICollectorParametersService
@@ -89,13 +90,6 @@ namespace Tests.Part004
       public int IssuesCount => 100;
       public IReadOnlyDictionary<IssueType, long> GetThresholds() => new Dictionary<IssueType, long> { [IssueType.SqlRecordCount] = 5, [IssueType.SqlCommandCount] = 10 };
       public long? ResolveTreeThreshold => null;
-    }
-
-    private sealed class ActiveSessions : IActiveSessionsEvents
-    {
-      public ActiveSessions(ICollectionEvents<ISession> sessions) => Sessions = sessions;
-      public ICollectionEvents<ISession> Sessions { get; }
-      public IViewableProperty<int> ActiveSubscriptionsCount { get; } = new ViewableProperty<int>(0);
     }
 
     /// <summary>
@@ -175,7 +169,7 @@ namespace Tests.Part004
       var result = mediator.OnProcessStarting(config, false, "/work/app/App.exe", new StartingEnvironmentVars(), listener).Result;
 
       Assert.True(result.CollectorParameters.IsEmpty);
-      var session = Assert.Single(configurator.Sessions);
+      var session = Assert.Single(configurator.Active.Sessions);
       var suspicions = new List<Suspicion>();
       session.OnSuspicion.Advise(definition.Lifetime, suspicions.Add);
       var finished = new TaskCompletionSource();
@@ -209,6 +203,32 @@ namespace Tests.Part004
     }
 
     [Fact]
+    public void ProcessStartedInTheHostGetsTheParametersOfTheEnabledInspections()
+    {
+      using var definition = Lifetime.Define();
+      var solution = Host.Program.StartShell(definition.Lifetime).OpenSolution(definition.Lifetime, System.IO.Directory.CreateTempSubdirectory().FullName);
+      solution.GetComponent<ISettingsStore>().BindToContextLive(definition.Lifetime, ContextRange.ApplicationWide)
+        .SetIndexedValue(DpaSettings.EnableInspectionsExpr, IssueType.SqlConnectionCount, false);
+      var provider = solution.GetComponent<DpaProcessorFacadeProvider>();
+      Assert.True(SpinWait.SpinUntil(() => provider.ProcessorFacade.Value != null, TimeSpan.FromSeconds(10)));
+      var config = new BuildConfigurationInfo { Identity = new BuildConfigurationId("Release|Any CPU"), Name = "Release" };
+      Assert.NotNull(Task.Run(() => ((SolutionScope) provider.ProcessorFacade.Value).GetOrCreateProcessingScopeImpl(config)).Result);
+      var collector = new Collector();
+      var mediator = new RiderMediator(new SequentialScheduler("Mediator", System.Threading.Tasks.TaskScheduler.Default),
+        new TaskScheduler(definition.Lifetime, null, System.Threading.Tasks.TaskScheduler.Default, null), collector, collector,
+        new IProcessorFacadeProvider[] { provider }, CreateSessionId, collector, new SessionSignals(), solution.GetComponent<IdeSolutionStatistics>(), definition.Lifetime);
+      var listener = new ProcessListenerEvents();
+
+      mediator.OnProcessStarting(config, false, "/work/app/App.exe", new StartingEnvironmentVars(), listener).Wait();
+      ((IProcessListener) listener).StartNotified(Random.Shared.Next(100_000, 1_000_000));
+
+      Assert.True(collector.ClrSession.Task.Wait(TimeSpan.FromSeconds(10)));
+      var flags = collector.ClrSession.Task.Result.Parameters.Flags;
+      Assert.True(flags.HasFlag(CollectFlags.AllocationSampling | CollectFlags.SystemSqlCommandBefore | CollectFlags.AspController));
+      Assert.False(flags.HasFlag(CollectFlags.SystemSqlConnection));
+    }
+
+    [Fact]
     public void FilteredProcessGetsNoAnalysisSessionAndTheFilteringIsCounted()
     {
       using var definition = Lifetime.Define();
@@ -217,7 +237,7 @@ namespace Tests.Part004
       var result = mediator.OnProcessStarting(config, true, "/work/app/Excluded.exe", new StartingEnvironmentVars(), new ProcessListenerEvents()).Result;
 
       Assert.True(result.CollectorParameters.IsEmpty);
-      Assert.Empty(configurator.Sessions);
+      Assert.Empty(configurator.Active.Sessions);
       var filtered = Assert.Single(configurator.UsageLogger.Records, r => r.EventId == "DpaProcessFiltered");
       Assert.Equal("ProcessFilter", filtered.Data["reason"]);
     }

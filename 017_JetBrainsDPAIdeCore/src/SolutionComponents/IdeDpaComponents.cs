@@ -51,7 +51,9 @@ namespace JetBrains.DPA.Ide.Core.SolutionComponents
 
   /// <summary>
   /// What the product adds to the scopes beside the IDE services: the shell's scheduler manager,
-  /// the priority schedulers and the suspicion cache.
+  /// the priority schedulers and the suspicion cache; and to each processing scope the process
+  /// filter, the collector parameters, the thresholds, the sessions, the issues and the sessions' scopes;
+  /// and to each presentation scope its processing state, the highlighting switch and the completion source.
   /// </summary>
   [SolutionComponent(Instantiation.DemandAnyThreadSafe)]
   public class IdeDpaScopeConfigurator : IDpaScopeConfigurator
@@ -72,10 +74,20 @@ namespace JetBrains.DPA.Ide.Core.SolutionComponents
 
     public void SetupProcessingScope(ProcessingScope scope, Lifetime lifetime)
     {
+      scope.Builder.Treat<IProcessFilterService>().AsCreated<ProcessFilterService>().AsSingleton(lifetime);
+      scope.Builder.Treat<ICollectorParametersService>().AsCreated<CollectorParametersService>().AsSingleton(lifetime);
+      scope.Builder.Treat<IInspectingRelevanceThreshold>().AsCreated<InspectingRelevanceThreshold>().AsSingleton(lifetime);
+      scope.Builder.Treat<IActiveSessionsEvents>().AsCreated<ActiveSessionsEvents>().AsSingleton(lifetime);
+      scope.Builder.Treat<IActualIssuesOverThreshold>().AsCreated<ActualIssuesOverThreshold>().AsSingleton(lifetime);
+      scope.Builder.Treat<ProcessingScope.SessionScopeFactory>().AsInstance((processInfo, inspections, statistics, clrEvents, controlEvents, sessionLifetime) =>
+        new SessionScope(sessionLifetime, scope.Builder, processInfo, inspections, statistics, clrEvents, controlEvents));
     }
 
     public void SetupPresentationScope(PresentationScope scope, Lifetime lifetime)
     {
+      scope.Builder.Treat<ScopeProcessingState>().AsIs().AsSingleton(lifetime);
+      scope.Builder.Treat<IHighlightingSettingsService>().AsCreated<HighlightingSettingsService>().AsSingleton(lifetime);
+      scope.Builder.Treat<ICompletionSource>().AsCreated<CompletionSource>().AsSingleton(lifetime);
     }
   }
 }
