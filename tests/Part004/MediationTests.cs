@@ -111,7 +111,7 @@ namespace Tests.Part004
     /// <summary>
     /// The collector: it remembers the sessions it is asked to start.
     /// </summary>
-    private sealed class Collector : IAsyncCollectorController, ICollectorControllerProvider, ICollectorControllerMode, IChildProcessesMonitor
+    internal sealed class Collector : IAsyncCollectorController, ICollectorControllerProvider, ICollectorControllerMode, IChildProcessesMonitor
     {
       public readonly TaskCompletionSource<(CollectorParameters Parameters, int Pid, InterProcessHandle Handle)> ClrSession = new();
 

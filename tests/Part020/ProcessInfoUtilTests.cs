@@ -12,8 +12,16 @@ namespace Tests.Part020
   {
     private static readonly Func<int, List<string>> ourNoRuntimes = _ => new List<string>();
 
-    private static Process Start(string executable) =>
-      Process.Start(new ProcessStartInfo(executable, "30") {UseShellExecute = false});
+    /// <summary>Starts the executable and waits until the child has become it (its command line
+    /// names it), so the test does not read the forked runtime's command line.</summary>
+    private static Process Start(string executable)
+    {
+      var process = Process.Start(new ProcessStartInfo(executable, "30") {UseShellExecute = false});
+      var deadline = DateTime.UtcNow.AddSeconds(10);
+      while (!File.ReadAllText($"/proc/{process.Id}/cmdline").StartsWith(executable) && DateTime.UtcNow < deadline)
+        System.Threading.Thread.Sleep(10);
+      return process;
+    }
 
     [Fact]
     public void MainListsProcessesAndNamesItselfWithItsRuntime()

@@ -4,6 +4,9 @@ using DPA.Core.Assembler;
 using DPA.Core.DataCollector;
 using DPA.Core.Model;
 using DPA.Core.Model.Id;
+using DPA.Core.Model.Session;
+using DPA.Core.Processing.Impl.ActualIssuesService;
+using DPA.Core.Processing.Impl.SuspicionMatcherService;
 using DPA.Core.Presentation;
 using DPA.Core.Session;
 using DPA.Core.Settings;
@@ -83,14 +86,27 @@ namespace DPA.Core.Processing
   }
 
   /// <summary>
-  /// The issues over threshold of the scope, by issue id. Nothing matches suspicions into issues
-  /// yet (the matcher and merger are interfaces only), so the set stays as the scope fills it.
+  /// The issues over threshold of the scope, by issue id: the suspicions of its sessions (published
+  /// only over their threshold) matched into issues, archived and merged by the merger.
   /// </summary>
   public class ActualIssuesOverThreshold : IActualIssuesOverThreshold
   {
-    public ActualIssuesOverThreshold(Lifetime lifetime)
+    public ActualIssuesOverThreshold(Lifetime lifetime, IActiveSessionsEvents activeSessions, ISuspicionMatcher matcher, IMerger merger, IIssuesArchive archive)
     {
-      ActualIssues = new DictionaryEvents<IssueId, Issue>(lifetime, "ActualIssuesOverThreshold");
+      ActualIssues = merger.ActualIssues;
+      void OnIssue(SessionIssue issue)
+      {
+        archive.AddIssue(issue);
+        merger.AddIssue(issue);
+      }
+      matcher.OnNewIssue.Advise(lifetime, OnIssue);
+      matcher.OnExistingIssue.Advise(lifetime, OnIssue);
+      archive.OnIssueOutdated.Advise(lifetime, merger.OutdateIssue);
+      activeSessions.Sessions.View(lifetime, (sessionLifetime, session) =>
+      {
+        session.OnSuspicion.Advise(sessionLifetime, suspicion => matcher.HandleSuspicion(suspicion, session));
+        session.EvSessionFinished += () => merger.OnSessionFinished(session.Id);
+      });
     }
 
     public IDictionaryEvents<IssueId, Issue> ActualIssues { get; }

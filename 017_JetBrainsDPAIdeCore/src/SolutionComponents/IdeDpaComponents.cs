@@ -1,6 +1,8 @@
 using DPA.Core.Assembler;
 using DPA.Core.Processing;
 using DPA.Core.Processing.Impl;
+using DPA.Core.Processing.Impl.ActualIssuesService;
+using DPA.Core.Processing.Impl.SuspicionMatcherService;
 using DPA.Core.ShellComponents;
 using DPA.Core.Util.Tasks;
 using JetBrains.Application.Parts;
@@ -52,7 +54,7 @@ namespace JetBrains.DPA.Ide.Core.SolutionComponents
   /// <summary>
   /// What the product adds to the scopes beside the IDE services: the shell's scheduler manager,
   /// the priority schedulers and the suspicion cache; and to each processing scope the process
-  /// filter, the collector parameters, the thresholds, the sessions, the issues and the sessions' scopes;
+  /// filter, the collector parameters, the thresholds, the sessions, the issues (matcher, merger, archive) and the sessions' scopes;
   /// and to each presentation scope its processing state, the highlighting switch and the completion source.
   /// </summary>
   [SolutionComponent(Instantiation.DemandAnyThreadSafe)]
@@ -78,6 +80,9 @@ namespace JetBrains.DPA.Ide.Core.SolutionComponents
       scope.Builder.Treat<ICollectorParametersService>().AsCreated<CollectorParametersService>().AsSingleton(lifetime);
       scope.Builder.Treat<IInspectingRelevanceThreshold>().AsCreated<InspectingRelevanceThreshold>().AsSingleton(lifetime);
       scope.Builder.Treat<IActiveSessionsEvents>().AsCreated<ActiveSessionsEvents>().AsSingleton(lifetime);
+      scope.Builder.Treat<ISuspicionMatcher>().AsCreated<SuspicionMatcher>().AsSingleton(lifetime);
+      scope.Builder.Treat<IMerger>().AsCreated<Merger>().AsSingleton(lifetime);
+      scope.Builder.Treat<IIssuesArchive>().AsCreated<IssuesArchive>().AsSingleton(lifetime);
       scope.Builder.Treat<IActualIssuesOverThreshold>().AsCreated<ActualIssuesOverThreshold>().AsSingleton(lifetime);
       scope.Builder.Treat<ProcessingScope.SessionScopeFactory>().AsInstance((processInfo, inspections, statistics, clrEvents, controlEvents, sessionLifetime) =>
         new SessionScope(sessionLifetime, scope.Builder, processInfo, inspections, statistics, clrEvents, controlEvents));
