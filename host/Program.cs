@@ -145,7 +145,7 @@ namespace Host
       using var dialog = Lifetime.Define(myShell.Lifetime, "Options dialog");
       var pages = new ComponentContainer(dialog.Lifetime, "Options", mySolution.Container)
         .RegisterValue(new OptionsDialog.OptionsPageContext())
-        .RegisterValue(new OptionsSettingsSmartContext(mySolution.GetComponent<ISettingsStore>()))
+        .RegisterValue(new OptionsSettingsSmartContext())
         .RegisterParts<OptionsPageAttribute>(myShell.Assemblies);
       pages.ComposeAll();
       foreach (var page in pages.PartTypes.Select(t => t.GetCustomAttribute<OptionsPageAttribute>()).OrderBy(a => a.ParentId).ThenBy(a => a.Sequence))

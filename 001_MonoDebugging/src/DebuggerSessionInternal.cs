@@ -33,7 +33,6 @@ namespace Mono.Debugging
     ILogger Logger { get; }
     IManagedSymbolReader GetSymbolReader(FileSystemPath modulePath, Guid mvid, bool canGetInfoFromHost);
     bool HasProviderForModule(Guid mvid);
-    FileSystemPath TryGetModulePath(Guid mvid);
     Tuple<IManagedSymbolDocument, Guid> GetDocumentAndMvid(IUserDebugPath userPath, bool canGetInfoFromHost);
     Task<ExtendedDebugData> GetTypeDebugInfoForToken(FileSystemPath modulePath, uint token);
     Task<ExtendedDebugData> GetTypeDebugInfoForDocument(IUserDebugPath userPath);

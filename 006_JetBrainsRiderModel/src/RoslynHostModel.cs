@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using JetBrains.Core;
 using JetBrains.Rd;
 using JetBrains.Rd.Base;
@@ -105,12 +104,6 @@ public sealed record RoslynBackendToFrontendError(string ProjectName, string Tex
 }
 
 internal static class ModelEx {
-    /// <summary>Registers the member under its key, so it is identified and bound with the model.</summary>
-    public static T Child<T>(this RdBindableBase model, string key, T member) {
-        model.BindableChildren.Add(new KeyValuePair<string, object>(key, member));
-        return member;
-    }
-
     public static RdProperty<bool> BoolProperty() => new RdProperty<bool>(Serializers.ReadBool, Serializers.WriteBool, false);
     public static RdProperty<string> StringProperty() => new RdProperty<string>(SerializersEx.NullableClass<string>(Serializers.ReadString), SerializersEx.NullableClass<string>(Serializers.WriteString), null);
 }

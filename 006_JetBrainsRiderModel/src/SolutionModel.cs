@@ -13,8 +13,7 @@ public class SolutionModel : RdExtBase {
 
     public SolutionModel(Lifetime lifetime, IProtocol protocol) {
         BindableChildren.Add(new KeyValuePair<string, object>("solution", _Solution));
-        Identify(protocol.Identities, RdId.Root.Mix("SolutionModel"));
-        Bind(lifetime, protocol, "SolutionModel");
+        BindProtocolModel(protocol, "SolutionModel", lifetime);
     }
 
     public Solution GetCurrentSolution() => _Solution;

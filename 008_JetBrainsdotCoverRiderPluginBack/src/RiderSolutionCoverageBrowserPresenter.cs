@@ -226,7 +226,7 @@ namespace JetBrains.dotCover.RiderPlugin.Backend.UnitTesting.SolutionCoverage
     }
 
     private void WhenStatisticsTypeIs(RdDotCoverCoverageTreeStatisticsType statisticsType, Lifetime statisticsTypeLifetime,
-      JetBrains.dotCover.Core.ComponentContainers.IReadOnlySimpleContainer snapshotContainer)
+      ILightContainer snapshotContainer)
     {
       var unitTestsCoverageTreeConfigurator = snapshotContainer.GetComponent<IUnitTestsCoverageTreeConfigurator>();
 

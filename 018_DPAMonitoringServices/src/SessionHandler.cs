@@ -19,7 +19,6 @@ namespace DPA.Monitoring.Services
     public SessionHandler(Lifetime lifetime, MediatorSessionId sessionId, ProtocolDotNetSession session,
       CounterProtocolSessionSettings settings, IClrEvents clrEvents, IControlEvents controlEvents)
     {
-      SessionId = sessionId;
       var sessionLifetime = Lifetime.Define(lifetime, $"MonitoringSession {sessionId}");
       var config = new CounterProducerConfiguration(settings);
       new CounterEventHandler(sessionLifetime.Lifetime, session.OnCounter, config).Subscribe(clrEvents);
@@ -31,8 +30,6 @@ namespace DPA.Monitoring.Services
       clrEvents.EventsFinished.Advise(sessionLifetime.Lifetime, _ => Finish(sessionLifetime));
       controlEvents.StopReason.Advise(sessionLifetime.Lifetime, _ => Finish(sessionLifetime));
     }
-
-    public MediatorSessionId SessionId { get; }
 
     public IReadonlyProperty<bool> Finished => myFinished;
 

@@ -10,12 +10,14 @@ using JetBrains.Diagnostics;
 using JetBrains.Lifetimes;
 using JetBrains.Platform.RdFramework;
 using JetBrains.Platform.RdFramework.Impl;
+using JetBrains.Platform.RdFramework.Util;
 using JetBrains.ProjectModel;
 using JetBrains.Rd.Base;
 using JetBrains.Rd.Impl;
 using JetBrains.Rd.Tasks;
 using JetBrains.ReSharper.Daemon;
 using JetBrains.ReSharper.Feature.Services.Daemon;
+using JetBrains.ReSharper.Psi;
 using JetBrains.ReSharper.Resources.Shell;
 using JetBrains.Rider.Backend.Env;
 using JetBrains.Rider.Backend.Features;
@@ -107,8 +109,8 @@ namespace JetBrains.Rider.Roslyn.Host
               // The worker counts as busy if any task is running or either change state is
               // Scheduled. Unset states count as idle.
               return session.RunningTasks.Count > 0 ||
-                     session.ChangeState.HasValue && session.ChangeState.Value == ChangeState.Scheduled ||
-                     session.ApplyingChangeState.HasValue &&
+                     session.ChangeState.HasValue() && session.ChangeState.Value == ChangeState.Scheduled ||
+                     session.ApplyingChangeState.HasValue() &&
                      session.ApplyingChangeState.Value == ApplyingChangeState.Scheduled;
             }
 
@@ -270,8 +272,8 @@ namespace JetBrains.Rider.Roslyn.Host
 
       // A state that has never been set counts as not ready. Both the change state and the
       // applying-change state must be Ready.
-      var isChangeStateReady = session.ChangeState.HasValue && session.ChangeState.Value == ChangeState.Ready;
-      var isApplyingChangeStateReady = session.ApplyingChangeState.HasValue &&
+      var isChangeStateReady = session.ChangeState.HasValue() && session.ChangeState.Value == ChangeState.Ready;
+      var isApplyingChangeStateReady = session.ApplyingChangeState.HasValue() &&
                                        session.ApplyingChangeState.Value == ApplyingChangeState.Ready;
       var roslynReady = isChangeStateReady && isApplyingChangeStateReady;
       frontendModel.RoslynReady.Value = roslynReady && HasLoadedProject();

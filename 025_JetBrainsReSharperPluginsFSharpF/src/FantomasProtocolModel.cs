@@ -59,8 +59,7 @@ namespace JetBrains.ReSharper.Plugins.FSharp.Fantomas.Client
     {
       _FormatCode = new RdCall<RdFantomasFormatArgs, String>(RdFantomasFormatArgs.Read, RdFantomasFormatArgs.Write, Serializers.ReadString, Serializers.WriteString);
       BindableChildren.Add(new KeyValuePair<string, object>("formatCode", _FormatCode));
-      Identify(protocol.Identities, RdId.Root.Mix("FantomasProtocolModel"));
-      Bind(lifetime, protocol, "FantomasProtocolModel");
+      BindProtocolModel(protocol, "FantomasProtocolModel", lifetime);
     }
 
     protected override Action<ISerializers> Register => RegisterDeclaredTypesSerializers;

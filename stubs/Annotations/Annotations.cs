@@ -21,10 +21,7 @@ namespace JetBrains.Annotations
     public ContractAnnotationAttribute(string contract) { Contract = contract; }
     public string Contract { get; }
   }
-}
 
-namespace JetBrains.Annotations
-{
   /// <summary>Marks a type whose members may be called from any thread.</summary>
   [AttributeUsage(AttributeTargets.Class | AttributeTargets.Struct | AttributeTargets.Method)]
   public sealed class ThreadSafeAttribute : Attribute { }

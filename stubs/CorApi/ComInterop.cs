@@ -284,7 +284,6 @@ namespace JetBrains.Debugger.CorApi.ComInterop
   {
     public List<CorDebugThread> Threads { get; } = new List<CorDebugThread>();
     public int ContinueCount { get; private set; }
-    public bool ExceptionCallbacksOutsideOfMyCode { get; private set; }
     /// <summary>Threads the runtime still has callbacks queued for.</summary>
     public HashSet<ICorDebugThread> ThreadsWithQueuedCallbacks { get; } = new HashSet<ICorDebugThread>();
 
@@ -313,12 +312,7 @@ namespace JetBrains.Debugger.CorApi.ComInterop
     public bool HasQueuedCallbacks(ICorDebugThread thread) => ThreadsWithQueuedCallbacks.Contains(thread);
     public int EnableLogMessages(int enable) => 0;
     public int SetDesiredNGENCompilerFlags(CorDebugJITCompilerFlags flags) => 0;
-
-    public int EnableExceptionCallbacksOutsideOfMyCode(int enable)
-    {
-      ExceptionCallbacksOutsideOfMyCode = enable != 0;
-      return 0;
-    }
+    public int EnableExceptionCallbacksOutsideOfMyCode(int enable) => 0;
   }
 
   public class CorDebugAppDomain : ICorDebugAppDomain
@@ -334,15 +328,9 @@ namespace JetBrains.Debugger.CorApi.ComInterop
       myName = name;
     }
 
-    public bool IsAttached { get; private set; }
     public uint GetID() => myId;
     public string GetName() => myName;
-
-    public int Attach()
-    {
-      IsAttached = true;
-      return 0;
-    }
+    public int Attach() => 0;
 
     public int GetProcess(out ICorDebugProcess process)
     {
@@ -431,14 +419,12 @@ namespace JetBrains.Debugger.CorApi.ComInterop
     }
 
     public Guid Mvid { get; }
-    public bool IsJustMyCode { get; private set; }
-    public CorDebugJITCompilerFlags JitFlags { get; private set; }
 
     public string GetName() => myPath ?? "<in memory>";
     public ICorDebugAssembly GetAssembly() => myAssembly;
     public Guid GetMvid() => Mvid;
     public bool IsInMemory() => myPath == null;
-    public void SetJustMyCode(bool isJustMyCode) => IsJustMyCode = isJustMyCode;
+    public void SetJustMyCode(bool isJustMyCode) { }
 
     public ICorDebugClass GetClassFromToken(uint token) => new CorDebugClass(this, token);
 
@@ -449,11 +435,7 @@ namespace JetBrains.Debugger.CorApi.ComInterop
       return function;
     }
 
-    public int SetJITCompilerFlags(CorDebugJITCompilerFlags flags)
-    {
-      JitFlags = flags;
-      return 0;
-    }
+    public int SetJITCompilerFlags(CorDebugJITCompilerFlags flags) => 0;
   }
 
   public class CorDebugFunction : ICorDebugFunction
@@ -491,15 +473,9 @@ namespace JetBrains.Debugger.CorApi.ComInterop
       myOffset = offset;
     }
 
-    public bool IsActive { get; private set; }
     public ICorDebugFunction GetFunction() => myFunction;
     public uint GetOffset() => myOffset;
-
-    public int Activate(int active)
-    {
-      IsActive = active != 0;
-      return 0;
-    }
+    public int Activate(int active) => 0;
   }
 
   /// <summary>An IL frame of a function at an IL offset.</summary>
@@ -563,29 +539,15 @@ namespace JetBrains.Debugger.CorApi.ComInterop
   public class CorDebugStepper : ICorDebugStepper
   {
     public string LastStep { get; private set; }
-    public COR_DEBUG_STEP_RANGE[] LastRanges { get; private set; }
-    public bool IsActive { get; private set; }
 
     public int Step(int stepIn) => Record(stepIn != 0 ? "into" : "over");
-
-    public int StepRange(int stepIn, COR_DEBUG_STEP_RANGE[] ranges, uint count)
-    {
-      LastRanges = ranges;
-      return Record(stepIn != 0 ? "range into" : "range over");
-    }
-
+    public int StepRange(int stepIn, COR_DEBUG_STEP_RANGE[] ranges, uint count) => Record(stepIn != 0 ? "range into" : "range over");
     public int StepOut_() => Record("out");
-
-    public int Deactivate()
-    {
-      IsActive = false;
-      return 0;
-    }
+    public int Deactivate() => 0;
 
     private int Record(string step)
     {
       LastStep = step;
-      IsActive = true;
       return 0;
     }
   }

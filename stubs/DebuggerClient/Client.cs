@@ -16,6 +16,8 @@ namespace Mono.Debugging.Client
   public class DebuggerSessionOptions
   {
     public EvaluationOptions EvaluationOptions { get; set; } = new EvaluationOptions();
+    public bool EnableHeuristicPathResolve { get; set; } = true;
+    public bool EnableExternalSourceDebug { get; set; }
   }
 
   public interface IDebuggerSession
@@ -52,7 +54,7 @@ namespace Mono.Debugging.Client.CallStacks
   public interface IStackFrame : Values.IDebuggerHierarchyObject
   {
     IDebuggerSession DebuggerSession { get; }
-    int GetAppDomainId();
+    ulong GetAppDomainId();
   }
 
   public interface ICallStack
@@ -208,6 +210,7 @@ namespace Mono.Debugging.Client.DebuggerOptions
     bool AllowCachingCompilationResult { get; }
     bool AllowTargetInvoke { get; }
     IReadOnlyList<ExtraAssemblyInfo> ExtraAssemblyInfos { get; }
+    int DFATimeout { get; }
   }
 
   public class EvaluationOptions : IEvaluationOptions
@@ -235,6 +238,8 @@ namespace Mono.Debugging.Client.DebuggerOptions
       change(copy);
       return copy;
     }
+
+    public static EvaluationOptions CloneWith(this IEvaluationOptions options, Action<EvaluationOptions> change) => options.MutableCloneWith(change);
 
     /// <summary>The session's evaluation options as the value fetch options of one evaluation allow them.</summary>
     public static IEvaluationOptions Apply(IEvaluationOptions options, Mono.Debugging.Client.Values.Render.IValueFetchOptions fetchOptions) =>
@@ -272,7 +277,7 @@ namespace Mono.Debugging.Client.AppDomainsInfo
   public interface IAppDomainsManager
   {
     /// <summary>Null for an app domain not known (yet).</summary>
-    IAppDomainInfo GetAppDomainInfoById(int id);
+    IAppDomainInfo GetAppDomainInfoById(ulong id);
   }
 
   public interface IAssemblyInfo<TAssembly, TModule>

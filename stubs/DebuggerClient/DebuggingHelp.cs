@@ -3,6 +3,7 @@
 using System;
 using System.Globalization;
 using System.Threading;
+using JetBrains.Lifetimes;
 
 namespace Mono.DebuggingHelp.Launch
 {
@@ -13,14 +14,7 @@ namespace Mono.DebuggingHelp.Launch
       var previous = (Thread.CurrentThread.CurrentCulture, Thread.CurrentThread.CurrentUICulture);
       Thread.CurrentThread.CurrentCulture = culture;
       Thread.CurrentThread.CurrentUICulture = culture;
-      return new Restore(() => (Thread.CurrentThread.CurrentCulture, Thread.CurrentThread.CurrentUICulture) = previous);
-    }
-
-    private sealed class Restore : IDisposable
-    {
-      private Action myAction;
-      public Restore(Action action) { myAction = action; }
-      public void Dispose() => Interlocked.Exchange(ref myAction, null)?.Invoke();
+      return new DisposeAction(() => (Thread.CurrentThread.CurrentCulture, Thread.CurrentThread.CurrentUICulture) = previous);
     }
   }
 }

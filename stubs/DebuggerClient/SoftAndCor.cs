@@ -168,28 +168,13 @@ namespace Mono.Debugging.Client.Events
 namespace Mono.Debugging.Client
 {
   /// <summary>
-  /// The symbol document urls and module directories seen so far, to resolve a path the user names
-  /// that the symbols spell differently.
+  /// Is told the symbol document urls and module directories seen, to resolve a path the user names
+  /// that the symbols spell differently; nothing asks it to resolve one yet.
   /// </summary>
   public class HeuristicPathResolver
   {
-    private readonly HashSet<string> myDocuments = new HashSet<string>();
-    private readonly HashSet<string> myDirectories = new HashSet<string>();
-
-    public IReadOnlyCollection<string> Documents => myDocuments;
-    public IReadOnlyCollection<string> Directories => myDirectories;
-
-    public void AddDocumentInfos(IEnumerable<string> urls)
-    {
-      lock (myDocuments)
-        myDocuments.UnionWith(urls);
-    }
-
-    public void AddDirectory(JetBrains.Util.FileSystemPath directory)
-    {
-      lock (myDocuments)
-        myDirectories.Add(directory.FullPath);
-    }
+    public void AddDocumentInfos(IEnumerable<string> urls) { }
+    public void AddDirectory(JetBrains.Util.FileSystemPath directory) { }
   }
 }
 

@@ -112,23 +112,19 @@ namespace JetBrains.Profiler.Features.Base.Results.Handling
 
   public interface IProfilerResultsHandler
   {
-    void OnLogDone(LogDoneEventArgs args);
     void OnSnapshotDone(SnapshotDoneEventArgs args);
   }
 
   public class DelegateResultHandler : IProfilerResultsHandler
   {
-    private readonly Action<LogDoneEventArgs, object> myLogDone;
     private readonly Action<SnapshotDoneEventArgs, object> mySnapshotDone;
 
     public DelegateResultHandler(object owner, Action<object, object, object> started, Action<object, object> progress,
       Action<LogDoneEventArgs, object> logDone, Action<SnapshotDoneEventArgs, object> snapshotDone, Action<object> finished)
     {
-      myLogDone = logDone;
       mySnapshotDone = snapshotDone;
     }
 
-    public void OnLogDone(LogDoneEventArgs args) => myLogDone(args, null);
     public void OnSnapshotDone(SnapshotDoneEventArgs args) => mySnapshotDone(args, null);
   }
 

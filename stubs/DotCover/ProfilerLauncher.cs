@@ -57,8 +57,6 @@ namespace JetBrains.dotCover.ClientCore.ProfilerLauncher.Model.Interface
   public class CoverageConfiguration : ICoverageConfiguration
   {
     public CoverageFilterSet Filters { get; private set; }
-    public AttributeFilterSet AttributeFilters { get; private set; }
-    public bool UseNativeImages { get; private set; }
     public string Executable { get; private set; }
     public string Arguments { get; private set; }
     public string WorkingDirectory { get; private set; }
@@ -72,8 +70,8 @@ namespace JetBrains.dotCover.ClientCore.ProfilerLauncher.Model.Interface
     }
 
     public void SetFilters(CoverageFilterSet filters) => Filters = filters;
-    public void SetAttributeFilters(AttributeFilterSet filters) => AttributeFilters = filters;
-    public void SetUseNativeImages(bool value) => UseNativeImages = value;
+    public void SetAttributeFilters(AttributeFilterSet filters) { }
+    public void SetUseNativeImages(bool value) { }
     public void SetMethodRegionsGathering(bool value) { }
     public void SetCyclomaticComplexityGathering(bool value) { }
 
@@ -130,14 +128,12 @@ namespace JetBrains.dotCover.ClientCore.ProfilerLauncher.Model.Interface
     ICoverageConfiguration EditConfiguration(ICoverageConfiguration configuration, ConfigurationContext context);
   }
 
+  /// <summary>No user here asks to edit a launch's configuration.</summary>
   [ShellComponent]
   public class ConfiguratorFacade : IConfiguratorFacade
   {
-    /// <summary>Set by the user to edit the next launch's configuration.</summary>
-    public Func<ICoverageConfiguration, ICoverageConfiguration> Editor { get; set; }
-
-    public bool IsAdditionalConfigurationRequested() => Editor != null;
-    public ICoverageConfiguration EditConfiguration(ICoverageConfiguration configuration, ConfigurationContext context) => Editor?.Invoke(configuration);
+    public bool IsAdditionalConfigurationRequested() => false;
+    public ICoverageConfiguration EditConfiguration(ICoverageConfiguration configuration, ConfigurationContext context) => configuration;
   }
 }
 

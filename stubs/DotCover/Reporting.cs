@@ -69,7 +69,7 @@ namespace JetBrains.dotCover.Workspace.Contract.Reporting
         var html = new StringBuilder("<html><head><title>Coverage report</title></head><body><table>\n<tr><th>Module</th><th>Type</th><th>Method</th><th>Covered</th><th>Total</th><th>%</th></tr>\n");
         foreach (var m in Methods())
           html.Append($"<tr><td>{WebUtility.HtmlEncode(m.Module)}</td><td>{WebUtility.HtmlEncode(m.Type)}</td><td>{WebUtility.HtmlEncode(m.Method)}</td><td>{m.Covered}</td><td>{m.Total}</td><td>{Percent(m.Covered, m.Total)}</td></tr>\n");
-        html.Append($"<tr><th colspan='3'>Total</th><td>{mySnapshot.CoveredStatements}</td><td>{mySnapshot.TotalStatements}</td><td>{mySnapshot.CoveragePercent}</td></tr>\n</table></body></html>\n");
+        html.Append($"<tr><th colspan='3'>Total</th><td>{mySnapshot.CoveredStatements}</td><td>{mySnapshot.TotalStatements}</td><td>{Percent(mySnapshot.CoveredStatements, mySnapshot.TotalStatements)}</td></tr>\n</table></body></html>\n");
         File.WriteAllText(fileName, html.ToString());
       });
 

@@ -38,13 +38,12 @@ namespace JetBrains.dotCover.Shared.Tasks
   public static class TaskLoggingEx
   {
     /// <summary>Logs the task's failure when it fails.</summary>
-    public static Task LogOnFaulted(this Task task, ILogger logger, bool localOnly = false) =>
+    public static void LogOnFaulted(this Task task, ILogger logger, bool localOnly = false) =>
       task.ContinueWith(t => logger.Log(LoggingLevel.ERROR, t.Exception.GetBaseException().Message, t.Exception), TaskContinuationOptions.OnlyOnFaulted);
   }
 }
 
 namespace JetBrains.dotCover.Shared { internal static class NamespaceMarker { } }
-namespace JetBrains.dotCover.Shared.LightContainer { internal static class NamespaceMarker { } }
 namespace JetBrains.dotCover.Shared.Testing { internal static class NamespaceMarker { } }
 namespace JetBrains.dotCover.Workspace.Contract.UnitTesting.Model { internal static class NamespaceMarker { } }
 namespace JetBrains.dotCover.Workspace.Contract.UnitTesting.Model.Structures { internal static class NamespaceMarker { } }

@@ -44,7 +44,6 @@ namespace JetBrains.dotCover.Workspace.Contract.SnapshotCore
 
     public int TotalStatements => Statements.Count;
     public int CoveredStatements => Statements.Count(s => s.Covered);
-    public int CoveragePercent => TotalStatements == 0 ? 0 : CoveredStatements * 100 / TotalStatements;
 
     public StatementCoverage Add(string module, string type, string method, int index, long hits, IEnumerable<string> tests)
     {

@@ -1,9 +1,9 @@
 // Stand-in for the coverage engine's workspaces (JetBrains.dotCover.Workspace,
 // JetBrains.dotCover.ClientCore.Workspaces.Model.Interface, JetBrains.dotCover.Core.ComponentContainers,
-// JetBrains.dotCover.Workspace.Contract.Infrastructure/WorkspaceCore): a workspace holds one coverage
-// snapshot at a time; the snapshot's container holds the engine services over that snapshot and
-// composes the snapshot client components of the loaded assemblies, over the workspace's components
-// and those of the container the workspace was created in.
+// JetBrains.dotCover.Shared.LightContainer, JetBrains.dotCover.Workspace.Contract.Infrastructure/WorkspaceCore):
+// a workspace holds one coverage snapshot at a time; the snapshot's container holds the engine
+// services over that snapshot and composes the snapshot client components of the loaded assemblies,
+// over the workspace's components and those of the container the workspace was created in.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -15,6 +15,7 @@ using JetBrains.Collections.Viewable;
 using JetBrains.DataFlow;
 using JetBrains.dotCover.ClientCore.Workspaces.Model.Interface;
 using JetBrains.dotCover.Core.ComponentContainers;
+using JetBrains.dotCover.Shared.LightContainer;
 using JetBrains.dotCover.Workspace.Contract.Infrastructure;
 using JetBrains.dotCover.Workspace.Contract.SnapshotCore;
 using JetBrains.dotCover.Workspace.Contract.WorkspaceCore;
@@ -88,9 +89,8 @@ namespace JetBrains.dotCover.Workspace
 
 namespace JetBrains.dotCover.Core.ComponentContainers
 {
-  public interface IReadOnlySimpleContainer
+  public interface IReadOnlySimpleContainer : ILightContainer
   {
-    T GetComponent<T>() where T : class;
     T TryGetComponent<T>() where T : class;
   }
 
@@ -100,6 +100,14 @@ namespace JetBrains.dotCover.Core.ComponentContainers
     public SimpleContainer(ComponentContainer container) { myContainer = container; }
     public T GetComponent<T>() where T : class => myContainer.GetComponent<T>();
     public T TryGetComponent<T>() where T : class => myContainer.TryGetComponent<T>();
+  }
+}
+
+namespace JetBrains.dotCover.Shared.LightContainer
+{
+  public interface ILightContainer
+  {
+    T GetComponent<T>() where T : class;
   }
 }
 

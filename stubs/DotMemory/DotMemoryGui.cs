@@ -304,7 +304,6 @@ namespace JetBrains.DotMemory.Rider.GUI.Components
     public bool IsDark { get; private set; }
     public IViewableProperty<SupportedThemes> ThemeSelected { get; } = new ViewableProperty<SupportedThemes>(SupportedThemes.Light);
     public ISimpleSignal ThemeLoaded { get; } = new SimpleSignal("ThemeLoaded");
-    public SupportedThemes? LoadedTheme { get; private set; }
 
     public void LoadTheme(SupportedThemes themeType)
     {
@@ -312,7 +311,6 @@ namespace JetBrains.DotMemory.Rider.GUI.Components
       var application = Avalonia.Application.Current;
       if (application != null)
         application.RequestedThemeVariant = themeType == SupportedThemes.Follow ? ThemeVariant.Default : IsDark ? ThemeVariant.Dark : ThemeVariant.Light;
-      LoadedTheme = themeType;
       ThemeLoaded.Fire();
     }
 
@@ -328,7 +326,6 @@ namespace JetBrains.DotMemory.Rider.GUI.Assembling
 {
   using JetBrains.Application.Progress;
   using JetBrains.Application.UI.Controls.FileSystem;
-  using JetBrains.Application.UI.Progress;
 
   /// <summary>
   /// The profiler's global scope: a builder that the GUI scope fills with the home and workspace

@@ -49,8 +49,6 @@ namespace JetBrains.Rider.Frontend
 
       Readiness.Ready.Advise(lifetime, ready => Ready.Value = ready);
       Logger.Message.Advise(lifetime, entry => { lock (LogEntries) LogEntries.Add(entry); });
-      WindowManagement.PasteFromClipboard.Set(_ => Clipboard);
-      WindowManagement.CopyToClipboard.Advise(lifetime, text => Clipboard = text);
       Dialogs.BrowseForOpenFolder.Set(Answer);
       Dialogs.BrowseForOpenFile.Set(Answer);
       Dialogs.BrowseForSaveFile.Set(Answer);
@@ -68,7 +66,6 @@ namespace JetBrains.Rider.Frontend
 
     public IViewableProperty<ProcessIsReady> Ready { get; } = new ViewableProperty<ProcessIsReady>(null);
     public List<ExternalLogEntry> LogEntries { get; } = new List<ExternalLogEntry>();
-    public string Clipboard { get; set; } = "";
 
     /// <summary>Answers a dialog: the path chosen, or null to cancel. Each request is kept.</summary>
     public Func<FileDialogParams, string> AnswerDialog { get; set; } = _ => null;

@@ -90,6 +90,16 @@ namespace JetBrains.DataFlow
 {
   using JetBrains.Collections.Viewable;
 
+  /// <summary>The platform's hash set; here because its users import this namespace.</summary>
+  public class JetHashSet<T> : HashSet<T>
+  {
+  }
+
+  /// <summary>A set others watch but do not change.</summary>
+  public interface IReadonlyCollectionEvents<T> : IViewableSet<T>
+  {
+  }
+
   public interface ICollectionEvents<T> : IViewableSet<T>, IReadonlyCollectionEvents<T>
   {
     bool Add(T item);

@@ -179,6 +179,9 @@ namespace JetBrains.DataFlow
   {
     public static void FlowInto<T>(this ISource<T> source, Lifetime lifetime, ISignal<T> target) => source.Advise(lifetime, target.Fire);
 
+    /// <summary>Fires the target whenever the source fires.</summary>
+    public static void FlowInto<T>(this ISource<T> source, Lifetime lifetime, ISimpleSignal target) => source.Advise(lifetime, _ => target.Fire(Core.Unit.Instance));
+
     public static void Fire(this ISimpleSignal signal) => signal.Fire(Core.Unit.Instance);
 
     public static void Advise(this ISimpleSignal signal, Lifetime lifetime, Action handler) => signal.Advise(lifetime, _ => handler());

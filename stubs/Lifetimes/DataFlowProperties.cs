@@ -130,13 +130,3 @@ namespace JetBrains.DataFlow
       new DataFlowPropertyEx.ReadonlySignal<T>(signal, token);
   }
 }
-
-namespace JetBrains.DataFlow
-{
-  public static class SimpleSignalFlowEx
-  {
-    /// <summary>Fires the target whenever the source fires.</summary>
-    public static void FlowInto<T>(this JetBrains.Collections.Viewable.ISource<T> source, Lifetime lifetime, ISimpleSignal target) =>
-      source.Advise(lifetime, _ => target.Fire(JetBrains.Core.Unit.Instance));
-  }
-}

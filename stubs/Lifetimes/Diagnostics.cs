@@ -44,14 +44,7 @@ namespace JetBrains.Diagnostics
     public static IDisposable PerformanceCookie(this ILog log, string name)
     {
       var watch = System.Diagnostics.Stopwatch.StartNew();
-      return new Cookie(() => log.Trace($"{name}: {watch.ElapsedMilliseconds} ms"));
-    }
-
-    private class Cookie : IDisposable
-    {
-      private readonly Action myOnDispose;
-      public Cookie(Action onDispose) { myOnDispose = onDispose; }
-      public void Dispose() => myOnDispose();
+      return new Lifetimes.DisposeAction(() => log.Trace($"{name} took {watch.ElapsedMilliseconds} ms"));
     }
 
     /// <summary>Runs the action; its exception is logged as a warning and not rethrown.</summary>

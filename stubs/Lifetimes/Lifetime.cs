@@ -70,26 +70,17 @@ namespace JetBrains.Lifetimes
   public readonly struct Lifetime : IEquatable<Lifetime>
   {
     private static readonly LifetimeDefinition ourEternal = new LifetimeDefinition(true) { Id = "Eternal" };
-    private static readonly LifetimeDefinition ourTerminated = CreateTerminated();
     private readonly LifetimeDefinition myDef;
 
     internal Lifetime(LifetimeDefinition def) { myDef = def; }
     internal LifetimeDefinition Def => myDef ?? ourEternal;
 
     public static Lifetime Eternal => ourEternal.Lifetime;
-    public static Lifetime Terminated => ourTerminated.Lifetime;
     public string Id => Def.Id;
     public LifetimeStatus Status => Def.Status;
     public bool IsAlive => Def.Status == LifetimeStatus.Alive;
     public bool IsNotAlive => !IsAlive;
     public bool IsEternal => Def.IsEternal;
-
-    private static LifetimeDefinition CreateTerminated()
-    {
-      var def = new LifetimeDefinition(false) { Id = "Terminated" };
-      def.Terminate();
-      return def;
-    }
 
     public static LifetimeDefinition Define(string id = null) => new LifetimeDefinition(Eternal, id);
     public static LifetimeDefinition Define(Lifetime parent, string id = null) => new LifetimeDefinition(parent, id);
@@ -186,6 +177,14 @@ namespace JetBrains.Lifetimes
     public void Dispose() { }
   }
 
+  /// <summary>Runs the action when first disposed.</summary>
+  public sealed class DisposeAction : IDisposable
+  {
+    private Action myAction;
+    public DisposeAction(Action action) { myAction = action; }
+    public void Dispose() => Interlocked.Exchange(ref myAction, null)?.Invoke();
+  }
+
   public class SequentialLifetimes
   {
     private readonly Lifetime myParent;
@@ -208,8 +207,6 @@ namespace JetBrains.Lifetimes
       myCurrent = null;
       current?.Terminate();
     }
-
-    public bool IsCurrentTerminated => myCurrent == null || !myCurrent.Lifetime.IsAlive;
   }
 
   public static class LifetimeEx

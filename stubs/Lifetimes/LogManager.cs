@@ -1,5 +1,6 @@
 // Stand-in for the platform's log manager (JetBrains.Diagnostics side of the logging): listeners
-// added for a lifetime receive every event at or above their level that any log writes.
+// added for a lifetime receive every event at or above their level that any log writes; an event
+// made from its text alone, and writing an event to a log.
 using System;
 using System.Collections.Generic;
 using JetBrains.Lifetimes;
@@ -65,10 +66,7 @@ namespace JetBrains.Diagnostics
           listener.Key.OnLogEvent(logEvent);
     }
   }
-}
 
-namespace JetBrains.Diagnostics
-{
   /// <summary>A log at one level, given only when that level is enabled.</summary>
   public readonly struct LogWithLevel
   {
@@ -89,5 +87,15 @@ namespace JetBrains.Diagnostics
   {
     public static LogWithLevel? WhenTrace(this ILog log) => log.IsEnabled(LoggingLevel.TRACE) ? new LogWithLevel(log, LoggingLevel.TRACE) : (LogWithLevel?) null;
     public static LogWithLevel? WhenWarn(this ILog log) => log.IsEnabled(LoggingLevel.WARN) ? new LogWithLevel(log, LoggingLevel.WARN) : (LogWithLevel?) null;
+  }
+
+  public static class LogEventEx
+  {
+    extension(LogEvent)
+    {
+      public static LogEvent CreateWithMessage(LoggingLevel level, string category, string message) => new LogEvent(category, level, message, null);
+    }
+
+    public static void Log(this ILog log, LogEvent logEvent) => log.Log(logEvent.Level, logEvent.Message, logEvent.Exception);
   }
 }

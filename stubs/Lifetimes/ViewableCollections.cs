@@ -96,13 +96,3 @@ namespace JetBrains.Collections.Viewable
     }
   }
 }
-
-namespace JetBrains.DataFlow
-{
-  using JetBrains.Collections.Viewable;
-
-  /// <summary>A set others watch but do not change.</summary>
-  public interface IReadonlyCollectionEvents<T> : IViewableSet<T>
-  {
-  }
-}

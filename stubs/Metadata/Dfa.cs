@@ -162,18 +162,16 @@ namespace JetBrains.Metadata.Reader.API
     public IMetadataType Type => myLoader.Type(Definition.EventType);
   }
 
-  internal class NamedArgument : IMetadataAttributeNamedArgument
+  internal class NamedArgument : MetadataAttributeValue, IMetadataAttributeNamedArgument
   {
-    public NamedArgument(string memberName, IMetadataType memberType, object value)
+    public NamedArgument(string memberName, IMetadataType memberType, object value) : base(value)
     {
       MemberName = memberName;
       MemberType = memberType;
-      Value = value;
     }
 
     public string MemberName { get; }
     public IMetadataType MemberType { get; }
-    public object Value { get; }
   }
 
   public static class MetadataEntityAttributesEx
@@ -204,13 +202,6 @@ namespace JetBrains.Metadata.Reader.API
 
     public static IEnumerable<IMetadataCustomAttribute> GetCustomAttributes(this IMetadataAssembly assembly, string attributeFullName) =>
       assembly.CustomAttributes.Where(a => a.TypeName == attributeFullName);
-
-    /// <summary>The fields and properties the attribute sets by name, with their types.</summary>
-    public static IMetadataAttributeNamedArgument[] GetNamedArguments(this IMetadataCustomAttribute attribute) =>
-      attribute is CecilAttribute cecil && attribute.Assembly is CecilAssembly assembly
-        ? cecil.Attribute.Properties.Concat(cecil.Attribute.Fields)
-          .Select(a => (IMetadataAttributeNamedArgument) new NamedArgument(a.Name, assembly.Loader.Type(a.Argument.Type), a.Argument.Value)).ToArray()
-        : new IMetadataAttributeNamedArgument[0];
 
     extension(IMetadataTypeInfo type)
     {

@@ -46,33 +46,17 @@ namespace JetBrains.Metadata.IL
 
     internal static OpCode Get(CecilOpCode code) => ourByValue[code.Value];
     public static OpCode ByName(string name) => ourByValue.Values.Single(c => c.Name == name);
-    public static IEnumerable<OpCode> All => ourByValue.Values;
 
     public static readonly OpCode Add = ByName("add");
     public static readonly OpCode Sub = ByName("sub");
     public static readonly OpCode Mul = ByName("mul");
     public static readonly OpCode Div = ByName("div");
-    public static readonly OpCode Div_un = ByName("div.un");
-    public static readonly OpCode Rem = ByName("rem");
-    public static readonly OpCode Rem_un = ByName("rem.un");
-    public static readonly OpCode And = ByName("and");
-    public static readonly OpCode Or = ByName("or");
-    public static readonly OpCode Xor = ByName("xor");
     public static readonly OpCode Shl = ByName("shl");
     public static readonly OpCode Shr = ByName("shr");
     public static readonly OpCode Shr_un = ByName("shr.un");
-    public static readonly OpCode Add_ovf = ByName("add.ovf");
-    public static readonly OpCode Add_ovf_un = ByName("add.ovf.un");
-    public static readonly OpCode Sub_ovf = ByName("sub.ovf");
-    public static readonly OpCode Sub_ovf_un = ByName("sub.ovf.un");
-    public static readonly OpCode Mul_ovf = ByName("mul.ovf");
-    public static readonly OpCode Mul_ovf_un = ByName("mul.ovf.un");
     public static readonly OpCode Call = ByName("call");
-    public static readonly OpCode Callvirt = ByName("callvirt");
-    public static readonly OpCode Newobj = ByName("newobj");
     public static readonly OpCode Ldftn = ByName("ldftn");
     public static readonly OpCode Throw = ByName("throw");
-    public static readonly OpCode Ret = ByName("ret");
   }
 
   public class Instruction

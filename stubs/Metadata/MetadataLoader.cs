@@ -97,8 +97,7 @@ namespace JetBrains.Metadata.Reader.API
       catch (AssemblyResolutionException) { return null; }
     }
 
-    public IMetadataTypeInfo GetWellKnownType(ElementType type) =>
-      Wrap(myResolver.Resolve(AssemblyNameReference.Parse(typeof(object).Assembly.FullName)).MainModule.GetType(MetadataTypeEx.WellKnownName(type)));
+    public IMetadataTypeInfo GetWellKnownType(ElementType type) => GetTypeInfo(MetadataTypeEx.WellKnownName(type));
 
     public IMetadataTypeInfo GetTypeInfo(string fullName) =>
       Wrap(myResolver.Resolve(AssemblyNameReference.Parse(typeof(object).Assembly.FullName)).MainModule.GetType(fullName));

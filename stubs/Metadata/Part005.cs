@@ -34,8 +34,6 @@ namespace JetBrains.Metadata.Reader.API
   /// <summary>A custom modifier of a type in a signature (modopt, modreq).</summary>
   public interface IMetadataTypeModifier
   {
-    IMetadataTypeInfo Type { get; }
-    bool IsRequired { get; }
   }
 
   /// <summary>Rebuilds a type bottom up: the derived class says what each kind of type becomes.</summary>
@@ -58,7 +56,7 @@ namespace JetBrains.Metadata.Reader.API
     /// <summary>A type parameter becomes its argument given to the transformer; it stays itself when none was given.</summary>
     protected virtual T CreateTypeParameter(IMetadataTypeParameterReferenceType type)
     {
-      var arguments = type.TypeParameter.IsMethodParameter() ? myMethodArguments : myTypeArguments;
+      var arguments = type.TypeParameter.Kind == TypeParameterKind.Method ? myMethodArguments : myTypeArguments;
       var index = (int) type.TypeParameter.Index;
       return index < arguments.Length ? Transform(arguments[index]) : default;
     }
@@ -98,8 +96,6 @@ namespace JetBrains.Metadata.Reader.API
       public string AssemblyQualifiedName =>
         typeInfo.DeclaringAssemblyName == null ? typeInfo.FullyQualifiedName : typeInfo.FullyQualifiedName + ", " + typeInfo.DeclaringAssemblyName.FullName;
     }
-
-    internal static bool IsMethodParameter(this IMetadataTypeParameter parameter) => parameter.Kind == TypeParameterKind.Method;
   }
 
   /// <summary>Makes class, array, pointer and by-ref types; custom modifiers and pinning are not kept.</summary>

@@ -52,10 +52,17 @@ namespace JetBrains.Metadata.Reader.API
   public interface IMetadataCustomAttribute
   {
     string TypeName { get; }
-    object[] ConstructorArguments { get; }
-    /// <summary>Field and property values set by name; type values are given as type names.</summary>
-    IReadOnlyDictionary<string, object> NamedArguments { get; }
+    MetadataAttributeValue[] ConstructorArguments { get; }
+    /// <summary>Field and property values set by name, with their types.</summary>
+    IMetadataAttributeNamedArgument[] NamedArguments { get; }
     IMetadataAssembly Assembly { get; }
+  }
+
+  /// <summary>An attribute argument; type values are given as types.</summary>
+  public class MetadataAttributeValue
+  {
+    public MetadataAttributeValue(object value) { Value = value; }
+    public object Value { get; }
   }
 
   public interface IMetadataEntity
@@ -77,7 +84,6 @@ namespace JetBrains.Metadata.Reader.API
     bool IsBeforeFieldInit { get; }
     bool IsInterface { get; }
     bool IsAbstract { get; }
-    bool IsSealed { get; }
     IMetadataMethod[] GetMethods();
     IMetadataField[] GetFields();
     IEnumerable<IMetadataCustomAttribute> CustomAttributes { get; }
@@ -296,22 +302,22 @@ namespace JetBrains.Metadata.Reader.API
 
   internal class CecilAttribute : IMetadataCustomAttribute
   {
-    internal readonly CustomAttribute Attribute;
+    private readonly CustomAttribute myAttribute;
 
     public CecilAttribute(CustomAttribute attribute, IMetadataAssembly assembly)
     {
-      Attribute = attribute;
+      myAttribute = attribute;
       TypeName = attribute.AttributeType.FullName;
-      ConstructorArguments = attribute.ConstructorArguments.Select(a => Value(a.Value)).ToArray();
-      NamedArguments = attribute.Properties.Concat(attribute.Fields).ToDictionary(a => a.Name, a => Value(a.Argument.Value));
       Assembly = assembly;
     }
 
-    private static object Value(object value) => value is TypeReference type ? type.FullName.Replace('/', '+') : value;
-    public IReadOnlyDictionary<string, object> NamedArguments { get; }
+    // Read on demand: type values are resolved, which the attributes nobody reads never need.
+    private object Value(object value) => value is TypeReference type ? Assembly.Loader.Type(type) : value;
+    public IMetadataAttributeNamedArgument[] NamedArguments => myAttribute.Properties.Concat(myAttribute.Fields)
+      .Select(a => (IMetadataAttributeNamedArgument) new NamedArgument(a.Name, Assembly.Loader.Type(a.Argument.Type), Value(a.Argument.Value))).ToArray();
 
     public string TypeName { get; }
-    public object[] ConstructorArguments { get; }
+    public MetadataAttributeValue[] ConstructorArguments => myAttribute.ConstructorArguments.Select(a => new MetadataAttributeValue(Value(a.Value))).ToArray();
     public IMetadataAssembly Assembly { get; }
   }
 
@@ -339,7 +345,6 @@ namespace JetBrains.Metadata.Reader.API
     public bool IsBeforeFieldInit => Definition.IsBeforeFieldInit;
     public bool IsInterface => Definition.IsInterface;
     public bool IsAbstract => Definition.IsAbstract;
-    public bool IsSealed => Definition.IsSealed;
     internal MetadataLoader Loader => myLoader;
     internal bool IsValueType => Definition.IsValueType;
     internal bool IsEnum => Definition.IsEnum;

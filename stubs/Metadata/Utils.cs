@@ -3,7 +3,6 @@
 // inheritance, generic substitution, element types and sizes).
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using JetBrains.Metadata.Reader.API;
@@ -16,7 +15,6 @@ namespace JetBrains.Metadata.Access
     public MetadataToken(uint value) { Value = value; }
     public uint Value { get; }
     public uint Rid => Value & 0x00FFFFFF;
-    public uint Table => Value >> 24;
     public bool IsNull => Rid == 0;
     public bool Equals(MetadataToken other) => Value == other.Value;
     public override bool Equals(object obj) => obj is MetadataToken other && Equals(other);
@@ -188,7 +186,6 @@ namespace JetBrains.Metadata.Reader.Impl
     public bool IsBeforeFieldInit => false;
     public bool IsInterface => false;
     public bool IsAbstract => false;
-    public bool IsSealed => false;
     public IMetadataMethod[] GetMethods() => new IMetadataMethod[0];
     public IMetadataField[] GetFields() => new IMetadataField[0];
     public IEnumerable<IMetadataCustomAttribute> CustomAttributes => new IMetadataCustomAttribute[0];
@@ -236,19 +233,13 @@ namespace JetBrains.Metadata.Reader.API
     }
 
     public static IMetadataArrayType MakeArrayType(this IMetadataType elementType, uint rank = 1) => new ArrayType(elementType, rank);
-    public static IMetadataPointerType MakePointerType(this IMetadataType type) => new PointerType(type);
-    public static IMetadataReferenceType MakeReferenceType(this IMetadataType type) => new ReferenceType(type);
 
     public static IMetadataClassType ToClassType(this IMetadataTypeInfo type) =>
       new ClassType(type, type.TypeParameters.Select(p => (IMetadataType) new TypeParameterReferenceType(p)).ToArray());
 
     public static bool IsConstructor(this IMetadataMethod method) => method.Name == ".ctor" || method.Name == ".cctor";
 
-    public static bool HasCustomAttribute(this IMetadataMethod method, string attributeName) =>
-      method.CustomAttributes.Any(a => a.TypeName == attributeName);
-
-    public static bool HasCustomAttribute(this IMetadataTypeInfo type, string attributeName) =>
-      type.CustomAttributes.Any(a => a.TypeName == attributeName);
+    public static bool HasCustomAttribute(this IMetadataEntity entity, string attributeName) => entity.GetCustomAttributes(attributeName).Any();
 
     public static int Index(this IMetadataParameter parameter) => parameter.Position;
 
@@ -299,7 +290,6 @@ namespace JetBrains.Metadata.Reader.API
     public static bool IsPrimitive(this IMetadataType type) => type.ToElementType().IsSimplePrimitive();
     public static bool IsPrimitiveOrEnum(this IMetadataType type) => type.IsPrimitive() || type.IsEnum();
     public static bool IsString(this IMetadataType type) => type.ToElementType() == ElementType.STRING;
-    public static bool IsObject(this IMetadataType type) => type.ToElementType() == ElementType.OBJECT;
     public static bool IsVoid(this IMetadataType type) => type.ToElementType() == ElementType.VOID;
     public static bool IsInt(this IMetadataType type) => type.ToElementType() == ElementType.I4;
     public static bool IsInterface(this IMetadataType type) => (type as IMetadataClassType)?.Type.IsInterface ?? false;
@@ -466,6 +456,4 @@ namespace JetBrains.Metadata.Reader.API
         default: throw new ArgumentOutOfRangeException(nameof(type), type, null);
       }
     }
-
-    public static string ToInvariantString(this object value) => Convert.ToString(value, CultureInfo.InvariantCulture);
   }}

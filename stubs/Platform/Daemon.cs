@@ -1,7 +1,6 @@
 // Stand-in for the code analysis daemon (JetBrains.ReSharper.Feature.Services.Daemon,
-// JetBrains.ReSharper.Daemon): invalidation
-// re-runs highlighting (counted and announced here), and solution-wide analysis can be paused for
-// as long as a lifetime lives.
+// JetBrains.ReSharper.Daemon): the host example has no editor, so invalidation has no highlighting
+// to re-run; solution-wide analysis can be paused for as long as a lifetime lives.
 using System.Collections.Generic;
 using JetBrains.Collections.Viewable;
 using JetBrains.Lifetimes;
@@ -18,16 +17,8 @@ namespace JetBrains.ReSharper.Feature.Services.Daemon
   [SolutionComponent]
   public class Daemon : IDaemon
   {
-    public ISignal<string> Invalidated { get; } = new Signal<string>();
-    public int InvalidationCount { get; private set; }
-
-    public void Invalidate() => Invalidate("");
-
-    public void Invalidate(string reason)
-    {
-      InvalidationCount++;
-      Invalidated.Fire(reason);
-    }
+    public void Invalidate() { }
+    public void Invalidate(string reason) { }
   }
 }
 
@@ -39,7 +30,6 @@ namespace JetBrains.ReSharper.Daemon
     private readonly List<string> myPauseReasons = new List<string>();
 
     public IViewableProperty<bool> Paused { get; } = new ViewableProperty<bool>(false);
-    public IReadOnlyList<string> PauseReasons => myPauseReasons;
 
     public void Pause(Lifetime lifetime, string reason)
     {

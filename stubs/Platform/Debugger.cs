@@ -55,14 +55,7 @@ namespace JetBrains.Util
     public static IDisposable StopwatchCookie(this LogWithLevel? log, string name)
     {
       var stopwatch = System.Diagnostics.Stopwatch.StartNew();
-      return new Disposable(() => log?.Log($"{name} took {stopwatch.ElapsedMilliseconds} ms"));
-    }
-
-    private sealed class Disposable : IDisposable
-    {
-      private readonly Action myAction;
-      public Disposable(Action action) { myAction = action; }
-      public void Dispose() => myAction();
+      return new Lifetimes.DisposeAction(() => log?.Log($"{name} took {stopwatch.ElapsedMilliseconds} ms"));
     }
   }
 

@@ -34,11 +34,3 @@ namespace JetBrains.Util.Logging
     }
   }
 }
-
-namespace JetBrains.Util
-{
-  public static class AggregateStringEx
-  {
-    public static string AggregateString(this System.Collections.Generic.IEnumerable<string> items, string separator) => string.Join(separator, items);
-  }
-}

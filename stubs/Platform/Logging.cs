@@ -7,13 +7,22 @@ namespace JetBrains.Util
 {
   public interface ILogger : ILog
   {
-    void Trace(string message);
-    void Verbose(string message);
-    void Info(string message);
-    void Warn(string message);
-    void Warn(Exception exception, string message = null);
-    void Error(string message);
-    void Error(Exception exception, string message = null);
+    void Log(LogEvent logEvent);
+  }
+
+  /// <summary>The level helpers: each makes an event for the logger's own Log(LogEvent).</summary>
+  public static class LoggerEx
+  {
+    private static void Log(ILogger logger, LoggingLevel level, string message, Exception exception = null) =>
+      logger.Log(new LogEvent(logger.Category, level, message, exception));
+
+    public static void Trace(this ILogger logger, string message) => Log(logger, LoggingLevel.TRACE, message);
+    public static void Verbose(this ILogger logger, string message) => Log(logger, LoggingLevel.VERBOSE, message);
+    public static void Info(this ILogger logger, string message) => Log(logger, LoggingLevel.INFO, message);
+    public static void Warn(this ILogger logger, string message) => Log(logger, LoggingLevel.WARN, message);
+    public static void Warn(this ILogger logger, Exception exception, string message = null) => Log(logger, LoggingLevel.WARN, message ?? exception.Message, exception);
+    public static void Error(this ILogger logger, string message) => Log(logger, LoggingLevel.ERROR, message);
+    public static void Error(this ILogger logger, Exception exception, string message = null) => Log(logger, LoggingLevel.ERROR, message ?? exception.Message, exception);
   }
 }
 
@@ -27,12 +36,6 @@ namespace JetBrains.Util.Logging
     public static ILogger GetLogger(Type type) => GetLogger(type.FullName);
     public static ILogger GetLogger<T>() => GetLogger(typeof(T));
 
-    public void Trace(string message) => Log(LoggingLevel.TRACE, message);
-    public void Verbose(string message) => Log(LoggingLevel.VERBOSE, message);
-    public void Info(string message) => Log(LoggingLevel.INFO, message);
-    public void Warn(string message) => Log(LoggingLevel.WARN, message);
-    public void Warn(Exception exception, string message = null) => Log(LoggingLevel.WARN, message ?? exception.Message, exception);
-    public void Error(string message) => Log(LoggingLevel.ERROR, message);
-    public void Error(Exception exception, string message = null) => Log(LoggingLevel.ERROR, message ?? exception.Message, exception);
+    public void Log(LogEvent logEvent) => Log(logEvent.Level, logEvent.Message, logEvent.Exception);
   }
 }

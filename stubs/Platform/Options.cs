@@ -1,7 +1,6 @@
 // Stand-in for the platform's options dialog (JetBrains.Application.UI.Options, JetBrains.IDE.UI.Options):
 // options pages are found by their attribute and created with the dialog's context and the settings.
 using System;
-using JetBrains.Application.Settings;
 using JetBrains.Lifetimes;
 
 namespace JetBrains.Application.UI.Options
@@ -13,12 +12,10 @@ namespace JetBrains.Application.UI.Options
     {
       Id = id;
       Name = name;
-      Icon = icon;
     }
 
     public string Id { get; }
     public string Name { get; }
-    public Type Icon { get; }
     public string ParentId { get; set; }
     public double Sequence { get; set; }
     public string HelpKeyword { get; set; }
@@ -33,12 +30,6 @@ namespace JetBrains.Application.UI.Options
 
   public class OptionsSettingsSmartContext
   {
-    public OptionsSettingsSmartContext(ISettingsStore store)
-    {
-      Store = store.BindToContextTransient(ContextRange.ApplicationWide);
-    }
-
-    public IContextBoundSettingsStore Store { get; }
   }
 }
 
@@ -51,12 +42,7 @@ namespace JetBrains.IDE.UI.Options
     public BeSimpleOptionsPage(Lifetime lifetime, OptionsDialog.OptionsPageContext optionsPageContext,
       OptionsSettingsSmartContext optionsSettingsSmartContext, bool wrapInScrollablePanel = false)
     {
-      Lifetime = lifetime;
-      OptionsSettingsSmartContext = optionsSettingsSmartContext;
     }
-
-    public Lifetime Lifetime { get; }
-    public OptionsSettingsSmartContext OptionsSettingsSmartContext { get; }
   }
 }
 
@@ -64,5 +50,3 @@ namespace JetBrains.Application.UI.Options.OptionPages.CommonOptions { internal 
 namespace JetBrains.ProjectModel.UI.Controls.OptionComments { internal static class NamespaceMarker { } }
 namespace JetBrains.TextControl.DocumentMarkup.Adornments.Impl { internal static class NamespaceMarker { } }
 namespace JetBrains.UI.Controls { internal static class NamespaceMarker { } }
-namespace JetBrains.IDE.UI.Extensions { internal static class NamespaceMarker { } }
-namespace JetBrains.Application.UI.Components { internal static class NamespaceMarker { } }

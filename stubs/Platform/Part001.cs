@@ -15,20 +15,13 @@ namespace JetBrains.Util.Concurrency
     public static IDisposable UsingReadLock(this ReaderWriterLockSlim rwLock)
     {
       rwLock.EnterReadLock();
-      return new Cookie(rwLock.ExitReadLock);
+      return new DisposeAction(rwLock.ExitReadLock);
     }
 
     public static IDisposable UsingWriteLock(this ReaderWriterLockSlim rwLock)
     {
       rwLock.EnterWriteLock();
-      return new Cookie(rwLock.ExitWriteLock);
-    }
-
-    private sealed class Cookie : IDisposable
-    {
-      private Action myRelease;
-      public Cookie(Action release) { myRelease = release; }
-      public void Dispose() => Interlocked.Exchange(ref myRelease, null)?.Invoke();
+      return new DisposeAction(rwLock.ExitWriteLock);
     }
   }
 }
@@ -63,7 +56,6 @@ namespace JetBrains.Util
     public static IEnumerable<TResult> SelectNotNull<T, TResult>(this IEnumerable<T> source, Func<T, TResult> selector) where TResult : class =>
       source.Select(selector).Where(x => x != null);
     public static HashSet<T> ToJetHashSet<T>(this IEnumerable<T> source, IEqualityComparer<T> comparer = null) => new HashSet<T>(source, comparer);
-    public static bool IsNullOrEmpty<T>(this T[] source) => source == null || source.Length == 0;
     public static bool IsEmpty<T>(this Stack<T> stack) => stack.Count == 0;
     public static T TryPeek<T>(this Stack<T> stack) where T : class => stack.Count == 0 ? null : stack.Peek();
     public static IEnumerable<T> Distinct<T, TKey>(this IEnumerable<T> source, Func<T, TKey> keySelector)
@@ -93,10 +85,6 @@ namespace JetBrains.Util
 
   public static class LifetimeUtil
   {
-    public static T WithLifetime<T>(T value, Lifetime lifetime) where T : IDisposable
-    {
-      lifetime.OnTermination(value);
-      return value;
-    }
+    public static T WithLifetime<T>(T value, Lifetime lifetime) where T : IDisposable => value.WithLifetime(lifetime);
   }
 }

@@ -71,6 +71,9 @@ namespace JetBrains.Util
       exception.Data[key] = value;
       return exception;
     }
+
+    public static void AddSimpleData<TException>(this TException exception, string key, object value) where TException : Exception =>
+      exception.Data[key] = value;
   }
 
   public static class CollectionsPart004Ex
@@ -88,6 +91,21 @@ namespace JetBrains.Util
     }
 
     public static string AggregateString<T>(this IEnumerable<T> items, string separator) => string.Join(separator, items);
+  }
+
+  /// <summary>A range of offsets in a text, the end excluded.</summary>
+  public readonly struct TextRange
+  {
+    public TextRange(int startOffset, int endOffset)
+    {
+      StartOffset = startOffset;
+      EndOffset = endOffset;
+    }
+
+    public int StartOffset { get; }
+    public int EndOffset { get; }
+    public int Length => EndOffset - StartOffset;
+    public override string ToString() => $"({StartOffset}-{EndOffset})";
   }
 }
 
@@ -222,31 +240,12 @@ namespace JetBrains.Application.Settings
 
 namespace JetBrains.Util.Interop { internal static class NamespaceMarker { } }
 
-namespace JetBrains.Util
-{
-  /// <summary>A range of offsets in a text, the end excluded.</summary>
-  public readonly struct TextRange
-  {
-    public TextRange(int startOffset, int endOffset)
-    {
-      StartOffset = startOffset;
-      EndOffset = endOffset;
-    }
-
-    public int StartOffset { get; }
-    public int EndOffset { get; }
-    public int Length => EndOffset - StartOffset;
-    public override string ToString() => $"({StartOffset}-{EndOffset})";
-  }
-}
-
 namespace JetBrains.TextControl.DocumentMarkup
 {
   public enum EffectType { TEXT, SOLID_BACKGROUND, GUTTER_MARK, FRAME, WAVE }
 
   public static class HighlighterGroupPriority
   {
-    public const int CODE_SETTINGS = 0;
     public const int EDITOR_HIGHLIGHTER = 100;
   }
 

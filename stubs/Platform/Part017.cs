@@ -25,11 +25,17 @@ namespace JetBrains.Application.Threading
     public static Task Queue(this TaskScheduler scheduler, Action action) =>
       Task.Factory.StartNew(action, CancellationToken.None, TaskCreationOptions.None, scheduler);
   }
+
+  /// <summary>Where settings notifications are delivered; here on the thread that changes the value.</summary>
+  public class ApartmentForNotifications
+  {
+    public static ApartmentForNotifications Primary(IShellLocks locks) => new ApartmentForNotifications();
+  }
 }
 
 namespace JetBrains.ReSharper.Resources.Shell
 {
-  public static partial class ShellLifetimes
+  public static class ShellLifetimes
   {
     /// <summary>Work for the main thread: run under the guard, unless the lifetime is gone.</summary>
     public static Task StartMainUnguarded(Lifetime lifetime, Action action) =>
@@ -37,6 +43,9 @@ namespace JetBrains.ReSharper.Resources.Shell
 
     public static Task StartMainRead(Lifetime lifetime, Action action) =>
       Task.Run(() => { if (lifetime.IsAlive) Application.Threading.ReentrancyGuard.Instance.Execute("StartMainRead", action); });
+
+    public static Task StartBackgroundAsync(Lifetime lifetime, Func<Task> action) =>
+      lifetime.IsAlive ? Task.Run(action) : Task.CompletedTask;
   }
 }
 
@@ -76,6 +85,9 @@ namespace JetBrains.Application.Settings
       /// <summary>The entries a change notification names.</summary>
       public ChangedEntries ChangedEntries => new ChangedEntries(changed);
     }
+
+    public static DataFlow.IProperty<TValue> GetValueProperty2<TKey, TValue>(this IContextBoundSettingsStore store, Lifetime lifetime, Expression<Func<TKey, TValue>> expression, Threading.ApartmentForNotifications apartment) =>
+      store.GetValueProperty(lifetime, expression);
   }
 
   public class ChangedEntries
@@ -85,24 +97,6 @@ namespace JetBrains.Application.Settings
     public ChangedEntries(MemberInfo changed) { myChanged = changed; }
 
     public bool Contains(SettingsScalarEntry entry) => Equals(entry.Member, myChanged);
-  }
-}
-
-namespace JetBrains.Application.Threading
-{
-  /// <summary>Where settings notifications are delivered; here on the thread that changes the value.</summary>
-  public class ApartmentForNotifications
-  {
-    public static ApartmentForNotifications Primary(IShellLocks locks) => new ApartmentForNotifications();
-  }
-}
-
-namespace JetBrains.Application.Settings
-{
-  public static class SettingsPart017Ex
-  {
-    public static DataFlow.IProperty<TValue> GetValueProperty2<TKey, TValue>(this IContextBoundSettingsStore store, Lifetime lifetime, Expression<Func<TKey, TValue>> expression, Threading.ApartmentForNotifications apartment) =>
-      store.GetValueProperty(lifetime, expression);
   }
 }
 
@@ -133,14 +127,18 @@ namespace JetBrains.ProjectModel.SolutionStructure.SolutionConfigurations
     public static readonly MissingSolutionConfigurationAndPlatform Instance = new MissingSolutionConfigurationAndPlatform();
     public string Uid => "";
   }
-}
 
-namespace JetBrains.Util
-{
-  public static class ExceptionPart017Ex
+  public interface IActiveConfigurationManager
   {
-    public static void AddSimpleData<TException>(this TException exception, string key, object value) where TException : Exception =>
-      exception.Data[key] = value;
+    DataFlow.IProperty<ISolutionConfigurationAndPlatform> ActiveConfigurationAndPlatform { get; }
+  }
+
+  /// <summary>The solution's active configuration: Debug | Any CPU until the user picks another.</summary>
+  [SolutionComponent]
+  public class ActiveConfigurationManager : IActiveConfigurationManager
+  {
+    public DataFlow.IProperty<ISolutionConfigurationAndPlatform> ActiveConfigurationAndPlatform { get; } =
+      new DataFlow.Property<ISolutionConfigurationAndPlatform>("ActiveConfigurationAndPlatform", new SolutionConfigurationAndPlatform("Debug", "Any CPU"));
   }
 }
 
@@ -163,22 +161,6 @@ namespace JetBrains.IDE.UI.Extensions
       source.FlowIntoRd(lifetime, target);
       target.Change.Advise(lifetime, value => source.SetValue(value));
     }
-  }
-}
-
-namespace JetBrains.ProjectModel.SolutionStructure.SolutionConfigurations
-{
-  public interface IActiveConfigurationManager
-  {
-    DataFlow.IProperty<ISolutionConfigurationAndPlatform> ActiveConfigurationAndPlatform { get; }
-  }
-
-  /// <summary>The solution's active configuration: Debug | Any CPU until the user picks another.</summary>
-  [SolutionComponent]
-  public class ActiveConfigurationManager : IActiveConfigurationManager
-  {
-    public DataFlow.IProperty<ISolutionConfigurationAndPlatform> ActiveConfigurationAndPlatform { get; } =
-      new DataFlow.Property<ISolutionConfigurationAndPlatform>("ActiveConfigurationAndPlatform", new SolutionConfigurationAndPlatform("Debug", "Any CPU"));
   }
 }
 

@@ -160,23 +160,12 @@ namespace JetBrains.Util.Logging
     public static void Trace(this ILogger logger, string message, Exception exception) => logger.Log(Diagnostics.LoggingLevel.TRACE, message, exception);
 
     /// <summary>Logs at TRACE how long the scope took, when disposed.</summary>
-    public static IDisposable StopwatchCookie(this ILogger logger, string name) => new Cookie(logger, name);
+    public static IDisposable StopwatchCookie(this ILogger logger, string name) => Diagnostics.LogEx.PerformanceCookie(logger, name);
 
     public static T DoCalculation<T>(this ILogger logger, string name, Func<T> calculation)
     {
       using (logger.StopwatchCookie(name))
         return calculation();
-    }
-
-    private class Cookie : IDisposable
-    {
-      private readonly ILogger myLogger;
-      private readonly string myName;
-      private readonly Stopwatch myStopwatch = Stopwatch.StartNew();
-
-      public Cookie(ILogger logger, string name) { myLogger = logger; myName = name; }
-
-      public void Dispose() => myLogger.Trace($"{myName} took {myStopwatch.ElapsedMilliseconds} ms");
     }
   }
 }

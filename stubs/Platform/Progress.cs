@@ -29,14 +29,19 @@ namespace JetBrains.Application.Progress
     public string CurrentItemText { get => StepName.Value; set => StepName.Value = value; }
     double IProgressIndicator.Fraction { get => Fraction.Value; set => Fraction.Value = value; }
     public bool IsCanceled { get; private set; }
-    public bool IsDisposed { get; private set; }
     public void Cancel() => IsCanceled = true;
-    public void Dispose() => IsDisposed = true;
+    public void Dispose() { }
   }
 
   public static class NullProgressIndicator
   {
     public static IProgressIndicator Create() => new ProgressIndicator();
+  }
+
+  public interface ITaskExecutor
+  {
+    /// <summary>Runs the task; false when it was cancelled.</summary>
+    bool ExecuteTask(string title, TaskCancelable cancelable, Action<IProgressIndicator> task);
   }
 }
 
@@ -46,17 +51,10 @@ namespace JetBrains.Application.UI.Progress
 
   public enum TaskThreadAffinity { Default, DispatcherThreadAsync }
 
-  public interface ITaskExecutor
-  {
-    /// <summary>Runs the task; false when it was cancelled.</summary>
-    bool ExecuteTask(string title, TaskCancelable cancelable, Action<IProgressIndicator> task);
-  }
-
   [ShellComponent]
   public class UITaskExecutor : ITaskExecutor
   {
     public ITaskExecutor FreeThreaded => this;
-    public ITaskExecutor SingleThreaded => this;
 
     public bool ExecuteTask(string title, TaskCancelable cancelable, Action<IProgressIndicator> task)
     {

@@ -1,7 +1,7 @@
 // Stand-in for the platform's project model (JetBrains.ProjectModel, JetBrains.Application.changes,
 // JetBrains.Util.Dotnet.TargetFrameworkIds): the projects of the opened folder are its *.csproj
 // files (in the folder and its direct subfolders) with their name, ProjectGuid, target frameworks
-// and Analyzer items; changes to them are announced through the change manager.
+// and Analyzer items. Nothing changes them while the host runs, so the change manager announces nothing.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -10,7 +10,6 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Xml.Linq;
 using JetBrains.Application;
-using JetBrains.Application.changes;
 using JetBrains.Application.Threading;
 using JetBrains.Collections.Viewable;
 using JetBrains.DataFlow;
@@ -46,12 +45,11 @@ namespace JetBrains.Application.changes
     public ChangeMap ChangeMap { get; }
   }
 
-  /// <summary>Announces a change of one provider (the solution, a document...) to every listener.</summary>
+  /// <summary>Would announce a change of one provider (the solution, a document...) to every listener.</summary>
   [ShellComponent]
   public class ChangeManager
   {
     public JetBrains.Collections.Viewable.ISignal<ChangeEventArgs> Changed2 { get; } = new JetBrains.Collections.Viewable.Signal<ChangeEventArgs>();
-    public void OnProviderChanged(object source, object change) => Changed2.Fire(new ChangeEventArgs(new ChangeMap(source, change)));
   }
 }
 
@@ -122,7 +120,6 @@ namespace JetBrains.ProjectModel
     public IEnumerable<ProjectTargetFramework> GetAllTargetFrameworks() => myFrameworks;
     public IEnumerable<IRoslynAnalyzerReference> GetAnalyzerReferences() => myAnalyzers;
     internal void Add(IRoslynAnalyzerReference reference) => myAnalyzers.Add(reference);
-    internal bool Remove(IRoslynAnalyzerReference reference) => myAnalyzers.Remove(reference);
     public override string ToString() => Name;
   }
 
@@ -131,14 +128,9 @@ namespace JetBrains.ProjectModel
   public class SolutionProjects
   {
     private readonly ISolution mySolution;
-    private readonly ChangeManager myChangeManager;
     private List<ProjectImpl> myProjects;
 
-    public SolutionProjects(ISolution solution, ChangeManager changeManager)
-    {
-      mySolution = solution;
-      myChangeManager = changeManager;
-    }
+    public SolutionProjects(ISolution solution) { mySolution = solution; }
 
     public IReadOnlyList<IProject> Projects => myProjects ??= Load();
 
@@ -160,33 +152,11 @@ namespace JetBrains.ProjectModel
         var project = new ProjectImpl(name, guid, file, frameworks);
         foreach (var analyzer in document.Descendants().Where(e => e.Name.LocalName == "Analyzer"))
           foreach (var framework in project.GetAllTargetFrameworks())
-            project.Add(CreateReference(project, framework.FrameworkId, Path.GetFileNameWithoutExtension((string) analyzer.Attribute("Include") ?? "")));
+            project.Add(new RoslynAnalyzerReference(project, framework.FrameworkId, Path.GetFileNameWithoutExtension((string) analyzer.Attribute("Include") ?? "")));
         projects.Add(project);
       }
       return projects;
     }
-
-    private static IRoslynAnalyzerReference CreateReference(IProject project, TargetFrameworkId framework, string name) =>
-      new RoslynAnalyzerReference(project, framework, name);
-
-    /// <summary>Adds an analyzer reference to the project model and announces the change.</summary>
-    public IRoslynAnalyzerReference AddAnalyzerReference(IProject project, TargetFrameworkId framework, string name)
-    {
-      var reference = CreateReference(project, framework, name);
-      ((ProjectImpl) project).Add(reference);
-      Announce(reference, true);
-      return reference;
-    }
-
-    public void RemoveAnalyzerReference(IRoslynAnalyzerReference reference)
-    {
-      if (((ProjectImpl) reference.GetProject()).Remove(reference))
-        Announce(reference, false);
-    }
-
-    private void Announce(IRoslynAnalyzerReference reference, bool added) =>
-      myChangeManager.OnProviderChanged(mySolution, new ProjectModelChange(null, false, false,
-        new ProjectModelChange(reference.GetProject(), false, false, new ProjectModelChange(reference, added, !added))));
   }
 
   public static class SolutionProjectsEx

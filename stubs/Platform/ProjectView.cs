@@ -4,8 +4,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using JetBrains.Application.changes;
-using JetBrains.Lifetimes;
 using JetBrains.ProjectModel;
 using JetBrains.RdBackend.Common.Features.ProjectModel.View.References.Impl;
 using JetBrains.RdBackend.Common.Features.ProjectModel.View.References.Managers;
@@ -18,20 +16,16 @@ namespace JetBrains.RdBackend.Common.Features.ProjectModel.View
   {
     private readonly Dictionary<object, object> myParents = new Dictionary<object, object>();
     private readonly Dictionary<object, List<object>> myChildren = new Dictionary<object, List<object>>();
-    private int myBatchDepth;
-
-    /// <summary>Null stands for the root of the tree.</summary>
-    public event Action<object, bool> ItemChanged;
 
     public bool HasItem(object item) => item != null && myParents.ContainsKey(item);
 
+    /// <summary>A null parent stands for the root of the tree.</summary>
     public void AddItem(object item, object parent)
     {
       if (HasItem(item)) return;
       if (parent != null && !HasItem(parent)) throw new InvalidOperationException($"Parent item {parent} is not in the tree");
       myParents[item] = parent;
       Children(parent).Add(item);
-      ItemChanged?.Invoke(item, true);
     }
 
     public void RemoveItemIfExists(object item)
@@ -41,38 +35,18 @@ namespace JetBrains.RdBackend.Common.Features.ProjectModel.View
       Children(myParents[item]).Remove(item);
       myParents.Remove(item);
       myChildren.Remove(item);
-      ItemChanged?.Invoke(item, false);
     }
 
     public IEnumerable<object> GetChildrenItems(object item) => myChildren.TryGetValue(item ?? this, out var children) ? children : Enumerable.Empty<object>();
 
-    public object GetParent(object item) => myParents.TryGetValue(item, out var parent) ? parent : null;
-
-    public bool IsInBatch => myBatchDepth > 0;
-
-    public IDisposable CreateBatchCookie()
-    {
-      myBatchDepth++;
-      return new BatchCookie(this);
-    }
+    /// <summary>Nothing watches the stand-in's tree for changes, so a batch of them changes nothing.</summary>
+    public IDisposable CreateBatchCookie() => new Lifetimes.DisposeAction(() => { });
 
     private List<object> Children(object parent)
     {
       parent ??= this;
       if (!myChildren.TryGetValue(parent, out var children)) myChildren[parent] = children = new List<object>();
       return children;
-    }
-
-    private class BatchCookie : IDisposable
-    {
-      private ProjectModelViewHost myHost;
-      public BatchCookie(ProjectModelViewHost host) { myHost = host; }
-
-      public void Dispose()
-      {
-        if (myHost != null) myHost.myBatchDepth--;
-        myHost = null;
-      }
     }
   }
 }
@@ -145,14 +119,13 @@ namespace JetBrains.RdBackend.Common.Features.ProjectModel.View.References.Manag
 
 namespace JetBrains.RdBackend.Common.Features.ProjectModel.View.Appenders
 {
-  /// <summary>Puts each project's reference folders and analyzer references into the tree, and
-  /// follows analyzer references added to or removed from the project model.</summary>
+  /// <summary>Puts each project's reference folders and analyzer references into the tree.</summary>
   [SolutionComponent]
   public class ProjectReferencesAppender
   {
     private readonly Dictionary<IProject, ProjectReferenceManager> myManagers = new Dictionary<IProject, ProjectReferenceManager>();
 
-    public ProjectReferencesAppender(Lifetime lifetime, ISolution solution, ProjectModelViewHost viewHost, ChangeManager changeManager)
+    public ProjectReferencesAppender(ISolution solution, ProjectModelViewHost viewHost)
     {
       foreach (var project in solution.GetAllProjects())
       {
@@ -163,18 +136,6 @@ namespace JetBrains.RdBackend.Common.Features.ProjectModel.View.Appenders
         foreach (var reference in project.GetAnalyzerReferences())
           viewHost.AddItem(reference, manager.GetFolderMark<AnalyzersFolderMark>(reference.TargetFrameworkId));
       }
-      changeManager.Changed2.Advise(lifetime, args => Follow(viewHost, args.ChangeMap.GetChange<ProjectModelChange>(solution)));
-    }
-
-    private void Follow(ProjectModelViewHost viewHost, ProjectModelChange change)
-    {
-      if (change == null) return;
-      if (change.ProjectModelElement is IRoslynAnalyzerReference reference)
-      {
-        if (change.IsRemoved) viewHost.RemoveItemIfExists(reference);
-        else if (change.IsAdded) viewHost.AddItem(reference, GetManager(reference.GetProject())?.GetFolderMark<AnalyzersFolderMark>(reference.TargetFrameworkId));
-      }
-      foreach (var child in change.GetChildren()) Follow(viewHost, child);
     }
 
     public ProjectReferenceManager GetManager(IProject project) => myManagers.TryGetValue(project, out var manager) ? manager : null;

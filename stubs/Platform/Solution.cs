@@ -51,14 +51,6 @@ namespace JetBrains.Application
   /// <summary>The running shell: shell components, and the solution opened in it.</summary>
   public class Shell
   {
-    public Shell(Lifetime lifetime, IEnumerable<Assembly> assemblies)
-    {
-      Lifetime = lifetime;
-      Assemblies = assemblies.ToList();
-      Container = new ComponentContainer(lifetime, "Shell").RegisterValue(this).RegisterParts<ShellComponentAttribute>(Assemblies);
-      Container.ComposeAll();
-    }
-
     /// <summary>A shell whose components also get the given values, and the container itself.</summary>
     public Shell(Lifetime lifetime, IEnumerable<Assembly> assemblies, params object[] values)
     {

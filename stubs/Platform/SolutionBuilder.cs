@@ -1,7 +1,7 @@
 // Stand-in for the platform's solution builder, document manager and projects view
 // (JetBrains.ProjectModel.Features.SolutionBuilders, JetBrains.DocumentManagers, JetBrains.DocumentModel):
 // a build request builds its projects one after another, each completing as it succeeds or fails;
-// a document edit is announced before it applies.
+// the host example edits no document, so no edit is announced.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -107,9 +107,6 @@ namespace JetBrains.DocumentManagers
       var project = mySolution.GetAllProjects().FirstOrDefault(p => path.StartsWith(System.IO.Path.GetDirectoryName(p.Location) + System.IO.Path.DirectorySeparatorChar));
       return project == null ? null : new ProjectFile(project);
     }
-
-    /// <summary>The user edits the file.</summary>
-    public void ChangeDocument(string path) => BeforeAnyDocumentChanged.Fire(new DocumentChange(path));
 
     private class ProjectFile : IProjectFile
     {

@@ -2,7 +2,6 @@
 // (JetBrains.Application, JetBrains.Application.BuildScript, JetBrains.ProjectModel.Caches,
 // JetBrains.Application.FileSystemTracker): the host keeps its folders under the temporary folder.
 using System;
-using System.Collections.Generic;
 using System.IO;
 using JetBrains.Lifetimes;
 using JetBrains.ProjectModel;
@@ -59,18 +58,11 @@ namespace JetBrains.Application.FileSystemTracker
     void IgnoreChangesInFolder(Lifetime lifetime, VirtualFileSystemPath folder);
   }
 
+  /// <summary>The stand-in watches no folder, so there are no changes to ignore.</summary>
   [ShellComponent]
   public class FileSystemTracker : IFileSystemTracker
   {
-    private readonly List<string> myIgnored = new List<string>();
-
-    public IReadOnlyList<string> IgnoredFolders => myIgnored;
-
-    public void IgnoreChangesInFolder(Lifetime lifetime, VirtualFileSystemPath folder)
-    {
-      lock (myIgnored) myIgnored.Add(folder.FullPath);
-      lifetime.OnTermination(() => { lock (myIgnored) myIgnored.Remove(folder.FullPath); });
-    }
+    public void IgnoreChangesInFolder(Lifetime lifetime, VirtualFileSystemPath folder) { }
   }
 }
 
@@ -92,7 +84,6 @@ namespace JetBrains.Util
 }
 
 namespace JetBrains.ProjectModel.Constraints { internal static class NamespaceMarker { } }
-namespace JetBrains.ProjectModel.Properties { internal static class NamespaceMarker { } }
 namespace JetBrains.ProjectModel.Properties.Managed { internal static class NamespaceMarker { } }
 
 namespace JetBrains.Application.Processes

@@ -147,10 +147,8 @@ namespace JetBrains.Application.Threading.Tasks
 
   public static class TaskHostEx
   {
-    private static TaskScheduler For(ITaskHost host, Scheduling scheduling) => host.Scheduler;
-
     public static Task StartNew(this ITaskHost host, Lifetime lifetime, Scheduling scheduling, Action action) =>
-      Task.Factory.StartNew(() => Guarded(scheduling, action), lifetime, TaskCreationOptions.None, For(host, scheduling));
+      Task.Factory.StartNew(() => Guarded(scheduling, action), lifetime, TaskCreationOptions.None, host.Scheduler);
 
     public static Task<T> StartNew<T>(this ITaskHost host, Lifetime lifetime, Scheduling scheduling, Func<T> action) =>
       Task.Factory.StartNew(() =>
@@ -158,7 +156,7 @@ namespace JetBrains.Application.Threading.Tasks
         var result = default(T);
         Guarded(scheduling, () => result = action());
         return result;
-      }, lifetime, TaskCreationOptions.None, For(host, scheduling));
+      }, lifetime, TaskCreationOptions.None, host.Scheduler);
 
     /// <summary>Work for the main thread runs under the guard, free-threaded work does not.</summary>
     private static void Guarded(Scheduling scheduling, Action action)
@@ -215,12 +213,3 @@ namespace JetBrains.Threading
 }
 
 namespace JetBrains.Util.Threading.Tasks { internal static class NamespaceMarker { } }
-
-namespace JetBrains.ReSharper.Resources.Shell
-{
-  public static partial class ShellLifetimes
-  {
-    public static Task StartBackgroundAsync(Lifetime lifetime, Func<Task> action) =>
-      lifetime.IsAlive ? Task.Run(action) : Task.CompletedTask;
-  }
-}

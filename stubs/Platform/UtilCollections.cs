@@ -14,16 +14,11 @@ namespace JetBrains.Util
   public static class EmptyList<T>
   {
     public static readonly IReadOnlyList<T> Instance = new T[0];
-    public static readonly List<T> InstanceList = new List<T>();
   }
 
   public static class EmptyAction<T>
   {
     public static readonly Action<T> Instance = _ => { };
-  }
-
-  public class JetHashSet<T> : HashSet<T>
-  {
   }
 
   public class OneToSetMap<TKey, TValue>
@@ -74,19 +69,9 @@ namespace JetBrains.Util
     public static TimeSpan Seconds(this int count) => TimeSpan.FromSeconds(count);
     public static List<T> AsList<T>(this IEnumerable<T> items) => items as List<T> ?? items.ToList();
     public static IEnumerable<T> Concat<T>(this IEnumerable<T> items, T item) => items.Concat(new[] { item });
-  }
-}
-
-namespace JetBrains.Util
-{
-  public static class LoggerFormatEx
-  {
     public static void InfoFormat(this ILogger logger, string format, params object[] args) => logger.Info(string.Format(format, args));
   }
-}
 
-namespace JetBrains.Util
-{
   public sealed class Pair<TFirst, TSecond>
   {
     public Pair(TFirst first, TSecond second)

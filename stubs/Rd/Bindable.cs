@@ -54,6 +54,13 @@ namespace JetBrains.Rd.Base
         (child.Value as IRdBindable)?.Bind(lifetime, this, child.Key);
     }
 
+    /// <summary>Registers the member under its key, so it is identified and bound with the model.</summary>
+    protected T Child<T>(string key, T member)
+    {
+      BindableChildren.Add(new KeyValuePair<string, object>(key, member));
+      return member;
+    }
+
     /// <summary>Finds a child by its key or its member name, in any case.</summary>
     public object FindChild(string name) =>
       BindableChildren.Find(child => string.Equals(child.Key, name, StringComparison.OrdinalIgnoreCase)).Value;
@@ -267,5 +274,13 @@ namespace JetBrains.Rd.Impl
       Proto?.OnReceived(Location, value);
       mySignal.Fire(value);
     }
+  }
+}
+
+namespace JetBrains.Platform.RdFramework.Util
+{
+  public static class PropertyValueEx
+  {
+    public static bool HasValue<T>(this IReadonlyProperty<T> property) => property.HasValue;
   }
 }

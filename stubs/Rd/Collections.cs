@@ -152,15 +152,17 @@ namespace JetBrains.Rd.Impl
       if (local)
       {
         if (had) DetachEntry(key);
-        SendOverWire((ctx, writer) =>
-        {
-          writer.Write(Put);
-          myWriteKey(ctx, writer, key);
-          WriteValue(ctx, writer, key, value);
-        });
+        SendPut(key, value);
       }
       myChange.Fire(new MapEvent<TKey, TValue>(had ? AddUpdateRemove.Update : AddUpdateRemove.Add, key, old, value));
     }
+
+    private void SendPut(TKey key, TValue value) => SendOverWire((ctx, writer) =>
+    {
+      writer.Write(Put);
+      myWriteKey(ctx, writer, key);
+      WriteValue(ctx, writer, key, value);
+    });
 
     private bool RemoveKey(TKey key, bool local)
     {
@@ -181,16 +183,7 @@ namespace JetBrains.Rd.Impl
     protected override void Init(Lifetime lifetime)
     {
       base.Init(lifetime);
-      foreach (var key in myKeys.ToList())
-      {
-        var value = myMap[key];
-        SendOverWire((ctx, writer) =>
-        {
-          writer.Write(Put);
-          myWriteKey(ctx, writer, key);
-          WriteValue(ctx, writer, key, value);
-        });
-      }
+      foreach (var key in myKeys.ToList()) SendPut(key, myMap[key]);
     }
 
     protected override void OnWireReceived(UnsafeReader reader)
@@ -255,25 +248,21 @@ namespace JetBrains.Rd.Impl
     {
       if (kind == AddRemove.Add ? myItems.Contains(item) : !myItems.Remove(item)) return false;
       if (kind == AddRemove.Add) myItems.Add(item);
-      if (local)
-        SendOverWire((ctx, writer) =>
-        {
-          writer.Write((byte) kind);
-          WriteValue(ctx, writer, item, item);
-        });
+      if (local) Send(kind, item);
       myChange.Fire(new SetEvent<T>(kind, item));
       return true;
     }
 
+    private void Send(AddRemove kind, T item) => SendOverWire((ctx, writer) =>
+    {
+      writer.Write((byte) kind);
+      WriteValue(ctx, writer, item, item);
+    });
+
     protected override void Init(Lifetime lifetime)
     {
       base.Init(lifetime);
-      foreach (var item in myItems.ToList())
-        SendOverWire((ctx, writer) =>
-        {
-          writer.Write((byte) AddRemove.Add);
-          WriteValue(ctx, writer, item, item);
-        });
+      foreach (var item in myItems.ToList()) Send(AddRemove.Add, item);
     }
 
     protected override void OnWireReceived(UnsafeReader reader)
@@ -345,15 +334,16 @@ namespace JetBrains.Rd.Impl
     private void Insert(int index, T item, bool local)
     {
       myItems.Insert(index, item);
-      if (local)
-        SendOverWire((ctx, writer) =>
-        {
-          writer.Write((byte) AddUpdateRemove.Add);
-          writer.Write(index);
-          WriteValue(ctx, writer, null, item);
-        });
+      if (local) SendInsert(index, item);
       myChange.Fire(new ListEvent<T>(AddUpdateRemove.Add, index, default, item));
     }
+
+    private void SendInsert(int index, T item) => SendOverWire((ctx, writer) =>
+    {
+      writer.Write((byte) AddUpdateRemove.Add);
+      writer.Write(index);
+      WriteValue(ctx, writer, null, item);
+    });
 
     private void RemoveAt(int index, bool local)
     {
@@ -371,17 +361,7 @@ namespace JetBrains.Rd.Impl
     protected override void Init(Lifetime lifetime)
     {
       base.Init(lifetime);
-      for (var i = 0; i < myItems.Count; i++)
-      {
-        var index = i;
-        var item = myItems[i];
-        SendOverWire((ctx, writer) =>
-        {
-          writer.Write((byte) AddUpdateRemove.Add);
-          writer.Write(index);
-          WriteValue(ctx, writer, null, item);
-        });
-      }
+      for (var i = 0; i < myItems.Count; i++) SendInsert(i, myItems[i]);
     }
 
     protected override void OnWireReceived(UnsafeReader reader)

@@ -37,19 +37,12 @@ namespace JetBrains.Rd.Util
     public IDisposable IndentCookie()
     {
       myIndent++;
-      return new Cookie(() => myIndent--);
+      return new Lifetimes.DisposeAction(() => myIndent--);
     }
 
     protected virtual int IndentWidth => 2;
     protected virtual string LineBreak => Environment.NewLine;
     public override string ToString() => myBuilder.ToString();
-
-    private class Cookie : IDisposable
-    {
-      private Action myAction;
-      public Cookie(Action action) { myAction = action; }
-      public void Dispose() { myAction?.Invoke(); myAction = null; }
-    }
   }
 
   /// <summary>Prints everything on one line: line breaks become spaces, no indent.</summary>

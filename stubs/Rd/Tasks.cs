@@ -20,15 +20,9 @@ namespace JetBrains.Rd.Tasks
   public class RpcTimeouts
   {
     public static readonly RpcTimeouts Default = new RpcTimeouts(TimeSpan.FromMilliseconds(200), TimeSpan.FromSeconds(10));
-    public static readonly RpcTimeouts Maximal = new RpcTimeouts(TimeSpan.MaxValue, TimeSpan.MaxValue);
 
-    public RpcTimeouts(TimeSpan warnAwaitTime, TimeSpan errorAwaitTime)
-    {
-      WarnAwaitTime = warnAwaitTime;
-      ErrorAwaitTime = errorAwaitTime;
-    }
+    public RpcTimeouts(TimeSpan warnAwaitTime, TimeSpan errorAwaitTime) { ErrorAwaitTime = errorAwaitTime; }
 
-    public TimeSpan WarnAwaitTime { get; }
     public TimeSpan ErrorAwaitTime { get; }
   }
 
@@ -46,33 +40,6 @@ namespace JetBrains.Rd.Tasks
     public void SetCancelled() => mySource.TrySetCanceled();
     public bool IsCompleted => mySource.Task.IsCompleted;
     public Task<T> AsTask() => mySource.Task;
-
-    public static RdTask<T> Successful(T value)
-    {
-      var task = new RdTask<T>();
-      task.Set(value);
-      return task;
-    }
-
-    public static RdTask<T> Faulted(Exception exception)
-    {
-      var task = new RdTask<T>();
-      task.Set(exception);
-      return task;
-    }
-
-    public static RdTask<T> Cancelled()
-    {
-      var task = new RdTask<T>();
-      task.SetCancelled();
-      return task;
-    }
-  }
-
-  public static class RdTask
-  {
-    public static RdTask<T> Successful<T>(T value) => RdTask<T>.Successful(value);
-    public static RdTask<T> Faulted<T>(Exception exception) => RdTask<T>.Faulted(exception);
   }
 
   /// <summary>The end that starts a call.</summary>
@@ -85,7 +52,6 @@ namespace JetBrains.Rd.Tasks
   /// <summary>The end that answers a call.</summary>
   public interface IRdEndpoint<TReq, TRes>
   {
-    void Set(Func<Lifetime, TReq, RdTask<TRes>> handler, IScheduler cancellationScheduler = null, IScheduler handlerScheduler = null);
     void Set(Func<Lifetime, TReq, Task<TRes>> handler, IScheduler cancellationScheduler = null, IScheduler handlerScheduler = null);
     void Set(Func<TReq, TRes> handler, IScheduler cancellationScheduler = null, IScheduler handlerScheduler = null);
   }
@@ -114,9 +80,6 @@ namespace JetBrains.Rd.Tasks
 
     /// <summary>The handler may answer null; otherwise a null answer faults the call.</summary>
     public bool ValueCanBeNull { get; set; }
-
-    public void Set(Func<Lifetime, TReq, RdTask<TRes>> handler, IScheduler cancellationScheduler = null, IScheduler handlerScheduler = null) =>
-      Set((lifetime, request) => handler(lifetime, request).AsTask(), cancellationScheduler, handlerScheduler);
 
     public void Set(Func<TReq, TRes> handler, IScheduler cancellationScheduler = null, IScheduler handlerScheduler = null) =>
       Set((lifetime, request) => Task.FromResult(handler(request)), cancellationScheduler, handlerScheduler);

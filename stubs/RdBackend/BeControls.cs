@@ -53,9 +53,7 @@ namespace JetBrains.IDE.UI.Extensions
     public static BeTextBox GetBeTextBox(this IProperty<string> property, Lifetime lifetime, bool isPassword = false, object completion = null)
     {
       var textBox = new BeTextBox();
-      textBox.Text.Value = property.Value;
-      property.Change.Advise(lifetime, args => textBox.Text.Value = args.New);
-      textBox.Text.Change.Advise(lifetime, text => property.SetValue(text));
+      property.Bind(lifetime, textBox.Text);
       return textBox;
     }
 

@@ -3,10 +3,8 @@
 // a host program: here it is the other end of a protocol pair in this process, whose model
 // (WorkerModel) the host example or a test plays.
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using JetBrains.Application;
-using JetBrains.Application.changes;
 using JetBrains.Collections.Viewable;
 using JetBrains.DataFlow;
 using JetBrains.Lifetimes;
@@ -93,15 +91,8 @@ namespace JetBrains.Rider.Backend.Features
   [SolutionComponent]
   public class RoslynAnalyzersTracker
   {
-    public RoslynAnalyzersTracker(Lifetime lifetime, ISolution solution, ChangeManager changeManager)
-    {
-      void Update() => HasAnalyzers.Value = solution.GetAllProjects().Any(project => project.GetAnalyzerReferences().Any());
-      Update();
-      changeManager.Changed2.Advise(lifetime, args =>
-      {
-        if (args.ChangeMap.GetChange<ProjectModelChange>(solution) != null) Update();
-      });
-    }
+    public RoslynAnalyzersTracker(ISolution solution) =>
+      HasAnalyzers.Value = solution.GetAllProjects().Any(project => project.GetAnalyzerReferences().Any());
 
     public IViewableProperty<bool> HasAnalyzers { get; } = new ViewableProperty<bool>(false);
   }
@@ -109,22 +100,11 @@ namespace JetBrains.Rider.Backend.Features
 
 namespace JetBrains.Platform.RdFramework.Impl
 {
-  /// <summary>The dispatcher of the IDE protocol: it lets protocol values flow through the
-  /// schedulers allowed for a lifetime.</summary>
+  /// <summary>The dispatcher of the IDE protocol. The stand-in's protocol values flow through any
+  /// scheduler, so allowing one changes nothing.</summary>
   [ShellComponent]
   public class ShellRdDispatcher
   {
-    private readonly List<IScheduler> myAllowed = new List<IScheduler>();
-
-    public void AllowScheduler(Lifetime lifetime, IScheduler scheduler)
-    {
-      lock (myAllowed) myAllowed.Add(scheduler);
-      lifetime.OnTermination(() => { lock (myAllowed) myAllowed.Remove(scheduler); });
-    }
-
-    public bool IsAllowed(IScheduler scheduler)
-    {
-      lock (myAllowed) return myAllowed.Contains(scheduler);
-    }
+    public void AllowScheduler(Lifetime lifetime, IScheduler scheduler) { }
   }
 }

@@ -198,13 +198,11 @@ namespace JetBrains.ReSharper.UnitTestFramework.Execution
     bool IsOwnBuild(SolutionBuilderRequest request);
   }
 
-  /// <summary>The builds that test runs start.</summary>
+  /// <summary>The builds that test runs start: the launches here start none.</summary>
   [SolutionComponent]
   public class UnitTestSolutionBuilder : IUnitTestSolutionBuilder
   {
-    private readonly HashSet<SolutionBuilderRequest> myRequests = new HashSet<SolutionBuilderRequest>();
-    public void Register(SolutionBuilderRequest request) { lock (myRequests) myRequests.Add(request); }
-    public bool IsOwnBuild(SolutionBuilderRequest request) { lock (myRequests) return myRequests.Contains(request); }
+    public bool IsOwnBuild(SolutionBuilderRequest request) => false;
   }
 }
 

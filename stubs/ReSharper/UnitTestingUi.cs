@@ -92,11 +92,3 @@ namespace JetBrains.Rider.Backend.Features.UnitTesting.Sessions
     }
   }
 }
-
-namespace JetBrains.Platform.RdFramework.Util
-{
-  public static class PropertyValueEx
-  {
-    public static bool HasValue<T>(this IReadonlyProperty<T> property) => property.HasValue;
-  }
-}

@@ -86,9 +86,7 @@ namespace Microsoft.CodeAnalysis
     public void Add(Diagnostic diagnostic) => myDiagnostics.Add(diagnostic);
     public void AddRange(IEnumerable<Diagnostic> diagnostics) => myDiagnostics.AddRange(diagnostics);
     public bool HasAnyErrors() => myDiagnostics.Any(d => d.Severity == DiagnosticSeverity.Error);
-    public ImmutableArray<Diagnostic> ToReadOnly() => myDiagnostics.ToImmutableArray();
-    public ImmutableArray<Diagnostic> ToReadOnlyAndFree() => ToReadOnly();
-    public void Free() { }
+    public ImmutableArray<Diagnostic> ToReadOnlyAndFree() => myDiagnostics.ToImmutableArray();
     public override string ToString() => string.Join(Environment.NewLine, myDiagnostics);
   }
 
@@ -144,10 +142,8 @@ namespace Microsoft.CodeAnalysis.CSharp
   {
     ERR_NoTypeDef = 12,
     ERR_NoImplicitConv = 29,
-    ERR_NameNotInContext = 103,
     ERR_DottedTypeNameNotFoundInNS = 234,
     ERR_SingleTypeNameNotFound = 246,
-    ERR_SameFullNameAggAgg = 433,
     ERR_BadArgType = 1503,
     ERR_NoSuchMemberOrExtension = 1061,
     ERR_QueryNoProviderStandard = 1936
@@ -262,8 +258,6 @@ namespace Microsoft.CodeAnalysis.PooledObjects
   {
     public static ArrayBuilder<T> GetInstance() => new ArrayBuilder<T>();
     public ImmutableArray<T> ToImmutable() => this.ToImmutableArray();
-    public ImmutableArray<T> ToImmutableAndFree() => ToImmutable();
-    public void Free() { }
   }
 }
 
@@ -274,18 +268,18 @@ namespace Microsoft.CodeAnalysis.CodeGen
 
 namespace Microsoft.CodeAnalysis.Debugging
 {
-  public enum ImportTargetKind { Namespace, Type, NamespaceOrType, Assembly, XmlNamespace, MethodToken, CurrentNamespace, DefaultNamespace, Defunct }
+  public enum ImportTargetKind { Namespace }
 }
 
 namespace Microsoft.VisualStudio.Debugger.Clr
 {
-  public enum DkmClrAliasKind { Exception, StowedException, ReturnValue, Variable, ObjectId }
+  public enum DkmClrAliasKind { Variable }
 }
 
 namespace Microsoft.VisualStudio.Debugger.Evaluation
 {
   [Flags]
-  public enum DkmEvaluationFlags { None = 0, TreatAsExpression = 1, TreatFunctionAsAddress = 2, NoSideEffects = 4, NoFuncEval = 8 }
+  public enum DkmEvaluationFlags { None = 0, TreatAsExpression = 1 }
 }
 
 namespace Roslyn.Utilities

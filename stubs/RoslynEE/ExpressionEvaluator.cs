@@ -37,7 +37,7 @@ using ImportTargetKind = Microsoft.CodeAnalysis.Debugging.ImportTargetKind;
 namespace Microsoft.CodeAnalysis.ExpressionEvaluator
 {
 
-  public readonly struct ILSpan : IEquatable<ILSpan>
+  public readonly struct ILSpan
   {
     public static readonly ILSpan MaxValue = new ILSpan(0, uint.MaxValue);
 
@@ -50,10 +50,6 @@ namespace Microsoft.CodeAnalysis.ExpressionEvaluator
     public uint StartOffset { get; }
     public uint EndOffsetExclusive { get; }
     public bool Contains(int offset) => offset >= StartOffset && offset < EndOffsetExclusive;
-    public bool Equals(ILSpan other) => StartOffset == other.StartOffset && EndOffsetExclusive == other.EndOffsetExclusive;
-    public override bool Equals(object obj) => obj is ILSpan other && Equals(other);
-    public override int GetHashCode() => (int) (StartOffset ^ EndOffsetExclusive);
-    public override string ToString() => $"[{StartOffset}, {EndOffsetExclusive})";
   }
   public readonly struct ResultProperties { }
 
@@ -79,15 +75,11 @@ namespace Microsoft.CodeAnalysis.ExpressionEvaluator
   {
     public Alias(DkmClrAliasKind kind, string name, string fullName, string type, Guid customTypeInfoId, ReadOnlyCollection<byte> customTypeInfo)
     {
-      Kind = kind;
       Name = name;
-      FullName = fullName;
       Type = type;
     }
 
-    public DkmClrAliasKind Kind { get; }
     public string Name { get; }
-    public string FullName { get; }
     /// <summary>Assembly-qualified name of the alias's type.</summary>
     public string Type { get; }
   }
@@ -111,14 +103,7 @@ namespace Microsoft.CodeAnalysis.ExpressionEvaluator
 
   public readonly struct HoistedLocalScopeRecord
   {
-    public HoistedLocalScopeRecord(int startOffset, int length)
-    {
-      StartOffset = startOffset;
-      Length = length;
-    }
-
-    public int StartOffset { get; }
-    public int Length { get; }
+    public HoistedLocalScopeRecord(int startOffset, int length) { }
   }
 
   public class MethodDebugInfo<TTypeSymbol, TLocalSymbol> where TTypeSymbol : class where TLocalSymbol : class
@@ -129,13 +114,11 @@ namespace Microsoft.CodeAnalysis.ExpressionEvaluator
     {
       ImportRecordGroups = importRecordGroups;
       LocalVariableNames = localVariableNames;
-      ReuseSpan = reuseSpan;
     }
 
     public ImmutableArray<ImmutableArray<ImportRecord>> ImportRecordGroups { get; }
     /// <summary>Names of the locals in scope by slot; null where a slot has no name in scope.</summary>
     public ImmutableArray<string> LocalVariableNames { get; }
-    public ILSpan ReuseSpan { get; }
   }
 
   public static class MethodContextReuseConstraints

@@ -42,7 +42,6 @@ namespace Mono.Debugger.Soft
     public VersionInfo Version { get; }
     public AppDomainMirror RootDomain { get; }
     public List<Invocation> Invocations { get; } = new List<Invocation>();
-    public IReadOnlyList<AppDomainMirror> AppDomains => myDomains;
 
     internal long NextId() => ++myNextId;
 
@@ -56,14 +55,12 @@ namespace Mono.Debugger.Soft
       return domain;
     }
 
-    public void UnloadAppDomain(AppDomainMirror domain) => myDomains.Remove(domain);
-
     public TypeLoadEventRequest CreateTypeLoadRequest() => Add(new TypeLoadEventRequest(this));
 
     public BreakpointEventRequest CreateBreakpointRequest(MethodMirror method, long ilOffset) =>
       Add(new BreakpointEventRequest(this, method, ilOffset));
 
-    public ExceptionEventRequest CreateExceptionRequest(TypeMirror exceptionType) => Add(new ExceptionEventRequest(this, exceptionType));
+    public ExceptionEventRequest CreateExceptionRequest(TypeMirror exceptionType) => Add(new ExceptionEventRequest(this));
 
     private T Add<T>(T request) where T : EventRequest
     {
@@ -74,15 +71,6 @@ namespace Mono.Debugger.Soft
     public IList<TypeMirror> GetTypes(string name, bool ignoreCase) =>
       myDomains.SelectMany(d => d.GetAssemblies()).SelectMany(a => a.Types)
         .Where(t => string.Equals(t.FullName, name, ignoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal)).ToList();
-
-    /// <summary>Would the runtime report a load of this type to the debugger: an enabled type-load
-    /// request matches it by type name or by one of its source files.</summary>
-    public bool IsTypeLoadReported(TypeMirror type) =>
-      EnabledRequests.OfType<TypeLoadEventRequest>().Any(r => r.Matches(type));
-
-    /// <summary>The enabled breakpoint requests at the method's offset.</summary>
-    public IEnumerable<BreakpointEventRequest> BreakpointsAt(MethodMirror method, long ilOffset) =>
-      EnabledRequests.OfType<BreakpointEventRequest>().Where(r => r.Method == method && r.Location == ilOffset);
   }
 
   public abstract class Mirror
@@ -158,8 +146,6 @@ namespace Mono.Debugger.Soft
     /// <summary>A type of this domain by its full name; the corlib gets the types that no assembly has.</summary>
     public TypeMirror TypeByName(string fullName) =>
       myAssemblies.Select(a => a.GetType(fullName, false, false)).FirstOrDefault(t => t != null) ?? Corlib.DefineType(fullName);
-
-    public void UnloadAssembly(AssemblyMirror assembly) => myAssemblies.Remove(assembly);
   }
 
   public class AssemblyMirror : Mirror
@@ -190,9 +176,9 @@ namespace Mono.Debugger.Soft
       return type;
     }
 
-    public TypeMirror DefineType(string fullName, params string[] sourceFiles)
+    public TypeMirror DefineType(string fullName)
     {
-      var type = new TypeMirror(this, fullName, sourceFiles);
+      var type = new TypeMirror(this, fullName);
       myTypes.Add(type);
       return type;
     }
@@ -216,27 +202,23 @@ namespace Mono.Debugger.Soft
   {
     private readonly List<MethodMirror> myMethods = new List<MethodMirror>();
 
-    internal TypeMirror(AssemblyMirror assembly, string fullName, string[] sourceFiles) : base(assembly.VirtualMachine, assembly.VirtualMachine.NextId())
+    internal TypeMirror(AssemblyMirror assembly, string fullName) : base(assembly.VirtualMachine, assembly.VirtualMachine.NextId())
     {
       Assembly = assembly;
       FullName = fullName;
-      SourceFiles = sourceFiles;
     }
 
     public AssemblyMirror Assembly { get; }
     public ModuleMirror Module => Assembly.ManifestModule;
     public string FullName { get; }
     public string Name => FullName.Substring(FullName.LastIndexOf('.') + 1);
-    public string[] SourceFiles { get; }
-
-    public string[] GetSourceFiles(bool returnFullPaths) => SourceFiles;
 
     public MethodMirror[] GetMethods() => myMethods.ToArray();
 
     /// <summary>Runs a static method of the type on the thread; the stand-in records it and gives an object of the type back.</summary>
     public Value InvokeMethod(ThreadMirror thread, MethodMirror method, IList<Value> arguments)
     {
-      VirtualMachine.Invocations.Add(new Invocation(thread, method, arguments.ToArray()));
+      VirtualMachine.Invocations.Add(new Invocation(method, arguments.ToArray()));
       return new ObjectMirror(this);
     }
 
@@ -258,7 +240,7 @@ namespace Mono.Debugger.Soft
     {
       DeclaringType = declaringType;
       Name = name;
-      myParameters = parameterTypes.Select((t, i) => new ParameterInfoMirror(this, t, i)).ToArray();
+      myParameters = parameterTypes.Select(t => new ParameterInfoMirror(this, t)).ToArray();
     }
 
     public TypeMirror DeclaringType { get; }
@@ -272,16 +254,12 @@ namespace Mono.Debugger.Soft
 
   public class ParameterInfoMirror : Mirror
   {
-    internal ParameterInfoMirror(MethodMirror method, TypeMirror type, int position) : base(method.VirtualMachine, method.VirtualMachine.NextId())
+    internal ParameterInfoMirror(MethodMirror method, TypeMirror type) : base(method.VirtualMachine, method.VirtualMachine.NextId())
     {
-      Method = method;
       ParameterType = type;
-      Position = position;
     }
 
-    public MethodMirror Method { get; }
     public TypeMirror ParameterType { get; }
-    public int Position { get; }
   }
 
   public class ThreadMirror : Mirror
@@ -348,14 +326,12 @@ namespace Mono.Debugger.Soft
   /// <summary>A method the debugger ran in the debuggee, with its arguments.</summary>
   public class Invocation
   {
-    public Invocation(ThreadMirror thread, MethodMirror method, Value[] arguments)
+    public Invocation(MethodMirror method, Value[] arguments)
     {
-      Thread = thread;
       Method = method;
       Arguments = arguments;
     }
 
-    public ThreadMirror Thread { get; }
     public MethodMirror Method { get; }
     public Value[] Arguments { get; }
   }
@@ -380,15 +356,6 @@ namespace Mono.Debugger.Soft
 
     public string[] TypeNameFilter { get; set; }
     public string[] SourceFileFilter { get; set; }
-
-    /// <summary>No filter at all reports every type; otherwise any of the two filters must match.</summary>
-    internal bool Matches(TypeMirror type)
-    {
-      if (TypeNameFilter == null && SourceFileFilter == null)
-        return true;
-      return TypeNameFilter != null && TypeNameFilter.Contains(type.FullName) ||
-             SourceFileFilter != null && type.SourceFiles.Any(f => SourceFileFilter.Contains(f, StringComparer.OrdinalIgnoreCase));
-    }
   }
 
   public class BreakpointEventRequest : EventRequest
@@ -405,12 +372,7 @@ namespace Mono.Debugger.Soft
 
   public class ExceptionEventRequest : EventRequest
   {
-    internal ExceptionEventRequest(VirtualMachine vm, TypeMirror exceptionType) : base(vm)
-    {
-      ExceptionType = exceptionType;
-    }
-
-    public TypeMirror ExceptionType { get; }
+    internal ExceptionEventRequest(VirtualMachine vm) : base(vm) { }
   }
 
   public abstract class Event

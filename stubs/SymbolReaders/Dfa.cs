@@ -4,22 +4,17 @@
 using System.Collections.Generic;
 using System.Linq;
 using Debugger.Common.ManagedSymbols;
+using Debugger.Common.PathResolution;
 using JetBrains.Metadata.Debug;
 
 namespace Debugger.Common.ManagedSymbols
 {
-  public class ManagedSymbolUrl
-  {
-    public ManagedSymbolUrl(string originUrl) { OriginUrl = originUrl; }
-    public string OriginUrl { get; }
-  }
-
   /// <summary>A source document of a method, with every method of the module that has code in it.</summary>
   public class ManagedSymbolMethodDocument
   {
     public ManagedSymbolMethodDocument(string url, IEnumerable<IManagedSymbolMethod> methods)
     {
-      Url = new ManagedSymbolUrl(url);
+      Url = new ManagedSymbolUrl(url, null);
       Methods = methods;
     }
 

@@ -75,6 +75,11 @@ namespace Debugger.Common.ManagedSymbols
       reader is IManagedPdbSymbolReaderInternal pdb
         ? pdb.DebugData.Methods.Select(m => reader.GetMethod(m.Token.Value))
         : Enumerable.Empty<IManagedSymbolMethod>();
+
+    /// <summary>Each method with code on the line of the file, with its first sequence point there; paths compare as user paths do.</summary>
+    public static IEnumerable<(IManagedSymbolMethod Method, DebugSequencePoint Point)> GetLinePoints(this IManagedSymbolReader reader, string file, int line) =>
+      reader.GetMethods().Select(m => (m, m.SequencePoints.FirstOrDefault(p => p.StartLine == line &&
+        UserDebugPathEqualityComparer.Normalize(p.Document.URL) == UserDebugPathEqualityComparer.Normalize(file)))).Where(x => x.Item2 != null);
   }
 }
 

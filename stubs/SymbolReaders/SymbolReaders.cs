@@ -211,6 +211,7 @@ namespace Debugger.Common.PathResolution
   {
     public ManagedSymbolUrl(string url, SymbolModuleInfo module) { Url = url; Module = module; }
     public string Url { get; }
+    public string OriginUrl => Url;
     public SymbolModuleInfo Module { get; }
     public override string ToString() => Url;
   }

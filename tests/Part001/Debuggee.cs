@@ -76,7 +76,6 @@ namespace App
       }
       Loader = new MetadataLoader();
       Assembly = Loader.LoadFrom(DllPath);
-      DebugData = ExtendedData();
     }
 
     public static IEnumerable<string> Runtime =>
@@ -88,11 +87,10 @@ namespace App
     public byte[] Pdb { get; }
     public MetadataLoader Loader { get; }
     public IMetadataAssembly Assembly { get; }
-    public ExtendedDebugData DebugData { get; }
     public Guid Mvid => Assembly.Id.Mvid;
 
     public ExtendedDebugData ExtendedData() =>
-      new ExtendedDebugData(JetBrains.Metadata.Debug.DebugData.ReadPortablePdb(Pdb), "host", Assembly.Id, FileSystemPath.Parse(DllPath));
+      new ExtendedDebugData(DebugData.ReadPortablePdb(Pdb), "host", Assembly.Id, FileSystemPath.Parse(DllPath));
 
     public IMetadataMethod Method(string type, string name) =>
       Assembly.GetTypeInfoFromQualifiedName(type, true).GetMethods().Single(m => m.Name == name);
@@ -107,7 +105,7 @@ namespace App
     public TestFrame(IDebuggerSession session) { DebuggerSession = session; }
     public IDebuggerSession DebuggerSession { get; }
     public Mono.Debugging.Backend.CallStacks.IFramePhysicalAdapter PhysicalAdapter { get; set; }
-    public int GetAppDomainId() => 1;
+    public ulong GetAppDomainId() => 1;
   }
 
   /// <summary>The debuggee's assembly and the runtime's, as compiler references.</summary>

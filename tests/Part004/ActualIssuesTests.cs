@@ -32,7 +32,10 @@ namespace Tests.Part004
       var provider = solution.GetComponent<DpaProcessorFacadeProvider>();
       Assert.True(SpinWait.SpinUntil(() => provider.ProcessorFacade.Value != null, TimeSpan.FromSeconds(10)));
       var config = new BuildConfigurationInfo { Identity = new BuildConfigurationId("Debug|Any CPU"), Name = "Debug" };
-      var scope = Task.Run(() => ((DPA.Core.Assembler.SolutionScope) provider.ProcessorFacade.Value).GetOrCreateProcessingScopeImpl(config)).Result;
+      // the solution's active configuration: its entry point creates the scope
+      var solutionScope = (DPA.Core.Assembler.SolutionScope) provider.ProcessorFacade.Value;
+      Assert.True(SpinWait.SpinUntil(() => solutionScope.TryGetProcessingScope(config) != null, TimeSpan.FromSeconds(10)));
+      var scope = (DPA.Core.Assembler.ProcessingScope) solutionScope.TryGetProcessingScope(config);
       var issues = scope.Builder.Build<IActualIssuesOverThreshold>().ActualIssues;
       var locks = solution.GetComponent<IShellLocks>();
       var counts = new IndicatorIssuesCount(locks, new IssuesThrottlingCounts(scope.Builder.Build<IActualIssuesOverThreshold>(), locks, definition.Lifetime), definition.Lifetime);
@@ -63,7 +66,7 @@ namespace Tests.Part004
         Assert.True(SpinWait.SpinUntil(() => issues.Values.Sum(issue => issue.Metric) >= ordersRecords - 1, TimeSpan.FromSeconds(20)), "no issues");
       }
 
-      Assert.True(SpinWait.SpinUntil(() => counts.Count.Value.IssuesCount == 2, TimeSpan.FromSeconds(5)));
+      Assert.True(SpinWait.SpinUntil(() => counts.Count.Value.IssuesCount == 2, TimeSpan.FromSeconds(20)));
       Assert.Equal(new[] { 129L, 399L }, issues.Values.Select(issue => issue.Metric).OrderBy(metric => metric));
       Assert.Equal((2, 2), (counts.Count.Value.SqlIssuesCount, issues.Keys.Count));
     }

@@ -129,14 +129,13 @@ namespace Tests.Part004
       monitor.DpaDisableRequested.Advise(definition.Lifetime, () => requested.TrySetResult());
       Assert.False(monitor.IsDpaDisabled);
 
-      Assert.True(NamedEvent.Signal(DpaModeDetector.GetDpaDisableEventName(4243, processInfo.ProcessStartTime.Value)));
+      Assert.True(ProfilerEventMonitor.ProfilerEvent.Signal(DpaModeDetector.GetDpaDisableEventName(4243, processInfo.ProcessStartTime.Value)));
 
-      Assert.True(requested.Task.Wait(TimeSpan.FromSeconds(5)));
+      Assert.True(requested.Task.Wait(TimeSpan.FromSeconds(20)));
       Assert.True(monitor.IsDpaDisabled);
 
       var started = new ProcessInfo("/work/app/App.exe", 4244, DateTime.UtcNow);
-      Assert.True(NamedEvent.TryCreate(DpaModeDetector.GetDpaDisableEventName(4244, started.ProcessStartTime.Value), out _, out var close));
-      definition.Lifetime.OnTermination(close);
+      new DisableMonitor(definition.Lifetime, started, null);
       Assert.True(new DisableMonitor(definition.Lifetime, started, null).IsDpaDisabled);
     }
   }

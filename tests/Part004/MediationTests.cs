@@ -63,7 +63,7 @@ namespace Tests.Part004
         settings.BindToContextLive(lifetime, ContextRange.ApplicationWide).SetIndexedValue(DpaSettings.ExcludeFiltersExpr, "excluded.*", true);
         scope.Builder.Treat<IProcessFilterService>().AsInstance(new ProcessFilterService(lifetime, settings));
         scope.Builder.Treat<ICollectorParametersService>().AsInstance(new ParametersService());
-        scope.Builder.Treat<IInspectingRelevanceThreshold>().AsInstance(new Thresholds());
+        scope.Builder.Treat<IInspectingRelevanceThreshold>().AsInstance(new StreamDecodingTests.Thresholds(new() { [IssueType.SqlRecordCount] = 5, [IssueType.SqlCommandCount] = 10 }));
         scope.Builder.Treat<IActiveSessionsEvents>().AsInstance(Active);
         scope.Builder.Treat<ProcessingScope.SessionScopeFactory>().AsInstance((processInfo, inspections, statistics, clrEvents, controlEvents, sessionLifetime) =>
           new SessionScope(sessionLifetime, scope.Builder, processInfo, inspections, statistics, clrEvents, controlEvents));
@@ -83,13 +83,6 @@ namespace Tests.Part004
       }
 
       public CollectorParameters GetChildSessionCollectorParameters(CollectorParameters collectorParameters) => collectorParameters;
-    }
-
-    private sealed class Thresholds : IInspectingRelevanceThreshold
-    {
-      public int IssuesCount => 100;
-      public IReadOnlyDictionary<IssueType, long> GetThresholds() => new Dictionary<IssueType, long> { [IssueType.SqlRecordCount] = 5, [IssueType.SqlCommandCount] = 10 };
-      public long? ResolveTreeThreshold => null;
     }
 
     /// <summary>

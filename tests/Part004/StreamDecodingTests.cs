@@ -147,7 +147,7 @@ namespace Tests.Part004
       var resolver = new AccurateCallStackResolver(forest, new StackframeResolver(new SessionModules(lifetime, events)));
       var cache = new ExecutingCommandCache();
       var dataEvents = new DataEventsProvider(lifetime, events, resolver, cache, null);
-      var inspection = new SqlRecordCountInspection(lifetime, dataEvents, DataProviders.CreateAsyncGroup(), new SessionId(1), forest, cache, new Thresholds(IssueType.SqlRecordCount, 5));
+      var inspection = new SqlRecordCountInspection(lifetime, dataEvents, DataProviders.CreateAsyncGroup(), new SessionId(1), forest, cache, new Thresholds(new() { [IssueType.SqlRecordCount] = 5 }));
       var commands = new List<Guid>();
       dataEvents.OnCommandExecuting.Advise(lifetime, c => commands.Add(c.CommandId));
       var suspicions = new List<Suspicion>();
@@ -166,9 +166,9 @@ namespace Tests.Part004
 
     internal sealed class Thresholds : IInspectingRelevanceThreshold
     {
-      private readonly Dictionary<IssueType, long> myThresholds = new();
+      private readonly Dictionary<IssueType, long> myThresholds;
 
-      public Thresholds(IssueType type, long threshold) => myThresholds[type] = threshold;
+      public Thresholds(Dictionary<IssueType, long> thresholds) => myThresholds = thresholds;
 
       public int IssuesCount => 100;
       public IReadOnlyDictionary<IssueType, long> GetThresholds() => myThresholds;

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Threading;
 using JetBrains.Application.Progress;
 using JetBrains.Application.UI.Controls.FileSystem;
-using JetBrains.Application.UI.Progress;
 using JetBrains.AvaloniaExternal.Host.Theming;
 using JetBrains.Core;
 using JetBrains.DotMemory.Rider.GUI.Assembling;
@@ -12,6 +11,7 @@ using JetBrains.Profilers.Rider;
 using JetBrains.Rider.Frontend;
 using JetBrains.Rider.Model;
 using JetBrains.UI.Avalonia.OldTheming;
+using JetBrains.Util;
 using JetBrains.Util.Logging;
 using Xunit;
 

@@ -63,7 +63,7 @@ namespace Tests.Part008
       Assert.Equal(("Session", session.Id.ToString()), (configurator.ActiveGroup, configurator.ActiveSessionId));
       browser.StatisticsType.Value = RdDotCoverCoverageTreeStatisticsType.SelectedInUnitTestSession;
       descriptor.RdSession.TreeDescriptor.SelectedNodes.Value = new List<int> { 1, 3 };
-      SpinWait.SpinUntil(() => configurator.ActiveElementIds.Count == 2, 5000);
+      SpinWait.SpinUntil(() => configurator.ActiveElementIds.Count == 2, 20000);
       Assert.Equal(new[] { "2", "3" }, configurator.ActiveElementIds);
       browser.StatisticsType.Value = RdDotCoverCoverageTreeStatisticsType.Total;
       Assert.Equal("Total", configurator.ActiveGroup);

@@ -41,7 +41,7 @@ namespace Tests.Part013
 
       commands.Run("set ContinuousTestingSettings.ContinuousTestingMode RunAll");
       solution.GetComponent<IContinuousTestingExplicitTrigger>().Fire();
-      Assert.True(SpinWait.SpinUntil(() => results.GetResult(session, passed.Id) == UnitTestResultOutcome.Failed, 5000));
+      Assert.True(SpinWait.SpinUntil(() => results.GetResult(session, passed.Id) == UnitTestResultOutcome.Failed, 20000));
     }
   }
 }

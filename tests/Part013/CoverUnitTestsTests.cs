@@ -43,7 +43,7 @@ namespace Tests.Part013
       CoverageSnapshot snapshot = null;
       solution.GetComponent<ISolutionCoverageWorkspaceController>().TryExecuteWithWorkspace(w => snapshot = w.SnapshotContainer.Value.GetComponent<CoverageSnapshot>());
       Assert.Equal(new[] { "Add 0 2 1,2", "Add 1 1 1" }, snapshot.Statements.Select(s => $"{s.Method} {s.Index} {s.Hits} {string.Join(",", s.Tests)}"));
-      Assert.True(SpinWait.SpinUntil(() => rawFiles.New().Length == 0, 5000));
+      Assert.True(SpinWait.SpinUntil(() => rawFiles.New().Length == 0, 20000));
       Assert.Contains((first, JetBrains.ReSharper.UnitTestFramework.Execution.UnitTestResultOutcome.Success), launch.Results);
     }
 

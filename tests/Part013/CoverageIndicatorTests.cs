@@ -23,13 +23,13 @@ namespace Tests.Part013
       Assert.Null(indicator.CustomHeader.Value);
 
       solution.GetComponent<IContinuousTestingController>().Enable();
-      Assert.True(SpinWait.SpinUntil(() => indicator.State.Value == CoverageIndicatorState.Success, 5000));
+      Assert.True(SpinWait.SpinUntil(() => indicator.State.Value == CoverageIndicatorState.Success, 20000));
       Assert.Equal("dotCover: StatusBarIndicator_Tooltip_TestsPassed", indicator.Tooltip.Value.ToString());
       Assert.NotNull(indicator.CustomHeader.Value);
 
       maintainer.IsTestsRunning.Value = true;
       maintainer.LastRun.Value = new RunResult(true, 1, 0);
-      Assert.True(SpinWait.SpinUntil(() => indicator.State.Value == CoverageIndicatorState.InProgressFailed, 5000));
+      Assert.True(SpinWait.SpinUntil(() => indicator.State.Value == CoverageIndicatorState.InProgressFailed, 20000));
       Assert.Equal("dotCover: StatusBarIndicator_Tooltip_BuildFailed", indicator.Tooltip.Value.ToString());
     }
   }

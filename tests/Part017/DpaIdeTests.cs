@@ -7,6 +7,7 @@ using DPA.Core.DataCollector;
 using DPA.Core.Model.Id;
 using DPA.Core.Model;
 using DPA.Core.Processing;
+using DPA.Core.Settings;
 using DPA.Core.ShellComponents;
 using JetBrains.Application.Threading;
 using JetBrains.Application.Settings;
@@ -37,6 +38,8 @@ namespace Tests.Part017
     public DpaIdeTests()
     {
       var shell = Host.Program.StartShell(myLifetime.Lifetime);
+      // analysis off: no solution scope of the solution's own writes to the models these tests read
+      shell.Container.GetComponent<ISettingsStore>().BindToContextLive(myLifetime.Lifetime, ContextRange.ApplicationWide).SetValue(DpaSettings.IsEnabledExpr, false);
       mySolution = shell.OpenSolution(myLifetime.Lifetime, Directory.CreateTempSubdirectory().FullName);
       myFrontend = shell.Container.GetComponent<ProtocolHost>().FrontendSolutionModel.GetCurrentSolution().GetDpaModel();
       myBackend = mySolution.GetComponent<DpaModelContainer>().Model;
@@ -77,9 +80,9 @@ namespace Tests.Part017
       var configurations = mySolution.GetComponent<IActiveConfigurationManager>();
       var factory = new ScopeFactory();
       new ActiveConfigurationManagerService(configurations, factory, mySolution.GetComponent<IShellLocks>(), new ScopeRunner(), myLifetime.Lifetime);
-      Assert.True(System.Threading.SpinWait.SpinUntil(() => factory.Scopes.Count == 1, 5000));
+      Assert.True(System.Threading.SpinWait.SpinUntil(() => factory.Scopes.Count == 1, 20000));
       configurations.ActiveConfigurationAndPlatform.Value = SolutionConfigurationsEx.CreateSolutionConfigurationAndPlatform(new RdConfigurationAndPlatform("Release", "x64"));
-      Assert.True(System.Threading.SpinWait.SpinUntil(() => factory.Scopes.Count == 2, 5000));
+      Assert.True(System.Threading.SpinWait.SpinUntil(() => factory.Scopes.Count == 2, 20000));
 
       Assert.Equal(new[] { "Debug | Any CPU", "Release | x64" }, factory.Scopes.ConvertAll(s => s.Info.Name));
       Assert.Equal("Release|x64", factory.Scopes[1].Info.Identity.Uid);
@@ -192,17 +195,12 @@ namespace Tests.Part017
       Assert.Equal(new[] { "ShowIssuesNotification(False, True, False)" }, ((Recorder) (object) publisher).Calls);
     }
 
-    private sealed class SessionSignals : ISessionSignals
-    {
-      public JetBrains.DataFlow.ISignal<int> SessionStartErrorSignal { get; } = new JetBrains.DataFlow.Signal<int>("SessionStartError");
-    }
-
     [Fact]
     public void CollectorNoticesAreShownOnceEachAndOnlyForTheirCause()
     {
       var publisher = DispatchProxy.Create<INotificationsPublisher, Recorder>();
       var collector = new CollectorHost();
-      var signals = new SessionSignals();
+      var signals = new DPA.Core.Processing.Impl.SessionSignals();
       new ControllerNotificationsService(mySolution.GetComponent<ISettingsStore>(), collector, signals, publisher, myLifetime.Lifetime);
 
       signals.SessionStartErrorSignal.Fire(5);

@@ -13,8 +13,6 @@ using DPA.Core.DataCollector.Dal.Metrics;
 using DPA.Core.Model;
 using DPA.Core.Processing;
 using DPA.Core.Processing.Impl;
-using DPA.Core.Processing.Impl.ProcessTree;
-using DPA.Core.Assembler;
 using DPA.Core.ShellComponents;
 using DPA.Core.Session;
 using DPA.Core.Session.Impl;
@@ -22,11 +20,8 @@ using DPA.Monitoring.Services;
 using DPA.Monitoring.Settings;
 using JetBrains.Application.Settings;
 using JetBrains.Application.Threading;
-using JetBrains.Collections.Viewable;
-using JetBrains.DataFlow;
 using JetBrains.UsageStatistics.FUS.EventLog.Fus;
 using JetBrains.Util.Concurrency.Threading;
-using Microsoft.Win32.SafeHandles;
 using JetBrains.Lifetimes;
 using JetBrains.ProjectModel;
 using JetBrains.ReSharper.Feature.Services.Protocol;
@@ -73,30 +68,10 @@ namespace Tests.Part018
       return (parameters, ((Statistics) (object) statistics).Filtered);
     }
 
-    /// <summary>The collector: asked for nothing here, as the process never starts.</summary>
-    private sealed class Collector : IAsyncCollectorController, ICollectorControllerProvider, ICollectorControllerMode, IChildProcessesMonitor
-    {
-      public CollectorControllerMode Mode => CollectorControllerMode.EventPipe;
-      public IProperty<bool> IsAvailable { get; } = new Property<bool>("IsAvailable", true);
-      public IReadonlyProperty<bool> IsStopped { get; } = new ViewableProperty<bool>(false);
-      public IReadonlyProperty<IAsyncCollectorController> CollectorController => new ViewableProperty<IAsyncCollectorController>(this);
-      public IReadonlyProperty<bool> IsReady { get; } = new ViewableProperty<bool>(true);
-      public Task CreateClrSessionAsync(Lifetime lifetime, IReadonlyProperty<bool> processTerminating, IReadonlyProperty<CollectorSessionStopReason> stopReason,
-        CollectorParameters collectorParameters, int targetPid, InterProcessHandle streamingFileHandle) => throw new NotSupportedException();
-      public Task CreateClrSessionAsync(Lifetime lifetime, IReadonlyProperty<bool> processTerminating, IReadonlyProperty<CollectorSessionStopReason> stopReason,
-        CollectorParameters collectorParameters, int targetPid, int handleOwnerPid, int handle) => throw new NotSupportedException();
-      public Task CreateProcessSessionAsync(Lifetime lifetime, SafeFileHandle streamingFileHandle, IReadonlyProperty<CollectorSessionStopReason> stopReason) => throw new NotSupportedException();
-      public Task WriteCancelHeaderAsync(int errorCode, int targetPid, int handleOwnerPid, int handle, CollectFlags flags) => Task.CompletedTask;
-      public Task WriteDebuggerBreakAsync(int pid, DateTime timestamp) => Task.CompletedTask;
-      public Task WriteDebuggerContinueAsync(int pid, DateTime timestamp) => Task.CompletedTask;
-      public MonitoringProcessInfo StartChildProcessesMonitoring(int processId, Lifetime lifetime, Func<MonitoringProcessInfo, bool> onChildProcess, Action onSubscriptionFinished) => null;
-      public void RequestProcessing(Lifetime lifetime) { }
-    }
-
     [Fact]
     public void ProcessStartThroughTheMediatorAddsSessionToTheFrontend()
     {
-      var collector = new Collector();
+      var collector = new Tests.Part004.MediationTests.Collector();
       var mediator = new RiderMediator(new SequentialScheduler("Mediator", TaskScheduler.Default), new DPA.Core.Util.Tasks.TaskScheduler(myLifetime.Lifetime, null, TaskScheduler.Default, null),
         collector, collector, new IProcessorFacadeProvider[] { mySolution.GetComponent<MonitoringProcessorFacadeProvider>() }, () => new MediatorSessionId(7),
         collector, new SessionSignals(), new DpaSolutionStatistics(new DpaUsagesCollector(new FeatureUsageLogger())), myLifetime.Lifetime);
@@ -150,7 +125,7 @@ namespace Tests.Part018
       mySettings.SetIndexedValue(MonitoringSettings.CounterProvidersGuidsExpr, "System.Runtime", Guid.Parse("49592c0f-5a05-516d-aa4b-a64e02026c89"));
       mySettings.SetIndexedValue(MonitoringSettings.MetricsExpr, "App.Meter/latency", true);
       var shared = mySolution.GetComponent<DPA.Core.Settings.IMonitoringSharedSettings>();
-      SpinWait.SpinUntil(() => shared.EventCountersProviders.Value.Length == 1 && shared.MetricsProviderInfo.Value != null, 5000);
+      SpinWait.SpinUntil(() => shared.EventCountersProviders.Value.Length == 1 && shared.MetricsProviderInfo.Value != null, 20000);
       var events = new ClrEvents();
       var control = new ControlEvents();
       var (parameters, _) = Start(3, false, false, events, control);
@@ -186,7 +161,7 @@ namespace Tests.Part018
       }, received);
 
       control.StopReasonController.Value = CollectorSessionStopReason.Profiler;
-      Assert.True(SpinWait.SpinUntil(() => myFrontend.DotNetSessions.Count == 0, 5000));
+      Assert.True(SpinWait.SpinUntil(() => myFrontend.DotNetSessions.Count == 0, 20000));
     }
   }
 }

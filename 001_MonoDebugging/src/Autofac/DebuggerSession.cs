@@ -78,7 +78,6 @@ namespace Mono.Debugging.Autofac
 
     public Lifetime Lifetime { get; }
     public DebuggerType DebuggerType { get; }
-    public IEnumerable<Type> ComponentTypes => myComponentTypes;
     public DebuggerSessionOptions Options { get; } = new DebuggerSessionOptions();
     public Client.DebuggerOptions.IEvaluationOptions EvaluationOptions => Options.EvaluationOptions;
     public virtual IPathResolutionManager PathResolutionManager { get; } = new PathResolutionManager();
@@ -86,6 +85,9 @@ namespace Mono.Debugging.Autofac
     public virtual Client.AppDomainsInfo.IAppDomainsManager AppDomainsManager => TryGetComponent<Client.AppDomainsInfo.IAppDomainsManager>() ?? NoAppDomains.Instance;
     public long DebuggeeTimestamp => System.Threading.Interlocked.Read(ref myDebuggeeTimestamp);
     public ISignal<TargetNotificationEventArgs> TargetNotificationSent { get; } = new Signal<TargetNotificationEventArgs>();
+    public ISignal<string> DebuggerOutput { get; } = new Signal<string>();
+    public ISignal<ModuleLoadedEventArgs> ModuleLoaded { get; } = new Signal<ModuleLoadedEventArgs>();
+    public ISignal<ModuleLoadedEventArgs> ModuleUnloaded { get; } = new Signal<ModuleLoadedEventArgs>();
 
     public T GetComponent<T>() where T : class => myContainer.Resolve<T>();
     public T TryGetComponent<T>() where T : class => myContainer.ResolveOptional<T>();
@@ -105,10 +107,14 @@ namespace Mono.Debugging.Autofac
     public void RaiseTargetNotificationSent(string message, NotificationType type, NotificationSubject subject) =>
       TargetNotificationSent.Fire(new TargetNotificationEventArgs(message, type, subject));
 
+    public void OnDebuggerOutput(bool isStdErr, string text) => DebuggerOutput.Fire(text);
+    public void RaiseModuleLoaded(ModuleLoadedEventArgs args) => ModuleLoaded.Fire(args);
+    public void RaiseModuleUnloaded(ModuleLoadedEventArgs args) => ModuleUnloaded.Fire(args);
+
     private class NoAppDomains : Client.AppDomainsInfo.IAppDomainsManager
     {
       public static readonly NoAppDomains Instance = new NoAppDomains();
-      public Client.AppDomainsInfo.IAppDomainInfo GetAppDomainInfoById(int id) => null;
+      public Client.AppDomainsInfo.IAppDomainInfo GetAppDomainInfoById(ulong id) => null;
     }
 
     private bool IsComponentFor(Type type)

@@ -226,19 +226,22 @@ namespace Mono.Debugging.MetadataLite.JetMetadataLite
 
     public System.Attribute TryParseKnownAttribute()
     {
-      var arguments = myAttribute.ConstructorArguments;
-      var named = myAttribute.NamedArguments;
       switch (myAttribute.TypeName)
       {
-        case "System.Diagnostics.DebuggerTypeProxyAttribute" when arguments.Length == 1 && arguments[0] is string proxy:
-          return new System.Diagnostics.DebuggerTypeProxyAttribute(proxy) {TargetTypeName = (named.GetValueOrDefault("Target") ?? named.GetValueOrDefault("TargetTypeName")) as string};
-        case "System.Diagnostics.DebuggerDisplayAttribute" when arguments.Length == 1 && arguments[0] is string display:
-          return new System.Diagnostics.DebuggerDisplayAttribute(display) {Name = named.GetValueOrDefault("Name") as string, TargetTypeName = named.GetValueOrDefault("Target") as string};
-        case "System.Runtime.CompilerServices.InternalsVisibleToAttribute" when arguments.Length == 1 && arguments[0] is string friend:
+        case "System.Diagnostics.DebuggerTypeProxyAttribute" when Argument() is string proxy:
+          return new System.Diagnostics.DebuggerTypeProxyAttribute(proxy) {TargetTypeName = Named("Target") ?? Named("TargetTypeName")};
+        case "System.Diagnostics.DebuggerDisplayAttribute" when Argument() is string display:
+          return new System.Diagnostics.DebuggerDisplayAttribute(display) {Name = Named("Name"), TargetTypeName = Named("Target")};
+        case "System.Runtime.CompilerServices.InternalsVisibleToAttribute" when Argument() is string friend:
           return new System.Runtime.CompilerServices.InternalsVisibleToAttribute(friend);
       }
       return null;
     }
+
+    // Type values are taken by their full names.
+    private static object Name(object value) => value is IMetadataClassType type ? type.Type.FullyQualifiedName : value;
+    private object Argument() => myAttribute.ConstructorArguments is {Length: 1} arguments ? Name(arguments[0].Value) : null;
+    private string Named(string name) => Name(myAttribute.NamedArguments.FirstOrDefault(a => a.MemberName == name)?.Value) as string;
   }
 
   public static class JetMetadataToLite

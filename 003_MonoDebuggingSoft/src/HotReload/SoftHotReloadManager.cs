@@ -152,7 +152,7 @@ public class SoftHotReloadManager : HotReloadManagerBase<Value>,
             var type = mySession.TypeUniverse.GetReifiedType(topFrame.GetAppDomainId(), entryPoint.ToLite());
             // Agent startup may be slow, so this single call gets a 10000 ms evaluation timeout
             // instead of the session default.
-            var newOptions = evalOptions.MutableCloneWith(x => x.EvaluationTimeout = 10000);
+            var newOptions = evalOptions.CloneWith(x => x.EvaluationTimeout = 10000);
             var res = type.CallStaticMethod(topFrame, newOptions, ourCreateMethodSelector, agentPort, agentHosts);
 
             if (res == null)

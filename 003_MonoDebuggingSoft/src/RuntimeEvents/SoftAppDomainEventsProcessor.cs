@@ -53,7 +53,7 @@ public class SoftAppDomainEventsProcessor
       var resolver = (SoftDebuggerMethodResolver)MethodResolver;
       resolver.ResetCache(appDomain);
       Session.DebuggingHelper.RemoveAppDomain((ulong)appDomain.Id);
-      AppDomainsManager.RemoveAppDomainInfo(appDomain);
+      AppDomainsManager.RemoveAppDomianInfo(appDomain);
     }
     catch (Exception e)
     {

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using Debugger.Common.ManagedSymbols;
@@ -63,23 +62,14 @@ namespace Mono.Debugging.Soft.Breakpoints
         return myInfos.TryGetValue(breakEvent, out var info) ? info : null;
     }
 
-    public BreakEvent GetBreakEvent(EventRequest request)
-    {
-      lock (myInfos)
-        return myInfos.FirstOrDefault(pair => pair.Value.Requests.Contains(request)).Key;
-    }
-
     public void BindBreakEventsForModule(ModuleMirror module, bool enableExternalSourceDebug)
     {
       var reader = mySession.AppDomainsManager.GetOrCreateAssemblyInfo(module.Assembly).GetOrCreateModuleInfo(module).Reader;
       if (reader == null)
         return;
       foreach (var breakpoint in BreakEvents.OfType<Breakpoint>().Where(b => b.Enabled && !GetBreakEventInfo(b).IsBound))
-        foreach (var method in reader.GetMethods())
+        foreach (var (method, point) in reader.GetLinePoints(breakpoint.FileName, breakpoint.Line))
         {
-          var point = method.SequencePoints.FirstOrDefault(p => p.StartLine == breakpoint.Line && SamePath(p.Document.URL, breakpoint.FileName));
-          if (point == null)
-            continue;
           var methodMirror = module.Assembly.Types.SelectMany(t => t.GetMethods()).FirstOrDefault(m => m.MetadataToken == (int) method.Token);
           if (methodMirror == null)
             continue;
@@ -101,8 +91,5 @@ namespace Mono.Debugging.Soft.Breakpoints
       lock (myInfos)
         myInfos[breakEvent].Requests.Add(request);
     }
-
-    private static bool SamePath(string url, string path) =>
-      string.Equals(url?.Replace('\\', '/'), path?.Replace('\\', '/'), StringComparison.OrdinalIgnoreCase);
   }
 }

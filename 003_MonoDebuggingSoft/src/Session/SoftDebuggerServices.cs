@@ -42,31 +42,13 @@ namespace Mono.Debugging.Soft.Utils
 namespace Mono.Debugging.Soft.RuntimeInvocation
 {
   /// <summary>
-  /// Caches the methods found by name per app domain; a load or unload in the domain drops its cache.
+  /// Methods found by name per app domain; nothing here resolves any yet, so there is no cache to drop.
   /// </summary>
   [DebuggerSessionComponent(typeof(SoftDebuggerType))]
   public class SoftDebuggerMethodResolver : IDebuggerMethodResolver
   {
-    private readonly Dictionary<long, Dictionary<string, MethodMirror[]>> myCache = new Dictionary<long, Dictionary<string, MethodMirror[]>>();
-
-    public MethodMirror[] ResolveMethods(AppDomainMirror domain, string typeName, string methodName)
-    {
-      lock (myCache)
-      {
-        if (!myCache.TryGetValue(domain.Id, out var methods))
-          myCache[domain.Id] = methods = new Dictionary<string, MethodMirror[]>();
-        var key = typeName + "::" + methodName;
-        if (!methods.TryGetValue(key, out var result))
-          methods[key] = result = domain.GetAssemblies().Select(a => a.GetType(typeName, false, false)).Where(t => t != null)
-            .SelectMany(t => t.GetMethods()).Where(m => m.Name == methodName).ToArray();
-        return result;
-      }
-    }
-
     public void ResetCache(AppDomainMirror domain)
     {
-      lock (myCache)
-        myCache.Remove(domain.Id);
     }
   }
 }
@@ -113,7 +95,7 @@ namespace Mono.Debugging.Soft
         }
       }
 
-      public bool RemoveAppDomainInfo(AppDomainMirror domain)
+      public bool RemoveAppDomianInfo(AppDomainMirror domain)
       {
         lock (myDomains)
         {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Autofac;
 using System.Linq;
-using JetBrains.Collections.Viewable;
 using JetBrains.Lifetimes;
 using Mono.Debugger.Soft;
 using Mono.Debugging.Autofac;
@@ -23,8 +22,6 @@ namespace Mono.Debugging.Soft
   public class SoftDebuggerSessionOptions : DebuggerSessionOptions
   {
     public HotReloadOptions HotReload { get; } = new HotReloadOptions();
-    public bool EnableHeuristicPathResolve { get; set; } = true;
-    public bool EnableExternalSourceDebug { get; set; }
     public bool ExperimentalFullPdbSupport { get; set; }
   }
 
@@ -51,10 +48,6 @@ namespace Mono.Debugging.Soft
     public List<AssemblyMirror> AssemblyFilters { get; } = new List<AssemblyMirror>();
     public bool IsStarted { get; private set; }
 
-    public ISignal<string> DebuggerOutput { get; } = new Signal<string>();
-    public ISignal<ModuleLoadedEventArgs> ModuleLoaded { get; } = new Signal<ModuleLoadedEventArgs>();
-    public ISignal<ModuleLoadedEventArgs> ModuleUnloaded { get; } = new Signal<ModuleLoadedEventArgs>();
-
     public SoftTypeLoadManager TypeLoadManager => GetComponent<SoftTypeLoadManager>();
     public SoftBreakpointsManager BreakpointsManager => GetComponent<SoftBreakpointsManager>();
     public new SoftDebuggerAppDomainsInfo.SoftDebuggerAppDomainsManager AppDomainsManager => GetComponent<SoftDebuggerAppDomainsInfo.SoftDebuggerAppDomainsManager>();
@@ -65,12 +58,6 @@ namespace Mono.Debugging.Soft
     HotReloadOptions IHotReloadSession.HotReload => Options.HotReload;
 
     public void OnStarted() => IsStarted = true;
-
-    public void OnDebuggerOutput(bool isStdErr, string text) => DebuggerOutput.Fire(text);
-
-    public void RaiseModuleLoaded(ModuleLoadedEventArgs args) => ModuleLoaded.Fire(args);
-
-    public void RaiseModuleUnloaded(ModuleLoadedEventArgs args) => ModuleUnloaded.Fire(args);
 
     public void RaiseTargetNotificationSent(NotificationEventArgs args) => RaiseTargetNotificationSent(args.Message, args.Type, args.Subject);
 
@@ -98,7 +85,7 @@ namespace Mono.Debugging.Soft
   }
 
   /// <summary>
-  /// Per app domain state of evaluations in the debuggee: the types resolved there by name.
+  /// Helpers of evaluations in the debuggee: assemblies loaded there; no per app domain state is kept yet.
   /// </summary>
   [DebuggerSessionComponent(typeof(SoftDebuggerType))]
   public class SoftDebuggingHelper : IDebuggingHelper<Value>
@@ -111,24 +98,8 @@ namespace Mono.Debugging.Soft
       return new ObjectMirror(domain.TypeByName("System.Reflection.Assembly"));
     }
 
-    private readonly Dictionary<ulong, Dictionary<string, TypeMirror>> myResolvedTypes = new Dictionary<ulong, Dictionary<string, TypeMirror>>();
-
-    public TypeMirror ResolveType(AppDomainMirror domain, string fullName)
-    {
-      lock (myResolvedTypes)
-      {
-        if (!myResolvedTypes.TryGetValue((ulong) domain.Id, out var types))
-          myResolvedTypes[(ulong) domain.Id] = types = new Dictionary<string, TypeMirror>();
-        if (!types.TryGetValue(fullName, out var type))
-          types[fullName] = type = domain.GetAssemblies().Select(a => a.GetType(fullName, false, false)).FirstOrDefault(t => t != null);
-        return type;
-      }
-    }
-
     public void RemoveAppDomain(ulong id)
     {
-      lock (myResolvedTypes)
-        myResolvedTypes.Remove(id);
     }
   }
 }

@@ -57,8 +57,6 @@ namespace Mono.Debugging.Soft.TypeLoadHelp
       mySession = session;
     }
 
-    public TypeLoadFilters Filters { get; private set; }
-
     /// <summary>Types already loaded when a filter asked for them: their load event will not come.</summary>
     public HashSet<TypeMirror> AlreadyLoadedTypes { get; } = new HashSet<TypeMirror>(MirrorEqualityComparer<TypeMirror>.Instance);
 
@@ -71,7 +69,6 @@ namespace Mono.Debugging.Soft.TypeLoadHelp
     {
       var vm = mySession.VirtualMachine;
       myRequest?.Disable();
-      Filters = filters;
       myRequest = vm.CreateTypeLoadRequest();
       myRequest.TypeNameFilter = filters.TypeNames;
       myRequest.SourceFileFilter = filters.SourceFiles;

@@ -55,7 +55,7 @@ namespace Mono.Debugging.Soft
 
     public StackFrame Frame { get; }
     public IDebuggerSession DebuggerSession { get; }
-    public int GetAppDomainId() => (int) Frame.Domain.Id;
+    public ulong GetAppDomainId() => (ulong) Frame.Domain.Id;
   }
 
   public class SoftThread : ICallStack
@@ -115,7 +115,7 @@ namespace Mono.Debugging.Soft
   [DebuggerSessionComponent(typeof(SoftDebuggerType))]
   public class SoftTypeUniverse
   {
-    public SoftReifiedType GetReifiedType(long appDomainId, SoftMetadataTypeLite type) => new SoftReifiedType(type.Type);
+    public SoftReifiedType GetReifiedType(ulong appDomainId, SoftMetadataTypeLite type) => new SoftReifiedType(type.Type);
   }
 
   [DebuggerSessionComponent(typeof(SoftDebuggerType))]

@@ -7,17 +7,8 @@ namespace DPA.Core.Assembler
   /// A handle together with the process whose handle table it belongs to, so that another process
   /// can duplicate it.
   /// </summary>
-  public readonly struct InterProcessHandle
+  public readonly record struct InterProcessHandle(int OwnerPid, int Handle)
   {
-    public InterProcessHandle(int ownerPid, int handle)
-    {
-      OwnerPid = ownerPid;
-      Handle = handle;
-    }
-
-    public int OwnerPid { get; }
-    public int Handle { get; }
-
     public static InterProcessHandle CreateForCurrentProcess(SafeFileHandle handle) =>
       new InterProcessHandle(Process.GetCurrentProcess().Id, (int) handle.DangerousGetHandle());
 

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using DPA.Core.Assembler;
 using DPA.Core.DataCollector;
@@ -14,17 +13,10 @@ namespace DPA.Core.ControllerScope
   /// <summary>
   /// The mediator's number for a process session, unique while the solution is open.
   /// </summary>
-  public readonly struct MediatorSessionId : IEquatable<MediatorSessionId>
+  public readonly record struct MediatorSessionId(long Value)
   {
-    public MediatorSessionId(long value) => Value = value;
-
-    public long Value { get; }
-
     public static explicit operator long(MediatorSessionId id) => id.Value;
 
-    public bool Equals(MediatorSessionId other) => Value == other.Value;
-    public override bool Equals(object obj) => obj is MediatorSessionId other && Equals(other);
-    public override int GetHashCode() => Value.GetHashCode();
     public override string ToString() => Value.ToString();
   }
 

@@ -9,15 +9,8 @@ namespace DPA.Core.Model
   /// <summary>
   /// The identity of a build configuration of the solution.
   /// </summary>
-  public readonly struct BuildConfigurationId : IEquatable<BuildConfigurationId>
+  public readonly record struct BuildConfigurationId(string Uid)
   {
-    public BuildConfigurationId(string uid) => Uid = uid;
-
-    public string Uid { get; }
-
-    public bool Equals(BuildConfigurationId other) => Uid == other.Uid;
-    public override bool Equals(object obj) => obj is BuildConfigurationId other && Equals(other);
-    public override int GetHashCode() => Uid?.GetHashCode() ?? 0;
     public override string ToString() => Uid;
   }
 

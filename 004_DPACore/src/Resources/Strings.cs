@@ -1,4 +1,4 @@
-using System.Resources;
+using JetBrains.Application.I18n;
 
 namespace DPA.Core.Resources
 {
@@ -7,19 +7,9 @@ namespace DPA.Core.Resources
   /// </summary>
   public static class Strings
   {
-    private static readonly ResourceManager ourResourceManager = new ResourceManager("DPA.Core.Resources.Strings", typeof(Strings).Assembly);
+    private static readonly JetResourceManager ourResourceManager = new JetResourceManager("DPA.Core.Resources.Strings", typeof(Strings).Assembly);
 
-    private static string Get(string key)
-    {
-      try
-      {
-        return ourResourceManager.GetString(key) ?? key;
-      }
-      catch (MissingManifestResourceException)
-      {
-        return key;
-      }
-    }
+    private static string Get(string key) => ourResourceManager.GetString(key, null);
 
     public static string DynamicProgramAnalysis => Get(nameof(DynamicProgramAnalysis));
     public static string DynamicProgramAnalysisHighlighterIssue_Text => Get(nameof(DynamicProgramAnalysisHighlighterIssue_Text));

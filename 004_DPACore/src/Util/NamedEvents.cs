@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading;
-using JetBrains.Util;
 
 namespace DPA.Core.Util
 {
@@ -64,8 +63,6 @@ namespace DPA.Core.Util
     }
 
     public void Set() => Write(true);
-
-    public void Reset() => Write(false);
 
     /// <summary>
     /// Checks the event now, and again until the timeout passes; an auto-reset event is reset by a
@@ -129,45 +126,5 @@ namespace DPA.Core.Util
       $"JetBrains.Dpa.Disable.{processId}.{processStartTime.ToUniversalTime().Ticks}";
 
     public static string GetProfilerAttachedEventName(int processId) => $"JetBrains.Dpa.ProfilerAttached.{processId}";
-  }
-
-  /// <summary>
-  /// A named event of the machine: a wait handle on Windows, a UnixEventWaitHandle elsewhere.
-  /// </summary>
-  public static class NamedEvent
-  {
-    /// <summary>
-    /// Creates the event if nobody has; false when it existed already.
-    /// </summary>
-    public static bool TryCreate(string name, out Func<bool> isSet, out Action close)
-    {
-      if (PlatformUtil.IsRunningUnderWindows)
-      {
-        var handle = new EventWaitHandle(false, EventResetMode.ManualReset, name, out var createdNew);
-        isSet = () => handle.WaitOne(0);
-        close = handle.Close;
-        return createdNew;
-      }
-      var unixHandle = UnixEventWaitHandle.Create(false, EventResetMode.ManualReset, name, out var created);
-      isSet = () => unixHandle.WaitOne(0);
-      close = unixHandle.Close;
-      return created;
-    }
-
-    /// <summary>
-    /// Sets the event when somebody has created it; false when nobody has.
-    /// </summary>
-    public static bool Signal(string name)
-    {
-      if (PlatformUtil.IsRunningUnderWindows)
-      {
-        if (!EventWaitHandle.TryOpenExisting(name, out var handle)) return false;
-        using (handle) handle.Set();
-        return true;
-      }
-      if (!UnixEventWaitHandle.TryOpenExisting(name, out var unixHandle)) return false;
-      using (unixHandle) unixHandle.Set();
-      return true;
-    }
   }
 }

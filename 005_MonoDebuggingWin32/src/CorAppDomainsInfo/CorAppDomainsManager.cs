@@ -66,10 +66,9 @@ namespace Mono.Debugging.Win32.CorAppDomainsInfo
         return myDomains.TryGetValue((uint) id, out var info) ? info : null;
     }
 
-    public CorAppDomainInfo GetAppDomainInfoById(int id) => GetAppDomainInfoById((ulong) id);
-    IAppDomainInfo IAppDomainsManager.GetAppDomainInfoById(int id) => GetAppDomainInfoById((ulong) id);
+    IAppDomainInfo IAppDomainsManager.GetAppDomainInfoById(ulong id) => GetAppDomainInfoById(id);
 
-    public bool RemoveAppDomainInfo(ICorDebugAppDomain appDomain)
+    public bool RemoveAppDomianInfo(ICorDebugAppDomain appDomain)
     {
       lock (myDomains)
       {
@@ -242,7 +241,7 @@ namespace Mono.Debugging.Win32.CorAppDomainsInfo
     }
   }
 
-  public static class CorAppDomainsInfoUtil
+  public static class CorAppDomainsInfoUntil
   {
     public static void RemoveAssemblyInfo(CorAppDomainsManager manager, ICorDebugAssembly assembly) =>
       manager.TryGetAppDomainInfo(assembly.GetAppDomain())?.RemoveAssembly(assembly);

@@ -246,7 +246,7 @@ public static class DfaUtils
       
       logger.Info($"Current SP: {sequencePoint}");
       
-      typeRepresentationInfoForDfa.InternalsVisibleToAssemblies = CollectInternalsVisibleToAssemblies(methodInfo.Method, frame).ToList();
+      typeRepresentationInfoForDfa.InternalsVisibleToAssemblies = CollectInternalsVisibleToAssemblies(methodInfo.Method, frame);
       var userWrittenMethod = TypeReplaceUtils.GetUserWrittenMethod(frame);
       var referencedAssembliesResult = ReferencedAssembliesCollector.Collect(userWrittenMethod, debuggerSession, methodBody);
 

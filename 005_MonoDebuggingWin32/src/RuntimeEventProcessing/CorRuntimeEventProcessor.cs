@@ -308,7 +308,7 @@ public class CorRuntimeEventProcessor : ICorDebugManagedCallbacks, IContinueHand
     string name = appDomain.GetName();
     // Helper state is dropped even when the domain is missing from the map.
     Session.DebuggingHelper.RemoveAppDomain(id);
-    if (!AppDomainsManager.RemoveAppDomainInfo(appDomain))
+    if (!AppDomainsManager.RemoveAppDomianInfo(appDomain))
     {
       Logger.Trace("Failed to unload app domain {0} (id {1}) because it's not found in map. Possibly already unloaded.",
         name, id);
@@ -334,7 +334,7 @@ public class CorRuntimeEventProcessor : ICorDebugManagedCallbacks, IContinueHand
     string filename = assembly.GetName();
     Session.OnDebuggerOutput(false, "Unloaded Module '" + filename + "'\n");
 
-    CorAppDomainsInfoUtil.RemoveAssemblyInfo(AppDomainsManager, assembly);
+    CorAppDomainsInfoUntil.RemoveAssemblyInfo(AppDomainsManager, assembly);
 
     e.Continue = true;
   }
@@ -589,7 +589,7 @@ public class CorRuntimeEventProcessor : ICorDebugManagedCallbacks, IContinueHand
       }
     }
 
-    CorAppDomainsInfoUtil.RemoveModuleInfo(appDomainInfo, corDebugModule);
+    CorAppDomainsInfoUntil.RemoveModuleInfo(appDomainInfo, corDebugModule);
   }
 
   public void OnCreateThread(CorThreadEventArgs e)

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using Debugger.Common.ManagedSymbols;
@@ -77,12 +76,8 @@ namespace Mono.Debugging.Win32.Breakpoints
       var reader = moduleInfo.Reader;
       if (reader == null)
         return;
-      foreach (var method in reader.GetMethods())
+      foreach (var (method, point) in reader.GetLinePoints(breakpoint.FileName, breakpoint.Line))
       {
-        var point = method.SequencePoints.FirstOrDefault(p => p.StartLine == breakpoint.Line &&
-                                                              string.Equals(p.Document.URL.Replace('\\', '/'), breakpoint.FileName.Replace('\\', '/'), StringComparison.OrdinalIgnoreCase));
-        if (point == null)
-          continue;
         var function = moduleInfo.Module.GetFunctionFromToken(method.Token);
         lock (myBreakpoints)
         {

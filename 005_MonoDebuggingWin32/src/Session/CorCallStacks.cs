@@ -15,7 +15,6 @@ namespace Mono.Debugging.Win32.CorDebugThreadTools
   public interface IFrameEnumerator<TFrame>
   {
     IReadOnlyList<TFrame> EnumerateFrames();
-    TFrame GetTopFrame();
   }
 }
 
@@ -107,7 +106,7 @@ namespace Mono.Debugging.Win32.CallStacks
     public IDebuggerSession DebuggerSession => Session;
     public Backend.CallStacks.IFramePhysicalAdapter PhysicalAdapter => new CorFramePhysicalAdapter(this);
 
-    public int GetAppDomainId() => (int) Frame.GetFunction().GetModule().GetAssembly().GetAppDomain().GetID();
+    public ulong GetAppDomainId() => Frame.GetFunction().GetModule().GetAssembly().GetAppDomain().GetID();
   }
 
   public static class CorStackFrameEx

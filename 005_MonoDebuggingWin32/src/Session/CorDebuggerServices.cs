@@ -56,12 +56,8 @@ namespace Mono.Debugging.Win32.Breakpoints.DataBreakpoints
   [DebuggerSessionComponent(typeof(CorDebuggerType))]
   public class CorDataBreakpoints
   {
-    private readonly List<ICorDebugThread> myThreads = new List<ICorDebugThread>();
-
     public void OnThreadCreated(ICorDebugThread thread)
     {
-      lock (myThreads)
-        myThreads.Add(thread);
     }
 
     public void OnAfterGarbageCollection()

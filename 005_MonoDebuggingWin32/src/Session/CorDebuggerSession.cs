@@ -53,8 +53,6 @@ namespace Mono.Debugging.Win32
     public DebuggerOptions.DebugKind DebugKind { get; set; } = DebuggerOptions.DebugKind.COM;
     public bool DisableJitOptimizationOnModuleLoad { get; set; } = true;
     public bool IgnorePrecompiledAssemblies { get; set; } = true;
-    public bool EnableHeuristicPathResolve { get; set; } = true;
-    public bool EnableExternalSourceDebug { get; set; }
     public bool StepOverPropertiesAndOperators { get; set; } = true;
     public IViewableProperty<bool> ProcessExceptionsOutsideMyCode { get; } = new ViewableProperty<bool>(false);
     public bool BreakOnUnhandledExceptions { get; set; } = true;
@@ -173,10 +171,7 @@ namespace Mono.Debugging.Win32
     public bool IsEvalOnBreak { get; set; }
     public List<EvaluationInfo> EvaluationInfos { get; } = new List<EvaluationInfo>();
 
-    public ISignal<string> DebuggerOutput { get; } = new Signal<string>();
     public ISignal<TargetEventArgs> TargetEvent { get; } = new Signal<TargetEventArgs>();
-    public ISignal<ModuleLoadedEventArgs> ModuleLoaded { get; } = new Signal<ModuleLoadedEventArgs>();
-    public ISignal<ModuleLoadedEventArgs> ModuleUnloaded { get; } = new Signal<ModuleLoadedEventArgs>();
     public ISignal<Unit> OnBreakOnEvaluation { get; } = new Signal<Unit>();
     public ISignal<CorThread> CrossThreadDependencyNotified { get; } = new Signal<CorThread>();
 
@@ -190,8 +185,6 @@ namespace Mono.Debugging.Win32
 
     public void OnStarted() => IsStarted = IsRunning = true;
 
-    public void OnDebuggerOutput(bool isStdErr, string text) => DebuggerOutput.Fire(text);
-
     public void OnTargetDebug(int level, string category, string message) => DebuggerOutput.Fire($"[{category}] {message}");
 
     /// <summary>A stop, an exit or any other event of the debuggee; the debuggee is no longer running after it.</summary>
@@ -201,9 +194,6 @@ namespace Mono.Debugging.Win32
       HasExited |= args.Type == TargetEventType.TargetExited;
       TargetEvent.Fire(args);
     }
-
-    public void RaiseModuleLoaded(ModuleLoadedEventArgs args) => ModuleLoaded.Fire(args);
-    public void RaiseModuleUnloaded(ModuleLoadedEventArgs args) => ModuleUnloaded.Fire(args);
 
     /// <summary>The front end's continue: the debuggee runs again, from the debugger thread.</summary>
     public void Continue() => QueuedTasks.QueueRuntimeEventToMainThread("Continue", () =>
@@ -268,9 +258,7 @@ namespace Mono.Debugging.Win32
       var type = thread.Thread.GetCurrentException()?.GetExactType();
       for (; type != null; type = type.GetBase())
       {
-        var corClass = type.GetClass();
-        var name = AppDomainsManager.TryGetModuleInfo(corClass.GetModule())?.Metadata?.MetadataAssembly.GetTypes()
-          .FirstOrDefault(t => t.Token.Value == corClass.GetToken())?.FullyQualifiedName;
+        var name = (CorMetadataUtil.GetMetadataType(type.GetClass(), this) as IMetadataClassType)?.Type.FullyQualifiedName;
         if (name == null)
           yield break;
         yield return name;
@@ -278,16 +266,12 @@ namespace Mono.Debugging.Win32
     }
   }
 
-  /// <summary>Per app domain state of evaluations in the debuggee.</summary>
+  /// <summary>Per app domain state of evaluations in the debuggee: none is kept yet.</summary>
   [DebuggerSessionComponent(typeof(CorDebuggerType))]
   public class CorDebuggingHelper : Mono.Debugging.TypeSystem.IDebuggingHelper
   {
-    private readonly HashSet<ulong> myAppDomainsWithHelpers = new HashSet<ulong>();
-
     public void RemoveAppDomain(ulong id)
     {
-      lock (myAppDomainsWithHelpers)
-        myAppDomainsWithHelpers.Remove(id);
     }
   }
 

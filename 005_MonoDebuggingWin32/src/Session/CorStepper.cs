@@ -95,17 +95,12 @@ namespace Mono.Debugging.Win32.Steppers
     [Injected] public IEnumerable<IAdditionalStepper<ICorThread, CorStepContext>> Steppers { get; protected internal set; }
     [Injected] public IEnumerable<IStepHandler<ICorThread, CorAfterStepState, CorStepContext>> StepHandlers { get; protected internal set; }
 
-    public IReadOnlyList<ICorDebugStepper> ActiveSteppers => myActiveSteppers;
-
     public CorThreadSteppingState GetSteppingState(ICorDebugThread thread)
     {
       if (!mySteppingStates.TryGetValue(thread, out var state))
         mySteppingStates[thread] = state = new CorThreadSteppingState();
       return state;
     }
-
-    /// <summary>The front end's step over, from where the thread stopped.</summary>
-    public void StepOver(CorThread thread) => StepOver(CorStepContext.Create(mySession, thread, thread.Thread.CreateStepper()));
 
     public void StepOver(CorStepContext context) => Step(context, false);
     public void StepInto(CorStepContext context) => Step(context, true);

@@ -64,7 +64,6 @@ namespace Mono.Debugging.Backend.ObjectId
   {
     [CanBeNull] string GetObjectId(IValueReference value);
     string MakeObjectId(IValueReference value, string label, bool isUserDefined);
-    void RemoveObjectId(string label);
     void RegisterObjectIdListener(IObjectIdListener listener, Lifetime lifetime);
   }
 
@@ -73,7 +72,6 @@ namespace Mono.Debugging.Backend.ObjectId
   public class CorObjectIdManager : IObjectIdManager<ICorValue>, Mono.Debugging.Evaluation.NewGen.Compilation.IUserObjects<ICorValue>
   {
     private readonly Dictionary<string, IValueReference> myIds = new Dictionary<string, IValueReference>();
-    private readonly List<IObjectIdListener> myListeners = new List<IObjectIdListener>();
 
     public string GetObjectId(IValueReference value) => myIds.FirstOrDefault(pair => pair.Value == value).Key;
 
@@ -83,23 +81,15 @@ namespace Mono.Debugging.Backend.ObjectId
       return label;
     }
 
-    public void RemoveObjectId(string label)
-    {
-      if (myIds.Remove(label))
-        foreach (var listener in myListeners.ToList())
-          listener.OnObjectIdRemoved(label);
-    }
-
     public IEnumerable<IValueReference<ICorValue>> GetAllObjects(Mono.Debugging.Client.Values.Render.IValueFetchOptions options) =>
       myIds.Values.OfType<IValueReference<ICorValue>>();
 
     public IValueReference<ICorValue> GetObject(string name, Mono.Debugging.Client.DebuggerOptions.IEvaluationOptions options) =>
       myIds.TryGetValue(name, out var value) ? value as IValueReference<ICorValue> : null;
 
+    /// <summary>Listeners hear of removed ids; nothing removes one yet.</summary>
     public void RegisterObjectIdListener(IObjectIdListener listener, Lifetime lifetime)
     {
-      myListeners.Add(listener);
-      lifetime.OnTermination(() => myListeners.Remove(listener));
     }
   }
 }

@@ -66,7 +66,7 @@ public class CorTypeUniverse : TypeUniverseBase<ICorValue> {
   }
 
   private IMetadataTypeLite GetTypeByParsedName(IStackFrame frame, IMetadataType parsedTypeName, bool searchInAllModules = false) {
-    ulong appDomainId = (ulong) frame.GetAppDomainId();
+    ulong appDomainId = frame.GetAppDomainId();
     var appDomainInfo = AppDomainsManager.GetAppDomainInfoById(appDomainId);
 
     if (appDomainInfo == null)

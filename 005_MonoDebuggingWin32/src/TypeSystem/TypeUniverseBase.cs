@@ -24,7 +24,7 @@ namespace Mono.Debugging.TypeSystem
 
   /// <summary>
   /// The types of the debuggee by name: a name is parsed, then resolved against the assemblies of
-  /// the frame's app domain by the engine's universe. Tracks which runtime types were initialized.
+  /// the frame's app domain by the engine's universe.
   /// </summary>
   public abstract class TypeUniverseBase<TValue> : ITypeUniverse where TValue : class
   {
@@ -56,15 +56,6 @@ namespace Mono.Debugging.TypeSystem
 
     protected abstract bool IsTypeInitialized(IReifiedType reifiedType);
     protected abstract void MarkTypeInitialized(IReifiedType reifiedType);
-
-    /// <summary>A runtime type whose static constructor has run: the first call marks it.</summary>
-    public bool EnsureTypeInitialized(IReifiedType reifiedType)
-    {
-      if (IsTypeInitialized(reifiedType))
-        return true;
-      MarkTypeInitialized(reifiedType);
-      return false;
-    }
   }
 }
 

@@ -4,10 +4,12 @@ using System.Linq;
 using Debugger.Common.ManagedSymbols;
 using JetBrains.Annotations;
 using JetBrains.Debugger.CorApi.ComInterop;
+using JetBrains.Metadata.IL;
 using JetBrains.Metadata.Reader.API;
 using JetBrains.Util;
 using Mono.Debugging.Client;
 using Mono.Debugging.Client.CallStacks;
+using Mono.Debugging.Win32.DFA.TypeReplace;
 
 namespace Mono.Debugging.Win32.Utils
 {
@@ -25,14 +27,14 @@ namespace Mono.Debugging.Win32.Utils
   public static class CorFunctionBodyEx
   {
     /// <summary>The IL of the function's method, read from its module file.</summary>
-    public static bool TryReadIlMethodBody(this ICorDebugFunction function, CorDebuggerSession session, out IMethodBody methodBody, bool debugLog = true)
+    public static bool TryReadIlMethodBody(this ICorDebugFunction function, CorDebuggerSession session, out MethodBody methodBody, bool debugLog = true)
     {
       methodBody = null;
       var info = function.GetMethodInfo(session);
       if (info == null)
         return false;
       using (var reader = info.Method.Assembly.CreateImageBodyReader())
-        methodBody = reader.GetMethodBody(info.Method);
+        methodBody = reader.GetMethodBody(info.Method) as MethodBody;
       return methodBody != null;
     }
 
@@ -40,9 +42,7 @@ namespace Mono.Debugging.Win32.Utils
     public static bool IsStateMachineMoveNextMethod(this ICorDebugFunction function, CorDebuggerSession session)
     {
       var method = function.GetMethodInfo(session)?.Method;
-      return method?.Name == "MoveNext" &&
-             method.DeclaringType.Interfaces.Any(i => i.Type.FullyQualifiedName == "System.Runtime.CompilerServices.IAsyncStateMachine" ||
-                                                      i.Type.FullyQualifiedName == "System.Collections.IEnumerator");
+      return method != null && (method.IsAsyncStateMachineMoveNext() || method.IsEnumeratorStateMachineMoveNext());
     }
 
     public static string GetFriendlyThreadName(this ICorDebugThread thread, CorDebuggerSession session) => $"Thread #{thread.GetThreadId()}";
@@ -97,8 +97,7 @@ namespace Mono.Debugging.Win32.Utils
     [CanBeNull]
     public static CorMethodInfo GetMethodInfo(this ICorDebugFunction function, CorDebuggerSession session)
     {
-      var metadata = session.AppDomainsManager.TryGetModuleInfo(function.GetModule())?.Metadata;
-      var method = metadata?.MetadataAssembly.GetTypes().SelectMany(t => t.GetMethods()).FirstOrDefault(m => m.Token.Value == function.GetToken());
+      var method = CorMetadataUtil.GetMetadataMethod(session, function.GetModule(), function.GetToken());
       return method == null ? null : new CorMethodInfo(method);
     }
 

@@ -1,7 +1,6 @@
 using System;
 using JetBrains.Annotations;
 using JetBrains.Application.Progress;
-using JetBrains.Application.UI.Progress;
 using JetBrains.Collections.Viewable;
 using JetBrains.DataFlow;
 using JetBrains.Lifetimes;

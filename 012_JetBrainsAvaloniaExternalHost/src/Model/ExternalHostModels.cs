@@ -75,14 +75,6 @@ public sealed record BooleanContextVal(string Id, bool Value);
 public sealed record ContextMenuValue(string Id, BaseActionDef ActionDef);
 
 public abstract record BaseActionDef(string Id, string Text);
-
-internal static class ModelEx {
-    /// <summary>Registers the member under its key, so it is identified and bound with the model.</summary>
-    public static T Child<T>(this RdBindableBase model, string key, T member) {
-        model.BindableChildren.Add(new KeyValuePair<string, object>(key, member));
-        return member;
-    }
-}
 }
 
 namespace JetBrains.Rider.Model.UIAutomation {

@@ -1,37 +1,16 @@
 namespace JetBrains.dotCover.Ide.Core.Resources
 {
-  using System;
-  using System.Globalization;
   using JetBrains.Application.I18n;
-  using JetBrains.DataFlow;
-  using JetBrains.Lifetimes;
 
   /// <summary>
-  /// Resource accessor of this assembly, built as the model's Strings: each text is looked up by
-  /// its own name in the current culture.
+  /// Resource accessor of this assembly: each text is looked up by its own name in the resources of
+  /// the current culture, falling back to the name.
   /// </summary>
   public static class Strings
   {
-    private static Lazy<JetResourceManager> ourResourceManager;
-
-    static Strings()
-    {
-      CultureContextComponent.Instance.Change.Advise(Lifetime.Eternal,
-        (PropertyChangedEventArgs<CultureContextComponent> args) =>
-        {
-          var component = args.HasNew ? args.New : null;
-          ourResourceManager = component != null
-            ? new Lazy<JetResourceManager>(() => component.CreateResourceManager("JetBrains.dotCover.Ide.Core.Resources.Strings", typeof(Strings).Assembly))
-            : null;
-        });
-    }
-
-    public static JetResourceManager ResourceManager
-    {
-      get { var f = ourResourceManager; return f != null ? f.Value : ErrorJetResourceManager.Instance; }
-    }
-
-    private static string Get(string name) => ResourceManager.GetString(name, (CultureInfo) null);
+    private static string Get(string name) =>
+      (CultureContextComponent.Instance.Value?.CreateResourceManager("JetBrains.dotCover.Ide.Core.Resources.Strings", typeof(Strings).Assembly)
+       ?? ErrorJetResourceManager.Instance).GetString(name, null);
 
     public static string Cover_Text => Get(nameof(Cover_Text));
     public static string Cover__Text => Get(nameof(Cover__Text));

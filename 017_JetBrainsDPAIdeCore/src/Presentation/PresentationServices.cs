@@ -95,8 +95,6 @@ namespace JetBrains.DPA.Ide.Core.Presentation
         .ToDictionary(type => type, type => ReadIndexed(DpaSettings.EnableInspectionsExpr).GetValueOrDefault(type, true)));
       EnableAllocationsUnderDebugging = Follow(() => myStore.GetValue(DpaSettings.IsEnabledInDebugExpr));
       EnabledInspections = Follow(() => (IReadOnlyDictionary<IssueType, bool>) RequestedInspections.Value.ToDictionary(pair => pair.Key, pair => pair.Value && !IsAutoDisabled(aspAutoDisabled, pair.Key)));
-      RequestedInspections.Advise(lifetime, _ => ((ViewableProperty<IReadOnlyDictionary<IssueType, bool>>) EnabledInspections).Value =
-        RequestedInspections.Value.ToDictionary(pair => pair.Key, pair => pair.Value && !IsAutoDisabled(aspAutoDisabled, pair.Key)));
     }
 
     private static bool IsAutoDisabled(IAspAutoDisabledSettings settings, IssueType type) => type switch

@@ -1,4 +1,4 @@
-using System.Resources;
+using JetBrains.Application.I18n;
 
 namespace JetBrains.Rider.Roslyn.Host.Resources
 {
@@ -7,20 +7,10 @@ namespace JetBrains.Rider.Roslyn.Host.Resources
   /// </summary>
   public static class Strings
   {
-    private static readonly ResourceManager ourResourceManager =
-      new ResourceManager("JetBrains.Rider.Roslyn.Host.Resources.Strings", typeof(Strings).Assembly);
+    private static readonly JetResourceManager ourResourceManager =
+      new JetResourceManager("JetBrains.Rider.Roslyn.Host.Resources.Strings", typeof(Strings).Assembly);
 
-    private static string Get(string key)
-    {
-      try
-      {
-        return ourResourceManager.GetString(key) ?? key;
-      }
-      catch (MissingManifestResourceException)
-      {
-        return key;
-      }
-    }
+    private static string Get(string key) => ourResourceManager.GetString(key, null);
 
     public static string RoslynFrontendHost_UnknownProject => Get(nameof(RoslynFrontendHost_UnknownProject));
     public static string RoslynFrontendHost_RoslynAnalyzersArePresentInSolution => Get(nameof(RoslynFrontendHost_RoslynAnalyzersArePresentInSolution));

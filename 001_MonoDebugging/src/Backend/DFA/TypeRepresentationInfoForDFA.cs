@@ -12,7 +12,7 @@ namespace Mono.Debugging.Backend.DFA
     public string PreparedCurrentFileClassInfo { get; set; }
     public IReadOnlyList<string> PreparedOtherClassInfo { get; set; } = new string[0];
     public IReadOnlyList<string> PreprocessorSymbols { get; set; } = new string[0];
-    public IReadOnlyList<string> InternalsVisibleToAssemblies { get; set; } = new string[0];
+    public ICollection<string> InternalsVisibleToAssemblies { get; set; } = new string[0];
     public int RemappedLine { get; set; }
     public int RemappedColumn { get; set; }
     public int StartMethodLineInOriginalFile { get; set; }

@@ -61,14 +61,10 @@ namespace Mono.Debugging.Backend.Threads
     void SetActiveThread(IThread<TThread> thread);
     void SetActiveThread(long threadId);
     void SetActiveThread(TThread thread);
-    void SetOtherThreadsToRunState(TThread thread);
     void ContinueAllThreadsWithTimeStamp();
     void ContinueWithTimeStamp();
-    void ContinueSingleThreadWithTimeStamp(IThread<TThread> threadToResume);
     void SetThreadsSnapshotState(IThreadsSnapshot<TThread> threadsSnapshot);
     void ClearSnapshot();
-    bool IsInSnapshotState();
-    bool IsThreadSuspended(TThread thread);
     bool IsThreadSuspended(IThread<TThread> thread);
     bool IsThreadSuspended(uint threadId);
   }

@@ -281,7 +281,6 @@ namespace Mono.Debugging.Backend.Values.Render
   /// <summary>Gives the children of a value in the trees; the one of highest priority that applies wins.</summary>
   public interface IChildrenRenderer<TValue> where TValue : class
   {
-    bool IsExclusive { get; }
     int Priority { get; }
     bool IsApplicable(IValueRole role, IMetadataTypeLite type, IPresentationOptions options, IUserDataHolder dataHolder);
     IEnumerable<IValueEntity> GetChildren(IValueRole role, IMetadataTypeLite instanceType, IPresentationOptions options, IUserDataHolder dataHolder, CancellationToken token);
@@ -294,7 +293,6 @@ namespace Mono.Debugging.Backend.Values.Render
     public IValueServicesFacade<TValue> ValueServices { get; protected internal set; }
 
     public ILogger Logger { get; } = JetBrains.Util.Logging.Logger.GetLogger(typeof(ChildrenRendererBase<TValue, TRole>));
-    public virtual bool IsExclusive => true;
     public abstract int Priority { get; }
 
     protected abstract bool IsApplicable(TRole role, IMetadataTypeLite type, IPresentationOptions options, IUserDataHolder dataHolder);

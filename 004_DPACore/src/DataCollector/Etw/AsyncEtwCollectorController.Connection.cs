@@ -6,11 +6,9 @@ using System.Linq;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
-using DPA.Core.Assembler;
 using JetBrains.Collections.Viewable;
 using JetBrains.Lifetimes;
 using JetBrains.Util;
-using Microsoft.Win32.SafeHandles;
 
 #nullable enable
 
@@ -202,40 +200,10 @@ namespace DPA.Core.DataCollector.Etw
   }
 
   /// <summary>
-  /// The synchronous collector controller: the asynchronous one, waited for.
+  /// The synchronous collector controller; the asynchronous one names it in its messages, nothing
+  /// here uses it.
   /// </summary>
-  public class DpaEtwController : ICollectorController
+  public class DpaEtwController
   {
-    private readonly IAsyncCollectorController myController;
-    private readonly IEtwCollectorHost myHost;
-
-    public DpaEtwController(IAsyncCollectorController controller, IEtwCollectorHost host)
-    {
-      myController = controller;
-      myHost = host;
-    }
-
-    public CollectorControllerMode Mode => myController.Mode;
-    public global::JetBrains.DataFlow.IProperty<bool> IsAvailable => myController.IsAvailable;
-
-    public void CreateProcessSession(Lifetime lifetime, SafeFileHandle streamingFileHandle, IReadonlyProperty<CollectorSessionStopReason> stopReason) =>
-      myController.CreateProcessSessionAsync(lifetime, streamingFileHandle, stopReason).Wait();
-
-    public void CreateClrSession(Lifetime lifetime, IReadonlyProperty<bool> processTerminating, IReadonlyProperty<CollectorSessionStopReason> stopReason,
-      Processing.CollectorParameters collectorParameters, int targetPid, InterProcessHandle streamingFileHandle) =>
-      myController.CreateClrSessionAsync(lifetime, processTerminating, stopReason, collectorParameters, targetPid, streamingFileHandle).Wait();
-
-    public void CreateClrSession(Lifetime lifetime, IReadonlyProperty<bool> processTerminating, IReadonlyProperty<CollectorSessionStopReason> stopReason,
-      Processing.CollectorParameters collectorParameters, int targetPid, int handleOwnerPid, int handle) =>
-      myController.CreateClrSessionAsync(lifetime, processTerminating, stopReason, collectorParameters, targetPid, handleOwnerPid, handle).Wait();
-
-    public void WriteCancelHeader(int errorCode, int targetPid, int handleOwnerPid, int handle, CollectFlags flags) =>
-      myController.WriteCancelHeaderAsync(errorCode, targetPid, handleOwnerPid, handle, flags).Wait();
-
-    public void CollectCollectorLogs() => myHost.TryCollectLogs();
-
-    public void WriteDebuggerBreak(int pid, DateTime timestamp) => myController.WriteDebuggerBreakAsync(pid, timestamp).Wait();
-
-    public void WriteDebuggerContinue(int pid, DateTime timestamp) => myController.WriteDebuggerContinueAsync(pid, timestamp).Wait();
   }
 }

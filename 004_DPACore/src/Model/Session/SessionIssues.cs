@@ -6,15 +6,8 @@ namespace DPA.Core.Model.Session
   /// What stored issues are looked up by when a suspicion is matched: the type, the payload's hash
   /// and the stack's innermost user method.
   /// </summary>
-  public readonly struct IssueMatcherHash : System.IEquatable<IssueMatcherHash>
+  public readonly record struct IssueMatcherHash(int Value)
   {
-    public IssueMatcherHash(int value) => Value = value;
-
-    public int Value { get; }
-
-    public bool Equals(IssueMatcherHash other) => Value == other.Value;
-    public override bool Equals(object obj) => obj is IssueMatcherHash other && Equals(other);
-    public override int GetHashCode() => Value;
     public override string ToString() => Value.ToString("X8");
   }
 

@@ -23,11 +23,6 @@ namespace DPA.Core.Processing.Impl
       });
     }
 
-    public TimeSpan this[int phase]
-    {
-      get { lock (myTotals) return myTotals[phase]; }
-    }
-
     public IDisposable ProcessingThread() => new Phase(this, 0);
     public IDisposable Outdating() => new Phase(this, 1);
     public IDisposable IlHashCalculation() => new Phase(this, 2);

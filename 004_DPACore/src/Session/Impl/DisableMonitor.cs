@@ -132,7 +132,7 @@ namespace DPA.Core.Session.Impl
 
     private readonly string myEventName;
 
-    private static class EventTaskFactory
+    internal static class EventTaskFactory
     {
       public static bool TryCreateMonitoringTask(string name, Lifetime lifetime, out Task task)
       {

@@ -1,7 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Threading.Tasks;
+using System.Threading;
 using DPA.Core.ControllerScope;
 using DPA.Core.Util;
 using JetBrains.Collections.Viewable;
@@ -53,20 +53,26 @@ namespace DPA.Core.Session.Impl
   /// <summary>
   /// Watches the event a profiler sets when it attaches to a process that the analysis monitors.
   /// </summary>
-  public class ProfilerEventMonitor : IProfilerEventMonitor
+  public static class ProfilerEventMonitor
   {
-    private static readonly TimeSpan ourPollInterval = TimeSpan.FromMilliseconds(500);
-
-    private ProfilerEventMonitor(IReadonlyProperty<bool> isDpaDisableRequested) => IsDpaDisableRequested = isDpaDisableRequested;
-
-    public IReadonlyProperty<bool> IsDpaDisableRequested { get; }
-
     public static class ProfilerEvent
     {
       /// <summary>
-      /// Sets the named event; false when nobody has created it.
+      /// Sets the named event (a wait handle on Windows, a UnixEventWaitHandle elsewhere); false
+      /// when nobody has created it.
       /// </summary>
-      public static bool Signal(string name) => NamedEvent.Signal(name);
+      public static bool Signal(string name)
+      {
+        if (PlatformUtil.IsRunningUnderWindows)
+        {
+          if (!EventWaitHandle.TryOpenExisting(name, out var handle)) return false;
+          using (handle) handle.Set();
+          return true;
+        }
+        if (!UnixEventWaitHandle.TryOpenExisting(name, out var unixHandle)) return false;
+        using (unixHandle) unixHandle.Set();
+        return true;
+      }
     }
 
     /// <summary>
@@ -76,39 +82,20 @@ namespace DPA.Core.Session.Impl
     public static bool TryGetProfilerAttachedEvent(Lifetime lifetime, int processId, ILogger logger, out IReadonlyProperty<bool> profilerAttached)
     {
       var name = DpaModeDetector.GetProfilerAttachedEventName(processId);
-      if (!NamedEvent.TryCreate(name, out var isSet, out var close))
+      profilerAttached = null;
+      if (!DisableMonitor.EventTaskFactory.TryCreateMonitoringTask(name, lifetime, out var task))
       {
-        close();
         logger.Verbose($"Profiler attached event already exists: {name}");
-        profilerAttached = null;
         return false;
       }
       // No value until a profiler attaches, so that watching it waits for the attach.
       var property = new ViewableProperty<bool>();
-      profilerAttached = new ProfilerEventMonitor(property).IsDpaDisableRequested;
-      lifetime.OnTermination(close);
-      Poll(lifetime, isSet, property);
+      task.ContinueWith(t =>
+      {
+        if (t.IsCompletedSuccessfully && lifetime.IsAlive) property.Value = true;
+      });
+      profilerAttached = property;
       return true;
-    }
-
-    private static async void Poll(Lifetime lifetime, Func<bool> isSet, ViewableProperty<bool> property)
-    {
-      try
-      {
-        while (lifetime.IsAlive)
-        {
-          await Task.Delay(ourPollInterval, lifetime.ToCancellationToken()).ConfigureAwait(false);
-          using var cookie = lifetime.UsingExecuteIfAlive();
-          if (cookie.Succeed && isSet())
-          {
-            property.Value = true;
-            return;
-          }
-        }
-      }
-      catch (OperationCanceledException)
-      {
-      }
     }
   }
 }

@@ -41,13 +41,11 @@ namespace DPA.Core.Util.Tasks
       Func<IDisposable> taskBracketsFactory, string moniker = null)
     {
       myLifetime = lifetime;
-      Manager = manager;
       myGroup = group;
       myTaskBracketsFactory = taskBracketsFactory;
       Moniker = moniker;
     }
 
-    public ITaskSchedulerManager Manager { get; }
     public string Moniker { get; }
 
     public Task<T> Schedule<T>(AsyncLifetime lifetime, Func<CancellationToken, T> action)

@@ -18,7 +18,7 @@ namespace Mono.Debugging.Win32.DFA.ReferencedAssembliesCollectors
   {
     [System.Diagnostics.CodeAnalysis.SuppressMessage("ReSharper", "SuggestVarOrType_BuiltInTypes")]
     public static DfaCollectedAssembliesResult Collect(IMetadataMethod method, CorDebuggerSession session,
-      IMethodBody body)
+      MethodBody body)
     {
       // The loop only climbs to the outermost declaring type; its empty body is intentional. For
       // A.B.C it stops at A, so the members of A are scanned, not those of C.
@@ -105,7 +105,7 @@ namespace Mono.Debugging.Win32.DFA.ReferencedAssembliesCollectors
     {
       foreach (IMetadataCustomAttribute customAttribute in metadataEntity.CustomAttributes)
       {
-        foreach (IMetadataAttributeNamedArgument namedArgument in customAttribute.GetNamedArguments())
+        foreach (IMetadataAttributeNamedArgument namedArgument in customAttribute.NamedArguments)
         {
           ICollection<IMetadataAssembly> assemblies = AssemblyCollectorTypeVisitor.Visit(namedArgument.MemberType);
           myAssemblies.AddRange(assemblies);
@@ -132,7 +132,7 @@ namespace Mono.Debugging.Win32.DFA.ReferencedAssembliesCollectors
     /// nothing.
     /// </summary>
     [System.Diagnostics.CodeAnalysis.SuppressMessage("ReSharper", "IdentifierTypo")]
-    public static DfaCollectedAssembliesResult Visit(IMethodBody methodBody)
+    public static DfaCollectedAssembliesResult Visit(MethodBody methodBody)
     {
       var assemblies = new HashSet<IMetadataAssembly>();
       foreach (IMethodBodyLocalVariable localVariable in methodBody.LocalVariables)

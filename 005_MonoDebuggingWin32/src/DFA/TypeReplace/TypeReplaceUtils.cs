@@ -385,7 +385,7 @@ namespace Mono.Debugging.Win32.DFA.TypeReplace
         return currentMethod.OwnerType.Type.DeclaringType.GetMethods()
           .Where(x => x.HasCustomAttribute("System.Runtime.CompilerServices.IteratorStateMachineAttribute"))
           .Single(x => x.GetCustomAttributes("System.Runtime.CompilerServices.IteratorStateMachineAttribute").Any(
-            xx => (string) xx.ConstructorArguments.Single() == currentMethod.OwnerType.Type.FullyQualifiedName));
+            xx => ((IMetadataClassType) xx.ConstructorArguments.Single().Value).IsEqualTo(currentMethod.OwnerType)));
       }
       return currentMethod.Method;
     }

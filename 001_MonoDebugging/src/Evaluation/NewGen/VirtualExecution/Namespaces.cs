@@ -1,4 +1,4 @@
-// Namespaces the interpreter files import for members kept elsewhere in the engine.
+// Namespaces the engine's files import for members kept elsewhere.
 namespace Mono.Debugging.Evaluation.ILBase.InterpreterExecutionContext { internal static class NamespaceMarker { } }
 namespace Mono.Debugging.Evaluation.ILBase.MetadataSpecial.ReturnValueInfo { internal static class NamespaceMarker { } }
 namespace Mono.Debugging.Evaluation.RuntimeBase.VirtualExecution { internal static class NamespaceMarker { } }
@@ -9,3 +9,4 @@ namespace Mono.Debugging.Evaluation.NewGen.VirtualExecution.InterpreterStackValu
 namespace Mono.Debugging.Evaluation.NewGen.VirtualExecution.Utils { internal static class NamespaceMarker { } }
 namespace Mono.Debugging.Evaluation.NewGen.VirtualExecution.SpecialMethods { internal static class NamespaceMarker { } }
 namespace Mono.Debugging.Evaluation.NewGen.VirtualExecution.AssemblyLoading { internal static class NamespaceMarker { } }
+namespace Mono.Debugging.Evaluation.NewGen.FlowAnalysis { internal static class NamespaceMarker { } }

@@ -52,7 +52,6 @@ namespace Mono.Debugging.Evaluation.NewGen.VirtualExecution
     private static bool IsFloating(object value) => value is float || value is double;
     private static bool IsNative(object value) => value is IntPtr || value is UIntPtr;
     private static bool Is64(object value) => value is long || value is ulong || value is decimal || IsNative(value);
-    private static bool IsUnsignedType(object value) => value is byte || value is ushort || value is uint || value is ulong || value is char || value is UIntPtr || value is bool;
 
     public static long ToLong(object value)
     {

@@ -3,17 +3,8 @@ namespace DPA.Core.Processing.Impl.ActualIssuesService
   /// <summary>
   /// A method named by its type's full name ("Namespace.Type+Nested") and its own name.
   /// </summary>
-  public readonly struct TypeFqnAndMethodName
+  public readonly record struct TypeFqnAndMethodName(string TypeFqn, string MethodName)
   {
-    public TypeFqnAndMethodName(string typeFqn, string methodName)
-    {
-      TypeFqn = typeFqn;
-      MethodName = methodName;
-    }
-
-    public string TypeFqn { get; }
-    public string MethodName { get; }
-
     public override string ToString() => TypeFqn + "." + MethodName;
   }
 }

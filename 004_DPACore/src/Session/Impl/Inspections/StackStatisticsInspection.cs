@@ -41,7 +41,7 @@ namespace DPA.Core.Session.Impl.Inspections
 
     protected abstract void FinalizeInspection();
 
-    protected void Report(IssueType type, CallstackForest.NodeEntry leafNodeEntry, System.Func<RuntimeStackTrace, Suspicion> create)
+    protected void Report(CallstackForest.NodeEntry leafNodeEntry, System.Func<RuntimeStackTrace, Suspicion> create)
     {
       var stacktrace = new RuntimeStackTrace { StackFrames = myCallstackForest.GetFrames(leafNodeEntry) };
       if (stacktrace.FirstUserFrame != null)
@@ -77,7 +77,7 @@ namespace DPA.Core.Session.Impl.Inspections
     protected override void FinalizeInspection()
     {
       foreach (var allocation in myAllocations)
-        Report(Type, allocation.Key.Node, stacktrace => new Suspicion<AllocationIssuePayload, AllocationOccurrencePayload>(Type, stacktrace,
+        Report(allocation.Key.Node, stacktrace => new Suspicion<AllocationIssuePayload, AllocationOccurrencePayload>(Type, stacktrace,
           new AllocationIssuePayload(allocation.Key.TypeName), new AllocationOccurrencePayload(allocation.Value.Amount, allocation.Value.Count)));
     }
   }

@@ -24,17 +24,10 @@ namespace DPA.Core.Session.Impl.Stacktrace
       public long Amount;
     }
 
-    public readonly struct NodeEntry : IEquatable<NodeEntry>
+    public readonly record struct NodeEntry(int NodeIndex)
     {
       public static readonly IEqualityComparer<NodeEntry> NodeIndexComparer = EqualityComparer<NodeEntry>.Default;
 
-      public NodeEntry(int nodeIndex) => NodeIndex = nodeIndex;
-
-      public int NodeIndex { get; }
-
-      public bool Equals(NodeEntry other) => NodeIndex == other.NodeIndex;
-      public override bool Equals(object obj) => obj is NodeEntry other && Equals(other);
-      public override int GetHashCode() => NodeIndex;
       public override string ToString() => $"Node {NodeIndex}";
     }
 

@@ -1,12 +1,10 @@
 namespace DPA.Core.Storage.Impl.Util
 {
   /// <summary>
-  /// Stored records of one kind, by id.
+  /// Stored records of one kind, by id; only named by the storage interfaces, as this program keeps
+  /// no such storage.
   /// </summary>
   public interface IEntityStorage<TId, TEntity>
   {
-    void Put(TId id, TEntity entity);
-    bool TryGet(TId id, out TEntity entity);
-    void Remove(TId id);
   }
 }

@@ -28,7 +28,6 @@ namespace Mono.Debugging.Win32.Evaluation.NewGen.VirtualExecution
   {
     private readonly ICorDebugILFrame myFrame;
     private readonly CorDebuggerSession mySession;
-    private readonly byte[] myGeneratedAssembly;
     private readonly IUserObjects<ICorValue> myUserObjects;
     private readonly SyntheticVariableManager<ICorValue> mySyntheticVariables;
     private readonly Func<ICorDebugValue, ICorValue> myValueFactory;
@@ -40,7 +39,6 @@ namespace Mono.Debugging.Win32.Evaluation.NewGen.VirtualExecution
     {
       myFrame = stackFrame.CorILFrame();
       mySession = (CorDebuggerSession) stackFrame.DebuggerSession;
-      myGeneratedAssembly = generatedAssembly;
       myUserObjects = userObjects;
       mySyntheticVariables = syntheticVariables;
       myValueFactory = valueFactory;

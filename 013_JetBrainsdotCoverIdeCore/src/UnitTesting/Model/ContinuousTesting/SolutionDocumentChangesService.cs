@@ -8,7 +8,6 @@ using JetBrains.DocumentManagers;
 using JetBrains.Lifetimes;
 using JetBrains.ProjectModel;
 using JetBrains.ProjectModel.Features.SolutionBuilders;
-using JetBrains.Util;
 
 namespace JetBrains.dotCover.Ide.Core.UnitTesting.Model.ContinuousTesting
 {

@@ -556,14 +556,6 @@ namespace JetBrains.dotCover.Ide.Core.UnitTesting.Model.HostProvider
       }
 
       public void Log(LoggingLevel level, string message, Exception exception = null) => myInner.Log(level, message, exception);
-
-      public void Trace(string message) => Log(LogEvent.CreateWithMessage(LoggingLevel.TRACE, Category, message));
-      public void Verbose(string message) => Log(LogEvent.CreateWithMessage(LoggingLevel.VERBOSE, Category, message));
-      public void Info(string message) => Log(LogEvent.CreateWithMessage(LoggingLevel.INFO, Category, message));
-      public void Warn(string message) => Log(LogEvent.CreateWithMessage(LoggingLevel.WARN, Category, message));
-      public void Warn(Exception exception, string message = null) => Warn(message ?? exception.Message);
-      public void Error(string message) => Log(LogEvent.CreateWithMessage(LoggingLevel.ERROR, Category, message));
-      public void Error(Exception exception, string message = null) => Error(message ?? exception.Message);
     }
   }
 }

@@ -31,7 +31,7 @@ namespace DPA.Core.Session.Impl.Inspections.Sql
     protected override void FinalizeInspection()
     {
       foreach (var count in myCounts)
-        Report(IssueType.SqlCommandCount, count.Key.Node, stacktrace => new Suspicion<SqlCommandCountIssuePayload, SqlCommandCountOccurrencePayload>(
+        Report(count.Key.Node, stacktrace => new Suspicion<SqlCommandCountIssuePayload, SqlCommandCountOccurrencePayload>(
           IssueType.SqlCommandCount, stacktrace, new SqlCommandCountIssuePayload(count.Key.CommandText), new SqlCommandCountOccurrencePayload(count.Value)));
     }
   }
@@ -61,7 +61,7 @@ namespace DPA.Core.Session.Impl.Inspections.Sql
     protected override void FinalizeInspection()
     {
       foreach (var duration in myDurations)
-        Report(IssueType.SqlCommandDuration, duration.Key.Node, stacktrace => new Suspicion<SqlCommandDurationIssuePayload, SqlCommandDurationOccurrencePayload>(
+        Report(duration.Key.Node, stacktrace => new Suspicion<SqlCommandDurationIssuePayload, SqlCommandDurationOccurrencePayload>(
           IssueType.SqlCommandDuration, stacktrace, new SqlCommandDurationIssuePayload(duration.Key.CommandText),
           new SqlCommandDurationOccurrencePayload(duration.Value.Max, duration.Value.Total, duration.Value.Count, duration.Value.CountOverThreshold, myThreshold)));
     }

@@ -5,7 +5,6 @@ using System.Linq.Expressions;
 using JetBrains.Application.Settings;
 using JetBrains.DataFlow;
 using JetBrains.dotCover.Ide.Core.UnitTesting.Model.Interface.SolutionCoverage;
-using JetBrains.Lifetimes;
 using JetBrains.ProjectModel;
 using JetBrains.ProjectModel.Features.SolutionBuilders;
 using JetBrains.ReSharper.UnitTestFramework;
@@ -88,16 +87,11 @@ namespace JetBrains.dotCover.Ide.Core.UnitTesting.Model.Interface.ContinuousTest
     bool IsSuspended();
   }
 
-  /// <summary>Triggers are suspended while any suspension lifetime lives.</summary>
+  /// <summary>Nothing in this program suspends the triggers.</summary>
   [SolutionComponent]
   public class ContinuousTestingTriggerSuspender : IContinuousTestingTriggerSuspender
   {
-    private int mySuspensions;
-
-    public void Suspend(Lifetime lifetime) =>
-      lifetime.Bracket(() => System.Threading.Interlocked.Increment(ref mySuspensions), () => System.Threading.Interlocked.Decrement(ref mySuspensions));
-
-    public bool IsSuspended() => mySuspensions > 0;
+    public bool IsSuspended() => false;
   }
 
   public interface IContinuousTestingController
