@@ -57,7 +57,7 @@ namespace Host
     }
   }
 
-  public class HostCommands
+  public partial class HostCommands
   {
     private readonly Shell myShell;
     private readonly SolutionImpl mySolution;
