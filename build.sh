@@ -16,15 +16,17 @@ install_missing() {
 case "${1:-test}" in
   test)
     install_missing
+    output=$(mktemp)
+    trap 'rm -f "$output"' EXIT
     dotnet build All.sln -nologo -v q -clp:ErrorsOnly
-    dotnet test tests/Tests.csproj --no-build -nologo -v q --logger "console;verbosity=normal" | tee /tmp/test-output.txt
+    dotnet test tests/Tests.csproj --no-build -nologo -v q --logger "console;verbosity=normal" | tee "$output"
     # part 019 (net48) runs under Mono; its summary line reads "Tests019  Total: N, Errors: N, Failed: N, Skipped: N"
     dotnet build tests/Part019/Tests019.csproj -nologo -v q -clp:ErrorsOnly
     mono "$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" \
-      tests/Part019/bin/Debug/net48/Tests019.dll | tee -a /tmp/test-output.txt
+      tests/Part019/bin/Debug/net48/Tests019.dll | tee -a "$output"
     awk '$1 == "Passed:" { p += $2 } $1 == "Failed:" { f += $2 }
       $2 == "Total:" { p += $3 - $5 - $7 - $9; f += $5 + $7 }
-      END { printf "%d passed, %d failed\n", p, f }' /tmp/test-output.txt
+      END { printf "%d passed, %d failed\n", p, f }' "$output"
     ;;
   host)
     shift

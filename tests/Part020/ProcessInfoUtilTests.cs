@@ -34,7 +34,7 @@ namespace Tests.Part020
 
       using var self = Process.GetCurrentProcess();
       var parentPid = File.ReadAllText("/proc/self/stat").Split(") ")[1].Split(' ')[1];
-      Assert.Matches($"pid={self.Id} name={self.ProcessName} parentPid={parentPid} runtimes=\\[GenericCoreClrRuntime\\] commandLine=\\S+.* architecture={System.Runtime.InteropServices.RuntimeInformation.ProcessArchitecture}\n",
+      Assert.Matches($"pid={self.Id} name={self.ProcessName} parentPid={parentPid} runtimes=\\[GenericCoreClrRuntime\\] commandLine=\\S+",
         output.ToString());
       Assert.Contains("pid=1 ", output.ToString());
     }

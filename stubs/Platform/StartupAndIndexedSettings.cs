@@ -20,7 +20,7 @@ namespace JetBrains.Application.Components
 
 namespace JetBrains.Application.Threading
 {
-  public static class TaskSchedulerPart017Ex
+  public static class TaskSchedulerQueueEx
   {
     public static Task Queue(this TaskScheduler scheduler, Action action) =>
       Task.Factory.StartNew(action, CancellationToken.None, TaskCreationOptions.None, scheduler);
@@ -148,7 +148,7 @@ namespace JetBrains.IDE.UI.Extensions
   using JetBrains.DataFlow;
 
   /// <summary>Joins a backend property to a protocol property: one way (FlowIntoRd) or both ways (Bind).</summary>
-  public static class RdPropertyPart017Ex
+  public static class RdPropertyBindingEx
   {
     public static void FlowIntoRd<T>(this IProperty<T> source, Lifetime lifetime, IViewableProperty<T> target)
     {
@@ -171,7 +171,7 @@ namespace JetBrains.Util
     public static Pair<TFirst, TSecond> Of<TFirst, TSecond>(TFirst first, TSecond second) => new Pair<TFirst, TSecond>(first, second);
   }
 
-  public static class EnumerablePart017Ex
+  public static class EnumerableMapEx
   {
     public static List<TResult> ToList<T, TResult>(this IEnumerable<T> items, Func<T, TResult> map) => System.Linq.Enumerable.ToList(System.Linq.Enumerable.Select(items, map));
   }

@@ -76,7 +76,7 @@ namespace JetBrains.Util
       exception.Data[key] = value;
   }
 
-  public static class CollectionsPart004Ex
+  public static class CollectionQueriesEx
   {
     public static T[] WhereNotNull<T>(this T[] items) => items.Where(item => item != null).ToArray();
     public static IEnumerable<T> WhereNotNull<T>(this IEnumerable<T> items) => items.Where(item => item != null);
@@ -202,7 +202,7 @@ namespace JetBrains.Application.Threading
       });
   }
 
-  public static class ShellLocksPart004Ex
+  public static class ShellLocksStartsEx
   {
     public static void AssertNonMainThread(this IShellLocks locks)
     {
