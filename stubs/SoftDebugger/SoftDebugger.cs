@@ -1,8 +1,10 @@
 // Stand-in for the soft-debugger wire client (Mono.Debugger.Soft): the debuggee's virtual machine,
 // its mirrors, events and event requests. The test or example plays the runtime: it builds the
-// domains, assemblies and types, and the stand-in keeps the requests and their filters.
+// domains, assemblies and types, raises the events, and the stand-in keeps the requests and their filters.
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 
@@ -31,6 +33,8 @@ namespace Mono.Debugger.Soft
   {
     private readonly List<EventRequest> myRequests = new List<EventRequest>();
     private readonly List<AppDomainMirror> myDomains = new List<AppDomainMirror>();
+    private readonly BlockingCollection<EventSet> myEvents = new BlockingCollection<EventSet>();
+    private EventSet myCurrentSet;
     private long myNextId;
 
     public VirtualMachine(VersionInfo version)
@@ -66,6 +70,39 @@ namespace Mono.Debugger.Soft
     {
       myRequests.Add(request);
       return request;
+    }
+
+    /// <summary>
+    /// The runtime's side: raises the events as one set, the debuggee suspended, and waits until the
+    /// debugger has handled them; true when it resumed the debuggee.
+    /// </summary>
+    public bool Raise(params Event[] events)
+    {
+      var set = new EventSet(events);
+      myEvents.Add(set);
+      set.Handled.Wait();
+      return set.Resumed;
+    }
+
+    /// <summary>The debugger's side: waits for the next event set; null once the debugger detached.</summary>
+    public EventSet GetNextEventSet()
+    {
+      myCurrentSet?.Handled.Set();
+      return myEvents.TryTake(out myCurrentSet, System.Threading.Timeout.Infinite) ? myCurrentSet : null;
+    }
+
+    public void Resume()
+    {
+      if (myCurrentSet == null)
+        return;
+      myCurrentSet.Resumed = true;
+      myCurrentSet.Handled.Set();
+    }
+
+    public void Detach()
+    {
+      myEvents.CompleteAdding();
+      myCurrentSet?.Handled.Set();
     }
 
     public IList<TypeMirror> GetTypes(string name, bool ignoreCase) =>
@@ -121,7 +158,15 @@ namespace Mono.Debugger.Soft
 
     public AssemblyMirror LoadAssembly(string name, string location)
     {
-      var assembly = new AssemblyMirror(this, new AssemblyName(name), location);
+      if (!File.Exists(location))
+        return LoadAssembly(name, location, Guid.Empty);
+      using (var module = Mono.Cecil.ModuleDefinition.ReadModule(location))
+        return LoadAssembly(name, location, module.Mvid);
+    }
+
+    private AssemblyMirror LoadAssembly(string name, string location, Guid mvid)
+    {
+      var assembly = new AssemblyMirror(this, new AssemblyName(name), location, mvid);
       myAssemblies.Add(assembly);
       return assembly;
     }
@@ -131,7 +176,7 @@ namespace Mono.Debugger.Soft
     {
       using (var module = Mono.Cecil.ModuleDefinition.ReadModule(location))
       {
-        var assembly = LoadAssembly(module.Assembly.Name.FullName, location);
+        var assembly = LoadAssembly(module.Assembly.Name.FullName, location, module.Mvid);
         foreach (var typeDefinition in module.Types)
         {
           var type = assembly.DefineType(typeDefinition.FullName);
@@ -153,12 +198,12 @@ namespace Mono.Debugger.Soft
     private readonly AssemblyName myName;
     private readonly List<TypeMirror> myTypes = new List<TypeMirror>();
 
-    internal AssemblyMirror(AppDomainMirror domain, AssemblyName name, string location) : base(domain.VirtualMachine, domain.VirtualMachine.NextId())
+    internal AssemblyMirror(AppDomainMirror domain, AssemblyName name, string location, Guid mvid) : base(domain.VirtualMachine, domain.VirtualMachine.NextId())
     {
       Domain = domain;
       myName = name;
       Location = location;
-      ManifestModule = new ModuleMirror(this);
+      ManifestModule = new ModuleMirror(this, mvid);
     }
 
     public AppDomainMirror Domain { get; }
@@ -188,13 +233,15 @@ namespace Mono.Debugger.Soft
 
   public class ModuleMirror : Mirror
   {
-    internal ModuleMirror(AssemblyMirror assembly) : base(assembly.VirtualMachine, assembly.VirtualMachine.NextId())
+    internal ModuleMirror(AssemblyMirror assembly, Guid mvid) : base(assembly.VirtualMachine, assembly.VirtualMachine.NextId())
     {
       Assembly = assembly;
+      ModuleVersionId = mvid;
     }
 
     public AssemblyMirror Assembly { get; }
-    public Guid ModuleVersionId { get; } = Guid.NewGuid();
+    /// <summary>The MVID of the assembly file's module; empty when there is no file.</summary>
+    public Guid ModuleVersionId { get; }
     public string FullyQualifiedName => Assembly.Location;
   }
 
@@ -215,11 +262,21 @@ namespace Mono.Debugger.Soft
 
     public MethodMirror[] GetMethods() => myMethods.ToArray();
 
-    /// <summary>Runs a static method of the type on the thread; the stand-in records it and gives an object of the type back.</summary>
+    /// <summary>
+    /// Runs a static method of the type on the thread: the stand-in records the call and runs the method
+    /// of the assembly file in this process, with the primitive and string arguments; the result comes
+    /// back as a value of the domain.
+    /// </summary>
     public Value InvokeMethod(ThreadMirror thread, MethodMirror method, IList<Value> arguments)
     {
       VirtualMachine.Invocations.Add(new Invocation(method, arguments.ToArray()));
-      return new ObjectMirror(this);
+      var code = System.Reflection.Assembly.LoadFrom(Assembly.Location).ManifestModule.ResolveMethod(method.MetadataToken);
+      var result = code.Invoke(null, arguments.Select(a => a is StringMirror s ? s.Value : (a as PrimitiveValue)?.Value).ToArray());
+      if (result == null)
+        return null;
+      if (result is string text)
+        return new StringMirror(Assembly.Domain, text);
+      return result.GetType().IsPrimitive ? new PrimitiveValue(Assembly.Domain, result) : (Value) new ObjectMirror(Assembly.Domain.TypeByName(result.GetType().FullName));
     }
 
     public MethodMirror DefineMethod(string name, params TypeMirror[] parameterTypes)
@@ -375,6 +432,19 @@ namespace Mono.Debugger.Soft
     internal ExceptionEventRequest(VirtualMachine vm) : base(vm) { }
   }
 
+  /// <summary>Events the runtime raised together; the debuggee stays suspended until the debugger resumes it.</summary>
+  public class EventSet
+  {
+    internal EventSet(Event[] events)
+    {
+      Events = events;
+    }
+
+    public Event[] Events { get; }
+    internal bool Resumed { get; set; }
+    internal System.Threading.ManualResetEventSlim Handled { get; } = new System.Threading.ManualResetEventSlim();
+  }
+
   public abstract class Event
   {
     protected Event(VirtualMachine vm, ThreadMirror thread, EventRequest request)
@@ -447,5 +517,26 @@ namespace Mono.Debugger.Soft
     }
 
     public MethodMirror Method { get; }
+  }
+
+  public class VMStartEvent : Event
+  {
+    public VMStartEvent(VirtualMachine vm, ThreadMirror thread = null) : base(vm, thread, null) { }
+  }
+
+  public class VMDeathEvent : Event
+  {
+    public VMDeathEvent(VirtualMachine vm) : base(vm, null, null) { }
+  }
+
+  /// <summary>An exception the debuggee did not handle.</summary>
+  public class ExceptionEvent : Event
+  {
+    public ExceptionEvent(ObjectMirror exception, ThreadMirror thread) : base(exception.VirtualMachine, thread, null)
+    {
+      Exception = exception;
+    }
+
+    public ObjectMirror Exception { get; }
   }
 }

@@ -11,6 +11,7 @@ using Mono.Cecil;
 using Mono.Cecil.Mdb;
 using Mono.Debugger.Soft;
 using Mono.Debugging.Client;
+using Mono.Debugging.Client.Events;
 using Mono.Debugging.HotReload;
 using Mono.Debugging.Soft;
 using Mono.Debugging.Soft.Exceptions;
@@ -40,27 +41,37 @@ namespace Tests.Part003
     public static int BreakpointTarget() => ThisLine();
 
     [Fact]
-    public void AssemblyLoadRaisesModuleLoadedPrintsTheLineAndBindsThePendingBreakpoint()
+    public void AssemblyLoadRaisesModuleLoadedPrintsTheLineAndBindsThePendingBreakpointWhichStopsWhenHit()
     {
       var breakpoint = new Breakpoint(ThisFile(), BreakpointTarget());
       mySession.BreakpointsManager.Add(breakpoint);
       var output = new List<string>();
-      var modules = new List<string>();
+      var modules = new List<ModuleLoadedEventArgs>();
+      var stops = new List<TargetEventArgs>();
       mySession.DebuggerOutput.Advise(myLifetime.Lifetime, output.Add);
-      mySession.ModuleLoaded.Advise(myLifetime.Lifetime, args => modules.Add(args.AssemblyName.Name));
+      mySession.ModuleLoaded.Advise(myLifetime.Lifetime, modules.Add);
+      mySession.TargetEvent.Advise(myLifetime.Lifetime, stops.Add);
 
       myVm.RootDomain.LoadAssembly("mscorlib", "/runtime/mscorlib.dll");
       var location = typeof(SoftDebuggerSessionTests).Assembly.Location;
       var assembly = myVm.RootDomain.LoadAssembly("Tests", location);
       var method = assembly.DefineType(typeof(SoftDebuggerSessionTests).FullName).DefineMethod(nameof(BreakpointTarget));
       method.MetadataToken = typeof(SoftDebuggerSessionTests).GetMethod(nameof(BreakpointTarget)).MetadataToken;
-      mySession.GetComponent<SoftAssemblyEventsProcessor>().HandleAssemblyLoadEvents(new AssemblyLoadEvent(assembly));
+      Assert.True(myVm.Raise(new AssemblyLoadEvent(assembly)));
 
-      Assert.Equal(new[] { "Tests", "mscorlib" }, modules);
+      Assert.Equal(new[] { "Tests", "mscorlib" }, modules.Select(m => m.AssemblyName.Name));
+      Assert.Equal(typeof(SoftDebuggerSessionTests).Assembly.ManifestModule.ModuleVersionId, modules[0].Mvid);
       Assert.Contains("Loaded assembly: " + location + "\n", output);
       Assert.Contains("Loaded assembly: /runtime/mscorlib.dll [External]\n", output);
-      Assert.Equal(method, myVm.EnabledRequests.OfType<BreakpointEventRequest>().Single().Method);
+      var request = myVm.EnabledRequests.OfType<BreakpointEventRequest>().Single();
+      Assert.Equal(method, request.Method);
       Assert.True(mySession.BreakpointsManager.GetBreakEventInfo(breakpoint).IsBound);
+
+      var thread = new ThreadMirror(myVm, "main");
+      thread.Enter(method, myVm.RootDomain);
+      Assert.False(myVm.Raise(new BreakpointEvent(request, thread)));
+      Assert.Equal(TargetEventType.TargetHitBreakpoint, stops.Single().Type);
+      Assert.Same(breakpoint, stops.Single().BreakEvent);
     }
 
     [Fact]
@@ -68,16 +79,13 @@ namespace Tests.Part003
     {
       var unloaded = new List<string>();
       mySession.ModuleUnloaded.Advise(myLifetime.Lifetime, args => unloaded.Add(args.AssemblyName.Name));
-      var processor = mySession.GetComponent<SoftAssemblyEventsProcessor>();
       myVm.RootDomain.LoadAssembly("mscorlib", "/runtime/mscorlib.dll");
       var user = myVm.RootDomain.LoadAssembly("Tests", "/app/Tests.dll");
       var generated = myVm.RootDomain.LoadAssembly("___GeneratedEvaluationAssembly___1", "/tmp/eval.dll");
-      processor.HandleAssemblyLoadEvents(new AssemblyLoadEvent(user));
-      processor.HandleAssemblyLoadEvents(new AssemblyLoadEvent(generated));
+      myVm.Raise(new AssemblyLoadEvent(user), new AssemblyLoadEvent(generated));
       Assert.Equal(new[] { user }, mySession.AssemblyFilters);
 
-      processor.HandleAssemblyUnloadEvents(new AssemblyUnloadEvent(generated));
-      processor.HandleAssemblyUnloadEvents(new AssemblyUnloadEvent(user));
+      myVm.Raise(new AssemblyUnloadEvent(generated), new AssemblyUnloadEvent(user));
       Assert.Equal(new[] { "Tests" }, unloaded);
       Assert.Empty(mySession.AssemblyFilters);
     }
@@ -91,23 +99,27 @@ namespace Tests.Part003
       processor.QueueBreakEventForTypeLoadFilter(known);
       processor.QueueBreakEventForTypeLoadFilter(new Catchpoint("System.ArgumentException"));
 
-      processor.HandleAppDomainCreateEvents(new AppDomainCreateEvent(myVm.CreateAppDomain("second")));
+      myVm.Raise(new AppDomainCreateEvent(myVm.CreateAppDomain("second")));
 
       var request = myVm.EnabledRequests.OfType<TypeLoadEventRequest>().Single();
       Assert.Equal(new[] { "System.InvalidOperationException" }, request.TypeNameFilter);
 
-      processor.HandleAppDomainCreateEvents(new AppDomainCreateEvent(myVm.CreateAppDomain("third")));
+      myVm.Raise(new AppDomainCreateEvent(myVm.CreateAppDomain("third")));
       Assert.Empty(myVm.EnabledRequests.OfType<TypeLoadEventRequest>().Single().TypeNameFilter);
     }
 
     [Fact]
-    public void ThreadAbortFilterContinuesOnlyOnAThreadAbort()
+    public void AnUnhandledThreadAbortContinuesAndAnyOtherExceptionStops()
     {
       var corlib = myVm.RootDomain.LoadAssembly("mscorlib", "/runtime/mscorlib.dll");
-      var handler = mySession.GetComponents<ISoftDebuggerUnhandledExceptionHandler>().OfType<ThreadAbortedExceptionHandler>().Single();
+      var thread = new ThreadMirror(myVm, "worker");
+      var stops = new List<TargetEventArgs>();
+      mySession.TargetEvent.Advise(myLifetime.Lifetime, stops.Add);
 
-      Assert.True(handler.ShouldContinueOnException(new ObjectMirror(corlib.DefineType("System.Threading.ThreadAbortException"))));
-      Assert.False(handler.ShouldContinueOnException(new ObjectMirror(corlib.DefineType("System.InvalidOperationException"))));
+      Assert.True(myVm.Raise(new ExceptionEvent(new ObjectMirror(corlib.DefineType("System.Threading.ThreadAbortException")), thread)));
+      Assert.Empty(stops);
+      Assert.False(myVm.Raise(new ExceptionEvent(new ObjectMirror(corlib.DefineType("System.InvalidOperationException")), thread)));
+      Assert.Equal(TargetEventType.UnhandledException, stops.Single().Type);
     }
 
     [Fact]
@@ -146,21 +158,19 @@ namespace Tests.Part003
       hotReload.IsEnabled = true;
       hotReload.Port = 5123;
       hotReload.EntryPoints.Add(new EntryPoint("App.Program", "Main", "System.String[]"));
-      var manager = mySession.GetComponent<SoftHotReloadManager>();
-      var processor = mySession.GetComponent<SoftAssemblyEventsProcessor>();
       var corlib = myVm.RootDomain.LoadAssembly("mscorlib", "/runtime/mscorlib.dll");
-      processor.HandleVmStartEvents();
+      myVm.Raise(new VMStartEvent(myVm));
 
       var main = myVm.RootDomain.LoadAssembly("App", "/app/App.exe").DefineType("App.Program").DefineMethod("Main", corlib.DefineType("System.String[]"));
       Assert.Empty(myVm.EnabledRequests.OfType<BreakpointEventRequest>());
-      processor.HandleTypeLoadEvents(new TypeLoadEvent(main.DeclaringType, null), out _);
+      myVm.Raise(new TypeLoadEvent(main.DeclaringType, null));
       var entry = myVm.EnabledRequests.OfType<BreakpointEventRequest>().Single();
       Assert.Equal(main, entry.Method);
 
       var thread = new ThreadMirror(myVm, "main");
       thread.Enter(main, myVm.RootDomain);
-      Assert.True(manager.HandleBreakpoint(new BreakpointEvent(entry, thread)));
-      Assert.True(manager.HandleBreakpoint(new BreakpointEvent(entry, thread)));
+      Assert.True(myVm.Raise(new BreakpointEvent(entry, thread)));
+      Assert.True(myVm.Raise(new BreakpointEvent(entry, thread)));
 
       var create = myVm.Invocations.Single();
       Assert.Equal("JetBrains.HotReloadAgent.HotReloadAgent:Create", create.Method.FullName);

@@ -62,6 +62,13 @@ namespace Mono.Debugging.Soft.Breakpoints
         return myInfos.TryGetValue(breakEvent, out var info) ? info : null;
     }
 
+    /// <summary>The break event the runtime request was bound for, null when none.</summary>
+    public BreakEvent GetBreakEvent(EventRequest request)
+    {
+      lock (myInfos)
+        return myInfos.FirstOrDefault(p => p.Value.Requests.Contains(request)).Key;
+    }
+
     public void BindBreakEventsForModule(ModuleMirror module, bool enableExternalSourceDebug)
     {
       var reader = mySession.AppDomainsManager.GetOrCreateAssemblyInfo(module.Assembly).GetOrCreateModuleInfo(module).Reader;

@@ -1,7 +1,11 @@
+using System;
 using System.Collections.Generic;
 using Autofac;
 using System.Linq;
+using JetBrains.Collections.Viewable;
 using JetBrains.Lifetimes;
+using JetBrains.Util;
+using JetBrains.Util.Logging;
 using Mono.Debugger.Soft;
 using Mono.Debugging.Autofac;
 using Mono.Debugging.Client;
@@ -27,18 +31,37 @@ namespace Mono.Debugging.Soft
 
   /// <summary>
   /// A session over a soft-debugger connection to a Mono runtime: the session components of parts
-  /// 001 and 003 for the soft debugger kind, and what they report to the front end.
+  /// 001 and 003 for the soft debugger kind, and what they report to the front end. From its creation
+  /// on, the session hands the runtime's events to their processors and handlers.
   /// </summary>
   public class SoftDebuggerSession : DebuggerSession, IHotReloadSession
   {
+    private static readonly ILogger ourLogger = Logger.GetLogger<SoftDebuggerSession>();
+    private readonly SoftAssemblyEventsProcessor myAssemblyEvents;
+    private readonly SoftAppDomainEventsProcessor myAppDomainEvents;
+    private readonly List<IBreakpointHandler> myBreakpointHandlers;
+    private readonly List<ISoftDebuggerUnhandledExceptionHandler> myExceptionHandlers;
+
     /// <param name="userAssemblyNames">Names of the assemblies that are user code, null when all are.</param>
-    public SoftDebuggerSession(Lifetime lifetime, VirtualMachine virtualMachine, IEnumerable<string> userAssemblyNames = null)
+    /// <param name="register">The caller's registrations, such as the IDE's ITypeDebugInfoProvider.</param>
+    public SoftDebuggerSession(Lifetime lifetime, VirtualMachine virtualMachine, IEnumerable<string> userAssemblyNames = null, Action<ContainerBuilder> register = null)
       : base(lifetime, new SoftDebuggerType(), new[] { typeof(DebuggerSession).Assembly, typeof(SoftDebuggerSession).Assembly },
-             builder => builder.RegisterType<HeuristicPathResolver>().SingleInstance())
+             builder =>
+             {
+               builder.RegisterType<HeuristicPathResolver>().SingleInstance();
+               register?.Invoke(builder);
+             })
     {
       VirtualMachine = virtualMachine;
       UserAssemblyNames = userAssemblyNames?.ToHashSet();
       Options = new SoftDebuggerSessionOptions { EvaluationOptions = base.Options.EvaluationOptions };
+      // The handlers are created now: some listen to runtime events from their constructor.
+      myAssemblyEvents = GetComponent<SoftAssemblyEventsProcessor>();
+      myAppDomainEvents = GetComponent<SoftAppDomainEventsProcessor>();
+      myBreakpointHandlers = GetComponents<IBreakpointHandler>().ToList();
+      myExceptionHandlers = GetComponents<ISoftDebuggerUnhandledExceptionHandler>().ToList();
+      lifetime.OnTermination(virtualMachine.Detach);
+      new System.Threading.Thread(DispatchEvents) { IsBackground = true, Name = "Soft debugger events" }.Start();
     }
 
     public VirtualMachine VirtualMachine { get; }
@@ -47,6 +70,8 @@ namespace Mono.Debugging.Soft
     /// <summary>The loaded assemblies that are user code.</summary>
     public List<AssemblyMirror> AssemblyFilters { get; } = new List<AssemblyMirror>();
     public bool IsStarted { get; private set; }
+    /// <summary>A stop or the exit of the debuggee.</summary>
+    public ISignal<TargetEventArgs> TargetEvent { get; } = new Signal<TargetEventArgs>();
 
     public SoftTypeLoadManager TypeLoadManager => GetComponent<SoftTypeLoadManager>();
     public SoftBreakpointsManager BreakpointsManager => GetComponent<SoftBreakpointsManager>();
@@ -73,6 +98,72 @@ namespace Mono.Debugging.Soft
         return false;
       AssemblyFilters.Add(assembly);
       return true;
+    }
+
+    /// <summary>
+    /// Handles the runtime's event sets until it dies or the debugger detaches; the debuggee is resumed
+    /// after each set unless one of its events stops it.
+    /// </summary>
+    private void DispatchEvents()
+    {
+      for (var set = VirtualMachine.GetNextEventSet(); set != null; set = VirtualMachine.GetNextEventSet())
+      {
+        var resume = true;
+        foreach (var @event in set.Events)
+          try
+          {
+            resume &= Dispatch(@event);
+          }
+          catch (Exception e)
+          {
+            ourLogger.Error(e, $"Failed to handle {@event.GetType().Name}");
+          }
+        if (resume)
+          VirtualMachine.Resume();
+        if (set.Events.Any(e => e is VMDeathEvent))
+          return;
+      }
+    }
+
+    /// <summary>Hands the event to its processor or handlers; false when it stops the debuggee.</summary>
+    private bool Dispatch(Event @event)
+    {
+      switch (@event)
+      {
+        case VMStartEvent _:
+          myAssemblyEvents.HandleVmStartEvents();
+          return true;
+        case VMDeathEvent _:
+          TargetEvent.Fire(new TargetEventArgs(TargetEventType.TargetExited));
+          return true;
+        case AppDomainCreateEvent e:
+          myAppDomainEvents.HandleAppDomainCreateEvents(e);
+          return true;
+        case AppDomainUnloadEvent e:
+          myAppDomainEvents.HandleAppDomainUnloadEvents(e);
+          return true;
+        case AssemblyLoadEvent e:
+          myAssemblyEvents.HandleAssemblyLoadEvents(e);
+          return true;
+        case AssemblyUnloadEvent e:
+          myAssemblyEvents.HandleAssemblyUnloadEvents(e);
+          return true;
+        case TypeLoadEvent e:
+          myAssemblyEvents.HandleTypeLoadEvents(e, out _);
+          return true;
+        case BreakpointEvent e:
+          if (myBreakpointHandlers.Any(handler => handler.HandleBreakpoint(e)))
+            return true;
+          TargetEvent.Fire(new TargetEventArgs(TargetEventType.TargetHitBreakpoint) { BreakEvent = BreakpointsManager.GetBreakEvent(e.Request) });
+          return false;
+        case ExceptionEvent e:
+          if (myExceptionHandlers.Any(handler => handler.ShouldContinueOnException(e.Exception)))
+            return true;
+          TargetEvent.Fire(new TargetEventArgs(TargetEventType.UnhandledException));
+          return false;
+        default:
+          return true;
+      }
     }
 
     public void UpdateTypeLoadFilters(IEnumerable<BreakEvent> breakEvents)

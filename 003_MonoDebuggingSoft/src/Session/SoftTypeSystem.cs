@@ -1,11 +1,15 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using Microsoft.CodeAnalysis;
 using Mono.Debugger.Soft;
 using Mono.Debugging.Autofac;
 using Mono.Debugging.Client;
 using Mono.Debugging.Client.CallStacks;
 using Mono.Debugging.Client.DebuggerOptions;
+using Mono.Debugging.Client.ManagedSymbols.PdbSymbols.Roslyn;
+using Mono.Debugging.Evaluation.NewGen.Compilation;
 using Mono.Debugging.HotReload;
 using JetBrains.Metadata.Reader.API;
 using JetBrains.Util;
@@ -116,6 +120,27 @@ namespace Mono.Debugging.Soft
   public class SoftTypeUniverse
   {
     public SoftReifiedType GetReifiedType(ulong appDomainId, SoftMetadataTypeLite type) => new SoftReifiedType(type.Type);
+  }
+
+  /// <summary>The files of the assemblies loaded in the frame's app domain, as compiler references.</summary>
+  [DebuggerSessionComponent(typeof(SoftDebuggerType))]
+  public class SoftRoslynReferencesProvider : IRoslynReferencesProvider
+  {
+    private static IEnumerable<AssemblyMirror> Assemblies(IStackFrame frame) =>
+      ((SoftStackFrame) frame).Frame.Domain.GetAssemblies().Where(a => File.Exists(a.Location));
+
+    private static MetadataReferenceForRoslyn Reference(AssemblyMirror assembly) => new MetadataReferenceForRoslyn(MetadataReference.CreateFromFile(assembly.Location));
+
+    public bool HasReferences(IStackFrame frame) => Assemblies(frame).Any();
+
+    public IReadOnlyCollection<MetadataReferenceForRoslyn> GetReferences(IStackFrame frame) => Assemblies(frame).Select(Reference).ToList();
+
+    public IReadOnlyCollection<MetadataReferenceForRoslyn> GetStaticReferences(IStackFrame frame, out MetadataReferenceForRoslyn currentAssembly)
+    {
+      var current = ((SoftStackFrame) frame).Frame.Method.DeclaringType.Assembly;
+      currentAssembly = Assemblies(frame).Where(a => a == current).Select(Reference).FirstOrDefault();
+      return Assemblies(frame).Where(a => a != current).Select(Reference).ToList();
+    }
   }
 
   [DebuggerSessionComponent(typeof(SoftDebuggerType))]
