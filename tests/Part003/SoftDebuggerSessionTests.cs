@@ -4,19 +4,21 @@ using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading;
+using Autofac;
 using Debugger.Common.ManagedSymbols;
+using Debugger.Common.MetadataAndPdb;
 using JetBrains.Lifetimes;
 using JetBrains.Util;
 using Mono.Cecil;
 using Mono.Cecil.Mdb;
 using Mono.Debugger.Soft;
+using Mono.Debugging;
 using Mono.Debugging.Client;
 using Mono.Debugging.Client.Events;
 using Mono.Debugging.HotReload;
 using Mono.Debugging.Soft;
-using Mono.Debugging.Soft.Exceptions;
+using Mono.Debugging.Evaluation.NewGen.Compilation;
 using Mono.Debugging.Soft.HeapView;
-using Mono.Debugging.Soft.HotReload;
 using Mono.Debugging.Soft.MdbSymbols;
 using Mono.Debugging.Soft.RuntimeEvents;
 using Xunit;
@@ -120,6 +122,30 @@ namespace Tests.Part003
       Assert.Empty(stops);
       Assert.False(myVm.Raise(new ExceptionEvent(new ObjectMirror(corlib.DefineType("System.InvalidOperationException")), thread)));
       Assert.Equal(TargetEventType.UnhandledException, stops.Single().Type);
+    }
+
+    [Fact]
+    public void TheSessionComposesWithTheCallersDebugInfoAndCompilesAWatchAtAFrameOfTheRuntime()
+    {
+      var debuggee = new Part001.Debuggee();
+      var host = new Part001.TestTypeDebugInfoProvider { Answer = debuggee.ExtendedData };
+      var vm = new VirtualMachine(new VersionInfo(2, 16));
+      var session = new SoftDebuggerSession(myLifetime.Lifetime, vm, null, b => b.RegisterInstance(host).As<ITypeDebugInfoProvider>());
+      session.ComposeAll();
+      foreach (var path in Part001.Debuggee.Runtime)
+        vm.RootDomain.LoadAssembly(Path.GetFileNameWithoutExtension(path), path);
+      var app = vm.RootDomain.LoadAssemblyFrom(debuggee.DllPath);
+      var thread = new ThreadMirror(vm, "main");
+      thread.Enter(app.GetType("App.Calc", true, false).GetMethods().Single(m => m.Name == "Run"), vm.RootDomain);
+      var frame = session.ThreadsManager.GetThread(thread).TopFrame;
+
+      var token = debuggee.Method("App.Calc", "Run").Token.Value;
+      var reader = session.GetComponent<IDebugDataProviderInternal>().GetSymbolReader(FileSystemPath.Parse(app.Location), app.ManifestModule.ModuleVersionId, true);
+      var symbols = reader.GetMethod(token);
+      var info = new MethodInfoForCompilation(new DebuggerModuleMetadata(debuggee.Assembly), (int) token, symbols.SequencePoints.Last().IlOffset, null,
+        symbols, reader, new List<AdditionalCreatedObject>());
+      var compiler = session.GetComponent<IDebuggerExpressionCompiler>();
+      Assert.IsType<SuccessResult>(compiler.CompileExpression(frame, info, "local + myField", session.EvaluationOptions));
     }
 
     [Fact]
