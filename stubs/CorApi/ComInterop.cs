@@ -35,6 +35,7 @@ namespace JetBrains.Debugger.CorApi.ComInterop
     int SetAllThreadsDebugState(CorDebugThreadState state, ICorDebugThread exceptThisThread);
     bool HasQueuedCallbacks(ICorDebugThread thread);
     int EnableLogMessages(int enable);
+    int GetID(out int processId);
   }
 
   public interface ICorDebugProcess2 { int SetDesiredNGENCompilerFlags(CorDebugJITCompilerFlags flags); }
@@ -93,6 +94,7 @@ namespace JetBrains.Debugger.CorApi.ComInterop
     ICorDebugValue GetCurrentCustomDebuggerNotification();
     ICorDebugProcess GetProcess();
     ICorDebugStepper CreateStepper();
+    int CreateEval(out ICorDebugEval eval);
   }
 
   public interface ICorDebugThread2 { int InterceptCurrentException(ICorDebugFrame frame); }
@@ -126,10 +128,33 @@ namespace JetBrains.Debugger.CorApi.ComInterop
   }
 
   public interface ICorDebugValue { ICorDebugType GetExactType(); }
+
+  /// <summary>An object of a class: its fields by the class that declares them and their token.</summary>
+  public interface ICorDebugObjectValue : ICorDebugValue
+  {
+    int GetFieldValue(ICorDebugClass c, uint fieldDef, out ICorDebugValue value);
+  }
+
+  public interface ICorDebugArrayValue : ICorDebugValue
+  {
+    int GetCount(out uint count);
+    int GetElementAtPosition(uint position, out ICorDebugValue value);
+  }
+
+  /// <summary>A delegate: the object and the function it calls.</summary>
+  public interface ICorDebugDelegateObjectValue
+  {
+    int GetTarget(out ICorDebugValue target);
+    int GetFunction(out ICorDebugFunction function);
+  }
+
   public interface ICorDebugType
   {
+    /// <summary>Null for a type that is no class or value type (a primitive, a string, an array).</summary>
     ICorDebugClass GetClass();
     ICorDebugType GetBase();
+    CorElementType GetElementType();
+    int EnumerateTypeParameters(out ICorDebugType[] typeParameters);
   }
   public struct COR_DEBUG_STEP_RANGE
   {
@@ -156,8 +181,10 @@ namespace JetBrains.Debugger.CorApi.ComInterop
 
   public enum CorElementType
   {
-    ELEMENT_TYPE_BOOLEAN = 0x02, ELEMENT_TYPE_CHAR = 0x03, ELEMENT_TYPE_I4 = 0x08, ELEMENT_TYPE_I8 = 0x0A, ELEMENT_TYPE_R8 = 0x0D,
-    ELEMENT_TYPE_STRING = 0x0E, ELEMENT_TYPE_VALUETYPE = 0x11, ELEMENT_TYPE_CLASS = 0x12, ELEMENT_TYPE_OBJECT = 0x1C
+    ELEMENT_TYPE_BOOLEAN = 0x02, ELEMENT_TYPE_CHAR = 0x03, ELEMENT_TYPE_I1 = 0x04, ELEMENT_TYPE_U1 = 0x05, ELEMENT_TYPE_I2 = 0x06,
+    ELEMENT_TYPE_U2 = 0x07, ELEMENT_TYPE_I4 = 0x08, ELEMENT_TYPE_U4 = 0x09, ELEMENT_TYPE_I8 = 0x0A, ELEMENT_TYPE_U8 = 0x0B,
+    ELEMENT_TYPE_R4 = 0x0C, ELEMENT_TYPE_R8 = 0x0D, ELEMENT_TYPE_STRING = 0x0E, ELEMENT_TYPE_VALUETYPE = 0x11, ELEMENT_TYPE_CLASS = 0x12,
+    ELEMENT_TYPE_SZARRAY = 0x1D, ELEMENT_TYPE_OBJECT = 0x1C
   }
 
   public interface ICorDebugEval
@@ -284,6 +311,7 @@ namespace JetBrains.Debugger.CorApi.ComInterop
   {
     public List<CorDebugThread> Threads { get; } = new List<CorDebugThread>();
     public int ContinueCount { get; private set; }
+    public int Id { get; set; } = System.Diagnostics.Process.GetCurrentProcess().Id;
     /// <summary>Threads the runtime still has callbacks queued for.</summary>
     public HashSet<ICorDebugThread> ThreadsWithQueuedCallbacks { get; } = new HashSet<ICorDebugThread>();
 
@@ -311,6 +339,13 @@ namespace JetBrains.Debugger.CorApi.ComInterop
 
     public bool HasQueuedCallbacks(ICorDebugThread thread) => ThreadsWithQueuedCallbacks.Contains(thread);
     public int EnableLogMessages(int enable) => 0;
+
+    public int GetID(out int processId)
+    {
+      processId = Id;
+      return 0;
+    }
+
     public int SetDesiredNGENCompilerFlags(CorDebugJITCompilerFlags flags) => 0;
     public int EnableExceptionCallbacksOutsideOfMyCode(int enable) => 0;
   }
@@ -378,6 +413,15 @@ namespace JetBrains.Debugger.CorApi.ComInterop
       var stepper = new CorDebugStepper();
       Steppers.Add(stepper);
       return stepper;
+    }
+
+    /// <summary>Runs an evaluation once the debugger set it up, as the debuggee would: set its result and report it.</summary>
+    public Action<CorDebugEval> RunEval { get; set; }
+
+    public int CreateEval(out ICorDebugEval eval)
+    {
+      eval = new CorDebugEval { Run = e => RunEval?.Invoke(e) };
+      return 0;
     }
 
     public int InterceptCurrentException(ICorDebugFrame frame)
@@ -552,8 +596,8 @@ namespace JetBrains.Debugger.CorApi.ComInterop
     }
   }
 
-  /// <summary>An object of the debuggee, of a class of a loaded module.</summary>
-  public class CorDebugValue : ICorDebugValue
+  /// <summary>An object of the debuggee, of a class of a loaded module: its fields by token, and for a delegate its target and function.</summary>
+  public class CorDebugValue : ICorDebugObjectValue, ICorDebugDelegateObjectValue
   {
     private readonly ICorDebugType myType;
 
@@ -562,7 +606,52 @@ namespace JetBrains.Debugger.CorApi.ComInterop
       myType = type;
     }
 
+    public Dictionary<uint, ICorDebugValue> Fields { get; } = new Dictionary<uint, ICorDebugValue>();
+    public ICorDebugValue Target { get; set; }
+    public ICorDebugFunction Function { get; set; }
+
     public ICorDebugType GetExactType() => myType;
+
+    public int GetFieldValue(ICorDebugClass c, uint fieldDef, out ICorDebugValue value) =>
+      Fields.TryGetValue(fieldDef, out value) ? 0 : (int) JetBrains.Interop.WinApi.HResults.E_FAIL;
+
+    public int GetTarget(out ICorDebugValue target)
+    {
+      target = Target;
+      return 0;
+    }
+
+    public int GetFunction(out ICorDebugFunction function)
+    {
+      function = Function;
+      return Function == null ? (int) JetBrains.Interop.WinApi.HResults.E_FAIL : 0;
+    }
+  }
+
+  public class CorDebugArrayValue : ICorDebugArrayValue
+  {
+    private readonly ICorDebugValue[] myElements;
+
+    public CorDebugArrayValue(ICorDebugType elementType, params ICorDebugValue[] elements)
+    {
+      ElementType = elementType;
+      myElements = elements;
+    }
+
+    public ICorDebugType ElementType { get; }
+    public ICorDebugType GetExactType() => new CorDebugType(CorElementType.ELEMENT_TYPE_SZARRAY, ElementType);
+
+    public int GetCount(out uint count)
+    {
+      count = (uint) myElements.Length;
+      return 0;
+    }
+
+    public int GetElementAtPosition(uint position, out ICorDebugValue value)
+    {
+      value = myElements[position];
+      return 0;
+    }
   }
 
   public class CorDebugGenericValue : ICorDebugGenericValue
@@ -574,7 +663,29 @@ namespace JetBrains.Debugger.CorApi.ComInterop
       myValue = value;
     }
 
-    public ICorDebugType GetExactType() => null;
+    /// <summary>The primitive type of the value held.</summary>
+    public ICorDebugType GetExactType() => new CorDebugType(ElementTypeOf(myValue));
+
+    private static CorElementType ElementTypeOf(object value)
+    {
+      switch (value)
+      {
+        case bool _: return CorElementType.ELEMENT_TYPE_BOOLEAN;
+        case char _: return CorElementType.ELEMENT_TYPE_CHAR;
+        case sbyte _: return CorElementType.ELEMENT_TYPE_I1;
+        case byte _: return CorElementType.ELEMENT_TYPE_U1;
+        case short _: return CorElementType.ELEMENT_TYPE_I2;
+        case ushort _: return CorElementType.ELEMENT_TYPE_U2;
+        case int _: return CorElementType.ELEMENT_TYPE_I4;
+        case uint _: return CorElementType.ELEMENT_TYPE_U4;
+        case long _: return CorElementType.ELEMENT_TYPE_I8;
+        case ulong _: return CorElementType.ELEMENT_TYPE_U8;
+        case float _: return CorElementType.ELEMENT_TYPE_R4;
+        case double _: return CorElementType.ELEMENT_TYPE_R8;
+        case string _: return CorElementType.ELEMENT_TYPE_STRING;
+        default: throw new NotSupportedException($"{value?.GetType()} is no primitive");
+      }
+    }
 
     public int GetValue(out object value)
     {
@@ -583,10 +694,13 @@ namespace JetBrains.Debugger.CorApi.ComInterop
     }
   }
 
+  /// <summary>A class or value type with its type arguments, or a type of no class: a primitive, or an array of its element type.</summary>
   public class CorDebugType : ICorDebugType
   {
     private readonly ICorDebugClass myClass;
     private readonly ICorDebugType myBase;
+    private readonly CorElementType myElementType = CorElementType.ELEMENT_TYPE_CLASS;
+    private readonly ICorDebugType[] myTypeArguments = new ICorDebugType[0];
 
     public CorDebugType(ICorDebugClass corClass, ICorDebugType baseType = null)
     {
@@ -594,8 +708,28 @@ namespace JetBrains.Debugger.CorApi.ComInterop
       myBase = baseType;
     }
 
+    public CorDebugType(ICorDebugClass corClass, CorElementType elementType, ICorDebugType[] typeArguments) : this(corClass)
+    {
+      myElementType = elementType;
+      myTypeArguments = typeArguments;
+    }
+
+    public CorDebugType(CorElementType elementType, ICorDebugType arrayElementType = null)
+    {
+      myElementType = elementType;
+      if (arrayElementType != null)
+        myTypeArguments = new[] { arrayElementType };
+    }
+
     public ICorDebugClass GetClass() => myClass;
     public ICorDebugType GetBase() => myBase;
+    public CorElementType GetElementType() => myElementType;
+
+    public int EnumerateTypeParameters(out ICorDebugType[] typeParameters)
+    {
+      typeParameters = myTypeArguments;
+      return 0;
+    }
   }
 
   public class CorDebugClass : ICorDebugClass
@@ -611,7 +745,7 @@ namespace JetBrains.Debugger.CorApi.ComInterop
 
     public ICorDebugModule GetModule() => myModule;
     public uint GetToken() => myToken;
-    public ICorDebugType GetParameterizedType(CorElementType elementType, ICorDebugType[] typeArgs) => new CorDebugType(this);
+    public ICorDebugType GetParameterizedType(CorElementType elementType, ICorDebugType[] typeArgs) => new CorDebugType(this, elementType, typeArgs);
   }
 
   /// <summary>An evaluation: records what the debugger asked the debuggee to run; the result is set by the test or example.</summary>
@@ -622,6 +756,8 @@ namespace JetBrains.Debugger.CorApi.ComInterop
     public ICorDebugType[] TypeArgs { get; private set; }
     public ICorDebugValue[] Args { get; private set; }
     public ICorDebugValue Result { get; set; }
+    /// <summary>What the debuggee does with a request (the thread's evaluator); nothing when the test drives it itself.</summary>
+    public Action<CorDebugEval> Run { get; set; }
 
     public ICorDebugValue GetResult() => Result;
 
@@ -645,6 +781,7 @@ namespace JetBrains.Debugger.CorApi.ComInterop
       Function = function;
       TypeArgs = typeArgs;
       Args = args;
+      Run?.Invoke(this);
       return 0;
     }
   }

@@ -1,6 +1,7 @@
 // Stand-in for the debugger client API (Mono.Debugging.Client) as parts 003 and 005 use it: break
 // events, the target events a session reports to the front end, module and notification events,
-// the heuristic path resolver, object id listeners and the additional stepper contracts.
+// the heuristic path resolver, object id listeners, the additional stepper contracts and the calls
+// checked against the methods the user forbade to invoke.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -169,12 +170,25 @@ namespace Mono.Debugging.Client
 {
   /// <summary>
   /// Is told the symbol document urls and module directories seen, to resolve a path the user names
-  /// that the symbols spell differently; nothing asks it to resolve one yet.
+  /// that the symbols spell differently; it keeps each once.
   /// </summary>
   public class HeuristicPathResolver
   {
-    public void AddDocumentInfos(IEnumerable<string> urls) { }
-    public void AddDirectory(JetBrains.Util.FileSystemPath directory) { }
+    private readonly HashSet<string> myDocuments = new HashSet<string>();
+    private readonly HashSet<JetBrains.Util.FileSystemPath> myDirectories = new HashSet<JetBrains.Util.FileSystemPath>();
+
+    public IReadOnlyCollection<string> Documents => myDocuments;
+    public IReadOnlyCollection<JetBrains.Util.FileSystemPath> Directories => myDirectories;
+
+    public void AddDocumentInfos(IEnumerable<string> urls)
+    {
+      lock (myDocuments) myDocuments.UnionWith(urls);
+    }
+
+    public void AddDirectory(JetBrains.Util.FileSystemPath directory)
+    {
+      lock (myDirectories) myDirectories.Add(directory);
+    }
   }
 }
 
@@ -201,5 +215,24 @@ namespace Mono.Debugging.Client.Steppers
   public interface IStepHandler<TThread, TAfterStepState, TStepContext>
   {
     bool TryStepComplete(TAfterStepState state);
+  }
+}
+
+namespace Mono.Debugging.Client.DisabledToInvokeMethods
+{
+  /// <summary>The method a call would run (the debugger's metadata-lite method), to check it against the methods the user forbade to invoke.</summary>
+  public struct DisabledToInvokeMethodInfo
+  {
+    public DisabledToInvokeMethodInfo(object method)
+    {
+      Method = method;
+    }
+
+    public object Method { get; }
+  }
+
+  public interface IDisableableMethodCall
+  {
+    DisabledToInvokeMethodInfo GetMethodInfo();
   }
 }

@@ -86,6 +86,8 @@ namespace JetBrains.Metadata.Debug
     /// <summary>Local scopes, outermost first; nested ones lie inside the ones before them.</summary>
     public IReadOnlyList<DebugScope> Scopes { get; }
     public IReadOnlyList<DebugImport> Imports { get; }
+    /// <summary>For a state machine's MoveNext, the token of the async or iterator method it was made from.</summary>
+    public uint? KickoffMethod { get; set; }
   }
 
   /// <summary>The debug information of one module: its documents and the methods that have sequence points or scopes.</summary>
@@ -142,7 +144,10 @@ namespace JetBrains.Metadata.Debug
             imports.AddRange(ReadImports(reader, scope.ImportScope));
         }
         if (points.Count > 0 || scopes.Count > 0)
-          methods.Add(new DebugMethod(new MetadataToken((uint) MetadataTokens.GetToken(definition)), points, scopes, imports));
+          methods.Add(new DebugMethod(new MetadataToken((uint) MetadataTokens.GetToken(definition)), points, scopes, imports)
+          {
+            KickoffMethod = info.GetStateMachineKickoffMethod() is var kickoff && !kickoff.IsNil ? (uint) MetadataTokens.GetToken(kickoff) : (uint?) null
+          });
       }
       return new DebugData(documents.Values.ToList(), methods);
     }

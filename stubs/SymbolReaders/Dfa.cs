@@ -31,8 +31,8 @@ namespace Debugger.Common.Utils
 
     extension(IManagedSymbolMethod method)
     {
-      /// <summary>The async or iterator method this state machine's MoveNext was made from; the PDB model here does not keep it.</summary>
-      public uint? KickoffMethod => null;
+      /// <summary>The async or iterator method this state machine's MoveNext was made from, as its PDB tells.</summary>
+      public uint? KickoffMethod => (method as Debugger.Common.ManagedSymbols.PdbSymbols.ManagedPdbSymbolMethod)?.KickoffMethod;
 
       public IReadOnlyCollection<ManagedSymbolMethodDocument> Documents => Visible(method).Select(p => p.Document.URL).Distinct()
         .Select(url => new ManagedSymbolMethodDocument(url, AllMethods(method.Reader).Where(m => Visible(m).Any(p => p.Document.URL == url))))

@@ -165,6 +165,7 @@ namespace Debugger.Common.ManagedSymbols.PdbSymbols
     }
 
     public uint Token => myMethod.Token.Value;
+    public uint? KickoffMethod => myMethod.KickoffMethod;
     public IManagedSymbolReader Reader { get; }
     public IReadOnlyList<DebugSequencePoint> SequencePoints => myMethod.SequencePoints;
     public IManagedSymbolScope RootScope { get; }

@@ -60,41 +60,6 @@ namespace Tests.Part001
       Assert.Contains("'missing'", failed.ErrorMessage);
     }
 
-    private class Adapter : IFramePhysicalAdapter, ICompilationInfoProvider
-    {
-      public MethodInfoForCompilation Info;
-      public IMetadataMethod Method => null;
-      public IReifiedType ContainingType => null;
-      public IReadOnlyList<IReifiedType> TypeGenericArguments { get; set; }
-      public IReadOnlyList<IReifiedType> MethodGenericArguments { get; set; }
-      public MethodInfoForCompilation GetFrameInfo(IStackFrame frame, IValueFetchOptions options) => Info;
-    }
-
-    private class Reified : IReifiedType
-    {
-      public Reified(IMetadataType type) { MetadataType = type.ToLite(); }
-      public IMetadataTypeLite MetadataType { get; }
-    }
-
-    [Fact]
-    public void TypeVariablesPairCompilerNamesWithRuntimeTypes()
-    {
-      var debuggee = new Debuggee();
-      using var definition = Lifetime.Define();
-      var (session, frame, info) = Paused(debuggee, definition.Lifetime, "App.Box`1", "Get");
-      var known = debuggee.Loader;
-      var adapter = new Adapter {Info = info, TypeGenericArguments = new[] {new Reified(known.GetWellKnownType(ElementType.I4).ToClassType())}};
-      frame.PhysicalAdapter = adapter;
-      var group = new TypeVariablesGroupEntity(frame, session.GetComponent<IRoslynDataProvider>(), adapter, Logger.GetLogger("test"));
-      var options = new ValueFetchOptions();
-
-      adapter.MethodGenericArguments = new IReifiedType[0];
-      Assert.Throws<InvalidOperationException>(() => group.GetChildren(options).ToList());
-      adapter.MethodGenericArguments = new[] {new Reified(known.GetWellKnownType(ElementType.STRING).ToClassType())};
-      var children = group.GetChildren(options).Select(c => $"{c.SimpleName}={c.GetValuePresentation(options).Text}");
-      Assert.Equal(new[] {"T=int", "U=string"}, children);
-    }
-
     [Fact]
     public void CompilesClassAfterTryFixRemovesUnknownUsing()
     {

@@ -54,9 +54,6 @@ namespace App
     }
   }
   public class Box<T> { public U Get<U>(U u) { return u; } }
-  [System.Diagnostics.DebuggerTypeProxy(typeof(BagView))]
-  public class Bag { public int[] items = { 1, 2, 3 }; }
-  public class BagView { public int Count; public BagView(Bag bag) { Count = bag.items.Length; } }
 }";
 
     public Debuggee()

@@ -2,14 +2,22 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.CompilerServices;
+using Autofac;
 using JetBrains.Collections.Viewable;
 using JetBrains.Debugger.CorApi.ComInterop;
 using JetBrains.Lifetimes;
+using Mono.Debugging;
 using Mono.Debugging.Backend.DFA;
+using Mono.Debugging.Backend.TypeArguments;
+using Mono.Debugging.Backend.Values;
+using Mono.Debugging.Backend.Values.ValueReferences;
 using Mono.Debugging.Client;
 using Mono.Debugging.Client.DebuggerOptions;
+using Mono.Debugging.Client.Values;
 using Mono.Debugging.Client.Values.Render;
+using Mono.Debugging.Evaluation.NewGen.Compilation;
 using Mono.Debugging.Evaluation.NewGen.VirtualExecution.InterpreterDiagnostic;
 using Mono.Debugging.Win32;
 using Mono.Debugging.Win32.CallStacks;
@@ -18,12 +26,36 @@ using Mono.Debugging.Win32.TypeResolution;
 using Mono.Debugging.Win32.TypeSystem;
 using Mono.Debugging.Win32.RuntimeEventProcessing;
 using Mono.Debugging.Win32.Threads;
+using Mono.Debugging.Win32.Values;
 using Xunit;
 
 namespace Tests.Part005
 {
   public class IgnoredByTestsException : Exception
   {
+    public int Code;
+  }
+
+  public class Point
+  {
+    public int X, Y;
+  }
+
+  [System.Diagnostics.DebuggerTypeProxy(typeof(BagView))]
+  public class Bag
+  {
+    public int[] items;
+  }
+
+  public class BagView
+  {
+    public int Count;
+    public BagView(Bag bag) { Count = bag.items.Length; }
+  }
+
+  public class Box<T>
+  {
+    public U Get<U>(U u) => u;
   }
 
   public static class DfaDebuggee
@@ -48,6 +80,7 @@ namespace Tests.Part005
     private readonly CorDebuggerSession mySession;
     private readonly CorRuntimeEventProcessor myProcessor;
     private readonly List<TargetEventArgs> myEvents = new List<TargetEventArgs>();
+    private readonly Tests.Part001.TestTypeDebugInfoProvider myIdeProvider = new Tests.Part001.TestTypeDebugInfoProvider();
 
     public CorDebuggerSessionTests()
     {
@@ -55,7 +88,7 @@ namespace Tests.Part005
       myAppDomain = new CorDebugAppDomain(myProcess, 1, "root");
       myUserModule = new CorDebugModule(new CorDebugAssembly(myAppDomain, "Tests"), typeof(CorDebuggerSessionTests).Assembly.Location,
         typeof(CorDebuggerSessionTests).Assembly.ManifestModule.ModuleVersionId);
-      mySession = new CorDebuggerSession(myLifetime.Lifetime, myProcess);
+      mySession = new CorDebuggerSession(myLifetime.Lifetime, myProcess, b => b.RegisterInstance(myIdeProvider).As<ITypeDebugInfoProvider>());
       mySession.TargetEvent.Advise(myLifetime.Lifetime, myEvents.Add);
       myProcessor = mySession.GetComponent<CorRuntimeEventProcessor>();
       myProcessor.CreateProcessW(myProcess);
@@ -72,6 +105,132 @@ namespace Tests.Part005
 
     private ICorDebugFunction UserFunction(string name) =>
       myUserModule.GetFunctionFromToken((uint) typeof(CorDebuggerSessionTests).GetMethod(name).MetadataToken);
+
+    /// <summary>The runtime library's modules, loaded with the user module; returns the core library's.</summary>
+    private ICorDebugModule LoadModules()
+    {
+      myProcessor.LoadModule(myAppDomain, myUserModule);
+      var modules = new[] { typeof(object).Assembly.Location, Path.Combine(Path.GetDirectoryName(typeof(object).Assembly.Location), "System.Runtime.dll") }
+        .Select(path => new CorDebugModule(new CorDebugAssembly(myAppDomain, Path.GetFileNameWithoutExtension(path)), path, Guid.NewGuid())).ToList();
+      foreach (var module in modules)
+        myProcessor.LoadModule(myAppDomain, module);
+      WaitForDebuggerThread();
+      return modules[0];
+    }
+
+    private static CorDebugValue Object(ICorDebugModule module, Type type, params (string Field, ICorDebugValue Value)[] fields)
+    {
+      var value = new CorDebugValue(new CorDebugType(module.GetClassFromToken((uint) type.MetadataToken)));
+      foreach (var (field, fieldValue) in fields)
+        for (var declaring = type; declaring != null; declaring = declaring.BaseType)
+          if (declaring.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly) is { } info)
+            value.Fields[(uint) info.MetadataToken] = fieldValue;
+      return value;
+    }
+
+    private IValue<ICorValue> Local(string name, ICorDebugValue value)
+    {
+      var frame = new CorStackFrame(new CorDebugILFrame(UserFunction(nameof(Sum)), 0), 0, mySession);
+      var services = mySession.GetComponent<IValueServicesFacade<ICorValue>>();
+      return new CorValueReference(name, ValueOriginKind.Local, null, frame, services.RoleFactory, _ => value).ToValue(services);
+    }
+
+    [Fact]
+    public void SessionComposesEveryComponentWithTheCallersProviders()
+    {
+      mySession.ComposeAll();
+      Assert.Same(myIdeProvider, mySession.GetComponent<ITypeDebugInfoProvider>());
+    }
+
+    [Fact]
+    public void BreakReportsTheProcessAndStepOutLeavesTheFrameAndContinues()
+    {
+      myProcessor.Break(myAppDomain, myThread);
+      WaitForDebuggerThread();
+      var process = myEvents.Single().Process;
+      Assert.Equal((Environment.ProcessId, System.Diagnostics.Process.GetCurrentProcess().ProcessName), (process.Id, process.Name));
+
+      var continues = myProcess.ContinueCount;
+      mySession.QueuedTasks.QueueRuntimeEventToMainThread("Step out", mySession.StepOut);
+      WaitForDebuggerThread();
+      Assert.Equal("out", myThread.Steppers.Single().LastStep);
+      Assert.Equal(continues + 1, myProcess.ContinueCount);
+    }
+
+    [Fact]
+    public void DelegateRendererListsSubscribersAndObjectsShowTheirFields()
+    {
+      var runtime = LoadModules();
+      var subscriber = Object(runtime, typeof(Action));
+      var handler = Object(runtime, typeof(Action), ("_invocationList", new CorDebugArrayValue(null, subscriber, subscriber)));
+      var options = new ValueFetchOptions();
+
+      var subscribers = Assert.IsType<SimpleEntityGroup>(Local("handler", handler).GetChildren(options).First());
+      Assert.Equal("Subscribers", subscribers.SimpleName);
+      Assert.Equal(new[] { "[0]", "[1]" }, subscribers.GetChildren(options).Select(c => c.SimpleName));
+
+      var point = Object(myUserModule, typeof(Point), ("X", new CorDebugGenericValue(1)), ("Y", new CorDebugGenericValue(2)));
+      Assert.Equal(new[] { "X=1", "Y=2" }, Local("point", point).GetChildren(options).Select(c => $"{c.SimpleName}={c.GetValuePresentation(options).Text}"));
+    }
+
+    [Fact]
+    public void TypeProxyRendererCreatesTheProxyInTheDebuggeeAndKeepsARawView()
+    {
+      LoadModules();
+      myProcessor.Break(myAppDomain, myThread);
+      WaitForDebuggerThread();
+      var bag = Object(myUserModule, typeof(Bag), ("items", new CorDebugArrayValue(new CorDebugType(CorElementType.ELEMENT_TYPE_I4))));
+      var proxy = Object(myUserModule, typeof(BagView), ("Count", new CorDebugGenericValue(3)));
+      CorDebugEval request = null;
+      myThread.RunEval = eval =>
+      {
+        request = eval;
+        eval.Result = proxy;
+        myProcessor.EvalComplete(myAppDomain, myThread, eval);
+      };
+      var options = new ValueFetchOptions();
+
+      var children = Local("bag", bag).GetChildren(options).ToList();
+      Assert.Equal(new[] { "Count", "Raw View" }, children.Select(c => c.SimpleName));
+      Assert.Equal("3", children[0].GetValuePresentation(options).Text);
+      Assert.Equal("items", children[1].GetChildren(options).Single().SimpleName);
+      Assert.Equal((uint) typeof(BagView).GetConstructors().Single().MetadataToken, request.Function.GetToken());
+      Assert.Same(bag, request.Args.Single());
+
+      options.EvaluateDebuggerTypeProxy = false;
+      Assert.Equal("items", Local("bag", bag).GetChildren(options).Single().SimpleName);
+    }
+
+    [Fact]
+    public void ActiveExceptionIsThePresentedExceptionOfTheThreadWithItsFields()
+    {
+      LoadModules();
+      myThread.ActiveFrame = new CorDebugILFrame(UserFunction(nameof(Thrower)), 0);
+      myThread.CurrentException = Object(myUserModule, typeof(IgnoredByTestsException), ("Code", new CorDebugGenericValue(7)));
+      var services = mySession.GetComponent<IValueServicesFacade<ICorValue>>();
+      var options = new ValueFetchOptions();
+
+      var exception = ((IValueReference<ICorValue>) mySession.ThreadsManager.GetThread(CorThread.Create(myThread)).ActiveException).ToValue(services);
+      Assert.Equal("$exception", exception.SimpleName);
+      Assert.Equal("{Tests.Part005.IgnoredByTestsException}", exception.GetValuePresentation(options).Text);
+      Assert.Equal(new[] { "Code=7" }, exception.GetChildren(options).Select(c => $"{c.SimpleName}={c.GetValuePresentation(options).Text}"));
+    }
+
+    [Fact]
+    public void TypeVariablesOfAPausedGenericFrameComeFromTheFrame()
+    {
+      LoadModules();
+      var get = myUserModule.GetFunctionFromToken((uint) typeof(Box<>).GetMethod(nameof(Box<int>.Get)).MetadataToken);
+      var ilFrame = new CorDebugILFrame(get, 0) { TypeParameters = new ICorDebugType[] { new CorDebugType(CorElementType.ELEMENT_TYPE_I4) } };
+      var frame = new CorStackFrame(ilFrame, 0, mySession);
+      var group = new TypeVariablesGroupEntity(frame, mySession.GetComponent<IRoslynDataProvider>(), (ICompilationInfoProvider) frame.PhysicalAdapter,
+        JetBrains.Util.Logging.Logger.GetLogger("test"));
+      var options = new ValueFetchOptions();
+
+      Assert.Throws<InvalidOperationException>(() => group.GetChildren(options).ToList());
+      ilFrame.TypeParameters = new ICorDebugType[] { new CorDebugType(CorElementType.ELEMENT_TYPE_I4), new CorDebugType(CorElementType.ELEMENT_TYPE_STRING) };
+      Assert.Equal(new[] { "T=int", "U=string" }, group.GetChildren(options).Select(c => $"{c.SimpleName}={c.GetValuePresentation(options).Text}"));
+    }
 
     [Fact]
     public void BreakpointOnASuspendedThreadIsPostponedAndDeliveredOnTheNextContinue()
@@ -258,10 +417,7 @@ namespace Tests.Part005
     [InlineData(3, false, 4)]
     public void KnownConditionGraysTheBranchNotTakenAndHintsItsValue(int x, bool big, int grayLine)
     {
-      myProcessor.LoadModule(myAppDomain, myUserModule);
-      foreach (var runtime in new[] { typeof(object).Assembly.Location, Path.Combine(Path.GetDirectoryName(typeof(object).Assembly.Location), "System.Runtime.dll") })
-        myProcessor.LoadModule(myAppDomain, new CorDebugModule(new CorDebugAssembly(myAppDomain, Path.GetFileNameWithoutExtension(runtime)), runtime, Guid.NewGuid()));
-      WaitForDebuggerThread();
+      LoadModules();
 
       // Paused on the if of Pick, with big already computed.
       var function = myUserModule.GetFunctionFromToken((uint) typeof(DfaDebuggee).GetMethod(nameof(DfaDebuggee.Pick)).MetadataToken);

@@ -9,25 +9,6 @@ using Mono.Debugging.Client.Threads;
 using Mono.Debugging.Client.Values.Render;
 using Mono.Debugging.MetadataLite.API;
 
-namespace Mono.Debugging.Client.DisabledToInvokeMethods
-{
-  /// <summary>The method a call would run, to check it against the methods the user forbade to invoke.</summary>
-  public struct DisabledToInvokeMethodInfo
-  {
-    public DisabledToInvokeMethodInfo(IMetadataMethodLite method)
-    {
-      Method = method;
-    }
-
-    public IMetadataMethodLite Method { get; }
-  }
-
-  public interface IDisableableMethodCall
-  {
-    DisabledToInvokeMethodInfo GetMethodInfo();
-  }
-}
-
 namespace Mono.Debugging.Win32.CorMethodCalls
 {
   /// <summary>A call of a function with argument values, which the IL interpreter may run instead of the debuggee.</summary>
@@ -135,7 +116,16 @@ namespace Mono.Debugging.Win32
       session.AppDomainsManager.TryGetModuleInfo(corClass.GetModule())?.Metadata?.MetadataAssembly.GetTypes()
         .FirstOrDefault(t => t.Token.Value == corClass.GetToken())?.ToClassType();
 
-    public static IMetadataType GetMetadataType(ICorDebugType type, CorDebuggerSession session) => GetMetadataType(type.GetClass(), session);
+    /// <summary>A type of no class (a primitive, a string, an array) is the runtime library's type of its element type.</summary>
+    public static IMetadataType GetMetadataType(ICorDebugType type, CorDebuggerSession session)
+    {
+      if (type.GetClass() != null)
+        return GetMetadataType(type.GetClass(), session);
+      type.EnumerateTypeParameters(out var arguments);
+      return type.GetElementType() == CorElementType.ELEMENT_TYPE_SZARRAY
+        ? GetMetadataType(arguments[0], session)?.MakeArrayType()
+        : session.GetComponent<Evaluation.CorMetadataHolder>().MetadataLoader.GetWellKnownType((ElementType) type.GetElementType()).ToClassType();
+    }
 
     public static IMetadataMethod GetMetadataMethod(CorDebuggerSession session, ICorDebugModule module, uint token) =>
       session.AppDomainsManager.TryGetModuleInfo(module)?.Metadata?.MetadataAssembly.GetTypes().SelectMany(t => t.GetMethods())

@@ -145,9 +145,14 @@ namespace Mono.Debugging.Win32
     private readonly List<ICorEvalCallbacks> mySinks = new List<ICorEvalCallbacks>();
     private readonly Dictionary<string, Catchpoint> myCatchpoints = new Dictionary<string, Catchpoint>();
 
-    public CorDebuggerSession(Lifetime lifetime, ICorDebugProcess process)
+    /// <param name="register">The caller's registrations: the IDE's providers (type debug info, output assemblies...).</param>
+    public CorDebuggerSession(Lifetime lifetime, ICorDebugProcess process, Action<ContainerBuilder> register = null)
       : base(lifetime, new CorDebuggerType(), new[] { typeof(DebuggerSession).Assembly, typeof(CorDebuggerSession).Assembly },
-             builder => builder.RegisterType<HeuristicPathResolver>().SingleInstance())
+             builder =>
+             {
+               builder.RegisterType<HeuristicPathResolver>().SingleInstance();
+               register?.Invoke(builder);
+             })
     {
       CorProcess = process;
       QueuedTasks = new CorQueuedTasks(lifetime);
@@ -202,9 +207,20 @@ namespace Mono.Debugging.Win32
       ThreadsManager.ContinueWithTimeStamp();
     });
 
-    public void StepOut() => ourLogger.Info("Step out is not offered by this backend");
+    /// <summary>Steps the active thread out of its frame with the session's stepper, and lets the debuggee run.</summary>
+    public void StepOut()
+    {
+      var thread = (CorThread) ThreadsManager.ActiveThread.Thread;
+      Stepper.StepOut(CorStepContext.Create(this, thread, thread.Thread.CreateStepper()));
+      Continue();
+    }
 
-    public ProcessInfo GetProcessInfo() => new ProcessInfo(0, "debuggee");
+    /// <summary>The process's id, and its name as the system knows it.</summary>
+    public ProcessInfo GetProcessInfo()
+    {
+      CorProcess.GetID(out var id);
+      return new ProcessInfo(id, System.Diagnostics.Process.GetProcessById(id).ProcessName);
+    }
 
     public void ResetTimeStampHandlesAndThreads() => IncrementDebuggeeTimestamp();
 

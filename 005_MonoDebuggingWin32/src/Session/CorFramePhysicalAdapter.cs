@@ -1,11 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Debugger.Common.MetadataAndPdb;
 using JetBrains.Debugger.CorApi.ComInterop;
 using JetBrains.Metadata.Reader.API;
 using Mono.Debugging.Backend.CallStacks;
 using Mono.Debugging.Client;
 using Mono.Debugging.Client.CallStacks;
+using Mono.Debugging.Client.Values.Render;
+using Mono.Debugging.Evaluation.NewGen.Compilation;
 using Mono.Debugging.TypeSystem;
 using Mono.Debugging.Win32.CallStacks;
 using Mono.Debugging.Win32.TypeSystem;
@@ -13,8 +16,11 @@ using Mono.Debugging.Win32.Utils;
 
 namespace Mono.Debugging.Win32
 {
-  /// <summary>What the runtime tells of a frame: its method and the type arguments of its class and method.</summary>
-  public class CorFramePhysicalAdapter : IFramePhysicalAdapter
+  /// <summary>
+  /// What the runtime tells of a frame: its method and the type arguments of its class and method,
+  /// and, for the compiler, its module, IL offset and symbols.
+  /// </summary>
+  public class CorFramePhysicalAdapter : IFramePhysicalAdapter, ICompilationInfoProvider
   {
     public CorFramePhysicalAdapter(CorStackFrame frame)
     {
@@ -32,6 +38,17 @@ namespace Mono.Debugging.Win32
     public IReifiedType ContainingType => null;
     public IReadOnlyList<IReifiedType> TypeGenericArguments { get; }
     public IReadOnlyList<IReifiedType> MethodGenericArguments { get; }
+
+    public MethodInfoForCompilation GetFrameInfo(IStackFrame frame, IValueFetchOptions options)
+    {
+      var session = frame.GetSessionInternal();
+      var function = frame.CorFrame().GetFunction();
+      var module = session.AppDomainsManager.GetOrCreateModuleInfo(function.GetModule());
+      var (ip, _) = frame.CorILFrame().GetIPAndMappingResult();
+      return new MethodInfoForCompilation(new DebuggerModuleMetadata(module.Metadata.MetadataAssembly), (int) function.GetToken(), (int) ip, null,
+        module.Reader?.GetMethod(function.GetToken()), module.Reader, session.GetComponent<IUserObjects<ICorValue>>().GetUserObjects(options),
+        (int) function.GetVersionNumber());
+    }
   }
 
   public static class IStackFrameEx

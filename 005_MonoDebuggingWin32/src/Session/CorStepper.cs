@@ -105,6 +105,12 @@ namespace Mono.Debugging.Win32.Steppers
     public void StepOver(CorStepContext context) => Step(context, false);
     public void StepInto(CorStepContext context) => Step(context, true);
 
+    public void StepOut(CorStepContext context)
+    {
+      myActiveSteppers.Add(context.Stepper);
+      context.Stepper.StepOut_();
+    }
+
     private void Step(CorStepContext context, bool isInto)
     {
       myActiveSteppers.Add(context.Stepper);

@@ -34,10 +34,8 @@ namespace Mono.Debugging.TypeSystem
     }
 
     protected ILogger Logger { get; }
-    /// <summary>Null while this backend has no value presentation (role factory, renderers) composed.</summary>
-    public IValueServicesFacade<TValue> ValueServices { get; protected internal set; }
-    /// <summary>Null while this backend runs no method through metadata-lite calls.</summary>
-    public IMetadataLiteInvocator<TValue> Invocator { get; protected internal set; }
+    [Injected] public IValueServicesFacade<TValue> ValueServices { get; protected internal set; }
+    [Injected] public IMetadataLiteInvocator<TValue> Invocator { get; protected internal set; }
     [Injected] public IDebuggingHelper DebuggingHelper { get; protected internal set; }
 
     public IMetadataTypeLite GetTypeByAssemblyQualifiedName(IStackFrame frame, string assemblyQualifiedName)

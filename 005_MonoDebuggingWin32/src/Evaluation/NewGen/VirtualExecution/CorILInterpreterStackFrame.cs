@@ -6,6 +6,7 @@ using Mono.Debugging.Client.CallStacks;
 using Mono.Debugging.Evaluation.NewGen.VirtualExecution;
 using Mono.Debugging.Evaluation.NewGen.VirtualExecution.InterpreterStackFrames;
 using Mono.Debugging.Win32.TypeSystem;
+using Mono.Debugging.Win32.Values;
 
 namespace Mono.Debugging.Win32.Evaluation.NewGen.VirtualExecution
 {
