@@ -354,12 +354,12 @@ namespace Tests.Part005
     {
       var argument = new CorDebugValue(new CorDebugType(new CorDebugClass(myUserModule, (uint) typeof(IgnoredByTestsException).MetadataToken)));
       var eval = new CorDebugEval { Result = new CorDebugValue(null) };
-      var call = CallSum(eval, new ICorDebugValue[] { argument });
+      var call = CallSum(eval, new ICorDebugValue[] { argument, new CorDebugGenericValue(5) });
 
-      Assert.Equal("Tests.Part005.CorDebuggerSessionTests.Sum(Tests.Part005.IgnoredByTestsException)", call.Description);
+      Assert.Equal("Tests.Part005.CorDebuggerSessionTests.Sum(Tests.Part005.IgnoredByTestsException, System.Int32)", call.Description);
       Assert.Equal("call", eval.Request);
       Assert.Same(UserFunction(nameof(Sum)), eval.Function);
-      Assert.Same(argument, eval.Args.Single());
+      Assert.Same(argument, eval.Args[0]);
       Assert.True(mySession.IsEvaluating);
 
       myProcessor.EvalComplete(myAppDomain, myThread, eval);
