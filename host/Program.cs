@@ -108,6 +108,30 @@ namespace Host
           case "dotmemory":
             RunDotMemory();
             break;
+          case "test":
+            AddTest(line.Split(' ', StringSplitOptions.RemoveEmptyEntries));
+            break;
+          case "launch":
+            Launch(line.Split(' ', StringSplitOptions.RemoveEmptyEntries));
+            break;
+          case "continuous":
+            Continuous(words[1]);
+            break;
+          case "build":
+            Build(line.Split(' ', StringSplitOptions.RemoveEmptyEntries));
+            break;
+          case "daemon":
+            Daemon(words[1]);
+            break;
+          case "exclude":
+            Exclude(line.Split(' ', StringSplitOptions.RemoveEmptyEntries));
+            break;
+          case "coverage":
+            ShowCoverage();
+            break;
+          case "indicator":
+            ShowIndicator();
+            break;
           default:
             myOut.WriteLine($"Unknown command '{words[0]}'");
             break;

@@ -59,8 +59,12 @@ namespace JetBrains.ProjectModel.Features.SolutionBuilders
   {
     public IProperty<SolutionBuilderRequest> RunningRequest { get; } = new Property<SolutionBuilderRequest>("SolutionBuilder.RunningRequest", null);
 
+    /// <summary>The projects whose code does not compile now (the host plays the compiler's answer).</summary>
+    public Func<IProject, bool> Fails { get; set; }
+
     public void Build(SolutionBuilderRequest request, Func<IProject, bool> fails = null)
     {
+      fails ??= Fails;
       RunningRequest.SetValue(request);
       foreach (var project in request.Projects)
       {

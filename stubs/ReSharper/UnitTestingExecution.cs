@@ -187,7 +187,7 @@ namespace JetBrains.ReSharper.UnitTestFramework.Execution.Launch
       {
         controller.CustomizeSettingsFor(this, Settings);
         StageStatus.SetValue(UnitTestLaunchStageStatus.Executing);
-        Status.SetValue(UnitTestLaunchStatus.Running);
+        Status.SetValue(UnitTestLaunchStatus.Running | (Status.Value & UnitTestLaunchStatus.Aborted)); // an abort made before the run stays
         await controller.AfterLaunchStarted();
         var runs = myElements.Where(e => e.IsOfKind(UnitTestElementKind.Test)).GroupBy(e => e.Provider).ToList();
         for (var i = 0; i < runs.Count; i++)

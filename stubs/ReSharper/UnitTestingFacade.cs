@@ -228,10 +228,12 @@ namespace JetBrains.ReSharper.UnitTestFramework.Execution.Launch
     public Task BuildAndRunSession(IUnitTestSession session, UnitTestElements elements, IHostProvider hostProvider, BuildPolicy buildPolicy)
     {
       var launch = new UnitTestLaunch(myLifetime, mySolution, session, session.Elements.Where(elements.Criterion.Matches), hostProvider);
-      return launch.RunAsync().ContinueWith(_ =>
+      // The results are the session's once the launch finishes, before the session lets it go.
+      launch.Status.When(launch.Lifetime, status => status.Has(UnitTestLaunchStatus.Finished), _ =>
       {
         foreach (var (test, outcome) in launch.Results) myResultManager.SetResult(session, test.Id, outcome);
-      }, TaskContinuationOptions.ExecuteSynchronously);
+      });
+      return launch.RunAsync();
     }
   }
 }

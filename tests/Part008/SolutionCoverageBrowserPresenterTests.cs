@@ -10,9 +10,6 @@ using JetBrains.dotCover.Workspace;
 using JetBrains.dotCover.Workspace.Contract.SnapshotCore;
 using JetBrains.dotCover.Workspace.Contract.UnitTesting;
 using JetBrains.Lifetimes;
-using JetBrains.ReSharper.UnitTestFramework.Criteria;
-using JetBrains.ReSharper.UnitTestFramework.Elements;
-using JetBrains.ReSharper.UnitTestFramework.Session;
 using JetBrains.Rider.Backend.Features.UnitTesting.Sessions;
 using JetBrains.ReSharper.Feature.Services.Protocol;
 using JetBrains.Rider.Model;
@@ -44,27 +41,24 @@ namespace Tests.Part008
     }
 
     [Fact]
-    public void StatisticsScopeFollowsTheTypeAndTheSelectedTests()
+    public void StatisticsScopeFollowsTheTypeAndTheTestsSelectedInTheActiveSession()
     {
       using var definition = Lifetime.Define();
-      var shell = Host.Program.StartShell(definition.Lifetime);
-      var solution = shell.OpenSolution(definition.Lifetime, Directory.CreateTempSubdirectory().FullName);
-      var browser = shell.Container.GetComponent<ProtocolHost>().FrontendSolutionModel.GetCurrentSolution().GetDotCoverModel().SolutionCoverageBrowser;
+      var (commands, solution, _) = Tests.Part013.CoverUnitTestsTests.Start(definition.Lifetime, "1 A Tests1 pass", "2 B Tests1 pass", "3 C Tests2 pass");
+      var browser = solution.GetComponent<ProtocolHost>().FrontendSolutionModel.GetCurrentSolution().GetDotCoverModel().SolutionCoverageBrowser;
       var configurator = (UnitTestsCoverageTreeConfigurator) solution.GetComponent<IWorkspacesRegistry>().Workspaces.Single()
         .SnapshotContainer.Value.GetComponent<IUnitTestsCoverageTreeConfigurator>();
-      var provider = new UnitTestProvider("xunit");
-      var fixture = new UnitTestElement(1, "Fixture", provider, kind: UnitTestElementKind.Container);
-      var tests = new IUnitTestElement[] { fixture, new UnitTestElement(2, "A", provider, fixture), new UnitTestElement(3, "B", provider, fixture) };
-      var session = new UnitTestSession(Guid.NewGuid(), definition.Lifetime, criterion => tests.Where(criterion.Matches), TestElementCriterion.From(tests));
-      var descriptor = new RiderUnitTestSessionDescriptor(session);
-      solution.GetComponent<RiderUnitTestSessionConductor>().ActiveSession.Value = descriptor;
+      commands.Run("launch Run");
+      var descriptor = (RiderUnitTestSessionDescriptor) solution.GetComponent<RiderUnitTestSessionConductor>().ActiveSession.Value;
 
       browser.StatisticsType.Value = RdDotCoverCoverageTreeStatisticsType.TotalInUnitTestSession;
-      Assert.Equal(("Session", session.Id.ToString()), (configurator.ActiveGroup, configurator.ActiveSessionId));
+      Assert.Equal(("Session", descriptor.Session.Id.ToString()), (configurator.ActiveGroup, configurator.ActiveSessionId));
       browser.StatisticsType.Value = RdDotCoverCoverageTreeStatisticsType.SelectedInUnitTestSession;
       descriptor.RdSession.TreeDescriptor.SelectedNodes.Value = new List<int> { 1, 3 };
       SpinWait.SpinUntil(() => configurator.ActiveElementIds.Count == 2, 20000);
-      Assert.Equal(new[] { "2", "3" }, configurator.ActiveElementIds);
+      Assert.Equal(new[] { "1", "3" }, configurator.ActiveElementIds);
+      commands.Run("launch Run 2");
+      Assert.True(SpinWait.SpinUntil(() => configurator.ActiveSessionId == solution.GetComponent<RiderUnitTestSessionConductor>().ActiveSession.Value.Session.Id.ToString(), 20000));
       browser.StatisticsType.Value = RdDotCoverCoverageTreeStatisticsType.Total;
       Assert.Equal("Total", configurator.ActiveGroup);
     }

@@ -1,9 +1,6 @@
-using System.IO;
-using System.Threading;
-using JetBrains.dotCover.Ide.Core.UnitTesting.Model.Interface.ContinuousTesting;
+using System.Linq;
 using JetBrains.Lifetimes;
 using JetBrains.ReSharper.UnitTestFramework;
-using JetBrains.ReSharper.UnitTestFramework.Criteria;
 using JetBrains.ReSharper.UnitTestFramework.Elements;
 using JetBrains.ReSharper.UnitTestFramework.Execution;
 using JetBrains.ReSharper.UnitTestFramework.Persistence;
@@ -14,34 +11,26 @@ namespace Tests.Part013
   public class ContinuousTestingTests
   {
     [Fact]
-    public void ExplicitTriggerRunsOnlyDirtyTestsInTheDirtyTestsMode()
+    public void ExplicitRunRunsOnlyDirtyTestsInTheDirtyTestsMode()
     {
       using var definition = Lifetime.Define();
-      var shell = Host.Program.StartShell(definition.Lifetime);
-      var solution = shell.OpenSolution(definition.Lifetime, Directory.CreateTempSubdirectory().FullName);
-      var commands = new Host.HostCommands(shell, solution, new StringWriter());
+      var (commands, solution, _) = CoverUnitTestsTests.Start(definition.Lifetime, "1 Passed Tests1 pass", "2 Failed Tests1 fail");
       commands.Run("set ContinuousTestingSettings.CoverTestsWithoutCoverageInfo false");
       commands.Run("set ContinuousTestingSettings.ContinuousTestingMode RunNewAndOutdated");
-      var provider = new UnitTestProvider("xunit");
-      var passed = new UnitTestElement(1, "Passed", provider);
-      var failed = new UnitTestElement(2, "Failed", provider) { Fails = true };
-      var fresh = new UnitTestElement(3, "Fresh", provider);
-      solution.GetComponent<UnitTestElementRepository>().Elements.AddRange(new[] { passed, failed, fresh });
-      var facade = solution.GetComponent<IUnitTestingFacade>();
-      var session = facade.GetOrCreateContinuousTestingSession(TestElementCriterion.From(new[] { passed, failed, fresh }));
-      var results = facade.ResultManager;
-      results.SetResult(session, passed.Id, UnitTestResultOutcome.Success);
-      results.SetResult(session, failed.Id, UnitTestResultOutcome.Failed);
-      solution.GetComponent<IContinuousTestingController>().Enable();
-      passed.Fails = true;
+      commands.Run("launch Run");
+      commands.Run("test 3 Fresh Tests2 pass");
+      commands.Run("continuous on");
+      var tests = solution.GetComponent<UnitTestElementRepository>().Elements.Cast<UnitTestElement>().ToList();
+      tests[0].Fails = true;
 
-      solution.GetComponent<IContinuousTestingExplicitTrigger>().Fire();
-      Assert.Equal(UnitTestResultOutcome.Success, results.GetResult(session, fresh.Id));
-      Assert.Equal(UnitTestResultOutcome.Success, results.GetResult(session, passed.Id));
+      commands.Run("continuous run");
+      var facade = solution.GetComponent<IUnitTestingFacade>();
+      UnitTestResultOutcome? Result(int test) => facade.ResultManager.GetResult(facade.GetContinuousTestingSession(), tests[test].Id);
+      Assert.Equal((UnitTestResultOutcome.Success, UnitTestResultOutcome.Success), (Result(0), Result(2)));
 
       commands.Run("set ContinuousTestingSettings.ContinuousTestingMode RunAll");
-      solution.GetComponent<IContinuousTestingExplicitTrigger>().Fire();
-      Assert.True(SpinWait.SpinUntil(() => results.GetResult(session, passed.Id) == UnitTestResultOutcome.Failed, 20000));
+      commands.Run("continuous run");
+      Assert.Equal(UnitTestResultOutcome.Failed, Result(0));
     }
   }
 }

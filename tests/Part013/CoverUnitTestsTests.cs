@@ -2,49 +2,60 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading;
-using System.Threading.Tasks;
+using JetBrains.Application.UI.Controls;
 using JetBrains.dotCover.Ide.Core.UnitTesting.Model.Interface.SolutionCoverage;
 using JetBrains.dotCover.Workspace.Contract.SnapshotCore;
 using JetBrains.Lifetimes;
-using JetBrains.ProjectModel;
-using JetBrains.ReSharper.UnitTestFramework.Criteria;
 using JetBrains.ReSharper.UnitTestFramework.Elements;
 using JetBrains.ReSharper.UnitTestFramework.Execution.Hosting;
-using JetBrains.ReSharper.UnitTestFramework.Execution.Launch;
-using JetBrains.ReSharper.UnitTestFramework.Session;
 using Xunit;
 
 namespace Tests.Part013
 {
   public class CoverUnitTestsTests
   {
-    [Fact]
-    public async Task CoverLaunchMergesTheSnapshotsOfEachProcessAndDeletesThem()
+    /// <summary>The host on a solution of two test projects, with the tests given as the test framework discovers them.</summary>
+    internal static (Host.HostCommands Commands, JetBrains.ProjectModel.SolutionImpl Solution, StringWriter Output) Start(Lifetime lifetime, params string[] tests)
     {
-      using var definition = Lifetime.Define();
       var folder = Directory.CreateTempSubdirectory().FullName;
       foreach (var project in new[] { "Tests1", "Tests2" })
       {
         Directory.CreateDirectory(Path.Combine(folder, project));
         File.WriteAllText(Path.Combine(folder, project, project + ".csproj"), "<Project />");
       }
-      var shell = Host.Program.StartShell(definition.Lifetime);
-      var solution = shell.OpenSolution(definition.Lifetime, folder);
-      var projects = solution.GetAllProjects().ToList();
-      var provider = new UnitTestProvider("xunit");
-      var first = new UnitTestElement(1, "AddsTwo", provider, project: projects[0]) { Executes = { "App|App.Calc|Add|0", "App|App.Calc|Add|1", "System.Runtime|System.Math|Max|0" } };
-      var second = new UnitTestElement(2, "AddsZero", provider, project: projects[1]) { Executes = { "App|App.Calc|Add|0" }, Fails = true };
-      var session = new UnitTestSession(Guid.NewGuid(), definition.Lifetime, criterion => new[] { first, second }.Where(criterion.Matches), TestElementCriterion.From(new[] { first, second }));
-      var rawFiles = new RawSnapshotFiles(Path.Combine(Path.GetTempPath(), "JetBrainsHost", "Snapshots"));
+      var shell = Host.Program.StartShell(lifetime);
+      var solution = shell.OpenSolution(lifetime, folder);
+      var output = new StringWriter();
+      var commands = new Host.HostCommands(shell, solution, output);
+      foreach (var test in tests) commands.Run("test " + test);
+      return (commands, solution, output);
+    }
 
-      var launch = new UnitTestLaunch(definition.Lifetime, solution, session, session.Elements, shell.Container.GetComponent<UnitTestHost>().GetProvider("Cover"));
-      await launch.RunAsync();
-
+    internal static CoverageSnapshot Snapshot(JetBrains.ProjectModel.ISolution solution)
+    {
       CoverageSnapshot snapshot = null;
       solution.GetComponent<ISolutionCoverageWorkspaceController>().TryExecuteWithWorkspace(w => snapshot = w.SnapshotContainer.Value.GetComponent<CoverageSnapshot>());
-      Assert.Equal(new[] { "Add 0 2 1,2", "Add 1 1 1" }, snapshot.Statements.Select(s => $"{s.Method} {s.Index} {s.Hits} {string.Join(",", s.Tests)}"));
+      return snapshot;
+    }
+
+    [Fact]
+    public void CoverLaunchMergesTheSnapshotsOfEachProcessDeletesThemAndTheReportShowsThem()
+    {
+      using var definition = Lifetime.Define();
+      var rawFiles = new RawSnapshotFiles(Path.Combine(Path.GetTempPath(), "JetBrainsHost", "Snapshots"));
+      var (commands, solution, output) = Start(definition.Lifetime, "1 AddsTwo Tests1 pass App|App.Calc|Add|0 App|App.Calc|Add|1 System.Runtime|System.Math|Max|0",
+        "2 AddsZero Tests2 fail App|App.Calc|Add|0");
+
+      commands.Run("launch Cover");
+      Assert.Contains(": AddsTwo Success, AddsZero Failed", output.ToString());
+      Assert.Equal(new[] { "Add 0 2 1,2", "Add 1 1 1" }, Snapshot(solution).Statements.Select(s => $"{s.Method} {s.Index} {s.Hits} {string.Join(",", s.Tests)}"));
       Assert.True(SpinWait.SpinUntil(() => rawFiles.New().Length == 0, 20000));
-      Assert.Contains((first, JetBrains.ReSharper.UnitTestFramework.Execution.UnitTestResultOutcome.Success), launch.Results);
+
+      var report = Path.Combine(solution.SolutionDirectory, "report.html");
+      var dialogs = solution.GetComponent<FrontEndDialogs>();
+      (dialogs.Input, dialogs.Output) = (new StringReader(report + "\nn\n"), output);
+      commands.Run("action ExportHtmlReportAction");
+      Assert.Contains("<td>App.Calc</td><td>Add</td><td>2</td><td>2</td>", File.ReadAllText(report));
     }
 
     [Fact]

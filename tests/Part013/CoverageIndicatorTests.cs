@@ -1,8 +1,4 @@
-using System.IO;
-using System.Threading;
-using JetBrains.dotCover.Ide.Core.CoverageIndicator.Presenter.Interface;
-using JetBrains.dotCover.Ide.Core.CoverageIndicator.ViewModel.Interface;
-using JetBrains.dotCover.Ide.Core.UnitTesting.Model.Interface.ContinuousTesting;
+using System.Linq;
 using JetBrains.Lifetimes;
 using Xunit;
 
@@ -11,26 +7,21 @@ namespace Tests.Part013
   public class CoverageIndicatorTests
   {
     [Fact]
-    public void IndicatorFollowsTheLastRunWhileContinuousTestingIsOn()
+    public void IndicatorShowsTheContinuousTestingRunsAndAFailedBuildThatAbortsOne()
     {
       using var definition = Lifetime.Define();
-      var solution = Host.Program.StartShell(definition.Lifetime).OpenSolution(definition.Lifetime, Directory.CreateTempSubdirectory().FullName);
-      var indicator = solution.GetComponent<ICoverageIndicatorViewModel>();
-      var maintainer = solution.GetComponent<IContinuousTestingMaintainer>();
-      indicator.Enable.Value = true;
-      indicator.UseCustomHeader.Value = true;
-      maintainer.LastRun.Value = new RunResult(false, 0, 3);
-      Assert.Null(indicator.CustomHeader.Value);
+      var (commands, _, output) = CoverUnitTestsTests.Start(definition.Lifetime, "1 Adds Tests1 pass App|App.Calc|Add|0", "2 Parses Tests2 pass App|App.Parser|Parse|0");
+      commands.Run("set ContinuousTestingSettings.TriggerOnBuild true");
+      commands.Run("indicator");
+      commands.Run("continuous on");
+      commands.Run("build");
+      commands.Run("indicator");
+      commands.Run("build Tests2");
+      commands.Run("continuous run");
+      commands.Run("indicator");
 
-      solution.GetComponent<IContinuousTestingController>().Enable();
-      Assert.True(SpinWait.SpinUntil(() => indicator.State.Value == CoverageIndicatorState.Success, 20000));
-      Assert.Equal("dotCover: StatusBarIndicator_Tooltip_TestsPassed", indicator.Tooltip.Value.ToString());
-      Assert.NotNull(indicator.CustomHeader.Value);
-
-      maintainer.IsTestsRunning.Value = true;
-      maintainer.LastRun.Value = new RunResult(true, 1, 0);
-      Assert.True(SpinWait.SpinUntil(() => indicator.State.Value == CoverageIndicatorState.InProgressFailed, 20000));
-      Assert.Equal("dotCover: StatusBarIndicator_Tooltip_BuildFailed", indicator.Tooltip.Value.ToString());
+      Assert.Equal(new[] { "Indicator Normal: dotCover", "Indicator Success: dotCover: StatusBarIndicator_Tooltip_TestsPassed", "Indicator Failed: dotCover: StatusBarIndicator_Tooltip_BuildFailed" },
+        output.ToString().Replace("\r", "").Split('\n').Where(l => l.StartsWith("Indicator")));
     }
   }
 }

@@ -14,7 +14,7 @@ namespace Tests.Part013
   public class HighlightingTests
   {
     [Fact]
-    public void ToggleActionFlipsTheSnapshotHighlightingAndTheSetting()
+    public void ToggleActionFlipsTheSnapshotHighlightingButNotTheSetting()
     {
       using var definition = Lifetime.Define();
       var shell = Host.Program.StartShell(definition.Lifetime);
@@ -28,7 +28,7 @@ namespace Tests.Part013
       var workspace = shell.Container.GetComponent<IActiveWorkspaceTracker>().ActiveWorkspace.Value;
       Assert.False(workspace.SnapshotContainer.Value.GetComponent<ISnapshotHighlightingState>().HighlightingEnabled.Value);
       Assert.Contains("Action 5353 executed", output.ToString());
-      Assert.Contains("HighlightingSettings.HighlightingEnabled = False", output.ToString());
+      Assert.Contains("HighlightingSettings.HighlightingEnabled = True", output.ToString());
     }
 
     [Fact]

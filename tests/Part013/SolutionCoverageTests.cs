@@ -1,15 +1,7 @@
-using System;
-using System.IO;
 using System.Linq;
-using JetBrains.dotCover.Ide.Core.UnitTesting.Model.Interface.SolutionCoverage;
-using JetBrains.dotCover.Interactive.Core.Filtering.Actions;
-using JetBrains.dotCover.Workspace.Contract.Filtering;
-using JetBrains.dotCover.Workspace.Contract.SnapshotCore;
 using JetBrains.Lifetimes;
-using JetBrains.ReSharper.UnitTestFramework.Criteria;
-using JetBrains.ReSharper.UnitTestFramework.Elements;
-using JetBrains.ReSharper.UnitTestFramework.Execution.Launch;
-using JetBrains.ReSharper.UnitTestFramework.Session;
+using JetBrains.ReSharper.Feature.Services.Protocol;
+using JetBrains.Rider.Model;
 using Xunit;
 
 namespace Tests.Part013
@@ -17,54 +9,38 @@ namespace Tests.Part013
   public class SolutionCoverageTests
   {
     [Fact]
-    public void BrowserIsActivatedOnceALaunchExecutesAsTheSettingSays()
+    public void BrowserIsAskedToShowOnCoverLaunchesAsTheSettingSays()
     {
       using var definition = Lifetime.Define();
-      var shell = Host.Program.StartShell(definition.Lifetime);
-      var solution = shell.OpenSolution(definition.Lifetime, Directory.CreateTempSubdirectory().FullName);
-      var commands = new Host.HostCommands(shell, solution, new StringWriter());
-      var activator = solution.GetComponent<ISolutionCoverageBrowserActivator>();
+      var (commands, solution, _) = CoverUnitTestsTests.Start(definition.Lifetime, "1 AddsTwo Tests1 pass App|App.Calc|Add|0");
       var requests = 0;
-      activator.ActivationRequested.Advise(definition.Lifetime, _ => requests++);
-      var session = new UnitTestSession(Guid.NewGuid(), definition.Lifetime, c => new IUnitTestElement[0], null);
-      void Launch(string activationType)
+      solution.GetComponent<ProtocolHost>().FrontendSolutionModel.GetCurrentSolution().GetDotCoverModel().SolutionCoverageBrowser
+        .ActivationRequested.Advise(definition.Lifetime, _ => requests++);
+      void Launch(string host, string activationType)
       {
         commands.Run("set SolutionCoverageSettings.CoverageBrowserActivationType " + activationType);
-        var launch = new UnitTestLaunch(definition.Lifetime, solution, session, new IUnitTestElement[0], null);
-        activator.ActivateOnUnitTestLaunchStarted(launch, true);
-        launch.StageStatus.Value = UnitTestLaunchStageStatus.Executing;
+        commands.Run("launch " + host);
       }
 
-      Launch("Never");
-      Launch("FirstTime");
+      Launch("Run", "Always");
+      Launch("Cover", "FirstTime");
+      Launch("Cover", "FirstTime");
       Assert.Equal(1, requests);
-      solution.GetComponent<ISolutionCoverageWorkspaceController>().TryExecuteWithWorkspace(w =>
-        w.SnapshotContainer.Value.GetComponent<CoverageSnapshot>().Add("App", "App.Calc", "Add", 0, 1, new string[0]));
-      Launch("FirstTime");
-      Launch("Always");
+      Launch("Cover", "Never");
+      Launch("Cover", "Always");
       Assert.Equal(2, requests);
     }
 
     [Fact]
-    public void ExcludedNodesLeaveTheSolutionCoverageAtOnceAndGetAFilter()
+    public void ExcludedTypeLeavesTheSolutionCoverageAtOnceAndGetsAFilter()
     {
       using var definition = Lifetime.Define();
-      var shell = Host.Program.StartShell(definition.Lifetime);
-      var solution = shell.OpenSolution(definition.Lifetime, Directory.CreateTempSubdirectory().FullName);
-      var output = new StringWriter();
-      CoverageSnapshot snapshot = null;
-      ExcludeNodesAndCreateCoverageFilterRoutine routine = null;
-      solution.GetComponent<ISolutionCoverageWorkspaceController>().TryExecuteWithWorkspace(w =>
-      {
-        snapshot = w.SnapshotContainer.Value.GetComponent<CoverageSnapshot>();
-        routine = w.SnapshotContainer.Value.GetComponent<ExcludeNodesAndCreateCoverageFilterRoutine>();
-      });
-      snapshot.Add("App", "App.Calc", "Add", 0, 1, new string[0]);
-      snapshot.Add("App", "App.Parser", "Parse", 0, 1, new string[0]);
+      var (commands, solution, output) = CoverUnitTestsTests.Start(definition.Lifetime, "1 Adds Tests1 pass App|App.Calc|Add|0", "2 Parses Tests2 pass App|App.Parser|Parse|0");
+      commands.Run("launch Cover");
 
-      routine.Execute(new[] { new CoverageNodeId("App", "App.Calc") });
-      new Host.HostCommands(shell, solution, output).Run("get FilteringSettings.ExcludeCoverageFilters");
-      Assert.Equal(new[] { "App.Parser" }, snapshot.Statements.Select(s => s.Type));
+      commands.Run("exclude App App.Calc");
+      commands.Run("get FilteringSettings.ExcludeCoverageFilters");
+      Assert.Equal(new[] { "App.Parser" }, CoverUnitTestsTests.Snapshot(solution).Statements.Select(s => s.Type));
       Assert.Contains("= -:module=App;process=*;class=App.Calc;function=*", output.ToString());
     }
   }

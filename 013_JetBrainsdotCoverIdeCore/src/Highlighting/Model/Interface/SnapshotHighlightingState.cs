@@ -1,7 +1,6 @@
 using JetBrains.Application.Settings;
 using JetBrains.DataFlow;
 using JetBrains.dotCover.ClientCore.Workspaces.Model.Interface;
-using JetBrains.Lifetimes;
 
 namespace JetBrains.dotCover.Ide.Core.Highlighting.Model.Interface
 {
@@ -20,15 +19,16 @@ namespace JetBrains.dotCover.Ide.Core.Highlighting.Model.Interface
   }
 
   /// <summary>
-  /// The state follows the stored HighlightingEnabled setting both ways while the snapshot is open.
+  /// The state of the open snapshot starts from the stored HighlightingEnabled setting; changing it
+  /// leaves the setting as it is.
   /// </summary>
   [SnapshotClientModelComponent]
   internal class SnapshotHighlightingState : ISnapshotHighlightingState
   {
-    public SnapshotHighlightingState(Lifetime lifetime, ISettingsStore settingsStore)
+    public SnapshotHighlightingState(ISettingsStore settingsStore)
     {
-      HighlightingEnabled = settingsStore.BindToContextLive(lifetime, ContextRange.ApplicationWide)
-        .GetValueProperty(lifetime, HighlightingSettings.HighlightingEnabledExpression);
+      HighlightingEnabled = new Property<bool>(nameof(SnapshotHighlightingState) + "." + nameof(HighlightingEnabled),
+        settingsStore.BindToContextTransient(ContextRange.ApplicationWide).GetValue(HighlightingSettings.HighlightingEnabledExpression));
     }
 
     public IProperty<bool> HighlightingEnabled { get; }

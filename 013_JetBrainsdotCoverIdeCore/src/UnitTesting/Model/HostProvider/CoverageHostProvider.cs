@@ -142,6 +142,7 @@ namespace JetBrains.dotCover.Ide.Core.UnitTesting.Model.HostProvider
       // Solution-level services are resolved per launch from the launch's own solution, while the
       // lazy shell-level services are forced here, only when a controller is first built.
       ISolution solution = launch.Solution;
+      solution.GetComponent<ISolutionCoverageBrowserActivator>().ActivateOnUnitTestLaunchStarted(launch, true);
       // The settings store is bound transiently to the launch's solution context, so the
       // controller reads settings as they stand for that solution at launch time.
       return new CoverageTaskRunnerHostController(

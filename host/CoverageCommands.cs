@@ -1,0 +1,142 @@
+// The host's coverage commands: they play the unit test framework's discovery, the IDE front end's
+// unit test and status bar windows, and the editor, over the components the solution created.
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using JetBrains.Application.Threading;
+using JetBrains.dotCover.Ide.Core.CoverageIndicator.ViewModel.Interface;
+using JetBrains.dotCover.Ide.Core.UnitTesting.Model.Interface.ContinuousTesting;
+using JetBrains.dotCover.Ide.Core.UnitTesting.Model.Interface.SolutionCoverage;
+using JetBrains.dotCover.Interactive.Core.Filtering.Actions;
+using JetBrains.dotCover.Workspace.Contract.Filtering;
+using JetBrains.dotCover.Workspace.Contract.SnapshotCore;
+using JetBrains.dotCover.Workspace.Contract.UnitTesting;
+using JetBrains.ProjectModel;
+using JetBrains.ProjectModel.Features.SolutionBuilders;
+using JetBrains.ReSharper.Feature.Services.Daemon;
+using JetBrains.ReSharper.UnitTestFramework;
+using JetBrains.ReSharper.UnitTestFramework.Criteria;
+using JetBrains.ReSharper.UnitTestFramework.Elements;
+using JetBrains.ReSharper.UnitTestFramework.Execution.Hosting;
+using JetBrains.ReSharper.UnitTestFramework.Execution.Launch;
+using JetBrains.ReSharper.UnitTestFramework.Persistence;
+using JetBrains.ReSharper.UnitTestFramework.Session;
+using JetBrains.Rider.Backend.Features.UnitTesting.Sessions;
+
+namespace Host
+{
+  public partial class HostCommands
+  {
+    private static readonly UnitTestProvider ourTestProvider = new UnitTestProvider("xunit");
+
+    /// <summary>"test Id Name Project pass|fail [Module|Type|Method|Index ...]": the test framework
+    /// discovers a test of the project that executes the statements.</summary>
+    private void AddTest(string[] words)
+    {
+      var project = mySolution.GetAllProjects().FirstOrDefault(p => p.Name == words[3]) ?? throw new ArgumentException($"No project '{words[3]}'");
+      var test = new UnitTestElement(int.Parse(words[1]), words[2], ourTestProvider, project: project) { Fails = words[4] == "fail" };
+      foreach (var statement in words.Skip(5)) test.Executes.Add(statement);
+      mySolution.GetComponent<UnitTestElementRepository>().Elements.Add(test);
+      myOut.WriteLine($"Test {test.Id} '{test.ShortName}' in {project.Name}");
+    }
+
+    /// <summary>"launch Run|Cover [Id ...]": the front end runs the tests (all when none are named) in a
+    /// new session that it makes the active one, and shows their outcomes.</summary>
+    private void Launch(string[] words)
+    {
+      var provider = UnitTestHost.Instance.GetProvider(words[1]) ?? throw new ArgumentException($"No host '{words[1]}'");
+      var tests = Tests(words.Skip(2));
+      var session = mySolution.GetComponent<UnitTestSessionRepository>().CreateSession(Guid.NewGuid(), TestElementCriterion.From(tests));
+      mySolution.GetComponent<RiderUnitTestSessionConductor>().ActiveSession.Value = new RiderUnitTestSessionDescriptor(session);
+      var facade = mySolution.GetComponent<IUnitTestingFacade>();
+      facade.LaunchManager.BuildAndRunSession(session, new UnitTestElements(session.Criterion.Value), provider, BuildPolicy.Automatic).Wait();
+      myOut.WriteLine($"Session {session.Id}: {string.Join(", ", tests.Select(t => $"{t} {facade.ResultManager.GetResult(session, t.Id)?.ToString() ?? "not run"}"))}");
+    }
+
+    /// <summary>"continuous on|off|run": puts the known tests into continuous testing and turns it on,
+    /// turns it off, or runs it now; then waits until its launches end.</summary>
+    private void Continuous(string mode)
+    {
+      var controller = mySolution.GetComponent<IContinuousTestingController>();
+      mySolution.GetComponent<IUnitTestingFacade>().Locks.ExecuteOrQueue("Continuous testing", () =>
+      {
+        var tests = Tests(new string[0]);
+        if (mode == "on")
+          controller.SetTests(mySolution.GetComponent<RiderUnitTestSessionConductor>().ActiveSession.Value?.Session, new UnitTestElements(TestElementCriterion.From(tests), tests), true);
+        else if (mode == "off")
+          controller.Disable();
+        else
+          mySolution.GetComponent<IContinuousTestingExplicitTrigger>().Fire();
+      });
+      WaitForContinuousTesting();
+      myOut.WriteLine($"Continuous testing {(controller.ContinuousTestingSession.Value == null ? "off" : "on")}");
+    }
+
+    /// <summary>"build [Project ...]": the user builds the solution; the named projects fail to compile,
+    /// now and in later builds, until the next build command.</summary>
+    private void Build(string[] words)
+    {
+      var builder = mySolution.GetComponent<SolutionBuilder>();
+      builder.Fails = project => words.Skip(1).Contains(project.Name);
+      var request = new SolutionBuilderRequest(BuildSessionTarget.Build, mySolution.GetAllProjects());
+      builder.Build(request);
+      myOut.WriteLine($"Build {(request.Projects.All(p => p.Succeeded) ? "succeeded" : "failed")}");
+      WaitForContinuousTesting();
+    }
+
+    /// <summary>"daemon File": the editor shows a file of the solution and prints its highlightings.</summary>
+    private void Daemon(string file)
+    {
+      var highlightings = mySolution.GetComponent<CSharpDaemon>().Highlight(Path.Combine(mySolution.SolutionDirectory, file));
+      myOut.WriteLine($"{file}: {highlightings.Count} highlightings");
+      foreach (var info in highlightings)
+        myOut.WriteLine($"{file}:{info.Range.StartOffset.ToDocumentCoords().Line.Value + 1}: {info.Highlighting.ToolTip}");
+    }
+
+    /// <summary>"exclude Module [Type]": the coverage tree's exclude action on a node of the solution coverage.</summary>
+    private void Exclude(string[] words)
+    {
+      mySolution.GetComponent<ISolutionCoverageWorkspaceController>().TryExecuteWithWorkspace(workspace =>
+        workspace.SnapshotContainer.Value.GetComponent<ExcludeNodesAndCreateCoverageFilterRoutine>().Execute(new[] { new CoverageNodeId(words[1], words.Length > 2 ? words[2] : null) }));
+      ShowCoverage();
+    }
+
+    /// <summary>"coverage": the solution coverage's statements and the tests the browser's statistics count.</summary>
+    private void ShowCoverage()
+    {
+      mySolution.GetComponent<ISolutionCoverageWorkspaceController>().TryExecuteWithWorkspace(workspace =>
+      {
+        var snapshot = workspace.SnapshotContainer.Value.GetComponent<CoverageSnapshot>();
+        foreach (var s in snapshot.Statements)
+          myOut.WriteLine($"{s.Module} {s.Type}.{s.Method} #{s.Index}: {s.Hits} hits, tests {string.Join(",", s.Tests)}");
+        var statistics = (UnitTestsCoverageTreeConfigurator) workspace.SnapshotContainer.Value.GetComponent<IUnitTestsCoverageTreeConfigurator>();
+        myOut.WriteLine($"Covered {snapshot.CoveredStatements} of {snapshot.TotalStatements} statements; statistics: {statistics.ActiveGroup} {statistics.ActiveSessionId} {string.Join(",", statistics.ActiveElementIds)}".TrimEnd());
+      });
+    }
+
+    /// <summary>"indicator": the status bar shows the coverage indicator and prints its state.</summary>
+    private void ShowIndicator()
+    {
+      var indicator = mySolution.GetComponent<ICoverageIndicatorViewModel>();
+      indicator.Enable.Value = true;
+      Thread.Sleep(300); // the indicator groups its updates over 100 ms
+      myOut.WriteLine($"Indicator {indicator.State.Value}: {indicator.Tooltip.Value}");
+    }
+
+    private IUnitTestElement[] Tests(System.Collections.Generic.IEnumerable<string> ids)
+    {
+      var tests = mySolution.GetComponent<UnitTestElementRepository>().Elements;
+      return ids.Any() ? ids.Select(id => tests.First(t => t.Id.Value == int.Parse(id))).ToArray() : tests.ToArray();
+    }
+
+    /// <summary>Waits until the continuous testing session has had no launch for half a second.</summary>
+    private void WaitForContinuousTesting()
+    {
+      var session = mySolution.GetComponent<IUnitTestingFacade>().GetContinuousTestingSession();
+      var deadline = DateTime.Now.AddMinutes(1);
+      for (var idle = 0; session != null && idle < 10 && DateTime.Now < deadline; Thread.Sleep(50))
+        idle = session.Launch.Value == null ? idle + 1 : 0;
+    }
+  }
+}
