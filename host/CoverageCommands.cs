@@ -12,6 +12,7 @@ using JetBrains.dotCover.Interactive.Core.Filtering.Actions;
 using JetBrains.dotCover.Workspace.Contract.Filtering;
 using JetBrains.dotCover.Workspace.Contract.SnapshotCore;
 using JetBrains.dotCover.Workspace.Contract.UnitTesting;
+using JetBrains.Lifetimes;
 using JetBrains.ProjectModel;
 using JetBrains.ProjectModel.Features.SolutionBuilders;
 using JetBrains.ReSharper.Feature.Services.Daemon;
@@ -45,7 +46,7 @@ namespace Host
     /// new session that it makes the active one, and shows their outcomes.</summary>
     private void Launch(string[] words)
     {
-      var provider = UnitTestHost.Instance.GetProvider(words[1]) ?? throw new ArgumentException($"No host '{words[1]}'");
+      var provider = myShell.Container.GetComponent<UnitTestHost>().GetProvider(words[1]) ?? throw new ArgumentException($"No host '{words[1]}'");
       var tests = Tests(words.Skip(2));
       var session = mySolution.GetComponent<UnitTestSessionRepository>().CreateSession(Guid.NewGuid(), TestElementCriterion.From(tests));
       mySolution.GetComponent<RiderUnitTestSessionConductor>().ActiveSession.Value = new RiderUnitTestSessionDescriptor(session);
@@ -55,34 +56,33 @@ namespace Host
     }
 
     /// <summary>"continuous on|off|run": puts the known tests into continuous testing and turns it on,
-    /// turns it off, or runs it now; then waits until its launches end.</summary>
+    /// turns it off, or runs it now and waits until its launches end.</summary>
     private void Continuous(string mode)
     {
       var controller = mySolution.GetComponent<IContinuousTestingController>();
-      mySolution.GetComponent<IUnitTestingFacade>().Locks.ExecuteOrQueue("Continuous testing", () =>
+      var tests = Tests(new string[0]);
+      WaitForContinuousTesting(mode == "run", () => mySolution.GetComponent<IUnitTestingFacade>().Locks.ExecuteOrQueue("Continuous testing", () =>
       {
-        var tests = Tests(new string[0]);
         if (mode == "on")
           controller.SetTests(mySolution.GetComponent<RiderUnitTestSessionConductor>().ActiveSession.Value?.Session, new UnitTestElements(TestElementCriterion.From(tests), tests), true);
         else if (mode == "off")
           controller.Disable();
         else
           mySolution.GetComponent<IContinuousTestingExplicitTrigger>().Fire();
-      });
-      WaitForContinuousTesting();
+      }));
       myOut.WriteLine($"Continuous testing {(controller.ContinuousTestingSession.Value == null ? "off" : "on")}");
     }
 
     /// <summary>"build [Project ...]": the user builds the solution; the named projects fail to compile,
-    /// now and in later builds, until the next build command.</summary>
+    /// now and in later builds, until the next build command. Waits until the continuous testing
+    /// launches the build starts end.</summary>
     private void Build(string[] words)
     {
       var builder = mySolution.GetComponent<SolutionBuilder>();
       builder.Fails = project => words.Skip(1).Contains(project.Name);
       var request = new SolutionBuilderRequest(BuildSessionTarget.Build, mySolution.GetAllProjects());
-      builder.Build(request);
+      WaitForContinuousTesting(true, () => builder.Build(request));
       myOut.WriteLine($"Build {(request.Projects.All(p => p.Succeeded) ? "succeeded" : "failed")}");
-      WaitForContinuousTesting();
     }
 
     /// <summary>"daemon File": the editor shows a file of the solution and prints its highlightings.</summary>
@@ -130,13 +130,18 @@ namespace Host
       return ids.Any() ? ids.Select(id => tests.First(t => t.Id.Value == int.Parse(id))).ToArray() : tests.ToArray();
     }
 
-    /// <summary>Waits until the continuous testing session has had no launch for half a second.</summary>
-    private void WaitForContinuousTesting()
+    /// <summary>Runs the action; where it may start continuous testing, waits until a launch has
+    /// started (three seconds at most) and the session has had none for half a second since.</summary>
+    private void WaitForContinuousTesting(bool mayStart, Action action)
     {
       var session = mySolution.GetComponent<IUnitTestingFacade>().GetContinuousTestingSession();
-      var deadline = DateTime.Now.AddMinutes(1);
-      for (var idle = 0; session != null && idle < 10 && DateTime.Now < deadline; Thread.Sleep(50))
-        idle = session.Launch.Value == null ? idle + 1 : 0;
+      using var definition = Lifetime.Define(myShell.Lifetime);
+      var started = 0;
+      session?.Launch.Change.Advise(definition.Lifetime, args => { if (args.New != null) Interlocked.Increment(ref started); });
+      action();
+      var start = DateTime.Now;
+      for (var idle = 0; mayStart && session != null && idle < 10 && DateTime.Now < start.AddMinutes(1); Thread.Sleep(50))
+        idle = session.Launch.Value == null && (started > 0 || DateTime.Now > start.AddSeconds(3)) ? idle + 1 : 0;
     }
   }
 }

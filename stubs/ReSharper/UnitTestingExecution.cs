@@ -319,10 +319,15 @@ namespace JetBrains.ReSharper.UnitTestFramework.Execution.Hosting
     {
       myProviders = new ComponentContainer(lifetime, "Unit test host providers", shell.Container).RegisterParts<UnitTestHostProviderAttribute>(shell.Assemblies);
       myProviders.ComposeAll();
-      Instance = this;
+      ourInstance.Value = ourLastInstance = this;
     }
 
-    public static UnitTestHost Instance { get; private set; }
+    private static readonly System.Threading.AsyncLocal<UnitTestHost> ourInstance = new System.Threading.AsyncLocal<UnitTestHost>();
+    private static UnitTestHost ourLastInstance;
+
+    /// <summary>The process's host: that of the shell started in this flow of work (several shells
+    /// run side by side in the tests), else the last one started.</summary>
+    public static UnitTestHost Instance => ourInstance.Value ?? ourLastInstance;
 
     public IHostProvider GetProvider(string id)
     {
