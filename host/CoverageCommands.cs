@@ -120,7 +120,7 @@ namespace Host
     {
       var indicator = mySolution.GetComponent<ICoverageIndicatorViewModel>();
       indicator.Enable.Value = true;
-      Thread.Sleep(300); // the indicator groups its updates over 100 ms
+      Thread.Sleep(500); // the indicator groups its updates over 100 ms
       myOut.WriteLine($"Indicator {indicator.State.Value}: {indicator.Tooltip.Value}");
     }
 
