@@ -128,6 +128,8 @@ namespace Tests.Part004
       var requested = new TaskCompletionSource();
       monitor.DpaDisableRequested.Advise(definition.Lifetime, () => requested.TrySetResult());
       Assert.False(monitor.IsDpaDisabled);
+      // past the first poll (at 500 ms): the set must be read anew, not from the poll's buffer
+      System.Threading.Thread.Sleep(1000);
 
       Assert.True(ProfilerEventMonitor.ProfilerEvent.Signal(DpaModeDetector.GetDpaDisableEventName(4243, processInfo.ProcessStartTime.Value)));
 

@@ -156,6 +156,7 @@ namespace Tests.Part004
       Decode(lifetime, storage, events);
 
       Assert.Equal(new[] { first, second }, commands);
+      Assert.Equal(nameof(dataEvents.OnCommandDataReaderDisposing), dataEvents.OnCommandDataReaderDisposing.ToString());
       var suspicion = Assert.IsType<Suspicion<SqlRecordCountIssuePayload, SqlRecordCountOccurrencePayload>>(Assert.Single(suspicions));
       Assert.Equal("select * from Orders", suspicion.IssuePayload.CommandText);
       Assert.Equal((10L, 13L, 2, 1), (suspicion.OccurrencePayload.MaxRecordCount, suspicion.OccurrencePayload.TotalRecordCount,

@@ -87,7 +87,8 @@ namespace DPA.Core.Processing
 
   /// <summary>
   /// The issues over threshold of the scope, by issue id: the suspicions of its sessions (published
-  /// only over their threshold) matched into issues, archived and merged by the merger.
+  /// only over their threshold) matched into issues, archived and merged by the merger; Processing
+  /// while any session is active.
   /// </summary>
   public class ActualIssuesOverThreshold : IActualIssuesOverThreshold
   {
@@ -104,13 +105,16 @@ namespace DPA.Core.Processing
       archive.OnIssueOutdated.Advise(lifetime, merger.OutdateIssue);
       activeSessions.Sessions.View(lifetime, (sessionLifetime, session) =>
       {
+        myState.Value = ProcessingState.Processing;
+        sessionLifetime.OnTermination(() => myState.Value = activeSessions.Sessions.Count == 0 ? ProcessingState.Ready : ProcessingState.Processing);
         session.OnSuspicion.Advise(sessionLifetime, suspicion => matcher.HandleSuspicion(suspicion, session));
         session.EvSessionFinished += () => merger.OnSessionFinished(session.Id);
       });
     }
 
     public IDictionaryEvents<IssueId, Issue> ActualIssues { get; }
-    public IAsyncDataProvider<ProcessingState> State { get; } = DataProviders.CreateAsync(ProcessingState.Ready);
+    private readonly IAsyncDataController<ProcessingState> myState = DataProviders.CreateAsync(ProcessingState.Ready);
+    public IAsyncDataProvider<ProcessingState> State => myState;
   }
 
   /// <summary>

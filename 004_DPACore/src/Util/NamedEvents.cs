@@ -36,7 +36,7 @@ namespace DPA.Core.Util
       var path = GetPath(name);
       try
       {
-        var file = new FileStream(path, FileMode.CreateNew, FileAccess.ReadWrite, FileShare.ReadWrite | FileShare.Delete);
+        var file = new FileStream(path, FileMode.CreateNew, FileAccess.ReadWrite, FileShare.ReadWrite | FileShare.Delete, 0);
         createdNew = true;
         var handle = new UnixEventWaitHandle(path, file, mode == EventResetMode.AutoReset, true);
         handle.Write(initialState);
@@ -52,7 +52,7 @@ namespace DPA.Core.Util
     public static UnixEventWaitHandle OpenExisting(string name, EventResetMode mode = EventResetMode.ManualReset)
     {
       var path = GetPath(name);
-      return new UnixEventWaitHandle(path, new FileStream(path, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite | FileShare.Delete),
+      return new UnixEventWaitHandle(path, new FileStream(path, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite | FileShare.Delete, 0),
         mode == EventResetMode.AutoReset, false);
     }
 

@@ -58,21 +58,21 @@ namespace DPA.Core.Presentation.Impl
 
   public class SqlCommandDurationIssueThresholdSettings : IssueThresholdSettings
   {
-    public SqlCommandDurationIssueThresholdSettings() : base("Database command duration", "ms", 1, 300) { }
+    public SqlCommandDurationIssueThresholdSettings() : base("Database command duration", "ms", System.TimeSpan.TicksPerMillisecond, 300 * System.TimeSpan.TicksPerMillisecond) { }
   }
 
   public class AspControllerActionDurationIssueThresholdSettings : IssueThresholdSettings
   {
-    public AspControllerActionDurationIssueThresholdSettings() : base("MVC action duration", "ms", 1, 500) { }
+    public AspControllerActionDurationIssueThresholdSettings() : base("MVC action duration", "ms", System.TimeSpan.TicksPerMillisecond, 500 * System.TimeSpan.TicksPerMillisecond) { }
   }
 
   public class AspHandlerDurationIssueThresholdSettings : IssueThresholdSettings
   {
-    public AspHandlerDurationIssueThresholdSettings() : base("Razor page handler duration", "ms", 1, 500) { }
+    public AspHandlerDurationIssueThresholdSettings() : base("Razor page handler duration", "ms", System.TimeSpan.TicksPerMillisecond, 500 * System.TimeSpan.TicksPerMillisecond) { }
   }
 
   public class AspViewComponentDurationIssueThresholdSettings : IssueThresholdSettings
   {
-    public AspViewComponentDurationIssueThresholdSettings() : base("View component duration", "ms", 1, 300) { }
+    public AspViewComponentDurationIssueThresholdSettings() : base("View component duration", "ms", System.TimeSpan.TicksPerMillisecond, 300 * System.TimeSpan.TicksPerMillisecond) { }
   }
 }

@@ -48,11 +48,7 @@ namespace DPA.Core.Session.Impl
     public ISignal<CommandExecuted> OnCommandExecuted { get; } = new Signal<CommandExecuted>(nameof(OnCommandExecuted));
     public ISignal<ConnectionOpened> OnConnectionOpened { get; } = new Signal<ConnectionOpened>(nameof(OnConnectionOpened));
     public ISignal<ConnectionClosed> OnConnectionClosed { get; } = new Signal<ConnectionClosed>(nameof(OnConnectionClosed));
-    /// <summary>
-    /// The signal is registered under the name OnConnectionClosed, so it shows up under that name
-    /// wherever signal names are displayed.
-    /// </summary>
-    public ISignal<CommandDataReaderDisposing> OnCommandDataReaderDisposing { get; } = new Signal<CommandDataReaderDisposing>(nameof(OnConnectionClosed));
+    public ISignal<CommandDataReaderDisposing> OnCommandDataReaderDisposing { get; } = new Signal<CommandDataReaderDisposing>(nameof(OnCommandDataReaderDisposing));
     public ISignal<AspBeforeEvent> OnAspBeforeEvent { get; } = new Signal<AspBeforeEvent>(nameof(OnAspBeforeEvent));
     public ISignal<AfterControllerActionMethod> OnAfterControllerActionMethod { get; } = new Signal<AfterControllerActionMethod>(nameof(OnAfterControllerActionMethod));
     public ISignal<AfterHandlerMethod> OnAfterHandlerMethod { get; } = new Signal<AfterHandlerMethod>(nameof(OnAfterHandlerMethod));

@@ -117,7 +117,8 @@ namespace DPA.Core.Session.Metadata
       public string GetSystemType() => "System.Type";
       public string GetSZArrayType(string elementType) => elementType + "[]";
       public string GetTypeFromDefinition(MetadataReader reader, TypeDefinitionHandle handle, byte rawTypeKind) => reader.GetString(reader.GetTypeDefinition(handle).Name);
-      public string GetTypeFromReference(MetadataReader reader, TypeReferenceHandle handle, byte rawTypeKind) => reader.GetString(reader.GetTypeReference(handle).Name);
+      public string GetTypeFromReference(MetadataReader reader, TypeReferenceHandle handle, byte rawTypeKind) =>
+        reader.GetString(reader.GetTypeReference(handle).Namespace) + "." + reader.GetString(reader.GetTypeReference(handle).Name);
       public string GetTypeFromSerializedName(string name) => name;
       public PrimitiveTypeCode GetUnderlyingEnumType(string type) => PrimitiveTypeCode.Int32;
       public bool IsSystemType(string type) => type == "System.Type";
