@@ -77,7 +77,7 @@ namespace DPA.Core.Processing.Impl.SuspicionMatcherService
     /// </summary>
     private SequencePoint GetSequencePoint(RuntimeStackFrame frame)
     {
-      var modulePath = frame.Method.MetadataModule.Module.Path;
+      var modulePath = frame.Method.MetadataModule.Module.Path ?? "";
       lock (myLock)
       {
         if (!myPdbs.TryGetValue(modulePath, out var pdb))
