@@ -11,6 +11,7 @@ using JetBrains.Application.Components;
 using JetBrains.Application.Settings;
 using JetBrains.Application.UI.ActionsRevised.Menu;
 using JetBrains.Application.UI.Options;
+using JetBrains.IDE.UI.Options;
 using JetBrains.Core;
 using JetBrains.Lifetimes;
 using JetBrains.Profiler.Configurations;

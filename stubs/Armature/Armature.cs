@@ -2,7 +2,8 @@
 // BeatyBit.Armature.Core, BeatyBit.Armature.Interface): a builder holds registrations made with
 // Treat<T>(tag) and an As* form, builds a registered type by its longest public constructor, and
 // asks its parent builders for what it has no registration of. A registration is built with the
-// builder that holds it, so a parent never sees a child's registrations.
+// builder that holds it, so a parent never sees a child's registrations. Building one whose lifetime
+// has ended is cancelled (OperationCanceledException), as the work it was built for.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -83,16 +84,9 @@ namespace BeatyBit.Armature.Core
 
     internal Registration Register(Type type, object tag, Func<object[], object> factory)
     {
-      var registration = new Registration(this, factory);
+      var registration = new Registration(factory);
       lock (myRegistrations) myRegistrations[(type, tag)] = registration;
       return registration;
-    }
-
-    internal void Forget(Registration registration)
-    {
-      lock (myRegistrations)
-        foreach (var key in myRegistrations.Where(pair => pair.Value == registration).Select(pair => pair.Key).ToList())
-          myRegistrations.Remove(key);
     }
 
     /// <summary>Creates the type by its longest public constructor, arguments first, registrations next.</summary>
@@ -127,20 +121,17 @@ namespace BeatyBit.Armature.Core
 
     internal class Registration : IFinalTuner
     {
-      private readonly Builder myOwner;
       private readonly Func<object[], object> myFactory;
       private bool mySingleton;
       private bool myBuilt;
       private bool myBuilding;
+      private bool myEnded;
       private object myValue;
 
-      public Registration(Builder owner, Func<object[], object> factory)
+      public Registration(Func<object[], object> factory)
       {
-        myOwner = owner;
         myFactory = factory;
       }
-
-      public Builder Owner => myOwner;
 
       public IFinalTuner AsSingleton()
       {
@@ -152,6 +143,7 @@ namespace BeatyBit.Armature.Core
       {
         lock (this)
         {
+          if (myEnded) throw new OperationCanceledException("The lifetime of the registration has ended");
           if (mySingleton && myBuilt) return myValue;
           if (myBuilding) throw new ArmatureException("Cyclic dependency while building");
           myBuilding = true;
@@ -172,13 +164,14 @@ namespace BeatyBit.Armature.Core
         }
       }
 
-      public void Reset()
+      /// <summary>Drops (and disposes) the value; building it again is cancelled.</summary>
+      public void End()
       {
         lock (this)
         {
+          myEnded = true;
           (myValue as IDisposable)?.Dispose();
           myValue = null;
-          myBuilt = false;
         }
       }
     }

@@ -1,6 +1,6 @@
 // Stand-in for the profilers' extension of the dependency injection library
 // (JetBrains.Common.ArmatureExtension): a scope owning a builder that knows the scope's lifetime, and
-// singletons that are dropped (and disposed) when a lifetime ends.
+// singletons that are dropped (and disposed) when a lifetime ends, and no longer built after.
 using BeatyBit.Armature.Core;
 using BeatyBit.Armature.Interface;
 using JetBrains.Lifetimes;
@@ -26,11 +26,7 @@ namespace JetBrains.Common.ArmatureExtension
     {
       tuner.AsSingleton();
       if (tuner is Builder.Registration registration)
-        lifetime.OnTermination(() =>
-        {
-          registration.Owner.Forget(registration);
-          registration.Reset();
-        });
+        lifetime.OnTermination(registration.End);
       return tuner;
     }
   }

@@ -99,7 +99,7 @@ namespace JetBrains.Application.UI.Help
   public class HelpSystem { }
 }
 
-namespace JetBrains.Application.UI.Options
+namespace JetBrains.Application.UI.Options.OptionsDialog
 {
   public interface IOptionsDialogViewOwner { }
 }

@@ -21,13 +21,6 @@ namespace JetBrains.Application.UI.Options
     public string HelpKeyword { get; set; }
   }
 
-  public class OptionsDialog
-  {
-    public class OptionsPageContext
-    {
-    }
-  }
-
   public class OptionsSettingsSmartContext
   {
   }
@@ -36,6 +29,13 @@ namespace JetBrains.Application.UI.Options
 namespace JetBrains.IDE.UI.Options
 {
   using JetBrains.Application.UI.Options;
+
+  public class OptionsDialog
+  {
+    public class OptionsPageContext
+    {
+    }
+  }
 
   public class BeSimpleOptionsPage
   {

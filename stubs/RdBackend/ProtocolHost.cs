@@ -1,7 +1,7 @@
 // Stand-in for the IDE backend's protocol host (JetBrains.ReSharper.Feature.Services.Protocol): the
 // protocol between the backend and the front end, as a pair of connected protocols in this
-// process. Components get the backend end (SolutionModel, GetProtocolSolution()); the host
-// program plays the front end on the other.
+// process. Components get the backend end (SolutionModel, GetProtocolSolution(), the front end's
+// NotificationsModel); the host program plays the front end on the other.
 using JetBrains.Application;
 using JetBrains.Lifetimes;
 using JetBrains.ProjectModel;
@@ -18,6 +18,7 @@ namespace JetBrains.ReSharper.Feature.Services.Protocol
       SolutionModel = new SolutionModel(lifetime, Backend);
       FrontendSolutionModel = new SolutionModel(lifetime, Frontend);
       shell.Container.RegisterValue(SolutionModel);
+      shell.Container.RegisterValue(new Rider.Model.Notifications.NotificationsModel(lifetime, Backend));
     }
 
     public Rd.Impl.Protocol Backend { get; }

@@ -17,6 +17,22 @@ namespace JetBrains.DocumentModel
     DocumentRange DocumentRange { get; }
     TextRange Range { get; }
   }
+
+  /// <summary>Marks a range of a document's text: valid while the range lies in the text.</summary>
+  public class RangeMarker : IRangeMarker
+  {
+    private readonly Document myDocument;
+
+    public RangeMarker(Document document, TextRange range)
+    {
+      myDocument = document;
+      Range = range;
+    }
+
+    public bool IsValid => Range.StartOffset >= 0 && Range.EndOffset <= myDocument.Text.Length;
+    public DocumentRange DocumentRange => new DocumentRange(new DocumentOffset(myDocument, Range.StartOffset), new DocumentOffset(myDocument, Range.EndOffset));
+    public TextRange Range { get; }
+  }
 }
 
 namespace JetBrains.ReSharper.Feature.Services.Daemon

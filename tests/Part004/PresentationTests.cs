@@ -1,68 +1,64 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
+using DPA.Core.Assembler;
 using DPA.Core.Model;
 using DPA.Core.Model.Id;
 using DPA.Core.Model.Issues;
 using DPA.Core.Presentation.Impl;
 using DPA.Core.Processing;
-using DPA.Core.Processing.Impl;
-using DPA.Core.Session;
 using DPA.Core.Settings;
-using JetBrains.Application.Components;
+using DPA.Core.SolutionComponents.DPA;
 using JetBrains.Application.Settings;
-using JetBrains.Common.Util.DataPipes;
-using JetBrains.DataFlow;
 using JetBrains.Lifetimes;
-using JetBrains.ProjectModel;
+using JetBrains.ReSharper.Feature.Services.Protocol;
 using JetBrains.Rider.Model;
+using JetBrains.Rider.Model.Notifications;
 using Xunit;
 
 namespace Tests.Part004
 {
   public class PresentationTests
   {
-    private sealed class CodebaseFilter : ICodebaseFilterService
-    {
-      public CodebaseFilter(Lifetime lifetime) => ActiveIssues = new DictionaryEvents<IssueId, Issue>(lifetime, "Codebase");
-      public IDictionaryEvents<IssueId, Issue> ActiveIssues { get; }
-      public IAsyncDataProvider<ProcessingState> State { get; } = DataProviders.CreateAsync(ProcessingState.Ready);
-      public void Reanalyze() { }
-    }
-
-    private sealed class Activator : IToolWindowActivator
-    {
-      public readonly List<(ToolWindowTab, ISolution)> Activated = new();
-      public void Activate(ToolWindowTab issueToolWindow, ISolution solution) => Activated.Add((issueToolWindow, solution));
-    }
-
     [Fact]
-    public void IssuesAreHighlightedAtTheirSequencePointsWhileTheSettingIsOn()
+    public void IssuesOfTheRunningScopesAreHighlightedFilteredAndNotifiedToTheFrontend()
     {
       using var definition = Lifetime.Define();
-      var lifetime = definition.Lifetime;
-      var store = new SettingsStore();
-      var codebase = new CodebaseFilter(lifetime);
+      var shell = Host.Program.StartShell(definition.Lifetime);
+      var protocol = shell.Container.GetComponent<ProtocolHost>();
+      var notifications = new List<NotificationModel>();
+      new NotificationsModel(definition.Lifetime, protocol.Frontend).Notification.Advise(definition.Lifetime, notification => { lock (notifications) notifications.Add(notification); });
+      var solution = shell.OpenSolution(definition.Lifetime, Directory.CreateTempSubdirectory().FullName);
+      var facade = solution.GetComponent<DpaProcessorFacadeProvider>().ProcessorFacade;
+      Assert.True(SpinWait.SpinUntil(() => facade.Value != null, TimeSpan.FromSeconds(10)));
+      var config = new BuildConfigurationInfo { Identity = new BuildConfigurationId("Debug|Any CPU"), Name = "Debug" };
+      Assert.True(SpinWait.SpinUntil(() => ((SolutionScope) facade.Value).TryGetProcessingScope(config) != null, TimeSpan.FromSeconds(10)));
+      var scope = (ProcessingScope) ((SolutionScope) facade.Value).TryGetProcessingScope(config);
+
       var point = new SequencePoint(new SequencePointId(5), new Document(new DocumentId(1), "/work/app/Orders.cs"), 10, 1, 10, 30);
       var samePoint = new SequencePoint(new SequencePointId(5), null, 0, 0, 0, 0);
-      codebase.ActiveIssues.Add(new IssueId(1), new Issue(new IssueId(1), IssueType.SqlRecordCount,
+      scope.Builder.Build<IActualIssuesOverThreshold>().ActualIssues.Add(new IssueId(1), new Issue(new IssueId(1), IssueType.SqlRecordCount,
         new StackTrace(new StackTraceId(1), new[] { new StackFrame(null, point), new StackFrame(null, null) }), new SqlCommandTextIssuePayload("select 1"), 11));
 
-      var highlighting = new HighlightingFilterService(lifetime, codebase, store);
-      var aggregator = new SequencePointAggregator(lifetime, highlighting);
-      var activator = new Activator();
-      var solution = new SolutionImpl(lifetime, Directory.CreateTempSubdirectory().FullName, new ComponentContainer(lifetime, "Shell"));
-      var filter = new FilterBySequencePoint(lifetime, activator, aggregator, solution);
-
+      var highlighting = scope.Builder.Build<IHighlightingFilterService>();
+      var filter = scope.Builder.Build<FilterBySequencePoint>();
+      Assert.Single(highlighting.ActiveIssues);
       Assert.Equal(new[] { IssueType.SqlRecordCount }, filter.IssueTypes(new[] { samePoint }));
-      store.BindToContextLive(lifetime, ContextRange.ApplicationWide).SetValue(DpaSettings.IsHighlightingsOnExpr, false);
+      Assert.True(SpinWait.SpinUntil(() => { lock (notifications) return notifications.Count > 0; }, TimeSpan.FromSeconds(10)));
+      Assert.Equal(new NotificationModel("Dynamic Program Analysis", "Issues found (allocations: False, database: True, ASP.NET: False)"), notifications.Single());
+
+      solution.GetComponent<ISettingsStore>().BindToContextLive(definition.Lifetime, ContextRange.ApplicationWide).SetValue(DpaSettings.IsHighlightingsOnExpr, false);
       Assert.Empty(highlighting.ActiveIssues);
       Assert.Empty(filter.IssueTypes(new[] { samePoint }));
       highlighting.HighlightingsEnabled.Value = true;
       Assert.Single(highlighting.ActiveIssues);
 
+      var frontend = protocol.FrontendSolutionModel.GetCurrentSolution().GetDpaModel();
+      Assert.False(frontend.IsToolWindowVisible.Value);
       filter.Apply(new[] { point.Id }, IssueToolWindow.Database);
-      Assert.Equal((ToolWindowTab.Database, (ISolution) solution), activator.Activated.Single());
+      Assert.True(frontend.IsToolWindowVisible.Value);
       Assert.Equal(new[] { point.Id }, filter.Applied.Value);
     }
   }

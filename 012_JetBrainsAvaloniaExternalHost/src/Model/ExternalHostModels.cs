@@ -8,7 +8,7 @@ using JetBrains.Rd.Tasks;
 using JetBrains.Rider.Model.UIAutomation;
 
 // The models an off-screen application binds with the IDE (the window management, readiness,
-// action, logger, dialog, notification, message box and background task models) and their values.
+// action, logger, dialog, message box and background task models) and their values.
 namespace JetBrains.Rider.Model {
 public enum ExternalAppTheme { Light, Darcula, LightContrast, DarkContrast, HighContrast, FollowSystem }
 
@@ -120,14 +120,6 @@ public sealed record FileDialogParams(string Title, List<ChooseFileType> FileTyp
         RdFileSystemPath.Write(ctx, writer, value.InitialDirectory);
         SerializersEx.NullableClass<string>(Serializers.WriteString)(ctx, writer, value.FileName);
     };
-}
-}
-
-namespace JetBrains.Rider.Model.Notifications {
-public class NotificationsModel : RdExtBase {
-    public NotificationsModel(Lifetime lifetime, IProtocol protocol) {
-        BindProtocolModel(protocol, "NotificationsModel", lifetime);
-    }
 }
 }
 

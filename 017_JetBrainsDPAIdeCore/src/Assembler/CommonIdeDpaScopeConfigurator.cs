@@ -22,7 +22,7 @@ using JetBrains.Application.Settings;
 using JetBrains.Application.Threading;
 using JetBrains.Application.UI.ActionsRevised.Loader;
 using JetBrains.Application.UI.Help;
-using JetBrains.Application.UI.Options;
+using JetBrains.Application.UI.Options.OptionsDialog;
 using JetBrains.Application.changes;
 using JetBrains.Collections.Viewable;
 using JetBrains.Common.ArmatureExtension;
@@ -148,6 +148,7 @@ public class CommonIdeDpaScopeConfigurator : IDpaScopeConfigurator
     builder.Treat<IndicatorUpdater>().AsIs().AsSingleton(lifetime);
     builder.Treat<PresentingProcessingStateProvider>().AsIs().AsSingleton(lifetime);
     builder.Treat<DpaNotificationsService>().AsIs().AsSingleton(lifetime);
+    builder.Treat<ControllerNotificationsService>().AsIs().AsSingleton(lifetime);
 
     builder.Treat<IIssuePayloadFilterMatcher>().AsCreated<IssuePayloadFilterMatcher>().AsSingleton(lifetime);
 
@@ -177,6 +178,7 @@ public class CommonIdeDpaScopeConfigurator : IDpaScopeConfigurator
     builder.Build<IndicatorUpdater>();
     builder.Build<HighlightingService>();
     builder.Build<DpaNotificationsService>();
+    builder.Build<ControllerNotificationsService>();
     builder.Build<HighlightingsSettingsSubscription>();
     builder.Build<HighlightingServiceStateUpdater>();
     // The completion source is assigned onto the IDE-owned CompletionComponent, so it is created

@@ -7,6 +7,7 @@ using DPA.Core.DataCollector.EventPipe;
 using DPA.Core.Model;
 using DPA.Core.Presentation;
 using DPA.Core.Processing;
+using DPA.Core.Session;
 using DPA.Core.Settings;
 using DPA.Core.SolutionComponents.DPA;
 using DPA.Core.Storage;
@@ -15,6 +16,7 @@ using JetBrains.Collections.Viewable;
 using JetBrains.DataFlow;
 using JetBrains.Lifetimes;
 using JetBrains.ProjectModel;
+using JetBrains.Rider.Model;
 using JetBrains.Util;
 
 namespace JetBrains.DPA.Ide.Core.Presentation
@@ -168,6 +170,21 @@ namespace JetBrains.DPA.Ide.Core.Presentation
       provider.PresentationCollectorHost.Value = this;
       lifetime.OnTermination(() => provider.PresentationCollectorHost.Value = null);
     }
+  }
+
+  /// <summary>
+  /// The tool window is the front end's: activating one of its tabs shows the window through the model.
+  /// </summary>
+  public class ToolWindowActivator : IToolWindowActivator
+  {
+    private readonly DpaModel myModel;
+
+    public ToolWindowActivator(DpaModel model)
+    {
+      myModel = model;
+    }
+
+    public void Activate(ToolWindowTab issueToolWindow, ISolution solution) => myModel.IsToolWindowVisible.Value = true;
   }
 
   /// <summary>Matches issue payloads against the issues filter.</summary>

@@ -21,7 +21,7 @@ using JetBrains.ReSharper.Psi.Caches;
 using JetBrains.ReSharper.Resources.Shell;
 using JetBrains.TextControl;
 using JetBrains.TextControl.DocumentMarkup;
-using JetBrains.Application.UI.Options;
+using JetBrains.Application.UI.Options.OptionsDialog;
 using DPA.Core.Session;
 using DPA.Core.SolutionComponents;
 using DPA.Core.SolutionComponents.DPA;

@@ -1,18 +1,21 @@
 using DPA.Core.Assembler;
 using DPA.Core.Processing;
 using DPA.Core.Processing.Impl;
+using DPA.Core.Presentation.Impl;
 using DPA.Core.Processing.Impl.ActualIssuesService;
+using DPA.Core.Processing.Impl.CodebaseFilterService;
 using DPA.Core.Processing.Impl.SuspicionMatcherService;
+using DPA.Core.Session;
 using DPA.Core.ShellComponents;
 using DPA.Core.Util.Tasks;
 using JetBrains.Application.Parts;
 using JetBrains.DPA.Ide.Core.IdeEvents;
+using JetBrains.DPA.Ide.Core.Presentation;
 using JetBrains.Common.ArmatureExtension;
 using JetBrains.Lifetimes;
 using JetBrains.ProjectModel;
+using JetBrains.Rider.Model.Notifications;
 using JetBrains.UsageStatistics.FUS.EventLog.Fus;
-using JetBrains.Util;
-using JetBrains.Util.Logging;
 
 namespace JetBrains.DPA.Ide.Core.SolutionComponents
 {
@@ -36,25 +39,34 @@ namespace JetBrains.DPA.Ide.Core.SolutionComponents
   }
 
   /// <summary>
-  /// Shows the analysis notifications; the host has no balloons, so they go to the log.
+  /// Shows the analysis notifications through the front end's notifications model.
   /// </summary>
   [SolutionComponent(Instantiation.DemandAnyThreadSafe)]
   public class IdeNotificationsPublisher : INotificationsPublisher
   {
-    private static readonly ILogger ourLogger = Logger.GetLogger<IdeNotificationsPublisher>();
+    private const string Title = "Dynamic Program Analysis";
+    private readonly NotificationsModel myNotificationsModel;
+
+    public IdeNotificationsPublisher(NotificationsModel notificationsModel)
+    {
+      myNotificationsModel = notificationsModel;
+    }
 
     public void ShowIssuesNotification(bool allocationIssues, bool sqlIssues, bool aspIssues) =>
-      ourLogger.Info($"Dynamic program analysis found issues (allocations: {allocationIssues}, database: {sqlIssues}, ASP.NET: {aspIssues})");
+      Show($"Issues found (allocations: {allocationIssues}, database: {sqlIssues}, ASP.NET: {aspIssues})");
 
-    public void ShowNoEtwHostNotification() => ourLogger.Info("Dynamic program analysis cannot start its collector host");
+    public void ShowNoEtwHostNotification() => Show("The collector host cannot start");
 
-    public void ShowInsufficientResourceEtwNotification() => ourLogger.Info("Dynamic program analysis has too few system resources for its collector");
+    public void ShowInsufficientResourceEtwNotification() => Show("Too few system resources for the collector");
+
+    private void Show(string body) => myNotificationsModel.Notification.Fire(new NotificationModel(Title, body));
   }
 
   /// <summary>
   /// What the product adds to the scopes beside the IDE services: the shell's scheduler manager,
   /// the priority schedulers and the suspicion cache; and to each processing scope the process
-  /// filter, the collector parameters, the thresholds, the sessions, the issues (matcher, merger, archive) and the sessions' scopes;
+  /// filter, the collector parameters, the thresholds, the sessions, the issues (matcher, merger, archive), the filters
+  /// the highlightings show the issues through, the components of each issue type and the sessions' scopes;
   /// and to each presentation scope its processing state, the highlighting switch and the completion source.
   /// </summary>
   [SolutionComponent(Instantiation.DemandAnyThreadSafe)]
@@ -84,6 +96,13 @@ namespace JetBrains.DPA.Ide.Core.SolutionComponents
       scope.Builder.Treat<IMerger>().AsCreated<Merger>().AsSingleton(lifetime);
       scope.Builder.Treat<IIssuesArchive>().AsCreated<IssuesArchive>().AsSingleton(lifetime);
       scope.Builder.Treat<IActualIssuesOverThreshold>().AsCreated<ActualIssuesOverThreshold>().AsSingleton(lifetime);
+      scope.Builder.Treat<ICodebaseFilterService>().AsCreated<CodebaseFilter>().AsSingleton(lifetime);
+      scope.Builder.Treat<IHighlightingFilterService>().AsCreated<HighlightingFilterService>().AsSingleton(lifetime);
+      scope.Builder.Treat<SequencePointAggregator>().AsIs().AsSingleton(lifetime);
+      scope.Builder.Treat<FilterBySequencePoint>().AsIs().AsSingleton(lifetime);
+      scope.Builder.Treat<IToolWindowActivator>().AsCreated<ToolWindowActivator>().AsSingleton(lifetime);
+      scope.RegisterFrontendProcessingScopeIssueComponents(lifetime);
+      scope.RegisterBackendProcessingScopeIssueComponents(lifetime);
       scope.Builder.Treat<ProcessingScope.SessionScopeFactory>().AsInstance((processInfo, inspections, statistics, clrEvents, controlEvents, sessionLifetime) =>
         new SessionScope(sessionLifetime, scope.Builder, processInfo, inspections, statistics, clrEvents, controlEvents));
     }

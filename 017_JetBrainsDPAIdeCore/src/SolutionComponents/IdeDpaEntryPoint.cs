@@ -24,6 +24,7 @@ using JetBrains.Util.Logging;
 using JetBrains.Util.Special;
 using JetBrains.ReSharper.Resources.Shell;
 using JetBrains.Rider.Model;
+using JetBrains.Rider.Model.Notifications;
 
 namespace JetBrains.DPA.Ide.Core.SolutionComponents
 {
