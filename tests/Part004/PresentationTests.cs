@@ -36,6 +36,9 @@ namespace Tests.Part004
       var config = new BuildConfigurationInfo { Identity = new BuildConfigurationId("Debug|Any CPU"), Name = "Debug" };
       Assert.True(SpinWait.SpinUntil(() => ((SolutionScope) facade.Value).TryGetProcessingScope(config) != null, TimeSpan.FromSeconds(10)));
       var scope = (ProcessingScope) ((SolutionScope) facade.Value).TryGetProcessingScope(config);
+      var frontend = protocol.FrontendSolutionModel.GetCurrentSolution().GetDpaModel();
+      // the presentation scope is set up: its highlightings follow the issues from here on
+      Assert.True(SpinWait.SpinUntil(() => frontend.HighlightigsEnabled.Value, TimeSpan.FromSeconds(10)));
 
       var point = new SequencePoint(new SequencePointId(5), new Document(new DocumentId(1), "/work/app/Orders.cs"), 10, 1, 10, 30);
       var samePoint = new SequencePoint(new SequencePointId(5), null, 0, 0, 0, 0);
@@ -55,7 +58,6 @@ namespace Tests.Part004
       highlighting.HighlightingsEnabled.Value = true;
       Assert.Single(highlighting.ActiveIssues);
 
-      var frontend = protocol.FrontendSolutionModel.GetCurrentSolution().GetDpaModel();
       Assert.False(frontend.IsToolWindowVisible.Value);
       filter.Apply(new[] { point.Id }, IssueToolWindow.Database);
       Assert.True(frontend.IsToolWindowVisible.Value);

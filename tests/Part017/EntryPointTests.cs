@@ -1,12 +1,15 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Threading;
+using BeatyBit.Armature;
 using DPA.Core.Settings;
 using DPA.Core.SolutionComponents;
 using DPA.Core.SolutionComponents.DPA;
 using JetBrains.Application.Settings;
 using JetBrains.Application.Threading;
 using JetBrains.DataFlow;
+using JetBrains.Diagnostics;
 using JetBrains.DPA.Ide.Core.IdeEvents;
 using JetBrains.Lifetimes;
 using Xunit;
@@ -35,6 +38,33 @@ namespace Tests.Part017
 
       settings.SetValue(DpaSettings.IsEnabledExpr, false);
       WaitFor(() => facade.Value == null);
+    }
+
+    private sealed class RegistrationErrors : ILogEventListener
+    {
+      public readonly List<string> Messages = new List<string>();
+
+      public void OnLogEvent(LogEvent logEvent)
+      {
+        if (logEvent.Exception?.GetBaseException() is ArmatureException e)
+          lock (Messages) Messages.Add(e.Message);
+      }
+    }
+
+    [Fact]
+    public void ClosingTheSolutionWhileItsScopesAreSetUpStopsTheSetupWithoutErrors()
+    {
+      using var logging = Lifetime.Define();
+      var errors = new RegistrationErrors();
+      LogManager.Instance.AddOmnipresentLogger(logging.Lifetime, errors, LoggingLevel.ERROR);
+      foreach (var delay in new[] { 0, 10, 30, 60, 100, 150, 250, 400 })
+      {
+        using var definition = Lifetime.Define();
+        Host.Program.StartShell(definition.Lifetime).OpenSolution(definition.Lifetime, Directory.CreateTempSubdirectory().FullName);
+        Thread.Sleep(delay);
+      }
+      Thread.Sleep(1000);
+      lock (errors.Messages) Assert.Empty(errors.Messages);
     }
 
     [Fact]
