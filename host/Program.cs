@@ -105,6 +105,12 @@ namespace Host
           case "worker":
             RunWorker(line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries));
             break;
+          case "run":
+            RunProcess(line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries));
+            break;
+          case "collect":
+            Collect(line.Split(new[] { ' ' }, 5, StringSplitOptions.RemoveEmptyEntries));
+            break;
           case "dotmemory":
             RunDotMemory();
             break;

@@ -22,7 +22,7 @@ namespace Tests.Part017
     }
 
     [Fact]
-    public void OpeningTheSolutionRunsTheAnalysisScopeAndSwitchingItOffEndsIt()
+    public void OpeningTheSolutionRunsTheAnalysisAndMediationScopesAndSwitchingItOffEndsThem()
     {
       using var definition = Lifetime.Define();
       var shell = Host.Program.StartShell(definition.Lifetime);
@@ -30,11 +30,14 @@ namespace Tests.Part017
       var facade = solution.GetComponent<DpaProcessorFacadeProvider>().ProcessorFacade;
       var settings = solution.GetComponent<ISettingsStore>().BindToContextLive(definition.Lifetime, ContextRange.ApplicationWide);
 
-      WaitFor(() => facade.Value != null);
-      Assert.Same(facade.Value, solution.GetComponent<SolutionScopeComponent>().SolutionScope);
+      var scopes = solution.GetComponent<SolutionScopeComponent>();
+
+      WaitFor(() => facade.Value != null && scopes.ControllerScope != null);
+      Assert.Same(facade.Value, scopes.SolutionScope);
+      Assert.NotNull(scopes.Mediator);
 
       settings.SetValue(DpaSettings.IsEnabledExpr, false);
-      WaitFor(() => facade.Value == null);
+      WaitFor(() => facade.Value == null && scopes.Mediator == null);
     }
 
     [Fact]

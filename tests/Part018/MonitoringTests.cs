@@ -71,15 +71,13 @@ namespace Tests.Part018
     [Fact]
     public void ProcessStartThroughTheMediatorAddsSessionToTheFrontend()
     {
-      var collector = new Tests.Part004.MediationTests.Collector();
-      var mediator = new RiderMediator(new SequentialScheduler("Mediator", TaskScheduler.Default), new DPA.Core.Util.Tasks.TaskScheduler(myLifetime.Lifetime, null, TaskScheduler.Default, null),
-        collector, collector, new IProcessorFacadeProvider[] { mySolution.GetComponent<MonitoringProcessorFacadeProvider>() }, () => new MediatorSessionId(7),
-        collector, new SessionSignals(), new DpaSolutionStatistics(new DpaUsagesCollector(new FeatureUsageLogger())), myLifetime.Lifetime);
+      var mediator = Host.HostCommands.Mediator(mySolution);
       var listener = new ProcessListenerEvents();
 
-      Assert.True(mediator.OnProcessStarting(new BuildConfigurationInfo { Name = "Debug | Any CPU" }, true, "/app/App.exe", new StartingEnvironmentVars(), listener).Wait(TimeSpan.FromSeconds(10)));
+      var result = mediator.OnProcessStarting(Tests.Part004.MediationTests.ActiveConfiguration, true, "/app/App.exe", new StartingEnvironmentVars(), listener);
 
-      Assert.True(myFrontend.DotNetSessions[7].UnderDebug);
+      Assert.True(result.Wait(TimeSpan.FromSeconds(10)));
+      Assert.True(myFrontend.DotNetSessions[(long) result.Result.SessionId].UnderDebug);
       ((IProcessListener) listener).ProcessNotStarted();
     }
 

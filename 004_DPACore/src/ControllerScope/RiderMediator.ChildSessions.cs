@@ -45,7 +45,8 @@ namespace DPA.Core.ControllerScope
       }
 
       var processListenerEvents = new ProcessListenerEvents();
-      StartLocalCollectorSession(sessionId, DpaAppliedMode.EnabledAwaitProfiler, myCollectorControllerProvider.CollectorController.Value,
+      var (collectorController, dpaAppliedMode) = myCollectorControllerProvider.GetController();
+      StartLocalCollectorSession(sessionId, dpaAppliedMode, collectorController,
         collectorParameters, clrEvents, controlEvents, processListenerEvents, sessionStatistics);
       processListenerEvents.StartNotified.Fire(monitoringProcessInfo.ProcessId);
       monitoringProcessInfo.Lifetime.OnTermination(() => processListenerEvents.ProcessWillTerminate.Fire(monitoringProcessInfo.ProcessExited.Value));

@@ -89,9 +89,9 @@ namespace DPA.Core.ControllerScope
                                                        IProcessListenerEvents processListenerEvents)
     {
       var sessionId = mySessionIdFactory();
-      var sessionStatistics = mySolutionStatistics.CreateNewSession();
+      var sessionStatistics = mySolutionStatistics.CreateSessionStatistics(buildConfigurationInfo, debug);
       var logger = ourLogger.GetSublogger($"Mediator_Local_{sessionId}");
-      var (collectorController, dpaAppliedMode) = (myCollectorControllerProvider.CollectorController.Value, DpaAppliedMode.EnabledAwaitProfiler);
+      var (collectorController, dpaAppliedMode) = myCollectorControllerProvider.GetController();
 
       var clrEvents = new ClrEvents();
       var controlEvents = new ControlEvents();
@@ -532,8 +532,8 @@ namespace DPA.Core.ControllerScope
     {
       var sessionId = mySessionIdFactory();
       var logger = ourLogger.GetSublogger($"Mediator_Local_{sessionId}");
-      var sessionStatistics = mySolutionStatistics.CreateNewSession();
-      var (collectorController, dpaAppliedMode) = (myCollectorControllerProvider.CollectorController.Value, DpaAppliedMode.EnabledAwaitProfiler);
+      var sessionStatistics = mySolutionStatistics.CreateSessionStatistics(buildConfigurationInfo, debug);
+      var (collectorController, dpaAppliedMode) = myCollectorControllerProvider.GetController();
 
       var clrEvents = new ClrEvents();
       var controlEvents = new ControlEvents();

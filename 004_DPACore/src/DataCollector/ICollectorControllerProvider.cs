@@ -1,3 +1,4 @@
+using DPA.Core.Session;
 using JetBrains.Annotations;
 using JetBrains.Collections.Viewable;
 
@@ -10,5 +11,10 @@ namespace DPA.Core.DataCollector
     {
         [NotNull]
         IReadonlyProperty<IAsyncCollectorController> CollectorController { get; }
+
+        /// <summary>
+        /// The current controller and the analysis mode its state allows for a run.
+        /// </summary>
+        (IAsyncCollectorController, DpaAppliedMode) GetController();
     }
 }

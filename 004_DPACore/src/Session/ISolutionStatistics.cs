@@ -10,6 +10,10 @@ namespace DPA.Core.Session
   public interface ISolutionStatistics
   {
     ISessionStatistics CreateNewSession();
+    /// <summary>
+    /// A new session's statistics that has logged the run as initiated.
+    /// </summary>
+    ISessionStatistics CreateSessionStatistics(BuildConfigurationInfo buildConfigurationInfo, bool debug);
     void DpaRunCancelled(ExecutionType type, DpaCancelReason cancelReason);
     void IssuesShownInStatusBar();
     void UiShownWithIssuesDetected();

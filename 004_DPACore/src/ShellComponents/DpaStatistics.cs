@@ -17,6 +17,13 @@ namespace DPA.Core.ShellComponents
 
     public ISessionStatistics CreateNewSession() => new DpaSessionStatistics(myCollector, myCollector.GetNewSessionId());
 
+    public ISessionStatistics CreateSessionStatistics(BuildConfigurationInfo buildConfigurationInfo, bool debug)
+    {
+      var statistics = CreateNewSession();
+      statistics.RunInitiated(debug ? ExecutionType.Debug : ExecutionType.Run, ExecutionMode.Start);
+      return statistics;
+    }
+
     public void DpaRunCancelled(ExecutionType type, DpaCancelReason cancelReason) => myCollector.DpaRunCancelled(type, cancelReason);
     public void IssuesShownInStatusBar() => myCollector.IssuesShownInStatusBar();
     public void UiShownWithIssuesDetected() => myCollector.UiShownWithIssuesDetected();

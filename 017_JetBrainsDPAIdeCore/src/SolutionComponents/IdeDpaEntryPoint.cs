@@ -39,6 +39,7 @@ namespace JetBrains.DPA.Ide.Core.SolutionComponents
     private readonly ContainerComponents myContainerComponents;
     private readonly DpaProcessorFacadeProvider myDpaProcessorFacadeProvider;
     private readonly SolutionScopeComponent mySolutionScopeComponent;
+    private readonly IControllerScopeConfigurator myControllerScopeConfigurator;
     static readonly ILogger ourLogger = JetBrains.Util.Logging.Logger.GetLogger<IdeDpaEntryPoint>();
 
     public IdeDpaEntryPoint(
@@ -47,7 +48,8 @@ namespace JetBrains.DPA.Ide.Core.SolutionComponents
       IDpaScopeConfigurator dpaScopeExtension,
       ContainerComponents containerComponents,
       DpaProcessorFacadeProvider dpaProcessorFacadeProvider,
-      SolutionScopeComponent solutionScopeComponent)
+      SolutionScopeComponent solutionScopeComponent,
+      IControllerScopeConfigurator controllerScopeConfigurator)
     {
       myLifetime = lifetime;
       myIsEnabledComponent = isEnabledComponent;
@@ -55,6 +57,7 @@ namespace JetBrains.DPA.Ide.Core.SolutionComponents
       myContainerComponents = containerComponents;
       myDpaProcessorFacadeProvider = dpaProcessorFacadeProvider;
       mySolutionScopeComponent = solutionScopeComponent;
+      myControllerScopeConfigurator = controllerScopeConfigurator;
     }
 
     /// <summary>
@@ -104,6 +107,10 @@ namespace JetBrains.DPA.Ide.Core.SolutionComponents
             // one sees a half-made scope.
             myDpaProcessorFacadeProvider.SetFacade(dpaLifetime, scope);
             mySolutionScopeComponent.SolutionScope = scope;
+            // The mediator of the runs lives as long as the scope, over the scope's services.
+            var controllerScope = new ControllerScope(dpaLifetime, myControllerScopeConfigurator, scope.Builder);
+            controllerScope.Builder.Build<IRiderMediator>();
+            mySolutionScopeComponent.SetControllerScope(dpaLifetime, controllerScope);
             return scope;
           });
 
