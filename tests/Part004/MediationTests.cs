@@ -7,11 +7,16 @@ using DPA.Core.ControllerScope;
 using DPA.Core.Model;
 using DPA.Core.Processing;
 using DPA.Core.Settings;
+using DPA.Core.Session.Impl;
 using DPA.Core.SolutionComponents;
+using DPA.Core.Util;
 using JetBrains.Application;
 using JetBrains.Application.Settings;
+using JetBrains.Etw;
 using JetBrains.Lifetimes;
 using JetBrains.ProjectModel;
+using JetBrains.ReSharper.Feature.Services.Protocol;
+using JetBrains.Rider.Model;
 using JetBrains.UsageStatistics.FUS.EventLog.Fus;
 using Xunit;
 
@@ -55,6 +60,22 @@ namespace Tests.Part004
       Assert.Equal((IssueType.SqlRecordCount, 149L), (issue.Type, issue.Metric));
       var initiated = Assert.Single(shell.Container.GetComponent<FeatureUsageLogger>().Records, r => r.EventId == "initiated");
       Assert.Equal(("Debug", "Start"), (initiated.Data["type"].ToString(), initiated.Data["mode"].ToString()));
+    }
+
+    [Fact]
+    public void ProfilerAttachingToTheRunningProcessStopsItsCollection()
+    {
+      using var definition = Lifetime.Define();
+      var (shell, _, commands, output) = Open(definition.Lifetime);
+      var frontend = shell.Container.GetComponent<ProtocolHost>().FrontendSolutionModel.GetCurrentSolution().GetMonitoringToolModel();
+      commands.Run("run App");
+      var processId = int.Parse(output.ToString().Split("started as ")[1].Split(',')[0]);
+      Assert.NotNull(Collector.Session(processId));
+      Assert.Equal(1, frontend.DotNetSessions.Count);
+
+      Assert.True(ProfilerEventMonitor.ProfilerEvent.Signal(DpaModeDetector.GetProfilerAttachedEventName(processId)));
+
+      Assert.True(SpinWait.SpinUntil(() => Collector.Session(processId) == null && frontend.DotNetSessions.Count == 0, TimeSpan.FromSeconds(20)));
     }
 
     [Fact]
