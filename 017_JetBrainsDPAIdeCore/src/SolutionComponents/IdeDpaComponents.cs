@@ -1,7 +1,4 @@
-using System.Collections.Generic;
-using System.Linq;
 using DPA.Core.Assembler;
-using DPA.Core.ControllerScope;
 using DPA.Core.Processing;
 using DPA.Core.Processing.Impl;
 using DPA.Core.Processing.Impl.ActualIssuesService;
@@ -52,21 +49,6 @@ namespace JetBrains.DPA.Ide.Core.SolutionComponents
     public void ShowNoEtwHostNotification() => ourLogger.Info("Dynamic program analysis cannot start its collector host");
 
     public void ShowInsufficientResourceEtwNotification() => ourLogger.Info("Dynamic program analysis has too few system resources for its collector");
-  }
-
-  /// <summary>
-  /// What the product adds to the controller scope: the solution's processor facade providers (the
-  /// analysis's and the monitoring's).
-  /// </summary>
-  [SolutionComponent(Instantiation.DemandAnyThreadSafe)]
-  public class IdeControllerScopeConfigurator : IControllerScopeConfigurator
-  {
-    private readonly IProcessorFacadeProvider[] myProviders;
-
-    public IdeControllerScopeConfigurator(IEnumerable<IProcessorFacadeProvider> providers) => myProviders = providers.ToArray();
-
-    public void SetupControllerScope(ControllerScope scope, Lifetime lifetime) =>
-      scope.Builder.Treat<IProcessorFacadeProvider[]>().AsInstance(myProviders);
   }
 
   /// <summary>
