@@ -3,99 +3,43 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading;
-using System.Threading.Tasks;
-using DPA.Core.Assembler;
-using DPA.Core.ControllerScope;
-using DPA.Core.DataCollector;
 using DPA.Core.DataCollector.Dal;
 using DPA.Core.Model;
 using DPA.Core.Model.Id;
 using DPA.Core.Model.Issues;
 using DPA.Core.Model.Session;
 using DPA.Core.Processing;
-using DPA.Core.Processing.Impl;
 using DPA.Core.Processing.Impl.SuspicionMatcherService;
 using DPA.Core.Session;
-using DPA.Core.SolutionComponents.DPA;
-using DPA.Core.Util.Tasks;
-using JetBrains.Application.Threading;
-using JetBrains.DPA.Ide.Core.IdeEvents;
-using JetBrains.DPA.Ide.Core.SolutionComponents;
+using JetBrains.Etw;
 using JetBrains.Lifetimes;
 using JetBrains.Metadata.Access;
-using JetBrains.ProjectModel;
-using JetBrains.Util.Concurrency.Threading;
-using Microsoft.Win32.SafeHandles;
 using Xunit;
-using TaskScheduler = DPA.Core.Util.Tasks.TaskScheduler;
 
 namespace Tests.Part004
 {
   public class ActualIssuesTests
   {
-    /// <summary>
-    /// Opens a solution in the host and waits for the processing scope its entry point creates for
-    /// the active configuration.
-    /// </summary>
-    private static (ISolution Solution, DpaProcessorFacadeProvider Provider, BuildConfigurationInfo Config, ProcessingScope Scope) OpenSolution(Lifetime lifetime)
-    {
-      var solution = Host.Program.StartShell(lifetime).OpenSolution(lifetime, System.IO.Directory.CreateTempSubdirectory().FullName);
-      var provider = solution.GetComponent<DpaProcessorFacadeProvider>();
-      Assert.True(SpinWait.SpinUntil(() => provider.ProcessorFacade.Value != null, TimeSpan.FromSeconds(10)));
-      var config = new BuildConfigurationInfo { Identity = new BuildConfigurationId("Debug|Any CPU"), Name = "Debug" };
-      var solutionScope = (SolutionScope) provider.ProcessorFacade.Value;
-      Assert.True(SpinWait.SpinUntil(() => solutionScope.TryGetProcessingScope(config) != null, TimeSpan.FromSeconds(10)));
-      return (solution, provider, config, (ProcessingScope) solutionScope.TryGetProcessingScope(config));
-    }
-
-    private static int ourLastSessionId;
-
-    /// <summary>
-    /// Starts a process through a mediator over the solution's analysis; returns its id and the
-    /// stream the collector was handed.
-    /// </summary>
-    private static (int ProcessId, SessionStream Stream) StartProcess(Lifetime lifetime, ISolution solution, DpaProcessorFacadeProvider provider, BuildConfigurationInfo config)
-    {
-      var collector = new MediationTests.Collector();
-      var mediator = new RiderMediator(new SequentialScheduler("Mediator", System.Threading.Tasks.TaskScheduler.Default),
-        new TaskScheduler(lifetime, null, System.Threading.Tasks.TaskScheduler.Default, null), collector, collector,
-        new IProcessorFacadeProvider[] { provider }, () => new MediatorSessionId(Interlocked.Increment(ref ourLastSessionId)), collector, new SessionSignals(),
-        solution.GetComponent<IdeSolutionStatistics>(), lifetime);
-      var listener = new ProcessListenerEvents();
-      mediator.OnProcessStarting(config, false, "/work/app/App.exe", new StartingEnvironmentVars(), listener).Wait();
-      var processId = Random.Shared.Next(100_000, 1_000_000);
-      ((IProcessListener) listener).StartNotified(processId);
-      Assert.True(collector.ClrSession.Task.Wait(TimeSpan.FromSeconds(10)));
-      return (processId, new SessionStream(lifetime, new SafeFileHandle((IntPtr) collector.ClrSession.Task.Result.Handle.Handle, false)));
-    }
-
     [Fact]
-    public void SuspicionsOverTheThresholdOfTwoSessionsBecomeIssuesMergedByKeyAndTheIndicatorCountsThem()
+    public void SuspicionsOverTheThresholdOfTwoRunsBecomeIssuesMergedByKeyAndTheIndicatorCountsThem()
     {
       using var definition = Lifetime.Define();
-      var (solution, provider, config, scope) = OpenSolution(definition.Lifetime);
-      var issues = scope.Builder.Build<IActualIssuesOverThreshold>().ActualIssues;
-      var locks = solution.GetComponent<IShellLocks>();
-      var counts = new IndicatorIssuesCount(locks, new IssuesThrottlingCounts(scope.Builder.Build<IActualIssuesOverThreshold>(), locks, definition.Lifetime), definition.Lifetime);
+      var (_, solution, commands, output) = MediationTests.Open(definition.Lifetime);
 
       foreach (var (ordersRecords, clientsRecords) in new[] { (150, 3), (400, 130) })
       {
-        var (processId, stream) = StartProcess(definition.Lifetime, solution, provider, config);
-        Guid orders = Guid.NewGuid(), clients = Guid.NewGuid();
-        stream.AppModule(100)
-          .Command(200, orders, 7, "select * from Orders")
-          .CommandEnd(210, EventType.SqlClientSqlCommandDataReaderDisposing, orders, 7, ordersRecords)
-          .Command(300, clients, 7, "select * from Clients")
-          .CommandEnd(310, EventType.SqlClientSqlCommandDataReaderDisposing, clients, 7, clientsRecords)
-          .Event(400, EventType.Finished)
-          .Publish()
-          .Header(processId, CollectFlags.RuntimeMetadata);
-        Assert.True(SpinWait.SpinUntil(() => issues.Values.Sum(issue => issue.Metric) >= ordersRecords - 1, TimeSpan.FromSeconds(20)), "no issues");
+        commands.Run("run App");
+        commands.Run($"collect sql App.Orders.Load {ordersRecords} select * from Orders");
+        commands.Run($"collect sql App.Clients.Load {clientsRecords} select * from Clients");
+        commands.Run("run exit 0");
       }
 
-      Assert.True(SpinWait.SpinUntil(() => counts.Count.Value.IssuesCount == 2, TimeSpan.FromSeconds(20)));
+      var issues = MediationTests.Build<DPA.Core.Processing.IActualIssuesOverThreshold>(solution).ActualIssues;
+      Assert.True(SpinWait.SpinUntil(() => issues.Values.Sum(issue => issue.Metric) == 129 + 399, TimeSpan.FromSeconds(20)));
       Assert.Equal(new[] { 129L, 399L }, issues.Values.Select(issue => issue.Metric).OrderBy(metric => metric));
-      Assert.Equal((2, 2), (counts.Count.Value.SqlIssuesCount, issues.Keys.Count));
+      Assert.All(issues.Values, issue => Assert.Equal(IssueType.SqlRecordCount, issue.Type));
+      Assert.True(SpinWait.SpinUntil(() => output.ToString().Split('\n').Last(line => line.Contains("statusBarInfo")).Contains("issues 2 (allocation 0, sql 2, asp 0)"),
+        TimeSpan.FromSeconds(20)));
     }
 
     private static int Line([CallerLineNumber] int line = 0) => line;
@@ -105,33 +49,28 @@ namespace Tests.Part004
     public void CommandsAreTimedAgainstMillisecondThresholdsWhileTheIssuesAreProcessingAndMatchedIssuesGetSequencePoints()
     {
       using var definition = Lifetime.Define();
-      var (solution, provider, config, scope) = OpenSolution(definition.Lifetime);
-      var actual = scope.Builder.Build<IActualIssuesOverThreshold>();
+      var (_, solution, commands, output) = MediationTests.Open(definition.Lifetime);
+      var actual = MediationTests.Build<IActualIssuesOverThreshold>(solution);
       Assert.Equal(ProcessingState.Ready, actual.State.Value);
 
-      var (processId, stream) = StartProcess(definition.Lifetime, solution, provider, config);
-      var session = Assert.Single(scope.Builder.Build<IActiveSessionsEvents>().Sessions);
+      commands.Run("run App");
+      var collector = Collector.Session(int.Parse(output.ToString().Split("started as ")[1].Split(',')[0]));
+      var session = Assert.Single(MediationTests.Build<IActiveSessionsEvents>(solution).Sessions);
       Assert.Equal(ProcessingState.Processing, actual.State.Value);
       var published = new List<Suspicion>();
       session.OnSuspicion.Advise(definition.Lifetime, published.Add);
-      Guid fast = Guid.NewGuid(), slow = Guid.NewGuid();
-      // 1 ms and 400 ms (in ticks): only the second is over the 300 ms default
-      stream.AppModule(100)
-        .Command(200, fast, 7, "select 1")
-        .CommandEnd(10_200, EventType.SqlClientSqlCommandExecuted, fast, 7)
-        .Command(20_000, slow, 7, "select * from Reports")
-        .CommandEnd(4_020_000, EventType.SqlClientSqlCommandExecuted, slow, 7)
-        .Event(5_000_000, EventType.Finished)
-        .Publish()
-        .Header(processId, CollectFlags.RuntimeMetadata);
+      // 1 ms and 400 ms: only the second is over the 300 ms default
+      collector.SqlCommand("App.Reports.Ping", 1, "select 1", TimeSpan.FromMilliseconds(1));
+      collector.SqlCommand("App.Reports.Load", 1, "select * from Reports", TimeSpan.FromMilliseconds(400));
+      commands.Run("run exit 0");
 
       Assert.True(SpinWait.SpinUntil(() => actual.State.Value == ProcessingState.Ready, TimeSpan.FromSeconds(20)), "still processing");
       var issue = Assert.Single(actual.ActualIssues.Values);
       Assert.Equal((IssueType.SqlCommandDuration, TimeSpan.FromMilliseconds(400).Ticks), (issue.Type, issue.Metric));
 
       // the matcher passes a suspicion under its threshold only when it matches a known issue
-      var matcher = scope.Builder.Build<ISuspicionMatcher>();
-      var known = Assert.Single(published);
+      var matcher = MediationTests.Build<ISuspicionMatcher>(solution);
+      var known = Assert.Single(published, suspicion => suspicion.Type == IssueType.SqlCommandDuration);
       Assert.True(matcher.PrefilterSuspicion(known, session.Info, false));
       Assert.False(matcher.PrefilterSuspicion(new Suspicion<SqlCommandDurationIssuePayload, SqlCommandDurationOccurrencePayload>(IssueType.SqlCommandDuration,
         known.RuntimeStackTrace, new SqlCommandDurationIssuePayload("select 1"), default), session.Info, false));
