@@ -17,8 +17,8 @@ public static class ClipboardFactory
     // registered with Avalonia is used, and other platforms throw.
     return PlatformUtil.RuntimePlatform switch
     {
-      PlatformUtil.Platform.Windows => new OffscreenClipboard(model),
-      PlatformUtil.Platform.Linux or PlatformUtil.Platform.MacOsX => AvaloniaLocator.CurrentMutable.GetService<IClipboard>(),
+      HabitatDetector.JetPlatform.Windows => new OffscreenClipboard(model),
+      HabitatDetector.JetPlatform.Linux or HabitatDetector.JetPlatform.MacOsX => AvaloniaLocator.CurrentMutable.GetService<IClipboard>(),
       _ => throw new ArgumentOutOfRangeException(PlatformUtil.RuntimePlatform.ToString())
     };
   }

@@ -1,3 +1,5 @@
+// Stand-in for the remote rendering of the application's windows (a renderer, not rebuilt): it
+// names each window's input and render links and binds nothing over the protocols it is given.
 using System;
 using JetBrains.Collections.Viewable;
 using JetBrains.Lifetimes;
@@ -7,10 +9,10 @@ using JetBrains.Rider.Model;
 namespace JetBrains.AvaloniaExternal.Host;
 
 /// <summary>
-/// Process-wide binding of the application's windows to the IDE: each main window's input comes
-/// over the IDE protocol and its rendering goes over the render protocol, under links named after
-/// the application and the window; the IDE binds those links when the ready signal lists the
-/// window. Lives until its lifetime ends.
+/// Process-wide names of the links of the application's windows: each main window's input and
+/// rendering links are named after the application and the window, and the ready signal lists
+/// them. The protocols, the window model and the schedulers are not used: no input or rendering
+/// passes. Lives until its lifetime ends.
 /// </summary>
 public sealed class WindowToProtocolBinder
 {

@@ -18,6 +18,7 @@ using JetBrains.RdBackend.Common.Features.ProjectModel.View.Appenders;
 using JetBrains.RdBackend.Common.Features.ProjectModel.View.References;
 using JetBrains.RdBackend.Common.Features.ProjectModel.View.References.Impl;
 using JetBrains.RdBackend.Common.Features.ProjectModel.View.References.Managers;
+using JetBrains.RdBackend.Common.Features.Util.Tree;
 using JetBrains.ReSharper.Resources.Shell;
 using JetBrains.Rider.Backend.Env;
 using JetBrains.Roslyn.Host.Models;

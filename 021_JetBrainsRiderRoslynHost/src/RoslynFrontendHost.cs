@@ -25,6 +25,7 @@ using JetBrains.Rider.Model;
 using JetBrains.Rider.Roslyn.Host.Resources;
 using JetBrains.Roslyn.Host;
 using JetBrains.Roslyn.Host.Models;
+using JetBrains.Roslyn.Host.Threading;
 using JetBrains.Util;
 using JetBrains.Util.Concurrency.Threading;
 using PerformedActionInfo = JetBrains.Rider.Model.PerformedActionInfo;

@@ -347,6 +347,7 @@ namespace JetBrains.DotMemory.Rider.GUI.Assembling
       Builder.Treat<DotMemoryRider>().AsInstance(application);
       Builder.Treat<IFactory>().AsInstance(Factory);
       Builder.Treat<IProperty<RunningMode>>().AsCreatedWith(() => new Property<RunningMode>("RunningMode", RunningMode.Stopped));
+      Builder.Treat<RunnableSolutionProjects>().AsSingleton();
       guiScope.RegisterGlobalScopeHomeServices(lifetime, Factory, shell, Builder);
       guiScope.RegisterWorkspaceScopeUiServices(lifetime, Factory, ProfilingSessionScopes, Builder);
       guiScope.RegisterProbingScopeUiServices(lifetime, Factory, Builder);

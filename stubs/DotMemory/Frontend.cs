@@ -49,7 +49,7 @@ namespace JetBrains.Rider.Frontend
 
       Readiness.Ready.Advise(lifetime, ready => Ready.Value = ready);
       Logger.Message.Advise(lifetime, entry => { lock (LogEntries) LogEntries.Add(entry); });
-      Dialogs.BrowseForOpenFolder.Set(Answer);
+      Dialogs.BrowseForOpenFolder.Set(request => Answer(request) ?? new RdFileSystemPath(""));
       Dialogs.BrowseForOpenFile.Set(Answer);
       Dialogs.BrowseForSaveFile.Set(Answer);
       Dialogs.BrowseForOpenMultipleFiles.Set(request => Answer(request) is { } path ? new List<RdFileSystemPath> { path } : null);
@@ -67,7 +67,8 @@ namespace JetBrains.Rider.Frontend
     public IViewableProperty<ProcessIsReady> Ready { get; } = new ViewableProperty<ProcessIsReady>(null);
     public List<ExternalLogEntry> LogEntries { get; } = new List<ExternalLogEntry>();
 
-    /// <summary>Answers a dialog: the path chosen, or null to cancel. Each request is kept.</summary>
+    /// <summary>Answers a dialog: the path chosen, or null to cancel (a folder dialog is cancelled
+    /// with an empty path). Each request is kept.</summary>
     public Func<FileDialogParams, string> AnswerDialog { get; set; } = _ => null;
     public List<FileDialogParams> DialogRequests { get; } = new List<FileDialogParams>();
 

@@ -14,13 +14,23 @@ using JetBrains.Lifetimes;
 
 namespace JetBrains.Util
 {
+  public static class HabitatDetector
+  {
+    public enum JetPlatform { Unknown, Windows, MacOsX, Linux }
+  }
+
   public static class PlatformUtil
   {
-    public enum Platform { Unknown, Windows, MacOsX, Linux, Unix = Linux }
+    /// <summary>The platforms under the names older callers use.</summary>
+    public static class Platform
+    {
+      public const HabitatDetector.JetPlatform Unknown = HabitatDetector.JetPlatform.Unknown, Windows = HabitatDetector.JetPlatform.Windows,
+        MacOsX = HabitatDetector.JetPlatform.MacOsX, Linux = HabitatDetector.JetPlatform.Linux, Unix = Linux;
+    }
 
     public static bool IsRunningUnderWindows => RuntimePlatform == Platform.Windows;
 
-    public static Platform RuntimePlatform =>
+    public static HabitatDetector.JetPlatform RuntimePlatform =>
       RuntimeInformation.IsOSPlatform(OSPlatform.Windows) ? Platform.Windows :
       RuntimeInformation.IsOSPlatform(OSPlatform.OSX) ? Platform.MacOsX :
       RuntimeInformation.IsOSPlatform(OSPlatform.Linux) ? Platform.Linux : Platform.Unknown;

@@ -1,7 +1,8 @@
 // Stand-in for the platform's project model (JetBrains.ProjectModel, JetBrains.Application.changes,
 // JetBrains.Util.Dotnet.TargetFrameworkIds): the projects of the opened folder are its *.csproj
 // files (in the folder and its direct subfolders) with their name, ProjectGuid, target frameworks
-// and Analyzer items. Nothing changes them while the host runs, so the change manager announces nothing.
+// and Analyzer items. Read again, the solution announces the analyzer references added to or removed
+// from its projects through the change manager.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -45,11 +46,13 @@ namespace JetBrains.Application.changes
     public ChangeMap ChangeMap { get; }
   }
 
-  /// <summary>Would announce a change of one provider (the solution, a document...) to every listener.</summary>
+  /// <summary>Announces a change of one provider (the solution, a document...) to every listener.</summary>
   [ShellComponent]
   public class ChangeManager
   {
     public JetBrains.Collections.Viewable.ISignal<ChangeEventArgs> Changed2 { get; } = new JetBrains.Collections.Viewable.Signal<ChangeEventArgs>();
+
+    public void OnProviderChanged(object provider, object change) => Changed2.Fire(new ChangeEventArgs(new ChangeMap(provider, change)));
   }
 }
 
@@ -120,6 +123,7 @@ namespace JetBrains.ProjectModel
     public IEnumerable<ProjectTargetFramework> GetAllTargetFrameworks() => myFrameworks;
     public IEnumerable<IRoslynAnalyzerReference> GetAnalyzerReferences() => myAnalyzers;
     internal void Add(IRoslynAnalyzerReference reference) => myAnalyzers.Add(reference);
+    internal void Remove(IRoslynAnalyzerReference reference) => myAnalyzers.Remove(reference);
     public override string ToString() => Name;
   }
 
@@ -128,11 +132,37 @@ namespace JetBrains.ProjectModel
   public class SolutionProjects
   {
     private readonly ISolution mySolution;
+    private readonly JetBrains.Application.changes.ChangeManager myChangeManager;
     private List<ProjectImpl> myProjects;
 
-    public SolutionProjects(ISolution solution) { mySolution = solution; }
+    public SolutionProjects(ISolution solution, JetBrains.Application.changes.ChangeManager changeManager)
+    {
+      mySolution = solution;
+      myChangeManager = changeManager;
+    }
 
     public IReadOnlyList<IProject> Projects => myProjects ??= Load();
+
+    /// <summary>Reads the projects again and announces the analyzer references added to or removed
+    /// from each open project (projects added or removed on disk are not followed).</summary>
+    public void Reload()
+    {
+      string Key(IRoslynAnalyzerReference reference) => reference.TargetFrameworkId + "/" + reference.Name;
+      var changes = new List<ProjectModelChange>();
+      foreach (var read in Load())
+      {
+        if (Projects.FirstOrDefault(p => p.Guid == read.Guid) is not ProjectImpl project) continue;
+        var readKeys = read.GetAnalyzerReferences().Select(Key).ToList();
+        var removed = project.GetAnalyzerReferences().Where(r => !readKeys.Contains(Key(r))).ToList();
+        var added = read.GetAnalyzerReferences().Where(r => project.GetAnalyzerReferences().All(old => Key(old) != Key(r)))
+          .Select(r => new RoslynAnalyzerReference(project, r.TargetFrameworkId, r.Name)).ToList();
+        removed.ForEach(project.Remove);
+        added.ForEach(project.Add);
+        var children = removed.Select(r => new ProjectModelChange(r, false, true)).Concat(added.Select(r => new ProjectModelChange(r, true, false))).ToArray();
+        if (children.Length > 0) changes.Add(new ProjectModelChange(project, false, false, children));
+      }
+      if (changes.Count > 0) myChangeManager.OnProviderChanged(mySolution, new ProjectModelChange(null, false, false, changes.ToArray()));
+    }
 
     private List<ProjectImpl> Load()
     {

@@ -1,9 +1,12 @@
-// Stand-in for the IDE backend's project tree view (JetBrains.RdBackend.Common.Features.ProjectModel.View.*):
+// Stand-in for the IDE backend's project tree view (JetBrains.RdBackend.Common.Features.ProjectModel.View.*,
+// the batch cookie of JetBrains.RdBackend.Common.Features.Util.Tree):
 // the tree of items the front end shows. Each project holds, per target framework, an analyzers
 // folder with the project's analyzer references; items are kept by value, under one parent each.
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using JetBrains.Application.changes;
+using JetBrains.Lifetimes;
 using JetBrains.ProjectModel;
 using JetBrains.RdBackend.Common.Features.ProjectModel.View.References.Impl;
 using JetBrains.RdBackend.Common.Features.ProjectModel.View.References.Managers;
@@ -39,15 +42,23 @@ namespace JetBrains.RdBackend.Common.Features.ProjectModel.View
 
     public IEnumerable<object> GetChildrenItems(object item) => myChildren.TryGetValue(item ?? this, out var children) ? children : Enumerable.Empty<object>();
 
-    /// <summary>Nothing watches the stand-in's tree for changes, so a batch of them changes nothing.</summary>
-    public IDisposable CreateBatchCookie() => new Lifetimes.DisposeAction(() => { });
-
     private List<object> Children(object parent)
     {
       parent ??= this;
       if (!myChildren.TryGetValue(parent, out var children)) myChildren[parent] = children = new List<object>();
       return children;
     }
+  }
+}
+
+namespace JetBrains.RdBackend.Common.Features.Util.Tree
+{
+  using JetBrains.RdBackend.Common.Features.ProjectModel.View;
+
+  public static class ProjectModelViewHostEx
+  {
+    /// <summary>Nothing watches the stand-in's tree for changes, so a batch of them changes nothing.</summary>
+    public static IDisposable CreateBatchCookie(this ProjectModelViewHost host) => new Lifetimes.DisposeAction(() => { });
   }
 }
 
@@ -119,14 +130,18 @@ namespace JetBrains.RdBackend.Common.Features.ProjectModel.View.References.Manag
 
 namespace JetBrains.RdBackend.Common.Features.ProjectModel.View.Appenders
 {
-  /// <summary>Puts each project's reference folders and analyzer references into the tree.</summary>
+  /// <summary>Puts each project's reference folders and analyzer references into the tree, and
+  /// follows the analyzer references the solution announces added or removed.</summary>
   [SolutionComponent]
   public class ProjectReferencesAppender
   {
     private readonly Dictionary<IProject, ProjectReferenceManager> myManagers = new Dictionary<IProject, ProjectReferenceManager>();
+    private readonly ProjectModelViewHost myViewHost;
 
-    public ProjectReferencesAppender(ISolution solution, ProjectModelViewHost viewHost)
+    public ProjectReferencesAppender(Lifetime lifetime, ISolution solution, ProjectModelViewHost viewHost, ChangeManager changeManager)
     {
+      myViewHost = viewHost;
+      changeManager.Changed2.Advise(lifetime, args => Follow(args.ChangeMap.GetChange<ProjectModelChange>(solution)));
       foreach (var project in solution.GetAllProjects())
       {
         var manager = myManagers[project] = new ProjectReferenceManager(project);
@@ -139,5 +154,16 @@ namespace JetBrains.RdBackend.Common.Features.ProjectModel.View.Appenders
     }
 
     public ProjectReferenceManager GetManager(IProject project) => myManagers.TryGetValue(project, out var manager) ? manager : null;
+
+    private void Follow(ProjectModelChange change)
+    {
+      if (change == null) return;
+      if (change.ProjectModelElement is IRoslynAnalyzerReference reference && GetManager(reference.GetProject()) is { } manager)
+      {
+        if (change.IsAdded) myViewHost.AddItem(reference, manager.GetFolderMark<AnalyzersFolderMark>(reference.TargetFrameworkId));
+        if (change.IsRemoved) myViewHost.RemoveItemIfExists(reference);
+      }
+      foreach (var child in change.GetChildren()) Follow(child);
+    }
   }
 }

@@ -1,5 +1,6 @@
 // Stand-in for the calls of the protocol framework (JetBrains.Rd.Tasks): one end starts a call, the
 // peer's handler answers it; the result, fault or cancellation travels back under the request id.
+// Also the platform's time span helper (JetBrains.Util.Dotnet.TimeSpans) that a call's wait uses.
 using System;
 using System.Collections.Generic;
 using System.Threading;
@@ -9,6 +10,7 @@ using JetBrains.Lifetimes;
 using JetBrains.Rd.Base;
 using JetBrains.Rd.Util;
 using JetBrains.Serialization;
+using JetBrains.Util.Dotnet.TimeSpans;
 
 namespace JetBrains.Rd.Tasks
 {
@@ -129,7 +131,7 @@ namespace JetBrains.Rd.Tasks
       using (var definition = new LifetimeDefinition())
       {
         var task = Start(definition.Lifetime, request).AsTask();
-        if (Task.WaitAny(new Task[] { task }, wait.TotalMilliseconds >= int.MaxValue ? Timeout.Infinite : (int) wait.TotalMilliseconds) < 0)
+        if (Task.WaitAny(new Task[] { task }, wait.ToTimeoutMilliseconds()) < 0)
           throw new TimeoutException($"{Location}: no answer within {wait}");
         return task.GetAwaiter().GetResult();
       }
@@ -202,7 +204,8 @@ namespace JetBrains.Rd.Tasks
       {
         lock (myAnswering) myAnswering.Remove(id);
         var cancelled = t.IsCanceled || definition.Lifetime.IsNotAlive;
-        definition.Terminate();
+        // A model answered stays bound after the answer, and the handler's lifetime lasts as long.
+        if (cancelled || t.IsFaulted || !(t.Result is IRdBindable)) definition.Terminate();
         if (cancelled) SendOverWire((ctx, writer) => WriteHeader(writer, Cancelled, id));
         else if (t.IsFaulted || (t.Result == null && !ValueCanBeNull))
           SendOverWire((ctx, writer) =>
@@ -219,5 +222,15 @@ namespace JetBrains.Rd.Tasks
       }, TaskContinuationOptions.ExecuteSynchronously);
     }
 
+  }
+}
+
+namespace JetBrains.Util.Dotnet.TimeSpans
+{
+  public static class TimeSpanEx
+  {
+    /// <summary>The span as a wait's timeout in milliseconds: a span too long for one waits forever.</summary>
+    public static int ToTimeoutMilliseconds(this TimeSpan span) =>
+      span.TotalMilliseconds >= int.MaxValue ? Timeout.Infinite : (int) span.TotalMilliseconds;
   }
 }

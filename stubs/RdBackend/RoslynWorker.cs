@@ -1,5 +1,6 @@
 // Stand-in for the IDE backend's link to the code-analysis worker (JetBrains.Rider.Backend.Env,
-// JetBrains.Rider.Backend.Features, JetBrains.Platform.RdFramework.Impl): while Roslyn is enabled a worker is connected. The worker is
+// JetBrains.Rider.Backend.Features, JetBrains.Platform.RdFramework.Impl,
+// JetBrains.Roslyn.Host.Threading): while Roslyn is enabled a worker is connected. The worker is
 // a host program: here it is the other end of a protocol pair in this process, whose model
 // (WorkerModel) the host example or a test plays.
 using System;
@@ -100,11 +101,20 @@ namespace JetBrains.Rider.Backend.Features
 
 namespace JetBrains.Platform.RdFramework.Impl
 {
-  /// <summary>The dispatcher of the IDE protocol. The stand-in's protocol values flow through any
-  /// scheduler, so allowing one changes nothing.</summary>
+  /// <summary>The dispatcher of the IDE protocol.</summary>
   [ShellComponent]
   public class ShellRdDispatcher
   {
-    public void AllowScheduler(Lifetime lifetime, IScheduler scheduler) { }
+  }
+}
+
+namespace JetBrains.Roslyn.Host.Threading
+{
+  using JetBrains.Platform.RdFramework.Impl;
+
+  public static class ShellRdDispatcherEx
+  {
+    /// <summary>The stand-in's protocol values flow through any scheduler, so allowing one changes nothing.</summary>
+    public static void AllowScheduler(this ShellRdDispatcher dispatcher, Lifetime lifetime, IScheduler scheduler) { }
   }
 }

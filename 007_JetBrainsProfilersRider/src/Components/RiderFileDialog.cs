@@ -13,6 +13,7 @@ using JetBrains.Rd.Tasks;
 using JetBrains.Rider.Model.Dialog;
 using JetBrains.Rider.Model.UIAutomation;
 using JetBrains.Util;
+using JetBrains.Util.Dotnet.TimeSpans;
 using ChooseFileType = JetBrains.Application.UI.Controls.FileSystem.ChooseFileType;
 
 
