@@ -106,7 +106,7 @@ namespace Host
             RunWorker(line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries));
             break;
           case "dotmemory":
-            RunDotMemory();
+            RunDotMemory(words.Length > 1 ? words[1] : null);
             break;
           default:
             myOut.WriteLine($"Unknown command '{words[0]}'");
@@ -158,7 +158,7 @@ namespace Host
     private void RunModel(string[] words)
     {
       var path = words[2].Split('.');
-      var member = path.Skip(1).Aggregate(FrontendModel(myShell.Assemblies.SelectMany(a => a.GetTypes()).FirstOrDefault(t => t.Name == path[0] && typeof(RdExtBase).IsAssignableFrom(t)) ?? throw new ArgumentException($"No model '{path[0]}'")),
+      var member = path.Skip(1).Aggregate(FrontendModel(myShell.Assemblies.SelectMany(a => a.GetTypes()).FirstOrDefault(t => t.Name == path[0] && typeof(RdBindableBase).IsAssignableFrom(t)) ?? throw new ArgumentException($"No model '{path[0]}'")),
         (parent, name) => ((RdBindableBase) parent).FindChild(name) ?? throw new ArgumentException($"No member '{name}' in {parent}"));
       var type = member.GetType();
       var argument = type.IsGenericType && words[1] != "print" ? Parse(type.GetGenericArguments()[0], words.Length > 3 ? words[3] : "") : null;
@@ -166,7 +166,11 @@ namespace Host
       {
         case "set": type.GetProperty("Value").SetValue(member, argument); break;
         case "fire": type.GetMethod("Fire").Invoke(member, new[] { argument }); break;
-        case "call": myOut.WriteLine($"{words[2]} -> {Show(type.GetMethod("Sync").Invoke(member, new[] { argument, null }))}"); break;
+        case "call":
+          var result = type.GetMethod("Sync").Invoke(member, new[] { argument, null });
+          if (result is RdBindableBase) myModels[result.GetType()] = result; // an answered model is reached by its type name
+          myOut.WriteLine($"{words[2]} -> {Show(result)}");
+          break;
         default: myOut.WriteLine(((IPrintable) member).PrintToString()); break;
       }
     }
@@ -205,10 +209,11 @@ namespace Host
       return constructor.Invoke(constructor.GetParameters().Select((p, i) => Parse(p.ParameterType, parts[i].Trim())).ToArray());
     }
 
-    /// <summary>Plays the code-analysis worker: "worker session" opens a session of the solution's
-    /// projects, "worker state Ready|Scheduled" reports readiness, "worker analyzer add|remove Id
-    /// Assembly" changes its analyzer map, "worker exit" ends it; then prints the analysis state and
-    /// the analyzer diagnostics in the project tree.</summary>
+    /// <summary>Plays the code-analysis worker: "worker session" has the solution read its projects
+    /// again (announcing the analyzer references changed) and opens a session of them, "worker state
+    /// Ready|Scheduled" reports readiness, "worker analyzer add|remove Id Assembly" changes its
+    /// analyzer map, "worker profile" offers self-profiling, "worker exit" ends it; then prints the
+    /// analysis state and the analyzer diagnostics in the project tree.</summary>
     private void RunWorker(string[] words)
     {
       var workerHost = mySolution.GetComponent<RiderWorkerHost>();
@@ -216,6 +221,7 @@ namespace Host
       switch (words[1])
       {
         case "session":
+          mySolution.GetComponent<SolutionProjects>().Reload();
           workerHost.WorkerModel.Session.Value = session = new RoslynProjectSession();
           foreach (var project in mySolution.GetAllProjects())
           {
@@ -239,6 +245,9 @@ namespace Host
         case "analyzer":
           session.Analyzers.Remove($"{words[4]}:{words[3]}");
           break;
+        case "profile":
+          OfferSelfProfiling(workerHost.WorkerModel);
+          break;
         case "exit":
           workerHost.KillWorker();
           break;
@@ -251,9 +260,10 @@ namespace Host
     }
 
     /// <summary>Plays the IDE front end for the memory profiler's UI process: starts the process
-    /// against the front end's loopback ports, prints the windows it reports ready, and asks the
-    /// process to terminate.</summary>
-    private void RunDotMemory()
+    /// against the front end's loopback ports, prints the windows it reports ready, selects the
+    /// theme given (printing the errors the process logs to the front end), and asks the process to
+    /// terminate.</summary>
+    private void RunDotMemory(string theme)
     {
       using var definition = Lifetime.Define(myShell.Lifetime);
       var frontend = new ExternalAppFrontend(definition.Lifetime, "dotMemory");
@@ -267,6 +277,14 @@ namespace Host
       if (!ready.Wait(TimeSpan.FromSeconds(60))) throw new TimeoutException("The memory profiler did not report ready");
       foreach (var window in frontend.Ready.Value.Windows)
         myOut.WriteLine($"Window '{window.Id}' ready: input {window.InputProtocolLink}, render {window.ServerProtocolLink}");
+      if (theme != null)
+      {
+        frontend.WindowManagement.CurrentTheme.Value = Enum.Parse<ExternalAppTheme>(theme, true);
+        System.Threading.Thread.Sleep(2000);
+        lock (frontend.LogEntries)
+          foreach (var entry in frontend.LogEntries.Where(e => e.Type == ExternalLogEntryType.Error))
+            myOut.WriteLine($"[log] {entry.Message.Split('\n')[0]}");
+      }
       frontend.Readiness.TerminateLifetime.Fire(Unit.Instance);
       myOut.WriteLine(process.WaitForExit(30000) ? $"The memory profiler exited with {process.ExitCode}" : "The memory profiler did not exit");
     }

@@ -5,6 +5,7 @@ using JetBrains.Application.Progress;
 using JetBrains.Application.UI.Controls.FileSystem;
 using JetBrains.AvaloniaExternal.Host.Theming;
 using JetBrains.Core;
+using JetBrains.dotMemory.Model.Interface;
 using JetBrains.DotMemory.Rider.GUI.Assembling;
 using JetBrains.Lifetimes;
 using JetBrains.Profilers.Rider;
@@ -52,6 +53,11 @@ namespace Tests.Part007
       var dialogs = scope.Factory.Create<ICommonFileDialogs>();
       Assert.Equal("/snapshots/app.dmw", dialogs.BrowseForOpenFile("Open snapshot", ChooseFileType.AllFilesOnly).FullPath);
       Assert.Equal("Open snapshot", frontend.DialogRequests.Single().Title);
+      // A cancelled folder dialog gives no folder.
+      frontend.AnswerDialog = request => null;
+      Assert.Null(dialogs.BrowseForFolder());
+      // The snapshot filter lists every snapshot while filtering by solution is off.
+      Assert.True(scope.Factory.Create<ISnapshotFilterFactory>().CreateFilter()("App"));
 
       // A task's progress reaches the background tasks model, and the task leaves it when done.
       var executed = scope.Factory.Create<ITaskExecutor>().ExecuteTask("Collect", TaskCancelable.Yes, progress =>
@@ -66,6 +72,10 @@ namespace Tests.Part007
       frontend.WindowManagement.CurrentTheme.Value = ExternalAppTheme.Darcula;
       var themeLoader = Program.Shell.GetComponent<IThemeLoader>();
       WaitFor(() => themeLoader.ThemeSelected.Value == SupportedThemes.Darcula && themeLoader.IsDark);
+      // An unknown theme is logged to the front end and leaves the current one.
+      frontend.WindowManagement.CurrentTheme.Value = (ExternalAppTheme) 42;
+      WaitFor(() => { lock (frontend.LogEntries) return frontend.LogEntries.Any(e => e.Message.Contains("Not supported theme: 42")); });
+      Assert.Equal(SupportedThemes.Darcula, themeLoader.ThemeSelected.Value);
 
       // Errors are forwarded to the front end's log, warnings are not.
       Logger.GetLogger("Part007").Warn("just a warning");

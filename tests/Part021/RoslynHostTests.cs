@@ -21,6 +21,7 @@ namespace Tests.Part021
     private readonly RiderWorkerHost myWorkerHost;
     private readonly RoslynFrontendModel myFrontend;
     private readonly IProject myProject;
+    private readonly Host.HostCommands myHost;
 
     public RoslynHostTests()
     {
@@ -29,6 +30,7 @@ namespace Tests.Part021
         "<Project><PropertyGroup><TargetFramework>net8.0</TargetFramework></PropertyGroup><ItemGroup><Analyzer Include='lib/Checks.dll' /></ItemGroup></Project>");
       var shell = Host.Program.StartShell(myLifetime.Lifetime);
       mySolution = shell.OpenSolution(myLifetime.Lifetime, folder);
+      myHost = new Host.HostCommands(shell, mySolution, TextWriter.Null);
       myWorkerHost = mySolution.GetComponent<RiderWorkerHost>();
       myFrontend = shell.Container.GetComponent<ProtocolHost>().FrontendSolutionModel.GetCurrentSolution().GetRoslynFrontendModel();
       myProject = mySolution.GetAllProjects().Single();
@@ -93,6 +95,24 @@ namespace Tests.Part021
     }
 
     [Fact]
+    public void SelfProfilingSessionRelaysStatusResultAndStop()
+    {
+      myHost.Run("worker profile");
+      WaitFor(() => myFrontend.SelfProfilingModelIsReady.Value);
+      var session = myFrontend.StartProfilingSession.Sync(new ProfilingSessionArg("Timeline", "/tmp/snapshots"));
+      // The relays outlive the call's answer: status, the front end's stop and the result pass.
+      WaitFor(() => session.Status.Value == "Profiling Timeline");
+      session.Stop.Fire(JetBrains.Core.Unit.Instance);
+      WaitFor(() => session.Result.Value == "/tmp/snapshots/Timeline.snapshot");
+    }
+
+    private static void WaitFor(System.Func<bool> condition)
+    {
+      var deadline = System.DateTime.UtcNow.AddSeconds(30);
+      while (!condition()) { Assert.True(System.DateTime.UtcNow < deadline, "timed out"); System.Threading.Thread.Sleep(20); }
+    }
+
+    [Fact]
     public void AnalyzerDiagnosticsFollowTheWorkerAnalyzerMapUnderTheSameKey()
     {
       var session = OpenWorkerSession();
@@ -116,6 +136,19 @@ namespace Tests.Part021
       // Switching the worker off removes every diagnostic from the tree.
       myWorkerHost.SetRoslynEnabled(false);
       Assert.Empty(Diagnostics());
+    }
+
+    [Fact]
+    public void AnAnalyzerReferenceAddedOnDiskGetsTheWorkersDiagnosticWhenTheSolutionReadsItsProjects()
+    {
+      var analyzer = new RoslynAnalyzer("STY001", "Style", "Title", "", "");
+      analyzer.Projects.Add(new RoslynProjectToTargetFramework(myProject.Guid, "App", "net8.0"));
+      OpenWorkerSession().Analyzers.Add("Style:STY001", analyzer);
+      File.WriteAllText(myProject.Location, File.ReadAllText(myProject.Location).Replace("</ItemGroup>", "<Analyzer Include='lib/Style.dll' /></ItemGroup>"));
+      // A new session has the solution read its projects: the added reference is announced.
+      myHost.Run("worker session");
+      var reference = myProject.GetAnalyzerReferences().Single(r => r.Name == "Style");
+      Assert.Equal(new[] { "STY001" }, mySolution.GetComponent<ProjectModelViewHost>().GetChildrenItems(reference).OfType<IRoslynAnalyzerDiagnostic>().Select(d => d.Name));
     }
   }
 }
