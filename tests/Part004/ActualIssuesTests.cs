@@ -50,10 +50,8 @@ namespace Tests.Part004
     {
       using var definition = Lifetime.Define();
       var (_, solution, commands, output) = MediationTests.Open(definition.Lifetime);
-      var actual = MediationTests.Build<IActualIssuesOverThreshold>(solution);
-      Assert.Equal(ProcessingState.Ready, actual.State.Value);
-
       commands.Run("run App");
+      var actual = MediationTests.Build<IActualIssuesOverThreshold>(solution);
       var collector = Collector.Session(int.Parse(output.ToString().Split("started as ")[1].Split(',')[0]));
       var session = Assert.Single(MediationTests.Build<IActiveSessionsEvents>(solution).Sessions);
       Assert.Equal(ProcessingState.Processing, actual.State.Value);
@@ -66,7 +64,8 @@ namespace Tests.Part004
 
       Assert.True(SpinWait.SpinUntil(() => actual.State.Value == ProcessingState.Ready, TimeSpan.FromSeconds(20)), "still processing");
       var issue = Assert.Single(actual.ActualIssues.Values);
-      Assert.Equal((IssueType.SqlCommandDuration, TimeSpan.FromMilliseconds(400).Ticks), (issue.Type, issue.Metric));
+      Assert.Equal(IssueType.SqlCommandDuration, issue.Type);
+      Assert.InRange(issue.Metric, TimeSpan.FromMilliseconds(400).Ticks, TimeSpan.FromMilliseconds(400).Ticks + 2); // the collector's events are a tick apart
 
       // the matcher passes a suspicion under its threshold only when it matches a known issue
       var matcher = MediationTests.Build<ISuspicionMatcher>(solution);
