@@ -120,7 +120,9 @@ namespace Host
     {
       var indicator = mySolution.GetComponent<ICoverageIndicatorViewModel>();
       indicator.Enable.Value = true;
-      Thread.Sleep(500); // the indicator groups its updates over 100 ms
+      // the indicator groups its updates over 100 ms: read it once a run in progress has ended
+      SpinWait.SpinUntil(() => (indicator.State.Value & CoverageIndicatorState.InProgressNormal) == 0, TimeSpan.FromSeconds(20));
+      Thread.Sleep(500);
       myOut.WriteLine($"Indicator {indicator.State.Value}: {indicator.Tooltip.Value}");
     }
 

@@ -1,4 +1,6 @@
+using System;
 using System.Linq;
+using System.Threading;
 using JetBrains.Lifetimes;
 using JetBrains.ReSharper.UnitTestFramework;
 using JetBrains.ReSharper.UnitTestFramework.Elements;
@@ -26,11 +28,12 @@ namespace Tests.Part013
       commands.Run("continuous run");
       var facade = solution.GetComponent<IUnitTestingFacade>();
       UnitTestResultOutcome? Result(int test) => facade.ResultManager.GetResult(facade.GetContinuousTestingSession(), tests[test].Id);
-      Assert.Equal((UnitTestResultOutcome.Success, UnitTestResultOutcome.Success), (Result(0), Result(2)));
+      Assert.True(SpinWait.SpinUntil(() => Result(2) == UnitTestResultOutcome.Success, TimeSpan.FromSeconds(20)));
+      Assert.Equal(UnitTestResultOutcome.Success, Result(0));
 
       commands.Run("set ContinuousTestingSettings.ContinuousTestingMode RunAll");
       commands.Run("continuous run");
-      Assert.Equal(UnitTestResultOutcome.Failed, Result(0));
+      Assert.True(SpinWait.SpinUntil(() => Result(0) == UnitTestResultOutcome.Failed, TimeSpan.FromSeconds(20)));
     }
   }
 }
