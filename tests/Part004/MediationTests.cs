@@ -31,8 +31,21 @@ namespace Tests.Part004
     {
       var shell = Host.Program.StartShell(lifetime);
       var solution = shell.OpenSolution(lifetime, Directory.CreateTempSubdirectory().FullName);
-      var output = new StringWriter();
-      return (shell, solution, new Host.HostCommands(shell, solution, TextWriter.Synchronized(output)), output);
+      var output = new HostOutput();
+      return (shell, solution, new Host.HostCommands(shell, solution, output.Writer), output);
+    }
+
+    /// <summary>What the host prints, written from the protocol's threads and read while they write.</summary>
+    internal sealed class HostOutput : StringWriter
+    {
+      public HostOutput() => Writer = Synchronized(this);
+
+      public TextWriter Writer { get; }
+
+      public override string ToString()
+      {
+        lock (Writer) return base.ToString();
+      }
     }
 
     internal static T Build<T>(SolutionImpl solution) =>
