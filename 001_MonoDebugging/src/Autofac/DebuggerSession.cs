@@ -71,6 +71,7 @@ namespace Mono.Debugging.Autofac
         else
           builder.RegisterType(type).AsSelf().AsImplementedInterfaces().SingleInstance().WithParameter(logger).PropertiesAutowired(injected, true);
       }
+      builder.RegisterType<HeuristicPathResolver>().SingleInstance();
       register?.Invoke(builder);
       myContainer = builder.Build();
       lifetime.OnTermination(myContainer);
@@ -88,6 +89,8 @@ namespace Mono.Debugging.Autofac
     public ISignal<string> DebuggerOutput { get; } = new Signal<string>();
     public ISignal<ModuleLoadedEventArgs> ModuleLoaded { get; } = new Signal<ModuleLoadedEventArgs>();
     public ISignal<ModuleLoadedEventArgs> ModuleUnloaded { get; } = new Signal<ModuleLoadedEventArgs>();
+    /// <summary>A stop or the exit of the debuggee.</summary>
+    public ISignal<TargetEventArgs> TargetEvent { get; } = new Signal<TargetEventArgs>();
 
     public T GetComponent<T>() where T : class => myContainer.Resolve<T>();
     public T TryGetComponent<T>() where T : class => myContainer.ResolveOptional<T>();

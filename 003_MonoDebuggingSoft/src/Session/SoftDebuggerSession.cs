@@ -45,12 +45,7 @@ namespace Mono.Debugging.Soft
     /// <param name="userAssemblyNames">Names of the assemblies that are user code, null when all are.</param>
     /// <param name="register">The caller's registrations, such as the IDE's ITypeDebugInfoProvider.</param>
     public SoftDebuggerSession(Lifetime lifetime, VirtualMachine virtualMachine, IEnumerable<string> userAssemblyNames = null, Action<ContainerBuilder> register = null)
-      : base(lifetime, new SoftDebuggerType(), new[] { typeof(DebuggerSession).Assembly, typeof(SoftDebuggerSession).Assembly },
-             builder =>
-             {
-               builder.RegisterType<HeuristicPathResolver>().SingleInstance();
-               register?.Invoke(builder);
-             })
+      : base(lifetime, new SoftDebuggerType(), new[] { typeof(DebuggerSession).Assembly, typeof(SoftDebuggerSession).Assembly }, register)
     {
       VirtualMachine = virtualMachine;
       UserAssemblyNames = userAssemblyNames?.ToHashSet();
@@ -70,8 +65,6 @@ namespace Mono.Debugging.Soft
     /// <summary>The loaded assemblies that are user code.</summary>
     public List<AssemblyMirror> AssemblyFilters { get; } = new List<AssemblyMirror>();
     public bool IsStarted { get; private set; }
-    /// <summary>A stop or the exit of the debuggee.</summary>
-    public ISignal<TargetEventArgs> TargetEvent { get; } = new Signal<TargetEventArgs>();
 
     public SoftTypeLoadManager TypeLoadManager => GetComponent<SoftTypeLoadManager>();
     public SoftBreakpointsManager BreakpointsManager => GetComponent<SoftBreakpointsManager>();

@@ -147,12 +147,7 @@ namespace Mono.Debugging.Win32
 
     /// <param name="register">The caller's registrations: the IDE's providers (type debug info, output assemblies...).</param>
     public CorDebuggerSession(Lifetime lifetime, ICorDebugProcess process, Action<ContainerBuilder> register = null)
-      : base(lifetime, new CorDebuggerType(), new[] { typeof(DebuggerSession).Assembly, typeof(CorDebuggerSession).Assembly },
-             builder =>
-             {
-               builder.RegisterType<HeuristicPathResolver>().SingleInstance();
-               register?.Invoke(builder);
-             })
+      : base(lifetime, new CorDebuggerType(), new[] { typeof(DebuggerSession).Assembly, typeof(CorDebuggerSession).Assembly }, register)
     {
       CorProcess = process;
       QueuedTasks = new CorQueuedTasks(lifetime);
@@ -176,7 +171,6 @@ namespace Mono.Debugging.Win32
     public bool IsEvalOnBreak { get; set; }
     public List<EvaluationInfo> EvaluationInfos { get; } = new List<EvaluationInfo>();
 
-    public ISignal<TargetEventArgs> TargetEvent { get; } = new Signal<TargetEventArgs>();
     public ISignal<Unit> OnBreakOnEvaluation { get; } = new Signal<Unit>();
     public ISignal<CorThread> CrossThreadDependencyNotified { get; } = new Signal<CorThread>();
 
