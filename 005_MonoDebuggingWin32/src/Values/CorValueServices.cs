@@ -170,7 +170,7 @@ namespace Mono.Debugging.Win32.Values
           generic.GetValue(out var primitive);
           return primitive is string text ? $"\"{text}\"" : primitive is bool flag ? (flag ? "true" : "false") : Convert.ToString(primitive, CultureInfo.InvariantCulture);
         default:
-          return "{" + (GetInstanceType(value)?.FullName ?? CorMethodCall.UnknownTypeName) + "}";
+          return "{" + CorDebuggerSessionEx.GetTypeName(Session, value.Value.GetExactType()) + "}";
       }
     }
 
