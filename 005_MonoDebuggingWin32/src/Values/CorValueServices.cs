@@ -94,7 +94,8 @@ namespace Mono.Debugging.Win32.Values
 
     private ICorDebugValue[] GetInvocationList(IValueFetchOptions options)
     {
-      var field = Services.GetTypeAndBaseTypes(ValueReference.GetValue(options).Value).SelectMany(t => t.GetFields()).FirstOrDefault(f => f.Name == "_invocationList");
+      var type = CorMetadataUtil.GetMetadataType(ValueReference.GetValue(options).Value.GetExactType(), Services.Session);
+      var field = type.GetBaseTypes().SelectMany(t => t.Type.GetFields()).FirstOrDefault(f => f.Name == "_invocationList");
       if (!(field != null && GetField(field, options) is ICorDebugArrayValue array))
         return null;
       array.GetCount(out var count);
@@ -139,23 +140,15 @@ namespace Mono.Debugging.Win32.Values
     }
 
     public CorDebuggerSession Session { get; }
-    public TimeSpan EvaluationTimeout { get; set; } = TimeSpan.FromSeconds(10);
 
     public IValueRole GetPrimaryRole(IValueReference<ICorValue> reference, IValueFetchOptions options)
     {
       var value = reference.GetValue(options)?.Value;
       if (!(value is ICorDebugObjectValue))
         return new CorValueRole(reference);
-      return GetTypeAndBaseTypes(value).Any(t => t.FullyQualifiedName == "System.Delegate")
+      return CorMetadataUtil.GetMetadataType(value.GetExactType(), Session).IsDelegate()
         ? new CorDelegateValueRole(reference, this)
         : new CorObjectValueRole(reference, this);
-    }
-
-    /// <summary>The value's class and its base classes, as metadata declares them.</summary>
-    public IEnumerable<IMetadataTypeInfo> GetTypeAndBaseTypes(ICorDebugValue value)
-    {
-      for (var info = (CorMetadataUtil.GetMetadataType(value.GetExactType(), Session) as IMetadataClassType)?.Type; info != null; info = info.Base?.Type)
-        yield return info;
     }
 
     public IMetadataTypeLite GetInstanceType(ICorValue value) => value == null ? null : CorMetadataUtil.GetMetadataType(value.Value.GetExactType(), Session).ToLite();
@@ -182,7 +175,7 @@ namespace Mono.Debugging.Win32.Values
           yield return field;
     }
 
-    /// <summary>Creates the object on the active thread: the runtime runs the constructor, the session waits for its completion.</summary>
+    /// <summary>Creates the object on the active thread: the runtime runs the constructor, the session waits for its completion as long as its evaluation options allow.</summary>
     public ICorValue CreateInstance(IStackFrame frame, IMetadataMethodLite constructor, ICorValue[] arguments, IValueFetchOptions options)
     {
       var owner = constructor.OwnerType;
@@ -193,7 +186,7 @@ namespace Mono.Debugging.Win32.Values
       thread.Thread.Thread.CreateEval(out var eval);
       var call = new CorParameterizedConstructorMethodCall(Session, function, typeArguments, arguments.Select(a => a?.Value).ToArray(), thread, options, eval);
       Session.QueuedTasks.QueueRuntimeEventToMainThread("Create " + owner.FullName, call.Invoke);
-      return SimpleCorValue.Create(call.WaitForResult(EvaluationTimeout));
+      return SimpleCorValue.Create(call.WaitForResult(TimeSpan.FromMilliseconds(Session.Options.EvaluationOptions.EvaluationTimeout)));
     }
   }
 }
