@@ -233,8 +233,10 @@ namespace Mono.Debugging.Client.DebuggerOptions
       var copy = new EvaluationOptions
       {
         NamespaceImports = options.NamespaceImports, AllowCachingCompilationResult = options.AllowCachingCompilationResult,
-        AllowTargetInvoke = options.AllowTargetInvoke, ExtraAssemblyInfos = options.ExtraAssemblyInfos
+        AllowTargetInvoke = options.AllowTargetInvoke, ExtraAssemblyInfos = options.ExtraAssemblyInfos, DFATimeout = options.DFATimeout
       };
+      if (options is EvaluationOptions evaluationOptions)
+        copy.EvaluationTimeout = evaluationOptions.EvaluationTimeout;
       change(copy);
       return copy;
     }
