@@ -77,6 +77,7 @@ namespace Host
     {
       var words = line.Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
       if (words.Length == 0) return;
+      var allWords = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
       try
       {
         switch (words[0])
@@ -104,10 +105,10 @@ namespace Host
             RunModel(line.Split(new[] { ' ' }, 4, StringSplitOptions.RemoveEmptyEntries));
             break;
           case "worker":
-            RunWorker(line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries));
+            RunWorker(allWords);
             break;
           case "run":
-            RunProcess(line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries));
+            RunProcess(allWords);
             break;
           case "collect":
             Collect(line.Split(new[] { ' ' }, 5, StringSplitOptions.RemoveEmptyEntries));
@@ -116,22 +117,22 @@ namespace Host
             RunDotMemory(words.Length > 1 ? words[1] : null);
             break;
           case "test":
-            AddTest(line.Split(' ', StringSplitOptions.RemoveEmptyEntries));
+            AddTest(allWords);
             break;
           case "launch":
-            Launch(line.Split(' ', StringSplitOptions.RemoveEmptyEntries));
+            Launch(allWords);
             break;
           case "continuous":
             Continuous(words[1]);
             break;
           case "build":
-            Build(line.Split(' ', StringSplitOptions.RemoveEmptyEntries));
+            Build(allWords);
             break;
           case "daemon":
             Daemon(words[1]);
             break;
           case "exclude":
-            Exclude(line.Split(' ', StringSplitOptions.RemoveEmptyEntries));
+            Exclude(allWords);
             break;
           case "coverage":
             ShowCoverage();
