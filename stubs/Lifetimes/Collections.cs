@@ -1,6 +1,6 @@
 // Stand-in for the reactive collections of the lifetimes library (JetBrains.Collections.Viewable,
 // JetBrains.DataFlow): a set whose viewers get each item with a lifetime that ends when the item is
-// removed or the viewer's lifetime ends.
+// removed or the viewer's lifetime ends, and the adds and removes made to a watched set.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -128,6 +128,31 @@ namespace JetBrains.DataFlow
         itemLifetime.OnTermination(() => isEmpty.SetValue(set.Count == 0));
       });
       return isEmpty;
+    }
+
+    extension<T>(IReadonlyCollectionEvents<T> collection)
+    {
+      /// <summary>The adds and removes made after subscribing.</summary>
+      public ISource<AddRemoveEventArgs<T>> AddRemove => new AddRemoveSource<T>(collection);
+    }
+
+    public static void Advise<T>(this ISource<AddRemoveEventArgs<T>> source, Lifetime lifetime, Action handler) => source.Advise(lifetime, _ => handler());
+
+    private sealed class AddRemoveSource<T> : ISource<AddRemoveEventArgs<T>>
+    {
+      private readonly IReadonlyCollectionEvents<T> myCollection;
+      public AddRemoveSource(IReadonlyCollectionEvents<T> collection) { myCollection = collection; }
+
+      public void Advise(Lifetime lifetime, Action<AddRemoveEventArgs<T>> handler)
+      {
+        var present = true;
+        myCollection.View(lifetime, (itemLifetime, item) =>
+        {
+          if (!present) handler(new AddRemoveEventArgs<T>(AddRemove.Add, item, false));
+          itemLifetime.OnTermination(() => { if (lifetime.IsAlive) handler(new AddRemoveEventArgs<T>(AddRemove.Remove, item, false)); });
+        });
+        present = false;
+      }
     }
   }
 }

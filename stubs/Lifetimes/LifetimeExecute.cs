@@ -1,5 +1,5 @@
 // Stand-in for the lifetimes library helpers the runtime-analysis core calls (JetBrains.Lifetimes,
-// JetBrains.Threading, JetBrains.Util.Special): running an action only while a lifetime is alive,
+// JetBrains.Threading, JetBrains.Util.Special): running an action, or computing a value, only while a lifetime is alive,
 // adjusting its definition, and fire-and-forget tasks whose failures are logged instead of lost.
 using System;
 using System.Threading.Tasks;
@@ -7,6 +7,14 @@ using JetBrains.Diagnostics;
 
 namespace JetBrains.Lifetimes
 {
+  public readonly struct LifetimeExecuteResult<T>
+  {
+    public LifetimeExecuteResult(bool succeed, T value) { Succeed = succeed; Value = value; }
+    public bool Succeed { get; }
+    public T Value { get; }
+    public override string ToString() => Succeed ? $"Succeed: {Value}" : "Not executed";
+  }
+
   public static class LifetimeTryEx
   {
     public static LifetimeExecuteCookie TryExecute(this Lifetime lifetime, Action action)
@@ -15,6 +23,9 @@ namespace JetBrains.Lifetimes
       action();
       return new LifetimeExecuteCookie(true);
     }
+
+    public static LifetimeExecuteResult<T> TryExecute<T>(this Lifetime lifetime, Func<T> action) =>
+      lifetime.IsAlive ? new LifetimeExecuteResult<T>(true, action()) : new LifetimeExecuteResult<T>(false, default);
   }
 }
 
