@@ -11,6 +11,7 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Xml.Linq;
 using JetBrains.Application;
+using JetBrains.Application.changes;
 using JetBrains.Application.Threading;
 using JetBrains.Collections.Viewable;
 using JetBrains.DataFlow;
@@ -51,8 +52,7 @@ namespace JetBrains.Application.changes
   public class ChangeManager
   {
     public JetBrains.Collections.Viewable.ISignal<ChangeEventArgs> Changed2 { get; } = new JetBrains.Collections.Viewable.Signal<ChangeEventArgs>();
-
-    public void OnProviderChanged(object provider, object change) => Changed2.Fire(new ChangeEventArgs(new ChangeMap(provider, change)));
+    public void OnProviderChanged(object source, object change) => Changed2.Fire(new ChangeEventArgs(new ChangeMap(source, change)));
   }
 }
 
@@ -132,10 +132,10 @@ namespace JetBrains.ProjectModel
   public class SolutionProjects
   {
     private readonly ISolution mySolution;
-    private readonly JetBrains.Application.changes.ChangeManager myChangeManager;
+    private readonly ChangeManager myChangeManager;
     private List<ProjectImpl> myProjects;
 
-    public SolutionProjects(ISolution solution, JetBrains.Application.changes.ChangeManager changeManager)
+    public SolutionProjects(ISolution solution, ChangeManager changeManager)
     {
       mySolution = solution;
       myChangeManager = changeManager;
