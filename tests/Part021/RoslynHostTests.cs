@@ -1,5 +1,7 @@
+using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using JetBrains.Application;
 using JetBrains.Lifetimes;
 using JetBrains.ProjectModel;
@@ -98,18 +100,12 @@ namespace Tests.Part021
     public void SelfProfilingSessionRelaysStatusResultAndStop()
     {
       myHost.Run("worker profile");
-      WaitFor(() => myFrontend.SelfProfilingModelIsReady.Value);
+      Assert.True(SpinWait.SpinUntil(() => myFrontend.SelfProfilingModelIsReady.Value, TimeSpan.FromSeconds(30)));
       var session = myFrontend.StartProfilingSession.Sync(new ProfilingSessionArg("Timeline", "/tmp/snapshots"));
       // The relays outlive the call's answer: status, the front end's stop and the result pass.
-      WaitFor(() => session.Status.Value == "Profiling Timeline");
+      Assert.True(SpinWait.SpinUntil(() => session.Status.Value == "Profiling Timeline", TimeSpan.FromSeconds(30)));
       session.Stop.Fire(JetBrains.Core.Unit.Instance);
-      WaitFor(() => session.Result.Value == "/tmp/snapshots/Timeline.snapshot");
-    }
-
-    private static void WaitFor(System.Func<bool> condition)
-    {
-      var deadline = System.DateTime.UtcNow.AddSeconds(30);
-      while (!condition()) { Assert.True(System.DateTime.UtcNow < deadline, "timed out"); System.Threading.Thread.Sleep(20); }
+      Assert.True(SpinWait.SpinUntil(() => session.Result.Value == "/tmp/snapshots/Timeline.snapshot", TimeSpan.FromSeconds(30)));
     }
 
     [Fact]
