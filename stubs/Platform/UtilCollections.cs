@@ -1,5 +1,5 @@
 // Stand-in for more of the platform's general utilities (JetBrains.Util): empty instances, one-to-many
-// maps, string formatting helpers and time spans from numbers.
+// maps, string formatting helpers and time spans from numbers (JetBrains.Util.Dotnet.TimeSpans).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -85,3 +85,5 @@ namespace JetBrains.Util
     public override string ToString() => $"({First}, {Second})";
   }
 }
+
+namespace JetBrains.Util.Dotnet.TimeSpans { internal static class NamespaceMarker { } }

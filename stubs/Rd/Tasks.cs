@@ -1,6 +1,5 @@
 // Stand-in for the calls of the protocol framework (JetBrains.Rd.Tasks): one end starts a call, the
 // peer's handler answers it; the result, fault or cancellation travels back under the request id.
-// Also the platform's time span helper (JetBrains.Util.Dotnet.TimeSpans) that a call's wait uses.
 using System;
 using System.Collections.Generic;
 using System.Threading;
@@ -10,7 +9,6 @@ using JetBrains.Lifetimes;
 using JetBrains.Rd.Base;
 using JetBrains.Rd.Util;
 using JetBrains.Serialization;
-using JetBrains.Util.Dotnet.TimeSpans;
 
 namespace JetBrains.Rd.Tasks
 {
@@ -131,7 +129,7 @@ namespace JetBrains.Rd.Tasks
       using (var definition = new LifetimeDefinition())
       {
         var task = Start(definition.Lifetime, request).AsTask();
-        if (Task.WaitAny(new Task[] { task }, wait.ToTimeoutMilliseconds()) < 0)
+        if (Task.WaitAny(new Task[] { task }, wait.TotalMilliseconds >= int.MaxValue ? Timeout.Infinite : (int) wait.TotalMilliseconds) < 0)
           throw new TimeoutException($"{Location}: no answer within {wait}");
         return task.GetAwaiter().GetResult();
       }
@@ -222,15 +220,5 @@ namespace JetBrains.Rd.Tasks
       }, TaskContinuationOptions.ExecuteSynchronously);
     }
 
-  }
-}
-
-namespace JetBrains.Util.Dotnet.TimeSpans
-{
-  public static class TimeSpanEx
-  {
-    /// <summary>The span as a wait's timeout in milliseconds: a span too long for one waits forever.</summary>
-    public static int ToTimeoutMilliseconds(this TimeSpan span) =>
-      span.TotalMilliseconds >= int.MaxValue ? Timeout.Infinite : (int) span.TotalMilliseconds;
   }
 }
