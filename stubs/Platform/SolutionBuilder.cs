@@ -50,8 +50,8 @@ namespace JetBrains.ProjectModel.Features.SolutionBuilders
   public interface ISolutionBuilder
   {
     IProperty<SolutionBuilderRequest> RunningRequest { get; }
-    /// <summary>Runs the request; the projects the function fails, fail.</summary>
-    void Build(SolutionBuilderRequest request, Func<IProject, bool> fails = null);
+    /// <summary>Runs the request; the projects that do not compile now fail.</summary>
+    void Build(SolutionBuilderRequest request);
   }
 
   [SolutionComponent]
@@ -62,14 +62,13 @@ namespace JetBrains.ProjectModel.Features.SolutionBuilders
     /// <summary>The projects whose code does not compile now (the host plays the compiler's answer).</summary>
     public Func<IProject, bool> Fails { get; set; }
 
-    public void Build(SolutionBuilderRequest request, Func<IProject, bool> fails = null)
+    public void Build(SolutionBuilderRequest request)
     {
-      fails ??= Fails;
       RunningRequest.SetValue(request);
       foreach (var project in request.Projects)
       {
         project.State.SetValue(BuildRunState.Running);
-        project.Succeeded = fails?.Invoke(project.Project) != true;
+        project.Succeeded = Fails?.Invoke(project.Project) != true;
         project.State.SetValue(BuildRunState.Completed);
       }
       RunningRequest.SetValue(null);
