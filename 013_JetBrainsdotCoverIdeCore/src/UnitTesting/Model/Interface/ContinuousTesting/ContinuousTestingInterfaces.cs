@@ -140,19 +140,17 @@ namespace JetBrains.dotCover.Ide.Core.UnitTesting.Model.Interface.ContinuousTest
   {
     private readonly UnitTestLaunchManager myLaunchManager;
     private readonly ISolutionCoverageMissingCoverageInfoTracker myMissingCoverageInfoTracker;
-    private readonly UnitTestHost myUnitTestHost;
 
-    public CoverTestsWithMissingCoverageInfoRoutine(UnitTestLaunchManager launchManager, ISolutionCoverageMissingCoverageInfoTracker missingCoverageInfoTracker, UnitTestHost unitTestHost)
+    public CoverTestsWithMissingCoverageInfoRoutine(UnitTestLaunchManager launchManager, ISolutionCoverageMissingCoverageInfoTracker missingCoverageInfoTracker)
     {
       myLaunchManager = launchManager;
       myMissingCoverageInfoTracker = missingCoverageInfoTracker;
-      myUnitTestHost = unitTestHost;
     }
 
     public void Execute(IUnitTestSession session)
     {
       var missing = session.Elements.Where(element => !myMissingCoverageInfoTracker.IsCovered(element)).ToList();
-      myLaunchManager.BuildAndRunSession(session, new UnitTestElements(TestElementCriterion.From(missing)), myUnitTestHost.GetProvider("Cover"), BuildPolicy.ChangedFilesOnly);
+      myLaunchManager.BuildAndRunSession(session, new UnitTestElements(TestElementCriterion.From(missing)), UnitTestHost.Instance.GetProvider("Cover"), BuildPolicy.ChangedFilesOnly);
     }
   }
 }
