@@ -17,12 +17,7 @@ namespace Tests.Part013
     /// <summary>The host on a solution of two test projects, with the tests given as the test framework discovers them.</summary>
     internal static (Host.HostCommands Commands, JetBrains.ProjectModel.SolutionImpl Solution, StringWriter Output) Start(Lifetime lifetime, params string[] tests)
     {
-      var folder = Directory.CreateTempSubdirectory().FullName;
-      foreach (var project in new[] { "Tests1", "Tests2" })
-      {
-        Directory.CreateDirectory(Path.Combine(folder, project));
-        File.WriteAllText(Path.Combine(folder, project, project + ".csproj"), "<Project />");
-      }
+      var folder = FiltersAndCommentsTests.Solution(("Tests1", "", ""), ("Tests2", "", ""));
       var shell = Host.Program.StartShell(lifetime);
       var solution = shell.OpenSolution(lifetime, folder);
       var output = new StringWriter();

@@ -10,7 +10,7 @@ namespace Tests.Part013
 {
   public class FiltersAndCommentsTests
   {
-    private static string Solution(params (string Project, string ProjectXml, string Code)[] projects)
+    internal static string Solution(params (string Project, string ProjectXml, string Code)[] projects)
     {
       var folder = Directory.CreateTempSubdirectory().FullName;
       foreach (var (project, xml, code) in projects)
