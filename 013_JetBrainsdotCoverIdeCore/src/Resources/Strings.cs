@@ -8,9 +8,9 @@ namespace JetBrains.dotCover.Ide.Core.Resources
   /// </summary>
   public static class Strings
   {
-    private static string Get(string name) =>
-      (CultureContextComponent.Instance.Value?.CreateResourceManager("JetBrains.dotCover.Ide.Core.Resources.Strings", typeof(Strings).Assembly)
-       ?? ErrorJetResourceManager.Instance).GetString(name, null);
+    private static readonly JetResourceManager ourResourceManager = new JetResourceManager("JetBrains.dotCover.Ide.Core.Resources.Strings", typeof(Strings).Assembly);
+
+    private static string Get(string name) => ourResourceManager.GetString(name, null);
 
     public static string Cover_Text => Get(nameof(Cover_Text));
     public static string Cover__Text => Get(nameof(Cover__Text));

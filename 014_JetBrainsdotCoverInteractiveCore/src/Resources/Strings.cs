@@ -8,9 +8,9 @@ namespace JetBrains.dotCover.Interactive.Core.Resources
   /// </summary>
   public static class Strings
   {
-    private static string Get(string name) =>
-      (CultureContextComponent.Instance.Value?.CreateResourceManager("JetBrains.dotCover.Interactive.Core.Resources.Strings", typeof(Strings).Assembly)
-       ?? ErrorJetResourceManager.Instance).GetString(name, null);
+    private static readonly JetResourceManager ourResourceManager = new JetResourceManager("JetBrains.dotCover.Interactive.Core.Resources.Strings", typeof(Strings).Assembly);
+
+    private static string Get(string name) => ourResourceManager.GetString(name, null);
 
     public static string GeneralSettingsSettingDescription => Get(nameof(GeneralSettingsSettingDescription));
     public static string WhetherToAskUserToSaveUnsavedSnapshotsSettingDescription => Get(nameof(WhetherToAskUserToSaveUnsavedSnapshotsSettingDescription));
