@@ -312,7 +312,7 @@ namespace JetBrains.Etw
     /// A ring of blocks behind a header of int64 read and write block counts, two miss counters and
     /// the int32 block size, placed at an 8-aligned offset that the header's first byte holds.
     /// </summary>
-    private sealed unsafe class Ring
+    public sealed unsafe class Ring
     {
       private const int BlockSize = 256, Blocks = 4096;
       private readonly IMemoryMappedSection mySection;

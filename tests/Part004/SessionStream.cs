@@ -1,13 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Runtime.InteropServices;
 using System.Text;
 using DPA.Core.DataCollector;
-using DPA.Core.DataCollector.ChunkedRingBufferStreamingSection;
 using DPA.Core.DataCollector.Dal;
 using DPA.Core.Session;
 using JetBrains.Common.MemoryMappedStorage;
+using JetBrains.Etw;
 using JetBrains.Lifetimes;
 using Microsoft.Win32.SafeHandles;
 
@@ -15,13 +14,13 @@ namespace Tests.Part004
 {
   /// <summary>
   /// Plays the collector: adds ring buffer sections to a streaming storage's global section, writes
-  /// records into them in the layout the readers read, and writes the session header.
+  /// records into them in the layout the readers read (through the collector stand-in's rings), and
+  /// writes the session header.
   /// </summary>
   internal sealed class SessionStream
   {
-    private const int BlockSize = 256;
     private readonly IMemoryMappedSection myGlobal;
-    private readonly Dictionary<SectionType, (ChunkedRingBufferSectionHeader Header, IMemoryMappedSection Section, MemoryStream Bytes)> myRings = new();
+    private readonly Dictionary<SectionType, CollectorSession.Ring> myRings = new();
 
     public SessionStream(Lifetime lifetime, IStreamingStorage storage) : this(lifetime, storage.StorageFileHandle)
     {
@@ -33,19 +32,16 @@ namespace Tests.Part004
       sections.MoveNext();
       myGlobal = sections.Current.CreateSection(lifetime);
       foreach (var type in new[] { SectionType.RuntimeMetadata, SectionType.RuntimeData, SectionType.Events })
-      {
-        var section = myGlobal.AddSection((int) type, 64, 64 * BlockSize);
-        myRings[type] = (new ChunkedRingBufferSectionHeader(lifetime, section, BlockSize), section, new MemoryStream());
-      }
+        myRings[type] = new CollectorSession.Ring(lifetime, myGlobal, (int) type);
     }
 
-    public BinaryWriter Metadata => new(myRings[SectionType.RuntimeMetadata].Bytes, Encoding.UTF8, true);
-    public BinaryWriter Data => new(myRings[SectionType.RuntimeData].Bytes, Encoding.UTF8, true);
+    public BinaryWriter Metadata => myRings[SectionType.RuntimeMetadata].Writer();
+    public BinaryWriter Data => myRings[SectionType.RuntimeData].Writer();
 
     public SessionStream Event(ulong timestamp, EventType type, Action<BinaryWriter> payload = null, bool toMetadata = false)
     {
       using (var writer = toMetadata ? Metadata : Data) payload?.Invoke(writer);
-      using var events = new BinaryWriter(myRings[SectionType.Events].Bytes, Encoding.UTF8, true);
+      using var events = myRings[SectionType.Events].Writer();
       events.Write(timestamp);
       events.Write((byte) type);
       if (type == EventType.Finished) events.Write((uint) CollectorSessionStopReason.Profiler);
@@ -113,22 +109,10 @@ namespace Tests.Part004
     /// <summary>
     /// Publishes what was written, payload sections first, in blocks that start with their length.
     /// </summary>
-    public unsafe SessionStream Publish()
+    public SessionStream Publish()
     {
       foreach (var type in new[] { SectionType.RuntimeMetadata, SectionType.RuntimeData, SectionType.Events })
-      {
-        var (header, section, bytes) = myRings[type];
-        var data = bytes.ToArray();
-        bytes.SetLength(0);
-        for (var offset = 0; offset < data.Length; offset += BlockSize - 4)
-        {
-          var used = Math.Min(BlockSize - 4, data.Length - offset);
-          var block = (byte*) section.DataPtr + header.VirtualWriteOffset % (section.DataSize / BlockSize) * BlockSize;
-          *(int*) block = used;
-          Marshal.Copy(data, offset, (IntPtr) (block + 4), used);
-          header.IncrementVirtualWriteOffset();
-        }
-      }
+        myRings[type].Publish();
       return this;
     }
 
