@@ -13,8 +13,8 @@ namespace JetBrains.DPA.Ide.Core.IdeEvents
         {
             highlightingService.State.Subscribe(lifetime, state =>
             {
-                // Highlightings count as ready only in the Done state. Every other state,
-                // including Running, clears the flag.
+                // Highlightings count as ready only in the Ready state. Every other state,
+                // including Processing, clears the flag.
                 model.IsHighlightingsReady.Value = state == global::DPA.Core.Processing.ProcessingState.Ready;
             });
         }

@@ -42,17 +42,8 @@ namespace JetBrains.DPA.Ide.Core.Presentation
       return property;
     }
 
-    protected IReadOnlyDictionary<IssueType, T> ReadIndexed<T>(Expression<Func<DpaSettings, IIndexedEntry<IssueType, T>>> expression)
-    {
-      try
-      {
-        return ((IEnumerable<KeyValuePair<IssueType, T>>) myStore.GetValue(SettingsStoreEx.GetEntry(expression))).ToDictionary(pair => pair.Key, pair => pair.Value);
-      }
-      catch (ArgumentException)
-      {
-        return new Dictionary<IssueType, T>();
-      }
-    }
+    protected IReadOnlyDictionary<IssueType, T> ReadIndexed<T>(Expression<Func<DpaSettings, IIndexedEntry<IssueType, T>>> expression) =>
+      myStore.EnumIndexedValues(myStore.Schema.GetIndexedEntry(expression), null).ToDictionary(pair => (IssueType) pair.Key, pair => (T) pair.Value);
   }
 
   public class ThresholdSettings : DpaSettingsReader, IThresholdSettings
