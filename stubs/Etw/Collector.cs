@@ -154,18 +154,24 @@ namespace JetBrains.Etw
       }
       Event(64, Events, Metadata, w => w.Write(10_000_000L));
       Publish();
+      Header(global, processId, flags, 0);
+    }
+
+    public int ProcessId { get; }
+
+    /// <summary>The session header: the process, the collect flags, the error code and a version byte.</summary>
+    public static void Header(IMemoryMappedSection global, int processId, uint flags, int errorCode)
+    {
       var header = new MemoryStream();
       using (var writer = new BinaryWriter(header))
       {
         writer.Write(processId);
         writer.Write(flags);
-        writer.Write(0);
+        writer.Write(errorCode);
         writer.Write((byte) 1);
       }
       global.WriteHeader(header.ToArray());
     }
-
-    public int ProcessId { get; }
 
     /// <summary>A command of System.Data.SqlClient run from the method for the given time, its reader reading the records.</summary>
     public bool SqlCommand(string method, int records, string text, TimeSpan duration = default) => Write(SqlCommandFlag, () =>

@@ -14,8 +14,8 @@ namespace Tests.Part004
 {
   /// <summary>
   /// Plays the collector: adds ring buffer sections to a streaming storage's global section, writes
-  /// records into them in the layout the readers read (through the collector stand-in's rings), and
-  /// writes the session header.
+  /// records into them in the layout the readers read, and writes the session header, both through
+  /// the collector stand-in's writers.
   /// </summary>
   internal sealed class SessionStream
   {
@@ -116,17 +116,6 @@ namespace Tests.Part004
       return this;
     }
 
-    public void Header(int processId, CollectFlags flags, int errorCode = 0)
-    {
-      var bytes = new MemoryStream();
-      using (var writer = new BinaryWriter(bytes))
-      {
-        writer.Write(processId);
-        writer.Write((uint) flags);
-        writer.Write(errorCode);
-        writer.Write((byte) 1);
-      }
-      myGlobal.WriteHeader(bytes.ToArray());
-    }
+    public void Header(int processId, CollectFlags flags, int errorCode = 0) => CollectorSession.Header(myGlobal, processId, (uint) flags, errorCode);
   }
 }
