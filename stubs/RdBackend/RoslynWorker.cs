@@ -6,6 +6,7 @@
 using System;
 using System.Linq;
 using JetBrains.Application;
+using JetBrains.Application.changes;
 using JetBrains.Collections.Viewable;
 using JetBrains.DataFlow;
 using JetBrains.Lifetimes;
@@ -92,8 +93,15 @@ namespace JetBrains.Rider.Backend.Features
   [SolutionComponent]
   public class RoslynAnalyzersTracker
   {
-    public RoslynAnalyzersTracker(ISolution solution) =>
-      HasAnalyzers.Value = solution.GetAllProjects().Any(project => project.GetAnalyzerReferences().Any());
+    public RoslynAnalyzersTracker(Lifetime lifetime, ISolution solution, ChangeManager changeManager)
+    {
+      void Update() => HasAnalyzers.Value = solution.GetAllProjects().Any(project => project.GetAnalyzerReferences().Any());
+      Update();
+      changeManager.Changed2.Advise(lifetime, args =>
+      {
+        if (args.ChangeMap.GetChange<ProjectModelChange>(solution) != null) Update();
+      });
+    }
 
     public IViewableProperty<bool> HasAnalyzers { get; } = new ViewableProperty<bool>(false);
   }
