@@ -268,10 +268,15 @@ namespace Microsoft.CodeAnalysis.CSharp.ExpressionEvaluator
     {
       var definition = (MethodDefinition) ReadModule(compilation, mvid).LookupToken(methodToken);
       var debugInfo = debugInfoProvider(new CSharpEESymbolProvider());
-      var imports = debugInfo.ImportRecordGroups.SelectMany(g => g).Where(r => r.TargetKind == ImportTargetKind.Namespace && !string.IsNullOrEmpty(r.TargetString))
+      var imports = debugInfo.ImportRecordGroups.SelectMany(g => g).Where(r => r.TargetKind == ImportTargetKind.Namespace && !string.IsNullOrEmpty(r.TargetString)
+          && IsDeclared(compilation, r.TargetString))
         .Select(r => r.Alias == null ? r.TargetString : $"{r.Alias} = {r.TargetString}");
       return new EvaluationContext(compilation, definition.DeclaringType, definition, debugInfo.LocalVariableNames, imports.ToList());
     }
+
+    /// <summary>Whether the compilation's references declare the namespace: an import of one they don't is left out.</summary>
+    private static bool IsDeclared(CSharpCompilation compilation, string ns) =>
+      ns.Split('.').Aggregate(compilation.GlobalNamespace, (outer, name) => outer?.GetNamespaceMembers().FirstOrDefault(n => n.Name == name)) != null;
 
     public static EvaluationContext CreateTypeContext(CSharpCompilation compilation, Guid mvid, int typeToken) =>
       new EvaluationContext(compilation, (TypeDefinition) ReadModule(compilation, mvid).LookupToken(typeToken), null, ImmutableArray<string>.Empty, Enumerable.Empty<string>());

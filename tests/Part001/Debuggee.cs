@@ -24,10 +24,11 @@ namespace Tests.Part001
 {
   public class TestDebuggerType : DebuggerType { }
 
-  /// <summary>A debuggee assembly built from source, with its portable PDB beside it.</summary>
+  /// <summary>A debuggee assembly built from source, with its portable PDB beside it; it imports a namespace that <see cref="Runtime"/> lacks.</summary>
   public class Debuggee
   {
     public const string Source = @"using System;
+using Xunit;
 namespace App
 {
   public class Calc
@@ -62,7 +63,7 @@ namespace App
       DllPath = Path.Combine(directory, "App.dll");
       SourcePath = Path.Combine(directory, "Calc.cs");
       var tree = CSharpSyntaxTree.ParseText(Source, path: SourcePath, encoding: System.Text.Encoding.UTF8);
-      var compilation = CSharpCompilation.Create("App", new[] {tree}, Runtime.Select(p => MetadataReference.CreateFromFile(p)),
+      var compilation = CSharpCompilation.Create("App", new[] {tree}, Runtime.Append(typeof(FactAttribute).Assembly.Location).Select(p => MetadataReference.CreateFromFile(p)),
         new CSharpCompilationOptions(OutputKind.DynamicallyLinkedLibrary, optimizationLevel: OptimizationLevel.Debug));
       using (var dll = File.Create(DllPath))
       using (var pdb = new MemoryStream())
