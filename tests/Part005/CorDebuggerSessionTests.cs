@@ -143,7 +143,7 @@ namespace Tests.Part005
     }
 
     [Fact]
-    public void BreakReportsTheProcessAndStepOutLeavesTheFrameAndContinues()
+    public void BreakReportsTheProcessEvenOfAnotherMachineAndStepOutLeavesTheFrameAndContinues()
     {
       myProcessor.Break(myAppDomain, myThread);
       WaitForDebuggerThread();
@@ -155,6 +155,11 @@ namespace Tests.Part005
       WaitForDebuggerThread();
       Assert.Equal("out", myThread.Steppers.Single().LastStep);
       Assert.Equal(continues + 1, myProcess.ContinueCount);
+
+      myProcess.Id = int.MaxValue;   // no process of this machine, as in a container or on another one
+      myProcessor.Break(myAppDomain, myThread);
+      WaitForDebuggerThread();
+      Assert.Equal((int.MaxValue, ""), (myEvents.Last().Process.Id, myEvents.Last().Process.Name));
     }
 
     [Fact]
@@ -162,7 +167,7 @@ namespace Tests.Part005
     {
       var runtime = LoadModules();
       var subscriber = Object(runtime, typeof(Action));
-      var handler = Object(runtime, typeof(Action), ("_invocationList", new CorDebugArrayValue(null, subscriber, subscriber)));
+      var handler = Object(runtime, typeof(Action), ("_invocationList", new CorDebugArrayValue(null, subscriber, subscriber, null)), ("_invocationCount", new CorDebugGenericValue(2L)));
       var options = new ValueFetchOptions();
 
       var subscribers = Assert.IsType<SimpleEntityGroup>(Local("handler", handler).GetChildren(options).First());

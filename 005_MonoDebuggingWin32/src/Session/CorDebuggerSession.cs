@@ -209,11 +209,18 @@ namespace Mono.Debugging.Win32
       Continue();
     }
 
-    /// <summary>The process's id, and its name as the system knows it.</summary>
+    /// <summary>The process's id, and its name as the system knows it; an empty name when it is no process of this machine (any more).</summary>
     public ProcessInfo GetProcessInfo()
     {
       CorProcess.GetID(out var id);
-      return new ProcessInfo(id, System.Diagnostics.Process.GetProcessById(id).ProcessName);
+      try
+      {
+        return new ProcessInfo(id, System.Diagnostics.Process.GetProcessById(id).ProcessName);
+      }
+      catch (Exception e) when (e is ArgumentException || e is InvalidOperationException)
+      {
+        return new ProcessInfo(id, "");
+      }
     }
 
     public void ResetTimeStampHandlesAndThreads() => IncrementDebuggeeTimestamp();

@@ -95,11 +95,13 @@ namespace Mono.Debugging.Win32.Values
     private ICorDebugValue[] GetInvocationList(IValueFetchOptions options)
     {
       var type = CorMetadataUtil.GetMetadataType(ValueReference.GetValue(options).Value.GetExactType(), Services.Session);
-      var field = type.GetBaseTypes().SelectMany(t => t.Type.GetFields()).FirstOrDefault(f => f.Name == "_invocationList");
+      var fields = type.GetBaseTypes().SelectMany(t => t.Type.GetFields()).ToList();
+      var field = fields.FirstOrDefault(f => f.Name == "_invocationList");
       if (!(field != null && GetField(field, options) is ICorDebugArrayValue array))
         return null;
-      array.GetCount(out var count);
-      return Enumerable.Range(0, (int) count).Select(i =>
+      // The runtime's array may be longer than the count of subscribers it holds.
+      ((ICorDebugGenericValue) GetField(fields.First(f => f.Name == "_invocationCount"), options)).GetValue(out var count);
+      return Enumerable.Range(0, Convert.ToInt32(count)).Select(i =>
       {
         array.GetElementAtPosition((uint) i, out var element);
         return element;
