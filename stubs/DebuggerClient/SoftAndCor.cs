@@ -177,9 +177,6 @@ namespace Mono.Debugging.Client
     private readonly HashSet<string> myDocuments = new HashSet<string>();
     private readonly HashSet<JetBrains.Util.FileSystemPath> myDirectories = new HashSet<JetBrains.Util.FileSystemPath>();
 
-    public IReadOnlyCollection<string> Documents => myDocuments;
-    public IReadOnlyCollection<JetBrains.Util.FileSystemPath> Directories => myDirectories;
-
     public void AddDocumentInfos(IEnumerable<string> urls)
     {
       lock (myDocuments) myDocuments.UnionWith(urls);

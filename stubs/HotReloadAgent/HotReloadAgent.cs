@@ -1,5 +1,6 @@
 // Stand-in for the hot-reload agent (JetBrains.HotReloadAgent) that the debugger loads into the
-// debuggee and starts there: it listens on the port for the IDE's code deltas.
+// debuggee and starts there: it keeps the port and host addresses it is created with; it opens no
+// socket and applies no code deltas.
 using System.Collections.Generic;
 
 namespace JetBrains.HotReloadAgent
