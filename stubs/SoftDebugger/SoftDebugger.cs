@@ -106,8 +106,7 @@ namespace Mono.Debugger.Soft
     }
 
     public IList<TypeMirror> GetTypes(string name, bool ignoreCase) =>
-      myDomains.SelectMany(d => d.GetAssemblies()).SelectMany(a => a.Types)
-        .Where(t => string.Equals(t.FullName, name, ignoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal)).ToList();
+      myDomains.SelectMany(d => d.GetAssemblies()).Select(a => a.GetType(name, false, ignoreCase)).Where(t => t != null).ToList();
   }
 
   public abstract class Mirror
@@ -158,34 +157,9 @@ namespace Mono.Debugger.Soft
 
     public AssemblyMirror LoadAssembly(string name, string location)
     {
-      if (!File.Exists(location))
-        return LoadAssembly(name, location, Guid.Empty);
-      using (var module = Mono.Cecil.ModuleDefinition.ReadModule(location))
-        return LoadAssembly(name, location, module.Mvid);
-    }
-
-    private AssemblyMirror LoadAssembly(string name, string location, Guid mvid)
-    {
-      var assembly = new AssemblyMirror(this, new AssemblyName(name), location, mvid);
+      var assembly = new AssemblyMirror(this, new AssemblyName(name), location);
       myAssemblies.Add(assembly);
       return assembly;
-    }
-
-    /// <summary>Loads an assembly file with its types and methods, as the runtime does for Assembly.LoadFrom.</summary>
-    public AssemblyMirror LoadAssemblyFrom(string location)
-    {
-      using (var module = Mono.Cecil.ModuleDefinition.ReadModule(location))
-      {
-        var assembly = LoadAssembly(module.Assembly.Name.FullName, location, module.Mvid);
-        foreach (var typeDefinition in module.Types)
-        {
-          var type = assembly.DefineType(typeDefinition.FullName);
-          foreach (var methodDefinition in typeDefinition.Methods)
-            type.DefineMethod(methodDefinition.Name, methodDefinition.Parameters.Select(p => TypeByName(p.ParameterType.FullName)).ToArray())
-              .MetadataToken = methodDefinition.MetadataToken.ToInt32();
-        }
-        return assembly;
-      }
     }
 
     /// <summary>A type of this domain by its full name; the corlib gets the types that no assembly has.</summary>
@@ -197,13 +171,15 @@ namespace Mono.Debugger.Soft
   {
     private readonly AssemblyName myName;
     private readonly List<TypeMirror> myTypes = new List<TypeMirror>();
+    private readonly Mono.Cecil.ModuleDefinition myModule;
 
-    internal AssemblyMirror(AppDomainMirror domain, AssemblyName name, string location, Guid mvid) : base(domain.VirtualMachine, domain.VirtualMachine.NextId())
+    internal AssemblyMirror(AppDomainMirror domain, AssemblyName name, string location) : base(domain.VirtualMachine, domain.VirtualMachine.NextId())
     {
       Domain = domain;
       myName = name;
       Location = location;
-      ManifestModule = new ModuleMirror(this, mvid);
+      myModule = File.Exists(location) ? Mono.Cecil.ModuleDefinition.ReadModule(location) : null;
+      ManifestModule = new ModuleMirror(this, myModule?.Mvid ?? Guid.Empty);
     }
 
     public AppDomainMirror Domain { get; }
@@ -213,17 +189,22 @@ namespace Mono.Debugger.Soft
 
     public AssemblyName GetName() => myName;
 
+    /// <summary>A type of the assembly; one of its file that nobody asked for yet loads now, as the runtime loads a type on its first use.</summary>
     public TypeMirror GetType(string name, bool throwOnError, bool ignoreCase)
     {
-      var type = myTypes.FirstOrDefault(t => string.Equals(t.FullName, name, ignoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal));
+      var comparison = ignoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal;
+      var type = myTypes.FirstOrDefault(t => string.Equals(t.FullName, name, comparison))
+        ?? (myModule?.GetTypes().FirstOrDefault(t => string.Equals(t.FullName, name, comparison)) is { } definition ? DefineType(definition.FullName, definition) : null);
       if (type == null && throwOnError)
         throw new TypeLoadException(name);
       return type;
     }
 
-    public TypeMirror DefineType(string fullName)
+    public TypeMirror DefineType(string fullName) => DefineType(fullName, null);
+
+    private TypeMirror DefineType(string fullName, Mono.Cecil.TypeDefinition definition)
     {
-      var type = new TypeMirror(this, fullName);
+      var type = new TypeMirror(this, fullName, definition);
       myTypes.Add(type);
       return type;
     }
@@ -248,11 +229,13 @@ namespace Mono.Debugger.Soft
   public class TypeMirror : Mirror
   {
     private readonly List<MethodMirror> myMethods = new List<MethodMirror>();
+    private Mono.Cecil.TypeDefinition myDefinition;
 
-    internal TypeMirror(AssemblyMirror assembly, string fullName) : base(assembly.VirtualMachine, assembly.VirtualMachine.NextId())
+    internal TypeMirror(AssemblyMirror assembly, string fullName, Mono.Cecil.TypeDefinition definition) : base(assembly.VirtualMachine, assembly.VirtualMachine.NextId())
     {
       Assembly = assembly;
       FullName = fullName;
+      myDefinition = definition;
     }
 
     public AssemblyMirror Assembly { get; }
@@ -260,22 +243,31 @@ namespace Mono.Debugger.Soft
     public string FullName { get; }
     public string Name => FullName.Substring(FullName.LastIndexOf('.') + 1);
 
-    public MethodMirror[] GetMethods() => myMethods.ToArray();
+    /// <summary>The type's methods; those its assembly's file gives it are read on the first call.</summary>
+    public MethodMirror[] GetMethods()
+    {
+      foreach (var method in System.Threading.Interlocked.Exchange(ref myDefinition, null)?.Methods ?? Enumerable.Empty<Mono.Cecil.MethodDefinition>())
+        DefineMethod(method.Name, method.Parameters.Select(p => Assembly.Domain.TypeByName(p.ParameterType.FullName)).ToArray()).MetadataToken = method.MetadataToken.ToInt32();
+      return myMethods.ToArray();
+    }
 
     /// <summary>
     /// Runs a static method of the type on the thread: the stand-in records the call and runs the method
     /// of the assembly file in this process, with the primitive and string arguments; the result comes
-    /// back as a value of the domain.
+    /// back as a value of the domain, and an assembly the method loaded is loaded into the domain too.
     /// </summary>
     public Value InvokeMethod(ThreadMirror thread, MethodMirror method, IList<Value> arguments)
     {
       VirtualMachine.Invocations.Add(new Invocation(method, arguments.ToArray()));
-      var code = System.Reflection.Assembly.LoadFrom(Assembly.Location).ManifestModule.ResolveMethod(method.MetadataToken);
+      var file = AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(a => a.Location == Assembly.Location) ?? System.Reflection.Assembly.LoadFrom(Assembly.Location);
+      var code = file.ManifestModule.ResolveMethod(method.MetadataToken);
       var result = code.Invoke(null, arguments.Select(a => a is StringMirror s ? s.Value : (a as PrimitiveValue)?.Value).ToArray());
       if (result == null)
         return null;
       if (result is string text)
         return new StringMirror(Assembly.Domain, text);
+      if (result is System.Reflection.Assembly loaded && Assembly.Domain.GetAssemblies().All(a => a.Location != loaded.Location))
+        Assembly.Domain.LoadAssembly(loaded.GetName().Name, loaded.Location);
       return result.GetType().IsPrimitive ? new PrimitiveValue(Assembly.Domain, result) : (Value) new ObjectMirror(Assembly.Domain.TypeByName(result.GetType().FullName));
     }
 

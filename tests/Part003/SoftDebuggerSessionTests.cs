@@ -93,21 +93,25 @@ namespace Tests.Part003
     }
 
     [Fact]
-    public void AppDomainCreateBuildsTheTypeLoadFilterFromTheQueuedKnownBreakEvents()
+    public void AppDomainCreateAddsTheBreakEventsAddedSinceToTheTypeLoadFilterSoThatABreakpointBindsWhenItsTypeLoads()
     {
-      var known = new Catchpoint("System.InvalidOperationException");
-      mySession.BreakpointsManager.Add(known);
-      var processor = mySession.GetComponent<SoftAppDomainEventsProcessor>();
-      processor.QueueBreakEventForTypeLoadFilter(known);
-      processor.QueueBreakEventForTypeLoadFilter(new Catchpoint("System.ArgumentException"));
+      mySession.BreakpointsManager.Add(new Catchpoint("System.IO.IOException"));
+      myVm.RootDomain.LoadAssembly("mscorlib", "/runtime/mscorlib.dll");
+      myVm.Raise(new VMStartEvent(myVm));
+      var breakpoint = new Breakpoint(ThisFile(), BreakpointTarget());
+      mySession.BreakpointsManager.Add(breakpoint);
+      mySession.GetComponent<SoftAppDomainEventsProcessor>().QueueBreakEventForTypeLoadFilter(new Catchpoint("System.ArgumentException"));
 
-      myVm.Raise(new AppDomainCreateEvent(myVm.CreateAppDomain("second")));
+      myVm.Raise(new AppDomainCreateEvent(myVm.CreateAppDomain("second")), new AppDomainCreateEvent(myVm.CreateAppDomain("third")));
 
       var request = myVm.EnabledRequests.OfType<TypeLoadEventRequest>().Single();
-      Assert.Equal(new[] { "System.InvalidOperationException" }, request.TypeNameFilter);
-
-      myVm.Raise(new AppDomainCreateEvent(myVm.CreateAppDomain("third")));
-      Assert.Empty(myVm.EnabledRequests.OfType<TypeLoadEventRequest>().Single().TypeNameFilter);
+      Assert.Equal(new[] { "System.IO.IOException" }, request.TypeNameFilter);
+      Assert.Equal(new[] { ThisFile() }, request.SourceFileFilter);
+      var tests = myVm.RootDomain.LoadAssembly("Tests", typeof(SoftDebuggerSessionTests).Assembly.Location);
+      myVm.Raise(new AssemblyLoadEvent(tests));
+      Assert.False(mySession.BreakpointsManager.GetBreakEventInfo(breakpoint).IsBound);
+      myVm.Raise(new TypeLoadEvent(tests.GetType(typeof(SoftDebuggerSessionTests).FullName, true, false), request));
+      Assert.True(mySession.BreakpointsManager.GetBreakEventInfo(breakpoint).IsBound);
     }
 
     [Fact]
@@ -134,7 +138,7 @@ namespace Tests.Part003
       session.ComposeAll();
       foreach (var path in Part001.Debuggee.Runtime)
         vm.RootDomain.LoadAssembly(Path.GetFileNameWithoutExtension(path), path);
-      var app = vm.RootDomain.LoadAssemblyFrom(debuggee.DllPath);
+      var app = vm.RootDomain.LoadAssembly("App", debuggee.DllPath);
       var thread = new ThreadMirror(vm, "main");
       thread.Enter(app.GetType("App.Calc", true, false).GetMethods().Single(m => m.Name == "Run"), vm.RootDomain);
       var frame = session.ThreadsManager.GetThread(thread).TopFrame;
@@ -184,7 +188,7 @@ namespace Tests.Part003
       hotReload.IsEnabled = true;
       hotReload.Port = 5123;
       hotReload.EntryPoints.Add(new EntryPoint("App.Program", "Main", "System.String[]"));
-      var corlib = myVm.RootDomain.LoadAssembly("mscorlib", "/runtime/mscorlib.dll");
+      var corlib = myVm.RootDomain.LoadAssembly("System.Private.CoreLib", typeof(object).Assembly.Location);
       myVm.Raise(new VMStartEvent(myVm));
 
       var main = myVm.RootDomain.LoadAssembly("App", "/app/App.exe").DefineType("App.Program").DefineMethod("Main", corlib.DefineType("System.String[]"));
@@ -198,8 +202,8 @@ namespace Tests.Part003
       Assert.True(myVm.Raise(new BreakpointEvent(entry, thread)));
       Assert.True(myVm.Raise(new BreakpointEvent(entry, thread)));
 
-      var create = myVm.Invocations.Single();
-      Assert.Equal("JetBrains.HotReloadAgent.HotReloadAgent:Create", create.Method.FullName);
+      Assert.Equal(new[] { "System.Reflection.Assembly:LoadFrom", "JetBrains.HotReloadAgent.HotReloadAgent:Create" }, myVm.Invocations.Select(i => i.Method.FullName));
+      var create = myVm.Invocations[1];
       Assert.Equal(5123, ((PrimitiveValue) create.Arguments[0]).Value);
       Assert.Equal("127.0.0.1", ((StringMirror) create.Arguments[1]).Value);
     }

@@ -36,7 +36,7 @@ public class SoftAppDomainEventsProcessor
       if (Session.BreakpointsManager.GetBreakEventInfo(breakEvent) != null)
         typeLoadFilterBuilder.WithBreakEvent(breakEvent);
     
-    // Filters are rebuilt on every domain creation, even when the queue was empty.
+    // The queued events are added to the filters in force on every domain creation, even when the queue was empty.
     Session.TypeLoadManager.UpdateTypeLoadFilters(typeLoadFilterBuilder.Build());
     ourLogger.Trace($" AppDomain Created Id - {appDomain.Id}");
   }

@@ -6,6 +6,7 @@ using JetBrains.Util.Logging;
 using Mono.Debugger.Soft;
 using Mono.Debugging.Autofac;
 using Mono.Debugging.Client;
+using Mono.Debugging.Soft.RuntimeEvents;
 
 namespace Mono.Debugging.Soft.Breakpoints
 {
@@ -48,12 +49,14 @@ namespace Mono.Debugging.Soft.Breakpoints
     }
 
     /// <summary>
-    /// A new break event waits for the modules and types that can bind it.
+    /// A new break event waits for the modules and types that can bind it; the type-load filter names
+    /// them from the next app domain creation on.
     /// </summary>
     public void Add(BreakEvent breakEvent)
     {
       lock (myInfos)
         myInfos[breakEvent] = new SoftBreakEventInfo();
+      mySession.GetComponent<SoftAppDomainEventsProcessor>().QueueBreakEventForTypeLoadFilter(breakEvent);
     }
 
     public SoftBreakEventInfo GetBreakEventInfo(BreakEvent breakEvent)

@@ -174,12 +174,13 @@ namespace Mono.Debugging.Soft
   [DebuggerSessionComponent(typeof(SoftDebuggerType))]
   public class SoftDebuggingHelper : IDebuggingHelper<Value>
   {
-    /// <summary>Loads the assembly file into the frame's app domain, like Assembly.LoadFrom there.</summary>
+    /// <summary>Runs Assembly.LoadFrom with the file in the frame's app domain, on the frame's thread; null when its corlib has no such method.</summary>
     public Value LoadAssembly(IStackFrame frame, string path)
     {
-      var domain = ((SoftStackFrame) frame).Frame.Domain;
-      domain.LoadAssemblyFrom(path);
-      return new ObjectMirror(domain.TypeByName("System.Reflection.Assembly"));
+      var mirror = ((SoftStackFrame) frame).Frame;
+      var type = mirror.Domain.Corlib.GetType("System.Reflection.Assembly", false, false);
+      var loadFrom = type?.GetMethods().FirstOrDefault(m => m.Name == "LoadFrom" && m.GetParameters().Select(p => p.ParameterType.FullName).SequenceEqual(new[] { "System.String" }));
+      return loadFrom == null ? null : type.InvokeMethod(mirror.Thread, loadFrom, new Value[] { new StringMirror(mirror.Domain, path) });
     }
 
     public void RemoveAppDomain(ulong id)

@@ -63,15 +63,16 @@ namespace Mono.Debugging.Soft.TypeLoadHelp
     public TypeLoadFilterBuilder CreateFilterBuilder() => new TypeLoadFilterBuilder();
 
     /// <summary>
-    /// Replaces the type-load request of the runtime by one with the new filters.
+    /// Replaces the type-load request of the runtime by one with the filters in force and the new ones.
     /// </summary>
     public void UpdateTypeLoadFilters(TypeLoadFilters filters)
     {
       var vm = mySession.VirtualMachine;
-      myRequest?.Disable();
+      var inForce = myRequest;
+      inForce?.Disable();
       myRequest = vm.CreateTypeLoadRequest();
-      myRequest.TypeNameFilter = filters.TypeNames;
-      myRequest.SourceFileFilter = filters.SourceFiles;
+      myRequest.TypeNameFilter = (inForce?.TypeNameFilter ?? new string[0]).Union(filters.TypeNames).ToArray();
+      myRequest.SourceFileFilter = (inForce?.SourceFileFilter ?? new string[0]).Union(filters.SourceFiles).ToArray();
       myRequest.Enable();
       foreach (var name in filters.TypeNames)
         AlreadyLoadedTypes.UnionWith(vm.GetTypes(name, false));
