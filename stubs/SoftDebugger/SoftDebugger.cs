@@ -1,6 +1,7 @@
 // Stand-in for the soft-debugger wire client (Mono.Debugger.Soft): the debuggee's virtual machine,
 // its mirrors, events and event requests. The test or example plays the runtime: it builds the
 // domains, assemblies and types, raises the events, and the stand-in keeps the requests and their filters.
+// A type of an assembly's file loads when it is first asked for, with its methods.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
