@@ -140,6 +140,9 @@ namespace Host
           case "indicator":
             ShowIndicator();
             break;
+          case "startup":
+            ShowStartupProjectFilters();
+            break;
           default:
             myOut.WriteLine($"Unknown command '{words[0]}'");
             break;

@@ -27,7 +27,7 @@ public class RdSolutionCoverageBrowserModel : RdBindableBase {
     public RdProperty<string> WorkspaceId { get; }
     public RdProperty<bool> IsBusy { get; }
     public RdProperty<RdDotCoverCoverageTreeStatisticsType> StatisticsType { get; }
-    public RdSignal<Unit> ActivationRequested { get; }
+    private readonly RdSignal<Unit> myActivationRequested;
     /// <summary>Saves the open snapshot; answers null, or the text of the error.</summary>
     public RdCall<Unit, string> SaveData { get; }
 
@@ -36,8 +36,11 @@ public class RdSolutionCoverageBrowserModel : RdBindableBase {
         IsBusy = this.Child("isBusy", ModelEx.BoolProperty());
         StatisticsType = this.Child("statisticsType", new RdProperty<RdDotCoverCoverageTreeStatisticsType>(
             Serializers.ReadEnum<RdDotCoverCoverageTreeStatisticsType>, Serializers.WriteEnum<RdDotCoverCoverageTreeStatisticsType>));
-        ActivationRequested = this.Child("activationRequested", new RdSignal<Unit>(Serializers.ReadVoid, Serializers.WriteVoid));
+        myActivationRequested = this.Child("activationRequested", new RdSignal<Unit>(Serializers.ReadVoid, Serializers.WriteVoid));
         SaveData = this.Child("saveData", new RdCall<Unit, string>(Serializers.ReadVoid, Serializers.WriteVoid, SerializersEx.NullableClass<string>(Serializers.ReadString), SerializersEx.NullableClass<string>(Serializers.WriteString)) { ValueCanBeNull = true });
     }
+
+    /// <summary>Asks the front end to show the window.</summary>
+    public void ActivationRequested() => myActivationRequested.Fire(Unit.Instance);
 }
 }

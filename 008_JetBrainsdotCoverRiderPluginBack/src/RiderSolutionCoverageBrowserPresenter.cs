@@ -118,7 +118,7 @@ namespace JetBrains.dotCover.RiderPlugin.Backend.UnitTesting.SolutionCoverage
         });
 
       activator.ActivationRequested.Advise(lifetime,
-        _ => dotCoverModel.SolutionCoverageBrowser.ActivationRequested.Fire());
+        () => dotCoverModel.SolutionCoverageBrowser.ActivationRequested());
 
       // This counts the operation notifications that are currently live. Each one adds 1 and
       // removes 1 when its lifetime ends. For example, two overlapping saves give 2, and IsBusy

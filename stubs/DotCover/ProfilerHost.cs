@@ -1,7 +1,7 @@
 // Stand-in for the profiler engine and its unit test host (JetBrains.Profiler.*, JetBrains.ProfilingInstance,
 // JetBrains.Common.UnitTesting.HostController): a profiled test process records the statements its
-// tests execute that the configuration's filters cover, and on exit writes them as a raw snapshot
-// (the engine's snapshot file form) for the results handler.
+// tests execute that the configuration's filters cover, and those of its code they leave with no hits,
+// and on exit writes them as a raw snapshot (the engine's snapshot file form) for the results handler.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -23,6 +23,7 @@ using JetBrains.ReSharper.UnitTestFramework.Elements;
 using JetBrains.ReSharper.UnitTestFramework.Execution;
 using JetBrains.ReSharper.UnitTestFramework.Execution.Hosting;
 using JetBrains.ReSharper.UnitTestFramework.Execution.Launch;
+using JetBrains.ReSharper.UnitTestFramework.Persistence;
 using JetBrains.ReSharper.UnitTestFramework.Settings;
 using JetBrains.Util;
 
@@ -144,7 +145,8 @@ namespace JetBrains.Profiler.Profile
 {
   public interface IMeasureProfilingInstance
   {
-    /// <summary>Runs the process under the profiler; the process reports each statement it executes and the test executing it.</summary>
+    /// <summary>Runs the process under the profiler; the process reports each statement it executes and the test executing it,
+    /// and with no test each statement of its code that it loads.</summary>
     T Profile<T>(Func<Action<string, string>, T> process);
   }
 }
@@ -175,7 +177,7 @@ namespace JetBrains.ProfilingInstance
       {
         var parts = statement.Split('|');
         if (parts.Length == 4 && (myConfiguration.Filters?.IsCovered(parts[0], parts[1], parts[2]) ?? true))
-          snapshot.Add(parts[0], parts[1], parts[2], int.Parse(parts[3]), 1, new[] { test });
+          snapshot.Add(parts[0], parts[1], parts[2], int.Parse(parts[3]), test == null ? 0 : 1, test == null ? new string[0] : new[] { test });
       });
       var folder = Path.Combine(Path.GetTempPath(), "JetBrainsHost", "Snapshots");
       Directory.CreateDirectory(folder);
@@ -244,7 +246,13 @@ namespace JetBrains.Common.UnitTesting.HostController
         var configuration = GetProcessProfileConfiguration(run, "dotnet", "test " + process.Key, directory, new ControlKindSettings(ControlKind.None),
           new Dictionary<string, string>(), null);
         var instance = StartProfilingInstance(configuration, new ResultsHandlersModifier(CreateProfilerResultsHandler(run)));
-        results.AddRange(instance.Profile(executed => TestProcess.Run(process, (test, statement) => executed(statement, test.Id.ToString()))));
+        results.AddRange(instance.Profile(executed =>
+        {
+          // the project's code: the statements that its known tests execute
+          foreach (var statement in Launch.Solution.GetComponent<UnitTestElementRepository>().Elements.OfType<UnitTestElement>().Where(t => t.Project?.Location == process.Key).SelectMany(t => t.Executes))
+            executed(statement, null);
+          return TestProcess.Run(process, (test, statement) => executed(statement, test.Id.ToString()));
+        }));
       }
       return Task.FromResult<IReadOnlyList<(IUnitTestElement, UnitTestResultOutcome)>>(results);
     }

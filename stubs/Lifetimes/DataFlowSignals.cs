@@ -17,4 +17,10 @@ namespace JetBrains.DataFlow
     public string Id { get; }
     public override string ToString() => Id;
   }
+
+  public static class SignalEx
+  {
+    /// <summary>A handler that does not take the value.</summary>
+    public static void Advise<T>(this ISignal<T> signal, JetBrains.Lifetimes.Lifetime lifetime, System.Action handler) => signal.Advise(lifetime, _ => handler());
+  }
 }

@@ -178,13 +178,17 @@ namespace JetBrains.ReSharper.UnitTestFramework.Execution.Launch
 
     public void Abort() => Status.SetValue(Status.Value | UnitTestLaunchStatus.Aborted);
 
-    public async Task RunAsync()
+    /// <summary>A failed build aborts the launch; its tests run once no build is running.</summary>
+    public async Task RunAsync(UnitTestSolutionBuilder builder, bool build)
     {
       Session.Launch.SetValue(this);
+      if (build && !builder.Build(myElements))
+        Abort();
       var controller = myHostProvider.CreateHostController(this);
       var results = new List<(IUnitTestElement, UnitTestResultOutcome)>();
       try
       {
+        await builder.WaitForRunningBuild();
         controller.CustomizeSettingsFor(this, Settings);
         StageStatus.SetValue(UnitTestLaunchStageStatus.Executing);
         Status.SetValue(UnitTestLaunchStatus.Running | (Status.Value & UnitTestLaunchStatus.Aborted)); // an abort made before the run stays

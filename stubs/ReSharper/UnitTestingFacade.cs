@@ -198,11 +198,44 @@ namespace JetBrains.ReSharper.UnitTestFramework.Execution
     bool IsOwnBuild(SolutionBuilderRequest request);
   }
 
-  /// <summary>The builds that test runs start: the launches here start none.</summary>
+  /// <summary>The builds that test runs start, and the wait of a run for the build running now.</summary>
   [SolutionComponent]
   public class UnitTestSolutionBuilder : IUnitTestSolutionBuilder
   {
-    public bool IsOwnBuild(SolutionBuilderRequest request) => false;
+    private readonly HashSet<SolutionBuilderRequest> myRequests = new HashSet<SolutionBuilderRequest>();
+    private readonly Lifetime myLifetime;
+    private readonly ISolutionBuilder mySolutionBuilder;
+
+    public UnitTestSolutionBuilder(Lifetime lifetime, ISolutionBuilder solutionBuilder)
+    {
+      myLifetime = lifetime;
+      mySolutionBuilder = solutionBuilder;
+    }
+
+    public bool IsOwnBuild(SolutionBuilderRequest request) { lock (myRequests) return myRequests.Contains(request); }
+
+    /// <summary>Builds the projects of the tests; false when one fails.</summary>
+    public bool Build(IEnumerable<IUnitTestElement> tests)
+    {
+      var request = new SolutionBuilderRequest(BuildSessionTarget.Build, tests.Select(t => t.Project).Where(p => p != null).Distinct());
+      lock (myRequests) myRequests.Add(request);
+      mySolutionBuilder.Build(request);
+      return request.Projects.All(p => p.Succeeded);
+    }
+
+    /// <summary>Ends once no build is running.</summary>
+    public Task WaitForRunningBuild()
+    {
+      var ended = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
+      var definition = Lifetime.Define(myLifetime);
+      mySolutionBuilder.RunningRequest.Advise(definition.Lifetime, request =>
+      {
+        if (request != null) return;
+        ended.TrySetResult(true);
+        definition.Terminate();
+      });
+      return ended.Task;
+    }
   }
 }
 
@@ -210,19 +243,22 @@ namespace JetBrains.ReSharper.UnitTestFramework.Execution.Launch
 {
   public enum BuildPolicy { Automatic, Always, Never, ChangedFilesOnly }
 
-  /// <summary>Runs a session's elements; their results become the session's.</summary>
+  /// <summary>Runs a session's elements, building their projects first where the policy and the host
+  /// ask for it; their results become the session's.</summary>
   [SolutionComponent]
   public class UnitTestLaunchManager
   {
     private readonly Lifetime myLifetime;
     private readonly ISolution mySolution;
     private readonly IUnitTestResultManager myResultManager;
+    private readonly UnitTestSolutionBuilder myBuilder;
 
-    public UnitTestLaunchManager(Lifetime lifetime, ISolution solution, IUnitTestResultManager resultManager)
+    public UnitTestLaunchManager(Lifetime lifetime, ISolution solution, IUnitTestResultManager resultManager, UnitTestSolutionBuilder builder)
     {
       myLifetime = lifetime;
       mySolution = solution;
       myResultManager = resultManager;
+      myBuilder = builder;
     }
 
     public Task BuildAndRunSession(IUnitTestSession session, UnitTestElements elements, IHostProvider hostProvider, BuildPolicy buildPolicy)
@@ -233,7 +269,8 @@ namespace JetBrains.ReSharper.UnitTestFramework.Execution.Launch
       {
         foreach (var (test, outcome) in launch.Results) myResultManager.SetResult(session, test.Id, outcome);
       });
-      return launch.RunAsync();
+      // no document changes here: only a policy that builds in any case builds
+      return launch.RunAsync(myBuilder, (buildPolicy == BuildPolicy.Automatic || buildPolicy == BuildPolicy.Always) && !hostProvider.SuppressBuild());
     }
   }
 }

@@ -6,8 +6,10 @@ using JetBrains.Application.UI.Controls;
 using JetBrains.dotCover.Ide.Core.UnitTesting.Model.Interface.SolutionCoverage;
 using JetBrains.dotCover.Workspace.Contract.SnapshotCore;
 using JetBrains.Lifetimes;
+using JetBrains.ReSharper.UnitTestFramework;
 using JetBrains.ReSharper.UnitTestFramework.Elements;
 using JetBrains.ReSharper.UnitTestFramework.Execution.Hosting;
+using JetBrains.ReSharper.UnitTestFramework.Persistence;
 using Xunit;
 
 namespace Tests.Part013
@@ -51,6 +53,32 @@ namespace Tests.Part013
       (dialogs.Input, dialogs.Output) = (new StringReader(report + "\nn\n"), output);
       commands.Run("action ExportHtmlReportAction");
       Assert.Contains("<td>App.Calc</td><td>Add</td><td>2</td><td>2</td>", File.ReadAllText(report));
+    }
+
+    [Fact]
+    public void LaunchBuildsFirstAndAFailedBuildRunsNoTests()
+    {
+      using var definition = Lifetime.Define();
+      var (commands, _, output) = Start(definition.Lifetime, "1 AddsTwo Tests1 pass");
+      commands.Run("build Tests1");
+      output.GetStringBuilder().Clear();
+
+      commands.Run("launch Run");
+      Assert.Matches("^Build failed\r?\nSession .*: AddsTwo not run", output.ToString());
+    }
+
+    [Fact]
+    public void MistakesInTheCommandsAreToldAndChangeNothing()
+    {
+      using var definition = Lifetime.Define();
+      var (commands, solution, output) = Start(definition.Lifetime, "1 AddsTwo Tests1 pass");
+      foreach (var command in new[] { "test 1 Again Tests1 pass", "test 2 Bad Tests1 pass App|App.Calc|Add", "launch Run 9", "continuous of", "build NoSuch" })
+        commands.Run(command);
+
+      Assert.Equal(new[] { "Error: Test 1 is already known", "Error: 'App|App.Calc|Add' is no statement: Module|Type|Method|Index", "Error: No test 9",
+        "Error: No continuous testing mode 'of': on, off or run", "Error: No project 'NoSuch'" }, output.ToString().Replace("\r", "").Split('\n').Skip(1).SkipLast(1));
+      Assert.Single(solution.GetComponent<UnitTestElementRepository>().Elements);
+      Assert.Null(solution.GetComponent<IUnitTestingFacade>().GetContinuousTestingSession());
     }
 
     [Fact]

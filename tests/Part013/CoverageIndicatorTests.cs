@@ -7,7 +7,7 @@ namespace Tests.Part013
   public class CoverageIndicatorTests
   {
     [Fact]
-    public void IndicatorShowsTheContinuousTestingRunsAndAFailedBuildThatAbortsOne()
+    public void IndicatorShowsTheContinuousTestingRunsAndTheFailedBuildsThatAbortThem()
     {
       using var definition = Lifetime.Define();
       var (commands, _, output) = CoverUnitTestsTests.Start(definition.Lifetime, "1 Adds Tests1 pass App|App.Calc|Add|0", "2 Parses Tests2 pass App|App.Parser|Parse|0");
@@ -17,10 +17,12 @@ namespace Tests.Part013
       commands.Run("build");
       commands.Run("indicator");
       commands.Run("build Tests2");
+      commands.Run("indicator");
       commands.Run("continuous run");
       commands.Run("indicator");
 
-      Assert.Equal(new[] { "Indicator Normal: dotCover", "Indicator Success: dotCover: StatusBarIndicator_Tooltip_TestsPassed", "Indicator Failed: dotCover: StatusBarIndicator_Tooltip_BuildFailed" },
+      Assert.Equal(new[] { "Indicator Normal: dotCover", "Indicator Success: dotCover: StatusBarIndicator_Tooltip_TestsPassed",
+          "Indicator Failed: dotCover: StatusBarIndicator_Tooltip_BuildFailed", "Indicator Failed: dotCover: StatusBarIndicator_Tooltip_BuildFailed" },
         output.ToString().Replace("\r", "").Split('\n').Where(l => l.StartsWith("Indicator")));
     }
   }

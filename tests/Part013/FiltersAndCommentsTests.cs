@@ -1,7 +1,6 @@
 using System.IO;
 using System.Linq;
 using JetBrains.dotCover.Ide.Core.FilterManagement.Options;
-using JetBrains.dotCover.Ide.Core.Filtering.Model.Interface;
 using JetBrains.Lifetimes;
 using JetBrains.ReSharper.Feature.Services.Daemon;
 using Xunit;
@@ -28,15 +27,17 @@ namespace Tests.Part013
       using var definition = Lifetime.Define();
       var shell = Host.Program.StartShell(definition.Lifetime);
       var solution = shell.OpenSolution(definition.Lifetime, Solution(("App", "<PropertyGroup><AssemblyName>Calc</AssemblyName></PropertyGroup>", ""), ("Lib", "", "")));
-      var provider = solution.GetComponent<ICoverStartupProjectFiltersProvider>();
-      var commands = new Host.HostCommands(shell, solution, new StringWriter());
+      var output = new StringWriter();
+      var commands = new Host.HostCommands(shell, solution, output);
+      string[] Includes() => output.ToString().Replace("\r", "").Split('\n').Where(l => l.StartsWith("Startup project filter +")).Select(l => l.Split(';')[0]).ToArray();
 
-      Assert.Equal(new[] { "*" }, provider.GetCoverageFilters().IncludeFilters.Select(f => f.ModuleMask));
+      commands.Run("startup");
+      Assert.Equal(new[] { "Startup project filter +:module=*" }, Includes());
+      Assert.Contains("Startup project filter -:module=System.*;", output.ToString());
+      output.GetStringBuilder().Clear();
       commands.Run("set FilteringSettings.ExcludeNonSolutionAssemblies true");
-      var filters = provider.GetCoverageFilters();
-      Assert.Equal(new[] { "Calc", "Lib" }, filters.IncludeFilters.Select(f => f.ModuleMask).OrderBy(m => m));
-      Assert.True(filters.IsCovered("Lib", "Lib.Parser", "Parse"));
-      Assert.False(filters.IsCovered("System.Runtime", "System.Object", "ToString"));
+      commands.Run("startup");
+      Assert.Equal(new[] { "Startup project filter +:module=Calc", "Startup project filter +:module=Lib" }, Includes().OrderBy(m => m));
     }
 
     [Fact]

@@ -2,10 +2,8 @@ using System.IO;
 using System.Linq;
 using JetBrains.dotCover.Ide.Core.DocumentsMarkup.Model.Interface;
 using JetBrains.dotCover.Ide.Core.DocumentsMarkup.Model.Interface.UnitTesting;
-using JetBrains.dotCover.Ide.Core.Highlighting.Model.Interface;
 using JetBrains.dotCover.Ide.Core.Highlighting.Model.Interface.MarkerTooltipBuilders.SimpleCoverage;
 using JetBrains.dotCover.Ide.Core.Highlighting.Model.Interface.MarkerTooltipBuilders.UnitTesting;
-using JetBrains.dotCover.Ide.Core.Workspaces.Model.Interface;
 using JetBrains.Lifetimes;
 using Xunit;
 
@@ -23,12 +21,28 @@ namespace Tests.Part013
       var commands = new Host.HostCommands(shell, solution, output);
 
       commands.Run("action 5353");
+      commands.Run("coverage");
       commands.Run("get HighlightingSettings.HighlightingEnabled");
+      commands.Run("action 5353");
+      commands.Run("coverage");
 
-      var workspace = shell.Container.GetComponent<IActiveWorkspaceTracker>().ActiveWorkspace.Value;
-      Assert.False(workspace.SnapshotContainer.Value.GetComponent<ISnapshotHighlightingState>().HighlightingEnabled.Value);
-      Assert.Contains("Action 5353 executed", output.ToString());
+      Assert.Equal(new[] { "Highlighting off", "Highlighting on" }, output.ToString().Replace("\r", "").Split('\n').Where(l => l.StartsWith("Highlighting ")));
       Assert.Contains("HighlightingSettings.HighlightingEnabled = True", output.ToString());
+    }
+
+    [Fact]
+    public void MarkerTooltipsOfTheEditorCountTheUncoveredStatementsAndTheFailedTests()
+    {
+      using var definition = Lifetime.Define();
+      var (commands, _, output) = CoverUnitTestsTests.Start(definition.Lifetime, "1 AddsTwo Tests1 pass App|App.Calc|Add|0 App|App.Calc|Add|1", "2 AddsZero Tests1 fail App|App.Calc|Add|0");
+      commands.Run("launch Cover 2");
+      commands.Run("coverage");
+
+      Assert.Contains("App App.Calc.Add #1: 0 hits, tests\n", output.ToString().Replace("\r", ""));
+      Assert.Contains("Covered 1 of 2 statements", output.ToString());
+      Assert.Contains("Marker App App.Calc.Add: LineMarkerTooltip_OneStatementCovered, LineMarkerTooltip_OneStatementUncovered", output.ToString());
+      Assert.Contains("Marker App App.Calc.Add by tests: LineMarkerTooltip_SomeStatementsPartlyCovered | LineMarkerTooltip_StatementICovered LineMarkerTooltip_OneTestFailed" +
+        " | LineMarkerTooltip_StatementIUncovered | LineMarkerTooltip_ClickToSeeTheTests", output.ToString());
     }
 
     [Fact]

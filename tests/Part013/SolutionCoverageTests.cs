@@ -1,7 +1,5 @@
 using System.Linq;
 using JetBrains.Lifetimes;
-using JetBrains.ReSharper.Feature.Services.Protocol;
-using JetBrains.Rider.Model;
 using Xunit;
 
 namespace Tests.Part013
@@ -12,10 +10,9 @@ namespace Tests.Part013
     public void BrowserIsAskedToShowOnCoverLaunchesAsTheSettingSays()
     {
       using var definition = Lifetime.Define();
-      var (commands, solution, _) = CoverUnitTestsTests.Start(definition.Lifetime, "1 AddsTwo Tests1 pass App|App.Calc|Add|0");
-      var requests = 0;
-      solution.GetComponent<ProtocolHost>().FrontendSolutionModel.GetCurrentSolution().GetDotCoverModel().SolutionCoverageBrowser
-        .ActivationRequested.Advise(definition.Lifetime, _ => requests++);
+      var (commands, _, output) = CoverUnitTestsTests.Start(definition.Lifetime, "1 AddsTwo Tests1 pass App|App.Calc|Add|0");
+      commands.Run("model print DotCoverModel.SolutionCoverageBrowser.WorkspaceId");
+      int Requests() => output.ToString().Split("activationRequested = <unit>").Length - 1;
       void Launch(string host, string activationType)
       {
         commands.Run("set SolutionCoverageSettings.CoverageBrowserActivationType " + activationType);
@@ -25,10 +22,10 @@ namespace Tests.Part013
       Launch("Run", "Always");
       Launch("Cover", "FirstTime");
       Launch("Cover", "FirstTime");
-      Assert.Equal(1, requests);
+      Assert.Equal(1, Requests());
       Launch("Cover", "Never");
       Launch("Cover", "Always");
-      Assert.Equal(2, requests);
+      Assert.Equal(2, Requests());
     }
 
     [Fact]

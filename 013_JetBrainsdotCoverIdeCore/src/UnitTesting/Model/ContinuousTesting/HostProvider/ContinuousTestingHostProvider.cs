@@ -23,7 +23,8 @@ namespace JetBrains.dotCover.Ide.Core.UnitTesting.Model.ContinuousTesting.HostPr
 {
   /// <summary>
   /// Runs a continuous testing analysis through the run or cover host: builds first when the
-  /// trigger asks for it (a failed build aborts the launch), and tracks the launch's outcome.
+  /// trigger asks for it, else follows the build that triggered it (a failed build aborts the
+  /// launch), and tracks the launch's outcome.
   /// </summary>
   internal class ContinuousTestingHostProvider : IHostProvider
   {
@@ -55,6 +56,8 @@ namespace JetBrains.dotCover.Ide.Core.UnitTesting.Model.ContinuousTesting.HostPr
       myStatistics.DotCoverEngaged(StatsFeature.ContinuousTesting);
       if (myBuildNeeded && !myBuildStarter.Build())
         launch.Abort();
+      else if (!myBuildNeeded)
+        myBuildStarter.AbortWhenRunningBuildFails(launch);
       myOutputUpdater.Attach(launch);
       myOutdatedTestsDetector?.Attach(launch);
       return myInner.CreateHostController(launch);
@@ -106,6 +109,7 @@ namespace JetBrains.dotCover.Ide.Core.UnitTesting.Model.ContinuousTesting.HostPr
     private readonly ISolutionBuilder mySolutionBuilder;
     private readonly IContinuousTestingOwnBuildsRegistry myOwnBuildsRegistry;
     private readonly IContinuousTestingBuildHelper[] myBuildHelpers;
+    private readonly BuildRequestInfoGetter myRequestInfoGetter;
 
     public BuildStarter(Lifetime lifetime, ISolution solution, IUnitTestSession session, IUnitTestingFiltersProvider filtersProvider,
       ISolutionBuilder solutionBuilder, SolutionBuilderRequestAdvancedSettings advancedSettings, IContinuousTestingOwnBuildsRegistry ownBuildsRegistry,
@@ -116,6 +120,7 @@ namespace JetBrains.dotCover.Ide.Core.UnitTesting.Model.ContinuousTesting.HostPr
       mySolutionBuilder = solutionBuilder;
       myOwnBuildsRegistry = ownBuildsRegistry;
       myBuildHelpers = buildHelpers;
+      myRequestInfoGetter = solution.GetComponent<BuildRequestInfoGetter>();
     }
 
     /// <summary>False when a project fails to build.</summary>
@@ -127,6 +132,18 @@ namespace JetBrains.dotCover.Ide.Core.UnitTesting.Model.ContinuousTesting.HostPr
       myOwnBuildsRegistry.Register(request);
       mySolutionBuilder.Build(request);
       return request.Projects.All(p => p.Succeeded);
+    }
+
+    /// <summary>Aborts the launch when a project of the build running now, the one that triggered
+    /// the launch, fails.</summary>
+    public void AbortWhenRunningBuildFails(IUnitTestLaunch launch)
+    {
+      foreach (var project in mySolutionBuilder.RunningRequest.Value?.Projects.ToList() ?? new List<ProjectBuildRequest>())
+        project.State.When(launch.Lifetime, state => state == BuildRunState.Completed, _ =>
+        {
+          if (!myRequestInfoGetter.GetSuccess(project))
+            launch.Abort();
+        });
     }
   }
 }
