@@ -28,6 +28,9 @@ namespace Tests.Part013
       return (commands, solution, output);
     }
 
+    /// <summary>The lines the host printed that begin with the text.</summary>
+    internal static string[] Lines(StringWriter output, string start = "") => output.ToString().Replace("\r", "").Split('\n').Where(l => l.StartsWith(start)).ToArray();
+
     internal static CoverageSnapshot Snapshot(JetBrains.ProjectModel.ISolution solution)
     {
       CoverageSnapshot snapshot = null;
@@ -76,7 +79,7 @@ namespace Tests.Part013
         commands.Run(command);
 
       Assert.Equal(new[] { "Error: Test 1 is already known", "Error: 'App|App.Calc|Add' is no statement: Module|Type|Method|Index", "Error: No test 9",
-        "Error: No continuous testing mode 'of': on, off or run", "Error: No project 'NoSuch'" }, output.ToString().Replace("\r", "").Split('\n').Skip(1).SkipLast(1));
+        "Error: No continuous testing mode 'of': on, off or run", "Error: No project 'NoSuch'" }, Lines(output)[1..^1]);
       Assert.Single(solution.GetComponent<UnitTestElementRepository>().Elements);
       Assert.Null(solution.GetComponent<IUnitTestingFacade>().GetContinuousTestingSession());
     }

@@ -23,7 +23,7 @@ namespace Tests.Part013
 
       Assert.Equal(new[] { "Indicator Normal: dotCover", "Indicator Success: dotCover: StatusBarIndicator_Tooltip_TestsPassed",
           "Indicator Failed: dotCover: StatusBarIndicator_Tooltip_BuildFailed", "Indicator Failed: dotCover: StatusBarIndicator_Tooltip_BuildFailed" },
-        output.ToString().Replace("\r", "").Split('\n').Where(l => l.StartsWith("Indicator")));
+        CoverUnitTestsTests.Lines(output, "Indicator"));
     }
   }
 }

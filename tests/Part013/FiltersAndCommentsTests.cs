@@ -29,7 +29,7 @@ namespace Tests.Part013
       var solution = shell.OpenSolution(definition.Lifetime, Solution(("App", "<PropertyGroup><AssemblyName>Calc</AssemblyName></PropertyGroup>", ""), ("Lib", "", "")));
       var output = new StringWriter();
       var commands = new Host.HostCommands(shell, solution, output);
-      string[] Includes() => output.ToString().Replace("\r", "").Split('\n').Where(l => l.StartsWith("Startup project filter +")).Select(l => l.Split(';')[0]).ToArray();
+      string[] Includes() => CoverUnitTestsTests.Lines(output, "Startup project filter +").Select(l => l.Split(';')[0]).ToArray();
 
       commands.Run("startup");
       Assert.Equal(new[] { "Startup project filter +:module=*" }, Includes());

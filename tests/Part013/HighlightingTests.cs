@@ -26,7 +26,7 @@ namespace Tests.Part013
       commands.Run("action 5353");
       commands.Run("coverage");
 
-      Assert.Equal(new[] { "Highlighting off", "Highlighting on" }, output.ToString().Replace("\r", "").Split('\n').Where(l => l.StartsWith("Highlighting ")));
+      Assert.Equal(new[] { "Highlighting off", "Highlighting on" }, CoverUnitTestsTests.Lines(output, "Highlighting "));
       Assert.Contains("HighlightingSettings.HighlightingEnabled = True", output.ToString());
     }
 
@@ -38,7 +38,7 @@ namespace Tests.Part013
       commands.Run("launch Cover 2");
       commands.Run("coverage");
 
-      Assert.Contains("App App.Calc.Add #1: 0 hits, tests\n", output.ToString().Replace("\r", ""));
+      Assert.Contains("App App.Calc.Add #1: 0 hits, tests", CoverUnitTestsTests.Lines(output));
       Assert.Contains("Covered 1 of 2 statements", output.ToString());
       Assert.Contains("Marker App App.Calc.Add: LineMarkerTooltip_OneStatementCovered, LineMarkerTooltip_OneStatementUncovered", output.ToString());
       Assert.Contains("Marker App App.Calc.Add by tests: LineMarkerTooltip_SomeStatementsPartlyCovered | LineMarkerTooltip_StatementICovered LineMarkerTooltip_OneTestFailed" +
