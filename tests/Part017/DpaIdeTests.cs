@@ -110,7 +110,7 @@ namespace Tests.Part017
       myFrontend.Statistics.Value.ReportDpaCancelled.Fire(new DpaCancelledArgs(RunType.Debug, JetBrains.Rider.Model.DpaCancelReason.EtwSessionIsNoMoreAvailable));
       myFrontend.Statistics.Value.ReportDpaCancelled.Fire(new DpaCancelledArgs(RunType.Run, JetBrains.Rider.Model.DpaCancelReason.UserRequest));
 
-      Assert.Equal(new[] { "IssuesNotificationShown()", "DpaRunCancelled(Debug, EtwSessionIsNoMoreAvailable)", "DpaRunCancelled(Run, DpaDisabled)" },
+      Assert.Equal(new[] { "IssuesNotificationShown()", "DpaRunCancelled(Debug, EtwSessionIsNoMoreAvailable)", "DpaRunCancelled(Run, UserRequest)" },
         ((Recorder) (object) collector).Calls);
     }
 

@@ -7,6 +7,7 @@ namespace DPA.Core.Session
   {
     DpaDisabled,
     Mono,
+    UserRequest,
     EtwSessionIsNoMoreAvailable
   }
 }

@@ -39,7 +39,7 @@ namespace JetBrains.DPA.Ide.Core.IdeEvents
             switch (dpaCancelReason)
             {
                 case JetBrains.Rider.Model.DpaCancelReason.UserRequest:
-                    return global::DPA.Core.Session.DpaCancelReason.DpaDisabled;
+                    return global::DPA.Core.Session.DpaCancelReason.UserRequest;
                 case JetBrains.Rider.Model.DpaCancelReason.EtwSessionIsNoMoreAvailable:
                     return global::DPA.Core.Session.DpaCancelReason.EtwSessionIsNoMoreAvailable;
                 default:
