@@ -49,8 +49,8 @@ namespace Tests.Part017
 
       public void OnLogEvent(LogEvent logEvent)
       {
-        if (logEvent.Exception?.GetBaseException() is ArmatureException e)
-          lock (Messages) Messages.Add(e.Message);
+        if (logEvent.Exception?.GetBaseException() is ArmatureException or OperationCanceledException)
+          lock (Messages) Messages.Add(logEvent.Message);
       }
     }
 
@@ -59,8 +59,8 @@ namespace Tests.Part017
     {
       using var logging = Lifetime.Define();
       var errors = new RegistrationErrors();
-      LogManager.Instance.AddOmnipresentLogger(logging.Lifetime, errors, LoggingLevel.ERROR);
-      foreach (var delay in new[] { 0, 10, 30, 60, 100, 150, 250, 400 })
+      LogManager.Instance.AddOmnipresentLogger(logging.Lifetime, errors, LoggingLevel.WARN);
+      foreach (var delay in new[] { 0, 10, 30, 60, 100, 150, 250, 400, 700, 1000, 1300 })
       {
         using var definition = Lifetime.Define();
         Host.Program.StartShell(definition.Lifetime).OpenSolution(definition.Lifetime, Directory.CreateTempSubdirectory().FullName);

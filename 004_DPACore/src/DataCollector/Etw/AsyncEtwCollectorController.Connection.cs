@@ -36,6 +36,9 @@ namespace DPA.Core.DataCollector.Etw
         IsAvailable.Value = true;
         ourLogger.Verbose($"Connected to collector {myCollectorPid} on {pipeName}");
       }
+      catch (OperationCanceledException) when (myLifetime.IsNotAlive)
+      {
+      }
       catch (Exception e)
       {
         ourLogger.Warn(e, "Cannot connect to the collector");
