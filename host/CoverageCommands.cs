@@ -85,10 +85,12 @@ namespace Host
       myOut.WriteLine($"Build {(request.Projects.All(p => p.Succeeded) ? "succeeded" : "failed")}");
     }
 
-    /// <summary>"daemon File": the editor shows a file of the solution and prints its highlightings.</summary>
+    /// <summary>"daemon File": the editor shows a file of the solution and prints its highlightings, those of the
+    /// daemon stages and those of the runtime analysis's issues at their sequence points.</summary>
     private void Daemon(string file)
     {
-      var highlightings = mySolution.GetComponent<CSharpDaemon>().Highlight(Path.Combine(mySolution.SolutionDirectory, file));
+      var path = Path.GetFullPath(Path.Combine(mySolution.SolutionDirectory, file));
+      var highlightings = mySolution.GetComponent<CSharpDaemon>().Highlight(path).Concat(IssueHighlightings(path)).ToList();
       myOut.WriteLine($"{file}: {highlightings.Count} highlightings");
       foreach (var info in highlightings)
         myOut.WriteLine($"{file}:{info.Range.StartOffset.ToDocumentCoords().Line.Value + 1}: {info.Highlighting.ToolTip}");

@@ -1,17 +1,23 @@
 // The IDE's part in a run under the runtime analysis: "run NAME [debug]" tells the mediator of a
-// process the IDE starts, "collect ..." plays that process's runtime to the collector, and
-// "run exit [CODE]" reports its exit; what the front end receives is printed.
+// process the IDE starts (which loads the solution folder's assemblies that have their symbols),
+// "collect ..." plays that process's runtime to the collector, and "run exit [CODE]" reports its
+// exit; what the front end receives is printed, and the editor shows the issues' highlightings.
 using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using System.Threading;
 using DPA.Core.ControllerScope;
 using DPA.Core.DataCollector;
 using DPA.Core.Model;
+using DPA.Core.Presentation.Impl;
 using DPA.Core.SolutionComponents;
 using JetBrains.DPA.Ide.Core.IdeEvents;
 using JetBrains.DPA.Ide.Core.SolutionComponents;
 using JetBrains.Etw;
 using JetBrains.ProjectModel;
 using JetBrains.ProjectModel.SolutionStructure.SolutionConfigurations;
+using JetBrains.ReSharper.Feature.Services.Daemon;
 using JetBrains.ReSharper.Feature.Services.Protocol;
 using JetBrains.Rider.Model;
 
@@ -29,6 +35,7 @@ namespace Host
     {
       if (words[1] == "exit")
       {
+        if (myRunListener == null) throw new InvalidOperationException("No process is running");
         ((IProcessListener) myRunListener).ProcessTerminated(words.Length > 2 ? int.Parse(words[2]) : 0);
         myOut.WriteLine($"Process {myRunProcessId} exited");
         var deadline = DateTime.Now.AddSeconds(30);
@@ -53,6 +60,8 @@ namespace Host
       myRunProcessId = Random.Shared.Next(100_000, 1_000_000);
       ((IProcessListener) myRunListener).StartNotified(myRunProcessId);
       SpinWait.SpinUntil(() => Collector.Session(myRunProcessId) != null, TimeSpan.FromSeconds(10));
+      Collector.Session(myRunProcessId)?.Assemblies.AddRange(Directory.EnumerateFiles(mySolution.SolutionDirectory, "*.dll", new EnumerationOptions { RecurseSubdirectories = true })
+        .Where(assembly => File.Exists(Path.ChangeExtension(assembly, ".pdb"))));
       myOut.WriteLine($"Process {words[1]} started as {myRunProcessId}, {(Collector.Session(myRunProcessId) == null ? "nothing collected" : "collecting")}");
     }
 
@@ -67,6 +76,12 @@ namespace Host
       return scopes.Mediator;
     }
 
+    /// <summary>The highlightings of the runtime analysis's issues at their sequence points in the file.</summary>
+    private IEnumerable<HighlightingInfo> IssueHighlightings(string path) =>
+      mySolution.GetComponent<SolutionScopeComponent>().SolutionScope?.PresentationScope?.Builder.Build<HighlightingService>().Highlightings.Values
+        .Where(highlighting => highlighting.SequencePoints.Any(point => point.SequencePoint.Document?.Path == path))
+        .Select(highlighting => new HighlightingInfo(highlighting.CalculateRange(), highlighting)) ?? Enumerable.Empty<HighlightingInfo>();
+
     /// <summary>Plays the runtime of the process started last: "collect sql METHOD RECORDS TEXT",
     /// "collect connection METHOD COUNT" or "collect alloc METHOD TYPE BYTES".</summary>
     private void Collect(string[] words)
@@ -76,7 +91,8 @@ namespace Host
       {
         "sql" => session.SqlCommand(words[2], int.Parse(words[3]), words[4]),
         "connection" => session.SqlConnections(words[2], int.Parse(words[3])),
-        _ => session.Allocation(words[2], words[3], long.Parse(words[4]))
+        "alloc" => session.Allocation(words[2], words[3], long.Parse(words[4])),
+        _ => throw new ArgumentException($"Unknown runtime event '{words[1]}': sql, connection or alloc")
       };
       myOut.WriteLine(written ? "Collected" : "Not asked for by the analysis");
     }

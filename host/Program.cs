@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Linq.Expressions;
 using System.Reflection;
 using JetBrains.Application;
 using JetBrains.Application.Components;
@@ -82,6 +83,9 @@ namespace Host
       {
         switch (words[0])
         {
+          case "set" or "get" when words[1].EndsWith("]"):
+            IndexedSetting(words);
+            break;
           case "set":
             SettingsEntry(words[1], out var store, out var entry);
             store.SetValue(entry, words.Length > 2 ? words[2] : "");
@@ -336,6 +340,22 @@ namespace Host
         .First(t => t.Name == name.Substring(0, dot) && t.GetCustomAttribute<SettingsKeyAttribute>() != null);
       entry = key.GetMember(name.Substring(dot + 1)).Single();
       store = mySolution.GetComponent<ISettingsStore>().BindToContextTransient(ContextRange.ApplicationWide);
+    }
+
+    /// <summary>"set Key.Entry[Index] value" writes an indexed entry's value at the index, "get Key.Entry[Index]" prints it.</summary>
+    private void IndexedSetting(string[] words)
+    {
+      var bracket = words[1].IndexOf('[');
+      SettingsEntry(words[1].Substring(0, bracket), out var store, out var entry);
+      var types = SettingsStore.EntryType(entry).GetGenericArguments();
+      var index = Parse(types[0], words[1].Substring(bracket + 1).TrimEnd(']'));
+      if (words[0] == "set")
+      {
+        var key = Expression.Parameter(entry.DeclaringType);
+        typeof(IndexedSettingsEx).GetMethod(nameof(IndexedSettingsEx.SetIndexedValue)).MakeGenericMethod(entry.DeclaringType, types[0], types[1])
+          .Invoke(null, new[] { store, Expression.Lambda(Expression.MakeMemberAccess(key, entry), key), index, Parse(types[1], words.Length > 2 ? words[2] : "") });
+      }
+      myOut.WriteLine($"{words[1]} = {store.EnumIndexedValues(new SettingsIndexedEntry(entry), null).FirstOrDefault(pair => Equals(pair.Key, index)).Value}");
     }
   }
 }

@@ -10,6 +10,9 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Pipes;
+using System.Reflection.Metadata;
+using System.Reflection.Metadata.Ecma335;
+using System.Reflection.PortableExecutable;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
@@ -159,6 +162,9 @@ namespace JetBrains.Etw
 
     public int ProcessId { get; }
 
+    /// <summary>The assemblies the process loads, with their symbols beside them.</summary>
+    public List<string> Assemblies { get; } = new List<string>();
+
     /// <summary>The session header: the process, the collect flags, the error code and a version byte.</summary>
     public static void Header(IMemoryMappedSection global, int processId, uint flags, int errorCode)
     {
@@ -173,7 +179,8 @@ namespace JetBrains.Etw
       global.WriteHeader(header.ToArray());
     }
 
-    /// <summary>A command of System.Data.SqlClient run from the method for the given time, its reader reading the records.</summary>
+    /// <summary>A command of System.Data.SqlClient run from the method for the given time, its reader reading the records
+    /// (and one read more, which finds no record).</summary>
     public bool SqlCommand(string method, int records, string text, TimeSpan duration = default) => Write(SqlCommandFlag, () =>
     {
       var command = Guid.NewGuid();
@@ -186,7 +193,7 @@ namespace JetBrains.Etw
       Event(42, Events, Data, w =>
       {
         Ids(w, command, 1);
-        w.Write(records);
+        w.Write(records + 1);
       });
       myTimestamp += (ulong) duration.Ticks;
       Event(41, Events, Data, w => Ids(w, command, 1));
@@ -269,15 +276,16 @@ namespace JetBrains.Etw
     }
 
     /// <summary>
-    /// A stack of one frame in the method; its module (named by the namespace's first part) and the
-    /// method are loaded first.
+    /// A stack of one frame in the method; its module and the method, with its IL-to-native map, are
+    /// loaded first. The module is the one of Assemblies that defines the method; a method of none is
+    /// in a module named by its namespace's first part.
     /// </summary>
     private void Stack(BinaryWriter writer, string method)
     {
       if (!myMethods.TryGetValue(method, out var id))
       {
         var dot = method.LastIndexOf('.');
-        var module = method.Split('.')[0] + ".dll";
+        var (module, token) = Find(method.Substring(0, Math.Max(dot, 0)), method.Substring(dot + 1));
         if (!myModules.TryGetValue(module, out var moduleId))
           Event(1, Events, Metadata, w =>
           {
@@ -294,16 +302,41 @@ namespace JetBrains.Etw
         {
           w.Write(myMethods[method] = id = (ulong) myMethods.Count + 1);
           w.Write(moduleId);
-          w.Write(0x06000000u + (uint) id);
+          w.Write(token);
           w.Write(0x100u);
           w.Write(id << 16);
           String(w, method.Substring(0, Math.Max(dot, 0)));
           String(w, method.Substring(dot + 1));
           String(w, "()");
         });
+        Event(3, Events, Metadata, w =>
+        {
+          w.Write(id);
+          w.Write(1u);
+          w.Write(0u);
+          w.Write(0u);
+        });
       }
       writer.Write(1);
       writer.Write((id << 16) + 0x10);
+    }
+
+    /// <summary>The path of the assembly that defines the type's method, and the method's metadata token.</summary>
+    private (string Module, uint Token) Find(string type, string name)
+    {
+      foreach (var path in Assemblies)
+      {
+        using var reader = new PEReader(File.OpenRead(path));
+        var metadata = reader.GetMetadataReader();
+        foreach (var handle in metadata.MethodDefinitions)
+        {
+          var definition = metadata.GetMethodDefinition(handle);
+          var declaring = metadata.GetTypeDefinition(definition.GetDeclaringType());
+          if (metadata.GetString(definition.Name) == name && $"{metadata.GetString(declaring.Namespace)}.{metadata.GetString(declaring.Name)}" == type)
+            return (path, (uint) MetadataTokens.GetToken(handle));
+        }
+      }
+      return (type.Split('.')[0] + ".dll", 0x06000000u + (uint) myMethods.Count + 1);
     }
 
     /// <summary>Publishes what was written, the payload sections before the records.</summary>

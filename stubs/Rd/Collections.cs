@@ -191,13 +191,10 @@ namespace JetBrains.Rd.Impl
       var kind = reader.ReadByte();
       var key = myReadKey(Ctx, reader);
       if (kind == Delete)
-      {
         RemoveKey(key, false);
-        return;
-      }
-      var value = ReadValue(Ctx, reader, key);
-      Set(key, value, false);
-      Proto?.OnReceived(Location.Sub($"[{key}]"), value);
+      else
+        Set(key, ReadValue(Ctx, reader, key), false);
+      Proto?.OnReceived(Location.Sub($"[{key}]"), myMap.TryGetValue(key, out var value) ? value : default);
     }
 
     public void Advise(Lifetime lifetime, Action<MapEvent<TKey, TValue>> handler)

@@ -59,7 +59,9 @@ namespace Tests.Part004
       solution.GetComponent<ISettingsStore>().BindToContextLive(definition.Lifetime, ContextRange.ApplicationWide)
         .SetIndexedValue(DpaSettings.EnableInspectionsExpr, IssueType.SqlConnectionCount, false);
 
+      commands.Run("run exit");
       commands.Run("run App debug");
+      commands.Run("collect bogus");
       commands.Run("collect sql App.Orders.Load 150 select * from Orders");
       commands.Run("collect sql App.Orders.Load 3 select * from Clients");
       commands.Run("collect connection App.Db.Open 12");
@@ -67,10 +69,13 @@ namespace Tests.Part004
 
       Assert.True(SpinWait.SpinUntil(() => output.ToString().Contains("issues 1 (allocation 0, sql 1, asp 0)"), TimeSpan.FromSeconds(20)));
       var lines = output.ToString();
-      Assert.Contains("collecting\nCollected\nCollected\nNot asked for by the analysis\n", lines);
+      var at = 0;
+      foreach (var line in new[] { "Error: No process is running", "collecting", "Error: Unknown runtime event 'bogus'", "Collected", "Collected", "Not asked for by the analysis" })
+        Assert.True((at = lines.IndexOf(line, at) + 1) > 0, line);
       Assert.Contains("monitoringToolModel.dotNetSessions.[1] = ProtocolDotNetSession", lines);
+      Assert.Contains("monitoringToolModel.dotNetSessions.[1] = <null>", lines);
       var issue = Assert.Single(Build<IActualIssuesOverThreshold>(solution).ActualIssues.Values);
-      Assert.Equal((IssueType.SqlRecordCount, 149L), (issue.Type, issue.Metric));
+      Assert.Equal((IssueType.SqlRecordCount, 150L), (issue.Type, issue.Metric));
       var initiated = Assert.Single(shell.Container.GetComponent<FeatureUsageLogger>().Records, r => r.EventId == "initiated");
       Assert.Equal(("Debug", "Start"), (initiated.Data["type"].ToString(), initiated.Data["mode"].ToString()));
     }

@@ -189,6 +189,9 @@ namespace DPA.Core.Assembler
       return myBuildConfigurationIdToCachedScopeMap.GetValueOrDefault(buildConfigurationInfo.Identity);
     }
 
+    /// <summary>The presentation scope created last; the editor shows its highlightings.</summary>
+    public PresentationScope PresentationScope { get; private set; }
+
     public void CreatePresentationScope(Lifetime lifetime,
                                         BuildConfigurationInfo buildConfigurationInfo)
     {
@@ -207,7 +210,7 @@ namespace DPA.Core.Assembler
           presentationScopeLifetime,
           () => presentationScopeLifetime.TryExecute(() =>
           {
-            var presentationScope = new PresentationScope(presentationScopeLifetime, processingScope);
+            var presentationScope = PresentationScope = new PresentationScope(presentationScopeLifetime, processingScope);
             SetupPresentationScope(presentationScope, presentationScopeLifetime);
             ourLogger.Verbose("Run presentation scope");
           }));

@@ -13,7 +13,8 @@ namespace JetBrains.DPA.Ide.Core.IdeEvents
 {
   /// <summary>
   /// The counts of the actual issues over threshold, in all and by kind. A change that moves the
-  /// total between zero and non-zero is published at once; others are grouped over half a second.
+  /// total between zero and non-zero is published at once, and all are when the processing is
+  /// ready; others are grouped over half a second.
   /// </summary>
   [UsedImplicitly]
   public class IssuesThrottlingCounts
@@ -32,6 +33,10 @@ namespace JetBrains.DPA.Ide.Core.IdeEvents
       {
         if (myTotal.Value > 0 == myIssues.Count > 0) groupingEvent.FireIncoming();
         else Publish();
+      });
+      actualIssues.State.Subscribe(lifetime, state =>
+      {
+        if (state == ProcessingState.Ready) Publish();
       });
       Publish();
     }
