@@ -327,6 +327,7 @@ namespace JetBrains.Etw
       foreach (var path in Assemblies)
       {
         using var reader = new PEReader(File.OpenRead(path));
+        if (!reader.HasMetadata) continue;
         var metadata = reader.GetMetadataReader();
         foreach (var handle in metadata.MethodDefinitions)
         {
