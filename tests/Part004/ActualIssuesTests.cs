@@ -4,17 +4,13 @@ using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading;
-using DPA.Core.DataCollector.Dal;
 using DPA.Core.Model;
-using DPA.Core.Model.Id;
 using DPA.Core.Model.Issues;
 using DPA.Core.Model.Session;
 using DPA.Core.Processing;
 using DPA.Core.Processing.Impl.SuspicionMatcherService;
-using DPA.Core.Session;
 using JetBrains.Etw;
 using JetBrains.Lifetimes;
-using JetBrains.Metadata.Access;
 using Xunit;
 
 namespace Tests.Part004
