@@ -249,6 +249,7 @@ namespace Host
     private void RunWorker(string[] words)
     {
       var workerHost = mySolution.GetComponent<RiderWorkerHost>();
+      if (workerHost.WorkerModel == null) throw new InvalidOperationException("No worker is connected");
       var session = workerHost.WorkerModel?.Session.Value;
       switch (words[1])
       {
@@ -294,31 +295,54 @@ namespace Host
     /// <summary>Plays the IDE front end for the memory profiler's UI process: starts the process
     /// against the front end's loopback ports, prints the windows it reports ready, selects the
     /// theme given (printing the errors the process logs to the front end), and asks the process to
-    /// terminate.</summary>
+    /// terminate, ending it whatever happened.</summary>
     private void RunDotMemory(string theme)
     {
+      var selected = theme == null ? (ExternalAppTheme?) null : Enum.Parse<ExternalAppTheme>(theme, true);
       using var definition = Lifetime.Define(myShell.Lifetime);
-      var frontend = new ExternalAppFrontend(definition.Lifetime, "dotMemory");
+      var frontend = DotMemoryFrontend(definition.Lifetime, mySolution);
       var directory = Path.GetDirectoryName(typeof(Program).Assembly.Location);
       var arguments = frontend.Arguments;
       using var process = System.Diagnostics.Process.Start("dotnet", $"exec --runtimeconfig \"{Path.Combine(directory, "Host.runtimeconfig.json")}\" " +
         $"\"{Path.Combine(directory, "007_JetBrainsProfilersRider.dll")}\" --AppName={arguments.AppName} --BackendProtocolPort={arguments.BackendProtocolPort} " +
         $"--RiderProtocolPort={arguments.RiderProtocolPort} --RenderProtocolPort={arguments.RenderProtocolPort}");
-      var ready = new System.Threading.ManualResetEventSlim();
-      frontend.Ready.Advise(definition.Lifetime, value => { if (value != null) ready.Set(); });
-      if (!ready.Wait(TimeSpan.FromSeconds(60))) throw new TimeoutException("The memory profiler did not report ready");
-      foreach (var window in frontend.Ready.Value.Windows)
-        myOut.WriteLine($"Window '{window.Id}' ready: input {window.InputProtocolLink}, render {window.ServerProtocolLink}");
-      if (theme != null)
+      try
       {
-        frontend.WindowManagement.CurrentTheme.Value = Enum.Parse<ExternalAppTheme>(theme, true);
-        System.Threading.Thread.Sleep(2000);
-        lock (frontend.LogEntries)
-          foreach (var entry in frontend.LogEntries.Where(e => e.Type == ExternalLogEntryType.Error))
-            myOut.WriteLine($"[log] {entry.Message.Split('\n')[0]}");
+        var ready = new System.Threading.ManualResetEventSlim();
+        frontend.Ready.Advise(definition.Lifetime, value => { if (value != null) ready.Set(); });
+        if (!ready.Wait(TimeSpan.FromSeconds(60))) throw new TimeoutException("The memory profiler did not report ready");
+        foreach (var window in frontend.Ready.Value.Windows)
+          myOut.WriteLine($"Window '{window.Id}' ready: input {window.InputProtocolLink}, render {window.ServerProtocolLink}");
+        if (selected != null)
+        {
+          frontend.WindowManagement.CurrentTheme.Value = selected.Value;
+          // A theme the IDE has none of is answered by the process's error entry.
+          if (!Enum.IsDefined(selected.Value))
+            System.Threading.SpinWait.SpinUntil(() => { lock (frontend.LogEntries) return frontend.LogEntries.Any(e => e.Type == ExternalLogEntryType.Error); }, TimeSpan.FromSeconds(60));
+          lock (frontend.LogEntries)
+            foreach (var entry in frontend.LogEntries.Where(e => e.Type == ExternalLogEntryType.Error))
+              myOut.WriteLine($"[log] {entry.Message.Split('\n')[0]}");
+        }
       }
-      frontend.Readiness.TerminateLifetime.Fire(Unit.Instance);
-      myOut.WriteLine(process.WaitForExit(30000) ? $"The memory profiler exited with {process.ExitCode}" : "The memory profiler did not exit");
+      finally
+      {
+        frontend.Readiness.TerminateLifetime.Fire(Unit.Instance);
+        if (process.WaitForExit(30000)) myOut.WriteLine($"The memory profiler exited with {process.ExitCode}");
+        else
+        {
+          process.Kill();
+          myOut.WriteLine("The memory profiler did not exit and was ended");
+        }
+      }
+    }
+
+    /// <summary>The front end the memory profiler's UI process connects to: the IDE backend's model
+    /// carries the solution's projects, which the IDE can run.</summary>
+    public static ExternalAppFrontend DotMemoryFrontend(Lifetime lifetime, ISolution solution)
+    {
+      var frontend = new ExternalAppFrontend(lifetime, "dotMemory");
+      frontend.BackendApp.RunnableProjects.Value = solution.GetAllProjects().Select(project => project.Name).ToList();
+      return frontend;
     }
 
     private static string Show(object value)

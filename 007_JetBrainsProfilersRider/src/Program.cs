@@ -28,7 +28,8 @@ namespace JetBrains.Profilers.Rider
       AppBuilder.Configure<App>().UseHeadless(new AvaloniaHeadlessPlatformOptions()).SetupWithoutStarting();
       using var definition = Lifetime.Define("DotMemoryRider");
       var assemblies = typeof(Program).Assembly.GetReferencedAssemblies()
-        .Where(name => char.IsDigit(name.Name[0]) || name.Name.EndsWith(".Stub")).Select(Assembly.Load).Append(typeof(Program).Assembly);
+        .Where(name => char.IsDigit(name.Name[0]) || name.Name.EndsWith(".Stub") || name.Name == "JetBrains.DotMemory.Rider.GUI") // the GUI stand-in has the name App.xaml's addresses give it
+        .Select(Assembly.Load).Append(typeof(Program).Assembly);
       Shell = new Shell(definition.Lifetime, assemblies, arguments).Container;
       var shutdownRequests = Shell.GetComponent<ApplicationShutdownRequests>();
       using var shutdown = new CancellationTokenSource();

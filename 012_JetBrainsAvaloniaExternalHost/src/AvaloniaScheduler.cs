@@ -50,7 +50,11 @@ public class AvaloniaScheduler : IScheduler
   /// <summary>
   /// After the lifetime ends, TryAdd fails and the action is dropped without error.
   /// </summary>
-  public virtual void Queue([NotNull] Action action) => _tasks.TryAdd(action);
+  public virtual void Queue([NotNull] Action action)
+  {
+    try { _tasks.TryAdd(action); }
+    catch (InvalidOperationException) { } // adding has been completed
+  }
 
   public virtual bool IsActive => true;
 

@@ -1,5 +1,6 @@
 // Stand-in for the platform's Avalonia UI library (JetBrains.UI.Avalonia.*): the themes an
-// application can follow, and the arguments the IDE starts an off-screen application process with.
+// application can follow, the arguments the IDE starts an off-screen application process with, and
+// the rich-text presenter, showing the text plainly.
 using System;
 using System.Linq;
 using System.Reflection;
@@ -41,5 +42,23 @@ namespace JetBrains.UI.Avalonia.Ide.Application.Rider
       }
       return result;
     }
+  }
+}
+
+namespace JetBrains.UI.Avalonia.Controls.Text
+{
+  using global::Avalonia;
+  using global::Avalonia.Controls;
+
+  /// <summary>Shows a rich text as its plain text.</summary>
+  public class RichTextPresenter : TextBlock
+  {
+    public static readonly StyledProperty<RichText.RichText> RichTextProperty = AvaloniaProperty.Register<RichTextPresenter, RichText.RichText>(nameof(RichText));
+
+    static RichTextPresenter() => RichTextProperty.Changed.AddClassHandler<RichTextPresenter>((presenter, _) => presenter.Text = presenter.RichText?.Text);
+
+    public RichText.RichText RichText { get => GetValue(RichTextProperty); set => SetValue(RichTextProperty, value); }
+    public bool IsKeyAccessed { get; set; }
+    public bool AllowAutomaticRevealing { get; set; }
   }
 }

@@ -28,6 +28,7 @@ using JetBrains.DotMemory.Rider.GUI.ViewModels;
 using JetBrains.Lifetimes;
 using JetBrains.Profiler.Home.Presentation.Services;
 using JetBrains.Rd.Base;
+using JetBrains.Rd.Impl;
 using JetBrains.Rider.Model.BackgroundTask;
 using JetBrains.Rider.Model.Dialog;
 using JetBrains.Rider.Model.MessageBox;
@@ -385,8 +386,15 @@ namespace JetBrains.DotMemory.Rider.GUI.Assembling
     public void RunActiveServices() => MainViewModel ??= Factory.Create<MainRiderViewModel>();
   }
 
+  /// <summary>The application's model with the IDE backend: the names of the solution's runnable projects.</summary>
   public class DotMemoryBackendModel : RdExtBase
   {
+    public DotMemoryBackendModel()
+    {
+      RunnableProjects = Child("runnableProjects", new RdProperty<List<string>>(SerializersEx.List(Serializers.ReadString), SerializersEx.List(Serializers.WriteString)));
+    }
+
+    public RdProperty<List<string>> RunnableProjects { get; }
   }
 
   public class DotMemoryRiderModel : RdExtBase
@@ -408,8 +416,16 @@ namespace JetBrains.DotMemory.Rider.GUI.Assembling
     protected override DotMemoryRiderModel CreateRiderAppModel() => new DotMemoryRiderModel();
 
     protected override void ConfigureModels(DotMemoryBackendModel backendAppModel, DotMemoryRiderModel riderAppModel, DialogModel dialogModel,
-      NotificationsModel notificationsModel, MessageBoxModel messageBoxModel, BackgroundTasksModel backgroundTasksModel, Lifetime lifetime) =>
+      NotificationsModel notificationsModel, MessageBoxModel messageBoxModel, BackgroundTasksModel backgroundTasksModel, Lifetime lifetime)
+    {
       myScope.RegisterModels(dialogModel, backgroundTasksModel);
+      var projects = myScope.Factory.Create<RunnableSolutionProjects>().ProjectNames;
+      backendAppModel.RunnableProjects.Advise(lifetime, names =>
+      {
+        projects.Clear();
+        projects.UnionWith(names);
+      });
+    }
 
     protected override IEnumerable<MainToolWindowControl> CreateMainViews(DotMemoryBackendModel backendAppModel, DotMemoryRiderModel riderAppModel, Lifetime lifetime)
     {

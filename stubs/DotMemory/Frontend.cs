@@ -38,7 +38,7 @@ namespace JetBrains.Rider.Frontend
       };
       WindowManagement.BindProtocolModel(rider, Arguments.WindowManagementModelLink, lifetime);
       Readiness.BindProtocolModel(backend, Arguments.ProcessReadinessModelLink, lifetime);
-      new DotMemoryBackendModel().BindProtocolModel(backend, Arguments.BackendAppModelLink, lifetime);
+      BackendApp.BindProtocolModel(backend, Arguments.BackendAppModelLink, lifetime);
       new DotMemoryRiderModel().BindProtocolModel(rider, Arguments.RiderAppModelLink, lifetime);
       new ExternalActionBackendModel().BindProtocolModel(backend, Arguments.BackendActionModelLink, lifetime);
       BackgroundTasks.BindProtocolModel(rider, Arguments.BackgroundTasksModelLink, lifetime);
@@ -60,6 +60,7 @@ namespace JetBrains.Rider.Frontend
 
     public WindowManagementModel WindowManagement { get; } = new WindowManagementModel();
     public ExternalProcessReadinessModel Readiness { get; } = new ExternalProcessReadinessModel();
+    public DotMemoryBackendModel BackendApp { get; } = new DotMemoryBackendModel();
     public BackgroundTasksModel BackgroundTasks { get; } = new BackgroundTasksModel();
     public ExternalAppLoggerModel Logger { get; } = new ExternalAppLoggerModel();
     public DialogModel Dialogs { get; }

@@ -4,6 +4,8 @@ using System.Threading;
 using JetBrains.Application.Progress;
 using JetBrains.Application.UI.Controls.FileSystem;
 using JetBrains.AvaloniaExternal.Host.Theming;
+using Avalonia.Styling;
+using JetBrains.Common.Util.DataPipes;
 using JetBrains.Core;
 using JetBrains.dotMemory.Model.Interface;
 using JetBrains.DotMemory.Rider.GUI.Assembling;
@@ -34,7 +36,8 @@ namespace Tests.Part007
     public void ProcessRunsAgainstTheFrontEndUntilItIsTerminated()
     {
       using var definition = Lifetime.Define();
-      var frontend = new ExternalAppFrontend(definition.Lifetime, "dotMemory");
+      var solution = Host.Program.StartShell(definition.Lifetime).OpenSolution(definition.Lifetime, Part013.FiltersAndCommentsTests.Solution(("App", "", "")));
+      var frontend = Host.HostCommands.DotMemoryFrontend(definition.Lifetime, solution);
       var a = frontend.Arguments;
       var exitCode = -1;
       var process = new Thread(() => exitCode = Program.Main(new[]
@@ -56,8 +59,13 @@ namespace Tests.Part007
       // A cancelled folder dialog gives no folder.
       frontend.AnswerDialog = request => null;
       Assert.Null(dialogs.BrowseForFolder());
-      // The snapshot filter lists every snapshot while filtering by solution is off.
-      Assert.True(scope.Factory.Create<ISnapshotFilterFactory>().CreateFilter()("App"));
+      // The snapshot filter lists every snapshot while filtering by solution is off, then only those
+      // of the solution's projects, which the IDE passed.
+      var filter = scope.Factory.Create<ISnapshotFilterFactory>().CreateFilter();
+      Assert.True(filter("Other"));
+      scope.Factory.Create<IDataController<bool>>().Value = true;
+      WaitFor(() => filter("App"));
+      Assert.False(filter("Other"));
 
       // A task's progress reaches the background tasks model, and the task leaves it when done.
       var executed = scope.Factory.Create<ITaskExecutor>().ExecuteTask("Collect", TaskCancelable.Yes, progress =>
@@ -72,6 +80,8 @@ namespace Tests.Part007
       frontend.WindowManagement.CurrentTheme.Value = ExternalAppTheme.Darcula;
       var themeLoader = Program.Shell.GetComponent<IThemeLoader>();
       WaitFor(() => themeLoader.ThemeSelected.Value == SupportedThemes.Darcula && themeLoader.IsDark);
+      // App.xaml's styles keep a theme that has the dark variant's resources.
+      Assert.True(Avalonia.Application.Current.Styles.TryGetResource("SystemAccentColor", ThemeVariant.Dark, out _));
       // An unknown theme is logged to the front end and leaves the current one.
       frontend.WindowManagement.CurrentTheme.Value = (ExternalAppTheme) 42;
       WaitFor(() => { lock (frontend.LogEntries) return frontend.LogEntries.Any(e => e.Message.Contains("Not supported theme: 42")); });
@@ -86,6 +96,19 @@ namespace Tests.Part007
       frontend.Readiness.TerminateLifetime.Fire(Unit.Instance);
       Assert.True(process.Join(TimeSpan.FromSeconds(30)));
       Assert.Equal(0, exitCode);
+    }
+
+    [Fact]
+    public void HostStartsNoProcessForANameThatIsNoThemeAndPrintsTheErrorLoggedForAnUnknownTheme()
+    {
+      using var definition = Lifetime.Define();
+      var shell = Host.Program.StartShell(definition.Lifetime);
+      var output = new System.IO.StringWriter();
+      var host = new Host.HostCommands(shell, shell.OpenSolution(definition.Lifetime, System.IO.Directory.CreateTempSubdirectory().FullName), output);
+      host.Run("dotmemory Purple");
+      host.Run("dotmemory 42");
+      Assert.Equal(new[] { "Error: Requested value 'Purple' was not found.", "Window 'dotMemory' ready: input dotMemory.dotMemory.Input, render dotMemory.dotMemory.Render",
+        "[log] Not supported theme: 42", "The memory profiler exited with 0" }, output.ToString().Split(Environment.NewLine, StringSplitOptions.RemoveEmptyEntries));
     }
   }
 }

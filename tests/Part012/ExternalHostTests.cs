@@ -31,6 +31,15 @@ namespace Tests.Part012
     }
 
     [Fact]
+    public void SchedulerDropsWhatIsQueuedAfterItsLifetimeEnded()
+    {
+      var definition = Lifetime.Define();
+      var scheduler = new AvaloniaScheduler(definition.Lifetime, "ui");
+      definition.Terminate();
+      scheduler.Queue(() => throw new InvalidOperationException("ran after the end"));
+    }
+
+    [Fact]
     public void ActionMessagesRejectBlankIdsAndKeepWhatWasBuilt()
     {
       Assert.Throws<ArgumentNullException>(() => RiderActionBuilder.Create(" "));

@@ -24,6 +24,7 @@ namespace Tests.Part021
     private readonly RoslynFrontendModel myFrontend;
     private readonly IProject myProject;
     private readonly Host.HostCommands myHost;
+    private readonly StringWriter myOutput = new StringWriter();
 
     public RoslynHostTests()
     {
@@ -32,7 +33,7 @@ namespace Tests.Part021
         "<Project><PropertyGroup><TargetFramework>net8.0</TargetFramework></PropertyGroup><ItemGroup><Analyzer Include='lib/Checks.dll' /></ItemGroup></Project>");
       var shell = Host.Program.StartShell(myLifetime.Lifetime);
       mySolution = shell.OpenSolution(myLifetime.Lifetime, folder);
-      myHost = new Host.HostCommands(shell, mySolution, TextWriter.Null);
+      myHost = new Host.HostCommands(shell, mySolution, myOutput);
       myWorkerHost = mySolution.GetComponent<RiderWorkerHost>();
       myFrontend = shell.Container.GetComponent<ProtocolHost>().FrontendSolutionModel.GetCurrentSolution().GetRoslynFrontendModel();
       myProject = mySolution.GetAllProjects().Single();
@@ -94,6 +95,9 @@ namespace Tests.Part021
       myWorkerHost.KillWorker();
       Assert.Null(myFrontend.CurrentRoslynProcessPid.Value);
       Assert.Equal(new RoslynStatusIcon(false, true, "RoslynFrontendHost_RoslynWorkerExitedUnexpectedly"), myFrontend.StatusBarIcon.Value);
+      // The host's worker commands then report that no worker is connected.
+      myHost.Run("worker state Ready");
+      Assert.Equal("Error: No worker is connected", myOutput.ToString().Trim());
     }
 
     [Fact]

@@ -3,8 +3,8 @@ using Avalonia.Controls;
 namespace JetBrains.AvaloniaExternal.Host.BaseControls;
 
 /// <summary>
-/// A main view of the application, shown by the IDE as a tool window: its input arrives and its
-/// rendering leaves through the protocol links the window binder gives it.
+/// A main view of the application, shown by the IDE as a tool window: the window binder names its
+/// input and rendering protocol links, which the ready signal reports; no input or rendering passes.
 /// </summary>
 public class MainToolWindowControl : UserControl
 {
