@@ -27,8 +27,9 @@ namespace JetBrains.Profilers.Rider
       var arguments = RiderProfilerProcessArguments.Parse(args);
       AppBuilder.Configure<App>().UseHeadless(new AvaloniaHeadlessPlatformOptions()).SetupWithoutStarting();
       using var definition = Lifetime.Define("DotMemoryRider");
+      // The parts and the stand-ins: the GUI's under the name that App.xaml's addresses give it.
       var assemblies = typeof(Program).Assembly.GetReferencedAssemblies()
-        .Where(name => char.IsDigit(name.Name[0]) || name.Name.EndsWith(".Stub") || name.Name == "JetBrains.DotMemory.Rider.GUI") // the GUI stand-in has the name App.xaml's addresses give it
+        .Where(name => char.IsDigit(name.Name[0]) || name.Name.EndsWith(".Stub") || name.Name == "JetBrains.DotMemory.Rider.GUI")
         .Select(Assembly.Load).Append(typeof(Program).Assembly);
       Shell = new Shell(definition.Lifetime, assemblies, arguments).Container;
       var shutdownRequests = Shell.GetComponent<ApplicationShutdownRequests>();
