@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Linq.Expressions;
 using System.Reflection;
 using JetBrains.Application;
 using JetBrains.Application.Components;
@@ -257,7 +256,7 @@ namespace Host
     {
       var workerHost = mySolution.GetComponent<RiderWorkerHost>();
       if (workerHost.WorkerModel == null) throw new InvalidOperationException("No worker is connected");
-      var session = workerHost.WorkerModel?.Session.Value;
+      var session = workerHost.WorkerModel.Session.Value;
       switch (words[1])
       {
         case "session":
@@ -376,13 +375,10 @@ namespace Host
       SettingsEntry(words[1].Substring(0, bracket), out var store, out var entry);
       var types = SettingsStore.EntryType(entry).GetGenericArguments();
       var index = Parse(types[0], words[1].Substring(bracket + 1).TrimEnd(']'));
+      var indexed = new SettingsIndexedEntry(entry);
       if (words[0] == "set")
-      {
-        var key = Expression.Parameter(entry.DeclaringType);
-        typeof(IndexedSettingsEx).GetMethod(nameof(IndexedSettingsEx.SetIndexedValue)).MakeGenericMethod(entry.DeclaringType, types[0], types[1])
-          .Invoke(null, new[] { store, Expression.Lambda(Expression.MakeMemberAccess(key, entry), key), index, Parse(types[1], words.Length > 2 ? words[2] : "") });
-      }
-      myOut.WriteLine($"{words[1]} = {store.EnumIndexedValues(new SettingsIndexedEntry(entry), null).FirstOrDefault(pair => Equals(pair.Key, index)).Value}");
+        store.SetIndexedValue(indexed, index, Parse(types[1], words.Length > 2 ? words[2] : ""));
+      myOut.WriteLine($"{words[1]} = {store.EnumIndexedValues(indexed, null).FirstOrDefault(pair => Equals(pair.Key, index)).Value}");
     }
   }
 }

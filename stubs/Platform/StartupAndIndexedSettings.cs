@@ -71,11 +71,14 @@ namespace JetBrains.Application.Settings
       catch (ArgumentException) { return new Dictionary<object, object>(); }
     }
 
-    public static void SetIndexedValue<TKey, TIndex, TValue>(this IContextBoundSettingsStore store, Expression<Func<TKey, IIndexedEntry<TIndex, TValue>>> expression, TIndex index, TValue value)
+    public static void SetIndexedValue<TKey, TIndex, TValue>(this IContextBoundSettingsStore store, Expression<Func<TKey, IIndexedEntry<TIndex, TValue>>> expression, TIndex index, TValue value) =>
+      store.SetIndexedValue(new SettingsIndexedEntry(SettingsStoreEx.GetEntry(expression)), index, value);
+
+    /// <summary>Writes the value at the index, keeping the entry's other values.</summary>
+    public static void SetIndexedValue(this IContextBoundSettingsStore store, SettingsIndexedEntry entry, object index, object value)
     {
-      var entry = new SettingsIndexedEntry(SettingsStoreEx.GetEntry(expression));
-      var values = new IndexedEntry<TIndex, TValue>();
-      foreach (var pair in store.EnumIndexedValues(entry, null)) values[(TIndex) pair.Key] = (TValue) pair.Value;
+      var values = (System.Collections.IDictionary) Activator.CreateInstance(typeof(IndexedEntry<,>).MakeGenericType(SettingsStore.EntryType(entry.Member).GetGenericArguments()));
+      foreach (var pair in store.EnumIndexedValues(entry, null)) values[pair.Key] = pair.Value;
       values[index] = value;
       store.SetValue(entry.Member, values);
     }
