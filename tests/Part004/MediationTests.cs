@@ -67,13 +67,14 @@ namespace Tests.Part004
       commands.Run("collect connection App.Db.Open 12");
       commands.Run("run exit 0");
 
-      Assert.True(SpinWait.SpinUntil(() => output.ToString().Contains("issues 1 (allocation 0, sql 1, asp 0)"), TimeSpan.FromSeconds(20)));
+      // the exited process's monitoring session is removed on the front end too
+      Assert.True(SpinWait.SpinUntil(() => output.ToString() is var text && text.Contains("issues 1 (allocation 0, sql 1, asp 0)")
+        && text.Contains("monitoringToolModel.dotNetSessions.[1] = <null>"), TimeSpan.FromSeconds(20)));
       var lines = output.ToString();
       var at = 0;
       foreach (var line in new[] { "Error: No process is running", "collecting", "Error: Unknown runtime event 'bogus'", "Collected", "Collected", "Not asked for by the analysis" })
         Assert.True((at = lines.IndexOf(line, at) + 1) > 0, line);
       Assert.Contains("monitoringToolModel.dotNetSessions.[1] = ProtocolDotNetSession", lines);
-      Assert.Contains("monitoringToolModel.dotNetSessions.[1] = <null>", lines);
       var issue = Assert.Single(Build<IActualIssuesOverThreshold>(solution).ActualIssues.Values);
       Assert.Equal((IssueType.SqlRecordCount, 150L), (issue.Type, issue.Metric));
       var initiated = Assert.Single(shell.Container.GetComponent<FeatureUsageLogger>().Records, r => r.EventId == "initiated");
