@@ -90,6 +90,8 @@ namespace Mono.Debugging.Backend.Values.Render.ChildrenRenderers
       }
 
       var proxyInstanceValue = CreateProxyInstance(realProxyType, instanceType, valueRole.ValueReference, ValueServices, Invocator, Logger);
+      if (proxyInstanceValue == null)
+        yield break;
 
       // Proxy members are shown as a plain public view: private, grouped-private,
       // compiler-generated and raw-browsable nodes are switched off for the proxy only.
