@@ -59,8 +59,8 @@ namespace Mono.Debugging.Evaluation.NewGen.VirtualExecution
         value = r;
       }
 
-      // The second item is the array's own type, not its element type.
-      return (value, szArray.Type);
+      // The second item is the array's element type.
+      return (value, szArray.ElementType);
     }
 
     private void ConvertOperandsBeforeBinaryOperation(Instruction instruction,
