@@ -53,6 +53,7 @@ namespace App
       for (int i = 0; i < n; i++) sum += i % 3 == 0 ? Math.Max(i, 1) : 1;
       return sum;
     }
+    public static bool Same(object a, object b) { return a == b; }
   }
   public class Box<T> { public U Get<U>(U u) { return u; } }
 }";

@@ -161,6 +161,25 @@ namespace Tests.Part001
       Assert.Equal(expected, result is ThrownExceptionStackValue thrown ? thrown.Type.FullName : ((PrimitiveStackValue) result).Value.ToString());
     }
 
+    private static object Run(string name, params IInterpreterStackValue[] args)
+    {
+      var debuggee = new Debuggee();
+      using var definition = Lifetime.Define();
+      var context = new TestInterpreterContext(new TestFrame(Debuggee.Session(definition.Lifetime)), debuggee.Loader);
+      var method = debuggee.Method("App.Calc", name);
+      var frame = new ILInterpreterStackFrame(method, new IMetadataType[0], new IMetadataType[0], method.Assembly.CreateImageBodyReader().GetMethodBody(method), args);
+      return ((PrimitiveStackValue) ILCodeInterpreter.Execute(context, frame, StaticMembersHolder.Create(context), definition.Lifetime)).Value;
+    }
+
+    [Fact]
+    public void ReferenceEqualityOfATypeObjectAndAStringIsFalse()
+    {
+      var loader = new Debuggee().Loader;
+      var type = loader.GetTypeInfo("System.Type").ToClassType();
+      var text = new StringStackValue("x", loader.GetTypeInfo("System.String").ToClassType());
+      Assert.Equal(false, Run("Same", text, new TypeObjectStackValue(type, type)));
+    }
+
     [Fact]
     public void CompiledWatchExpressionReadsFrameLocalAndField()
     {

@@ -241,12 +241,13 @@ namespace Mono.Debugging.Evaluation.NewGen.VirtualExecution
         }
       }
 
-      if (TopStackValue(1).GetStackValue() is TypeObjectStackValue type1)
+      if (TopStackValue(1).GetStackValue() is TypeObjectStackValue type1 &&
+          TopStackValue(2).GetStackValue() is TypeObjectStackValue type2)
       {
         PopStackValue();
-        // The second operand is cast without a check, so it must also be a type object here.
-        return type1.MetadataTypeValue.IsEqualTo(((TypeObjectStackValue) PopStackValue().GetStackValue())
-          .MetadataTypeValue);
+        PopStackValue();
+        // Both operands are type objects here.
+        return type1.MetadataTypeValue.IsEqualTo(type2.MetadataTypeValue);
       }
 
       if (TopStackValue(1).GetStackValue() is ObjectStackValue object1 &&
