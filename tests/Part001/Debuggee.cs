@@ -54,6 +54,9 @@ namespace App
       return sum;
     }
     public static bool Same(object a, object b) { return a == b; }
+    public static object Wrap<T>(T x) { return Id<T>(x); }
+    public static object Id<U>(U u) { return u; }
+    public static bool WrapsLong() { Wrap(1); return Wrap(2L) is long; }
   }
   public class Box<T> { public U Get<U>(U u) { return u; } }
 }";

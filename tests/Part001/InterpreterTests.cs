@@ -181,6 +181,9 @@ namespace Tests.Part001
     }
 
     [Fact]
+    public void GenericCallIsSubstitutedAfreshForEachInstantiation() => Assert.Equal(true, Run("WrapsLong"));
+
+    [Fact]
     public void CompiledWatchExpressionReadsFrameLocalAndField()
     {
       var debuggee = new Debuggee();

@@ -53,12 +53,9 @@ namespace Mono.Debugging.Evaluation.NewGen.VirtualExecution
                     var method = methodInstantiation.MethodSpecification.Method;
                     var ownerType = methodInstantiation.MethodSpecification.OwnerType.SubstituteGenericArguments(substitutions);
 
-                    // This overwrites the generic arguments in the existing operand's array in
-                    // place, so the original instruction sees the substituted types too.
-                    for (int i = 0; i < methodInstantiation.GenericArguments.Length; i++)
-                    {
-                        methodInstantiation.GenericArguments[i] = methodInstantiation.GenericArguments[i].SubstituteGenericArguments(substitutions);
-                    }
+                    // The substituted generic arguments go into a new array, so the original
+                    // instruction's operand keeps its generic parameters.
+                    var genericArguments = methodInstantiation.GenericArguments.Select(x => x.SubstituteGenericArguments(substitutions)).ToArray();
 
                     // A null vararg list stays null, so a method without varargs is rebuilt
                     // without one.
@@ -68,7 +65,7 @@ namespace Mono.Debugging.Evaluation.NewGen.VirtualExecution
                     // method type arguments change.
                     var substitutedMethodInstantiation = new MethodInstantiation(
                         new MethodSpecification(method, ownerType, varargParameters),
-                        methodInstantiation.GenericArguments);
+                        genericArguments);
 
                     return new Instruction(instruction, substitutedMethodInstantiation, instruction.OperandToken);
                 }
