@@ -57,6 +57,12 @@ namespace App
     public static object Wrap<T>(T x) { return Id<T>(x); }
     public static object Id<U>(U u) { return u; }
     public static bool WrapsLong() { Wrap(1); return Wrap(2L) is long; }
+    public static unsafe int Splice()
+    {
+      int[] a = new int[2];
+      fixed (int* p = a) *(int*)((byte*)p + 2) = 0x01020304;
+      return a[1];
+    }
   }
   public class Box<T> { public U Get<U>(U u) { return u; } }
 }";
@@ -68,7 +74,7 @@ namespace App
       SourcePath = Path.Combine(directory, "Calc.cs");
       var tree = CSharpSyntaxTree.ParseText(Source, path: SourcePath, encoding: System.Text.Encoding.UTF8);
       var compilation = CSharpCompilation.Create("App", new[] {tree}, Runtime.Append(typeof(FactAttribute).Assembly.Location).Select(p => MetadataReference.CreateFromFile(p)),
-        new CSharpCompilationOptions(OutputKind.DynamicallyLinkedLibrary, optimizationLevel: OptimizationLevel.Debug));
+        new CSharpCompilationOptions(OutputKind.DynamicallyLinkedLibrary, optimizationLevel: OptimizationLevel.Debug, allowUnsafe: true));
       using (var dll = File.Create(DllPath))
       using (var pdb = new MemoryStream())
       {

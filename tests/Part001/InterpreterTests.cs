@@ -184,6 +184,9 @@ namespace Tests.Part001
     public void GenericCallIsSubstitutedAfreshForEachInstantiation() => Assert.Equal(true, Run("WrapsLong"));
 
     [Fact]
+    public void MisalignedStoreSpansTwoArrayElements() => Assert.Equal(0x0102, Run("Splice"));
+
+    [Fact]
     public void CompiledWatchExpressionReadsFrameLocalAndField()
     {
       var debuggee = new Debuggee();

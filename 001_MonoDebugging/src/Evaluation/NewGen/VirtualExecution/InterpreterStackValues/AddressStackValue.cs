@@ -157,19 +157,27 @@ public class AddressStackValue : PrimitiveStackValue, ISideEffectsApplier
       var size = Assertion.NotNull(srcUnderlyingType.GetPrimitiveTypeSize());
       // Steps by element size. If length is not a multiple of it, the final element still copies
       // in full and may go past length.
+      var srcValues = new List<IInterpreterStackValue>();
       for (int i = 0; i < length; i += size)
       {
-        var srcValue = src.Add(i, knownTypesProvider).Dereference(srcUnderlyingType);
-        Add(i, knownTypesProvider).SetByRef(srcValue);
+        srcValues.Add(src.Add(i, knownTypesProvider).Dereference(srcUnderlyingType));
+      }
+      for (int i = 0, k = 0; i < length; i += size, k++)
+      {
+        Add(i, knownTypesProvider).SetByRef(srcValues[k]);
       }
     }
     else
     {
       var byteType = knownTypesProvider.GetKnownType(ElementType.U1);
+      var srcBytes = new List<IInterpreterStackValue>();
       for (int i = 0; i < length; i++)
       {
-        var srcValue = src.Add(i, knownTypesProvider).Dereference(byteType);
-        Add(i, knownTypesProvider).SetByRef(srcValue);
+        srcBytes.Add(src.Add(i, knownTypesProvider).Dereference(byteType));
+      }
+      for (int i = 0; i < length; i++)
+      {
+        Add(i, knownTypesProvider).SetByRef(srcBytes[i]);
       }
     }
   }
@@ -632,10 +640,10 @@ public class AddressStackValue : PrimitiveStackValue, ISideEffectsApplier
         int? size = newValue.Type.GetPrimitiveTypeSize();
         int firstIndex = (int)Offset / mySizeOfUnderlyingType;
         List<byte> collectedArray = new List<byte>();
-        // Collects whole elements from the one holding Offset onward until there are at least as
-        // many bytes as the new value needs. A write that runs past the array end throws rather
+        // Collects whole elements from the one holding Offset onward until their bytes cover the
+        // new value from Offset on. A write that runs past the array end throws rather
         // than being truncated.
-        for (long index = firstIndex; collectedArray.Count < size; index++)
+        for (long index = firstIndex; collectedArray.Count < size + (int)Offset % mySizeOfUnderlyingType; index++)
         {
           if (index >= Array.Length)
           {
