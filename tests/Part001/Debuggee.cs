@@ -63,8 +63,20 @@ namespace App
       fixed (int* p = a) *(int*)((byte*)p + 2) = 0x01020304;
       return a[1];
     }
+    public static void Gray(int n, bool stop)
+    {
+      int[] ids = { n }, lines = { n, n + 2 };
+      ___GeneratedEvaluationAssembly___Tracker.GrayOutAddAssumption_1(ids, lines, lines, lines, lines);
+      if (stop) throw null;
+      ___GeneratedEvaluationAssembly___Tracker.GrayOutDropAssumption_1(ids, lines, lines, lines, lines);
+    }
   }
   public class Box<T> { public U Get<U>(U u) { return u; } }
+}
+public static class ___GeneratedEvaluationAssembly___Tracker
+{
+  public static void GrayOutAddAssumption_1(int[] ids, int[] sls, int[] scs, int[] els, int[] ecs) { }
+  public static void GrayOutDropAssumption_1(int[] ids, int[] sls, int[] scs, int[] els, int[] ecs) { }
 }";
 
     public Debuggee()

@@ -16,6 +16,7 @@ using Mono.Debugging.Evaluation.NewGen.VirtualExecution.InterpreterStackValues;
 using Mono.Debugging.Evaluation.NewGen.VirtualExecution.InterpreterStackValues.Interfaces;
 using Mono.Debugging.Evaluation.NewGen.VirtualExecution.Marshaller;
 using Mono.Debugging.Evaluation.NewGen.VirtualExecution.StaticMembersHolder;
+using Mono.Debugging.Win32.DFA;
 using Xunit;
 
 namespace Tests.Part001
@@ -185,6 +186,27 @@ namespace Tests.Part001
 
     [Fact]
     public void MisalignedStoreSpansTwoArrayElements() => Assert.Equal(0x0102, Run("Splice"));
+
+    [Fact]
+    public void GrayOutsOfANodeWhoseDropHookIsNotReachedAreAllDropped()
+    {
+      var debuggee = new Debuggee();
+      using var definition = Lifetime.Define();
+      var context = new TestInterpreterContext(new TestFrame(Debuggee.Session(definition.Lifetime)), debuggee.Loader);
+      var method = debuggee.Method("App.Calc", "Gray");
+      var body = method.Assembly.CreateImageBodyReader().GetMethodBody(method);
+      var frame = new ILInterpreterStackFrame(method, new IMetadataType[0], new IMetadataType[0], body,
+        new IInterpreterStackValue[] {new PrimitiveStackValue(1, context.GetKnownType(ElementType.I4)), new PrimitiveStackValue(true, context.GetKnownType(ElementType.BOOLEAN))});
+      var signal = new JetBrains.Collections.Viewable.Signal<DFAResult>();
+      var grayedOut = new List<int>();
+      signal.Advise(definition.Lifetime, result => grayedOut.AddRange(result.GraySpanInfos.Select(span => span.StartLine)));
+      var diagnostics = new DFAInterpreterDiagnostics(signal, 0, new NullInterpreterDiagnostics(), new int[0], null);
+      var state = new ILCodeInterpreter.ILInterpreterState(frame);
+
+      ILCodeInterpreter.Execute(context, frame, StaticMembersHolder.Create(context), definition.Lifetime, diagnostics, state);
+      diagnostics.ProcessLeftAssumptions(body, state.Ip - 1);
+      Assert.Empty(grayedOut);
+    }
 
     [Fact]
     public void CompiledWatchExpressionReadsFrameLocalAndField()

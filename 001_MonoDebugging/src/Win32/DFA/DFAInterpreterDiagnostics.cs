@@ -238,15 +238,16 @@ public class DFAInterpreterDiagnostics : NullInterpreterDiagnostics
         {
           int nodeId = int.Parse(methodName.Split('_')[1]);
           var grayOutToDrop =
-            myDoGrayOutAssumptions.FirstOrDefault(x => x.Value == nodeId).Key;
-          if (grayOutToDrop is null)
+            myDoGrayOutAssumptions.Where(x => x.Value == nodeId).Select(x => x.Key).ToArray();
+          if (grayOutToDrop.Length == 0)
           {
             // No pending assumption for this node; the continue skips the switch and moves on to
             // the next instruction.
             continue;
           }
 
-          myDoGrayOutAssumptions.Remove(grayOutToDrop);
+          foreach (var info in grayOutToDrop)
+            myDoGrayOutAssumptions.Remove(info);
           break;
         }
         case "DropFalseHintAddTrueHint":
