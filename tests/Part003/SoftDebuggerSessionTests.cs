@@ -14,6 +14,8 @@ using Mono.Cecil.Mdb;
 using Mono.Debugger.Soft;
 using Mono.Debugging;
 using Mono.Debugging.Client;
+using Mono.Debugging.Client.CallStacks;
+using Mono.Debugging.Client.DebuggerOptions;
 using Mono.Debugging.Client.Events;
 using Mono.Debugging.HotReload;
 using Mono.Debugging.Soft;
@@ -206,6 +208,36 @@ namespace Tests.Part003
       var create = myVm.Invocations[1];
       Assert.Equal(5123, ((PrimitiveValue) create.Arguments[0]).Value);
       Assert.Equal("127.0.0.1", ((StringMirror) create.Arguments[1]).Value);
+    }
+
+    private class FailingValueFactory : IValueFactory<Value>
+    {
+      public bool Fail = true;
+      public Value CreatePrimitive(IStackFrame frame, IEvaluationOptions options, object value) =>
+        Fail ? throw new TimeoutException() : new PrimitiveValue(((SoftStackFrame) frame).Frame.Domain, value);
+      public Value CreateString(IStackFrame frame, IEvaluationOptions options, string value) => new StringMirror(((SoftStackFrame) frame).Frame.Domain, value);
+    }
+
+    [Fact]
+    public void HotReloadWhoseAgentCreationThrowsStopsAtTheEntryPointAndStartsTheAgentAtTheNextHit()
+    {
+      var factory = new FailingValueFactory();
+      var vm = new VirtualMachine(new VersionInfo(2, 16));
+      var session = new SoftDebuggerSession(myLifetime.Lifetime, vm, null, b => b.RegisterInstance(factory).As<IValueFactory<Value>>());
+      session.Options.HotReload.IsEnabled = true;
+      session.Options.HotReload.EntryPoints.Add(new EntryPoint("App.Program", "Main", "System.String[]"));
+      var corlib = vm.RootDomain.LoadAssembly("System.Private.CoreLib", typeof(object).Assembly.Location);
+      vm.Raise(new VMStartEvent(vm));
+      var main = vm.RootDomain.LoadAssembly("App", "/app/App.exe").DefineType("App.Program").DefineMethod("Main", corlib.DefineType("System.String[]"));
+      vm.Raise(new TypeLoadEvent(main.DeclaringType, null));
+      var entry = vm.EnabledRequests.OfType<BreakpointEventRequest>().Single();
+      var thread = new ThreadMirror(vm, "main");
+      thread.Enter(main, vm.RootDomain);
+
+      Assert.False(vm.Raise(new BreakpointEvent(entry, thread)));
+      factory.Fail = false;
+      Assert.True(vm.Raise(new BreakpointEvent(entry, thread)));
+      Assert.Equal("JetBrains.HotReloadAgent.HotReloadAgent:Create", vm.Invocations.Last().Method.FullName);
     }
   }
 }

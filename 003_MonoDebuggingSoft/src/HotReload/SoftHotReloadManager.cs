@@ -163,9 +163,9 @@ public class SoftHotReloadManager : HotReloadManagerBase<Value>,
         }
         catch (Exception e)
         {
-            // The failure is only logged, and true is still returned, so the breakpoint counts as
-            // handled and OnStart has already fired.
+            // The failure is logged and the breakpoint does not count as handled.
             Logger.Error(e, "Failed to create initialize HotReloadAgent");
+            return false;
         }
 
         return true;
