@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using DPA.Core.Assembler;
 using DPA.Core.Model;
 using DPA.Core.Model.Id;
@@ -10,8 +11,10 @@ using DPA.Core.Model.Issues;
 using DPA.Core.Presentation.Impl;
 using DPA.Core.Processing;
 using DPA.Core.Settings;
+using DPA.Core.SolutionComponents;
 using DPA.Core.SolutionComponents.DPA;
 using JetBrains.Application.Settings;
+using JetBrains.Application.Threading;
 using JetBrains.Lifetimes;
 using JetBrains.ReSharper.Feature.Services.Protocol;
 using JetBrains.Rider.Model;
@@ -62,6 +65,30 @@ namespace Tests.Part004
       filter.Apply(new[] { point.Id }, IssueToolWindow.Database);
       Assert.True(frontend.IsToolWindowVisible.Value);
       Assert.Equal(new[] { point.Id }, filter.Applied.Value);
+    }
+
+    [Fact]
+    public void TwoCallersAskingAtOnceForTheScopeOfOneConfigurationGetTheSameRunningScope()
+    {
+      using var definition = Lifetime.Define();
+      var (_, solution, _, _) = MediationTests.Open(definition.Lifetime);
+      Assert.NotNull(Host.HostCommands.Mediator(solution));
+      var scopes = solution.GetComponent<SolutionScopeComponent>().SolutionScope;
+      var release = new BuildConfigurationInfo { Identity = new BuildConfigurationId("Release|Any CPU"), Name = "Release" };
+      Task<ProcessingScope> Ask()
+      {
+        Task<ProcessingScope> asked = null;
+        var thread = new Thread(() => asked = scopes.GetOrCreateProcessingScopeImpl(release));
+        thread.Start();
+        thread.Join();
+        return asked;
+      }
+      Task<ProcessingScope> first = null, second = null;
+      // the main thread is held until both callers have missed the cache and wait to run their scope
+      ReentrancyGuard.Instance.Execute("test", () => (first, second) = (Ask(), Ask()));
+
+      Assert.Same(first.Result, second.Result);
+      Assert.Same(first.Result, scopes.TryGetProcessingScope(release));
     }
   }
 }

@@ -121,17 +121,21 @@ namespace DPA.Core.Assembler
     }
 
     /// <summary>
-    /// The cache is read here without a lock, but written only under the main read lock; concurrent
-    /// callers for the same configuration can both miss it and each create a scope, and then the
-    /// second Add throws.
+    /// The cache is read and written under a lock, and written only under the main read lock;
+    /// concurrent callers for the same configuration can both miss it and each create a scope, but
+    /// only the first is run and cached, and the other is terminated in favour of the cached one.
     /// </summary>
     public async Task<ProcessingScope> GetOrCreateProcessingScopeImpl(
       BuildConfigurationInfo buildConfigurationInfo)
     {
-      if (myBuildConfigurationIdToCachedScopeMap.TryGetValue(
-        buildConfigurationInfo.Identity, out var processingScope))
+      ProcessingScope processingScope;
+      lock (myBuildConfigurationIdToCachedScopeMap)
       {
-        return processingScope;
+        if (myBuildConfigurationIdToCachedScopeMap.TryGetValue(
+          buildConfigurationInfo.Identity, out processingScope))
+        {
+          return processingScope;
+        }
       }
 
       var locks = Builder.Build<IShellLocks>();
@@ -166,13 +170,31 @@ namespace DPA.Core.Assembler
 
       // Run and caching happen under the main read lock; if the lifetime ends first, the scope is
       // returned without being run or cached.
+      ProcessingScope existingScope = null;
       await locks.StartMainRead(
         processingScopeLifetime,
         () => processingScopeLifetime.TryExecute(() =>
         {
+          lock (myBuildConfigurationIdToCachedScopeMap)
+          {
+            if (myBuildConfigurationIdToCachedScopeMap.TryGetValue(
+              buildConfigurationInfo.Identity, out existingScope))
+            {
+              return;
+            }
+          }
           processingScope.Run();
-          myBuildConfigurationIdToCachedScopeMap.Add(buildConfigurationInfo.Identity, processingScope);
+          lock (myBuildConfigurationIdToCachedScopeMap)
+          {
+            myBuildConfigurationIdToCachedScopeMap.Add(buildConfigurationInfo.Identity, processingScope);
+          }
         }));
+
+      if (existingScope != null)
+      {
+        processingScopeLifetimeDefinition.Terminate();
+        return existingScope;
+      }
 
       return processingScope;
     }
@@ -180,13 +202,19 @@ namespace DPA.Core.Assembler
     public bool TryGetProcessingScope(BuildConfigurationInfo buildConfigurationInfo,
                                       out IProcessingScope processingScope)
     {
-      return (processingScope = myBuildConfigurationIdToCachedScopeMap.GetValueOrDefault(
-        buildConfigurationInfo.Identity)) != null;
+      lock (myBuildConfigurationIdToCachedScopeMap)
+      {
+        return (processingScope = myBuildConfigurationIdToCachedScopeMap.GetValueOrDefault(
+          buildConfigurationInfo.Identity)) != null;
+      }
     }
 
     public IProcessingScope TryGetProcessingScope(BuildConfigurationInfo buildConfigurationInfo)
     {
-      return myBuildConfigurationIdToCachedScopeMap.GetValueOrDefault(buildConfigurationInfo.Identity);
+      lock (myBuildConfigurationIdToCachedScopeMap)
+      {
+        return myBuildConfigurationIdToCachedScopeMap.GetValueOrDefault(buildConfigurationInfo.Identity);
+      }
     }
 
     /// <summary>The presentation scope created last; the editor shows its highlightings.</summary>
