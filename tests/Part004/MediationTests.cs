@@ -98,6 +98,19 @@ namespace Tests.Part004
     }
 
     [Fact]
+    public void ProcessAttachedUnderTheIdOfAnExitedOneGetsACollectorOfItsOwn()
+    {
+      using var definition = Lifetime.Define();
+      var (_, solution, commands, output) = Open(definition.Lifetime);
+      commands.Run("run App");
+      var processId = int.Parse(output.ToString().Split("started as ")[1].Split(',')[0]);
+      commands.Run("run exit");
+
+      var result = Host.HostCommands.Mediator(solution).OnProcessAttach(ActiveConfiguration, false, processId, "App.exe", false, new ProcessListenerEvents()).Result;
+      Assert.False(result.IsDependent);
+    }
+
+    [Fact]
     public void FilteredProcessGetsNoAnalysisSessionAndTheFilteringIsCounted()
     {
       using var definition = Lifetime.Define();

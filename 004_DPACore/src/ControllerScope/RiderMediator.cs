@@ -230,6 +230,7 @@ namespace DPA.Core.ControllerScope
       var listenerLifetimeDefinition = Lifetime.Define(myLifetime, "ListenerLifetime");
       var listenerLifetime = listenerLifetimeDefinition.Lifetime;
 
+      var registered = false;
       processListenerEvents.StartNotified.AdviseOnce(listenerLifetime, pid =>
       {
         logger.Verbose($"StartNotified received, register session for pid: {pid}");
@@ -242,6 +243,7 @@ namespace DPA.Core.ControllerScope
         }
 
         mySessions.Add(pid, new SessionInfo(collectorParameters, clrEvents, controlEvents));
+        registered = true;
         processListenerEvents.ProcessWillTerminate.AdviseOnce(listenerLifetime,
                                                               _ => UnregisterSession());
         processListenerEvents.ProcessTerminated.AdviseOnce(listenerLifetime, _ => UnregisterSession());
@@ -260,9 +262,13 @@ namespace DPA.Core.ControllerScope
       });
 
       // Advised after the registering handler, so on the same StartNotified it runs second. It
-      // closes the listener lifetime when the duplicate-pid path returns early, or right after
-      // registration.
-      processListenerEvents.StartNotified.AdviseOnce(listenerLifetime, _ => listenerLifetimeDefinition.Terminate());
+      // closes the listener lifetime only when the duplicate-pid path returns early; after a
+      // registration the unregister handlers end it.
+      processListenerEvents.StartNotified.AdviseOnce(listenerLifetime, _ =>
+      {
+        if (!registered)
+          listenerLifetimeDefinition.Terminate();
+      });
     }
 
     /// <summary>
