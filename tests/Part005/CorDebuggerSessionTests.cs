@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.Threading.Tasks;
 using Autofac;
 using JetBrains.Collections.Viewable;
 using JetBrains.Debugger.CorApi.ComInterop;
@@ -22,6 +23,7 @@ using Mono.Debugging.Evaluation.NewGen.VirtualExecution.InterpreterDiagnostic;
 using Mono.Debugging.Win32;
 using Mono.Debugging.Win32.CallStacks;
 using Mono.Debugging.Win32.CorMethodCalls;
+using Mono.Debugging.Win32.DFA.TypeReplace;
 using Mono.Debugging.Win32.TypeResolution;
 using Mono.Debugging.Win32.TypeSystem;
 using Mono.Debugging.Win32.RuntimeEventProcessing;
@@ -67,6 +69,27 @@ namespace Tests.Part005
         return 1;
       else
         return 2;
+    }
+  }
+
+  public static class LambdaDebuggee
+  {
+    public static Func<int, int> Adder(int a)
+    {
+      return b =>
+      {
+        var sum = a + b;
+        return sum;
+      };
+    }
+
+    public static Func<Task<int>> Later(int a)
+    {
+      return async () =>
+      {
+        await Task.Yield();
+        return a;
+      };
     }
   }
 
@@ -396,6 +419,23 @@ namespace Tests.Part005
       var reified = (CorReifiedType) universe.GetReifiedType(1, type);
       Assert.Equal((uint) typeof(IgnoredByTestsException).MetadataToken, reified.CorType.GetClass().GetToken());
       Assert.Throws<InvalidOperationException>(() => universe.GetReifiedType(2, type));
+    }
+
+    [Theory]
+    [InlineData(nameof(LambdaDebuggee.Adder))]
+    [InlineData(nameof(LambdaDebuggee.Later))]
+    public void UserWrittenMethodOfAFrameInALambdaIsTheLambdaNotItsEnclosingMethod(string enclosing)
+    {
+      myProcessor.LoadModule(myAppDomain, myUserModule);
+      WaitForDebuggerThread();
+      const BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+      var lambda = typeof(LambdaDebuggee).GetNestedTypes(BindingFlags.NonPublic).SelectMany(t => t.GetMethods(flags)).Single(m => m.Name.StartsWith($"<{enclosing}>"));
+      // An async lambda runs in the MoveNext of its state machine.
+      var running = lambda.DeclaringType.GetNestedTypes(BindingFlags.NonPublic).SingleOrDefault()?.GetMethod("MoveNext", flags) ?? lambda;
+      var function = myUserModule.GetFunctionFromToken((uint) running.MetadataToken);
+      var point = mySession.AppDomainsManager.GetOrCreateModuleInfo(myUserModule).Reader.GetMethod(function.GetToken()).SequencePoints.First(p => !p.IsHidden);
+      var frame = new CorStackFrame(new CorDebugILFrame(function, (uint) point.IlOffset), 0, mySession);
+      Assert.Equal((uint) lambda.MetadataToken, TypeReplaceUtils.GetUserWrittenMethod(frame).Token.Value);
     }
 
     /// <summary>The class as the front end prepares it: <see cref="DfaDebuggee"/> with tracker calls, lines relative to Pick.</summary>

@@ -426,17 +426,17 @@ namespace Mono.Debugging.Win32.DFA.TypeReplace
       }
       
       var foundMethod = candidateMethods[0];
-      // Narrows to the innermost candidate. A candidate replaces the current pick when it contains
-      // the first sequence-point line of that pick. If the pick has no sequence points, start is
-      // null and the pick is kept.
+      // Narrows to the innermost candidate. A candidate replaces the current pick when the pick
+      // contains the first visible sequence-point line of that candidate. If the candidate has no
+      // visible sequence points, start is null and the pick is kept.
       for (int i = 1; i < candidateMethods.Length; i++)
       {
         IManagedSymbolMethod currentMethod = candidateMethods[i];
-        var start = foundMethod.SequencePoints.FirstOrDefault()?.StartLine;
+        var start = currentMethod.SequencePoints.FirstOrDefault(x => !x.IsHidden)?.StartLine;
         
         // compare current method with found method.
         // If current method is inside of foundMethod, then set foundMethod to current method.
-        if (start is int locs && currentMethod.IsInside(locs))
+        if (start is int locs && foundMethod.IsInside(locs))
           foundMethod = currentMethod;
       }
       
