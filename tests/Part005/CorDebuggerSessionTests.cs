@@ -400,8 +400,11 @@ namespace Tests.Part005
     {
       var eval = new CorDebugEval();
       var call = CallSum(eval, new ICorDebugValue[0]);
+      var continues = myProcess.ContinueCount;
       myProcessor.EvalException(myAppDomain, myThread, eval);
       Assert.Throws<InvalidOperationException>(() => call.WaitForResult(TimeSpan.FromSeconds(10)));
+      WaitForDebuggerThread();
+      Assert.Equal(continues, myProcess.ContinueCount);
     }
 
     [Fact]

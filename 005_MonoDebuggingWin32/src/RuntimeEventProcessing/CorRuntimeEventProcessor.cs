@@ -684,6 +684,8 @@ public class CorRuntimeEventProcessor : ICorDebugManagedCallbacks, IContinueHand
         Logger.Error(exception);
       }
     }
+
+    e.Continue = false;
   }
 
   private void OnLogMessage(CorLogMessageEventArgs e)
