@@ -89,6 +89,7 @@ namespace JetBrains.Debugger.CorApi.ComInterop
     uint GetThreadId();
     int GetID(out int threadId);
     CorDebugThreadState GetDebugState();
+    int SetDebugState(CorDebugThreadState state);
     ICorDebugFrame GetActiveFrame();
     ICorDebugValue GetCurrentException();
     ICorDebugValue GetCurrentCustomDebuggerNotification();
@@ -402,6 +403,11 @@ namespace JetBrains.Debugger.CorApi.ComInterop
     }
 
     public CorDebugThreadState GetDebugState() => DebugState;
+    public int SetDebugState(CorDebugThreadState state)
+    {
+      DebugState = state;
+      return 0;
+    }
     public ICorDebugFrame GetActiveFrame() => ActiveFrame;
     public ICorDebugValue GetCurrentException() => CurrentException;
     public ICorDebugValue GetCurrentCustomDebuggerNotification() => null;

@@ -37,7 +37,7 @@ public class CorThreadsManager : ThreadsManager<ICorThread> {
   }
 
   /// <summary>
-  /// Suspends every thread but the one to resume, which keeps its state, then continues the process
+  /// Suspends every thread but the one to resume, which is set to run, then continues the process
   /// so only that thread runs.
   /// </summary>
   protected override void ContinueSingleThread(IThread<ICorThread> threadToResume) {
@@ -46,6 +46,8 @@ public class CorThreadsManager : ThreadsManager<ICorThread> {
     var process = mySession.CorProcess;
     var hresult = process.SetAllThreadsDebugState(CorDebugThreadState.THREAD_SUSPEND, threadToResume.Thread.Thread);
     HResultsEx.AssertSucceeded(hresult, "process.SetAllThreadsDebugState (CorDebugThreadState.THREAD_RUN)");
+    hresult = threadToResume.Thread.Thread.SetDebugState(CorDebugThreadState.THREAD_RUN);
+    HResultsEx.AssertSucceeded(hresult, "thread.SetDebugState (CorDebugThreadState.THREAD_RUN)");
 
     DoContinue();
   }
