@@ -18,6 +18,7 @@ public class AvaloniaScheduler : IScheduler
 {
   private readonly ILogger _logger;
   private readonly BlockingCollection<Action> _tasks;
+  private readonly Thread _thread;
 
   public AvaloniaScheduler(Lifetime lifetime, [CanBeNull] string name)
   {
@@ -27,18 +28,26 @@ public class AvaloniaScheduler : IScheduler
     // exit.
     lifetime.OnTermination(() => _tasks.CompleteAdding());
 
-    new Thread(_ => SchedulerLoop()) { IsBackground = true, Name = name }.Start();
+    _thread = new Thread(_ => SchedulerLoop()) { IsBackground = true, Name = name };
+    _thread.Start();
   }
 
   private void SchedulerLoop()
   {
     try
     {
-      // Blocks until an action arrives or adding is completed; one throwing action ends the loop,
-      // so nothing queued later runs.
+      // Blocks until an action arrives or adding is completed; an action that throws is logged
+      // and the loop goes on with the next one.
       foreach (var action in _tasks.GetConsumingEnumerable())
       {
-        action();
+        try
+        {
+          action();
+        }
+        catch (Exception ex)
+        {
+          _logger.LogException(ex);
+        }
       }
     }
     catch (Exception ex)
@@ -56,7 +65,7 @@ public class AvaloniaScheduler : IScheduler
     catch (InvalidOperationException) { } // adding has been completed
   }
 
-  public virtual bool IsActive => true;
+  public virtual bool IsActive => Thread.CurrentThread == _thread;
 
   public virtual bool OutOfOrderExecution => false;
 }

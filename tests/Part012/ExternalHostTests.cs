@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using JetBrains.AvaloniaExternal.Host;
 using JetBrains.Lifetimes;
 using JetBrains.Rd.Impl;
@@ -37,6 +38,17 @@ namespace Tests.Part012
       var scheduler = new AvaloniaScheduler(definition.Lifetime, "ui");
       definition.Terminate();
       scheduler.Queue(() => throw new InvalidOperationException("ran after the end"));
+    }
+
+    [Fact]
+    public void SchedulerRunsWhatIsQueuedAfterAnActionThatThrew()
+    {
+      using var definition = Lifetime.Define();
+      var scheduler = new AvaloniaScheduler(definition.Lifetime, "ui");
+      var ran = new ManualResetEventSlim();
+      scheduler.Queue(() => throw new InvalidOperationException("a failed action"));
+      scheduler.Queue(ran.Set);
+      Assert.True(ran.Wait(TimeSpan.FromSeconds(10)));
     }
 
     [Fact]
