@@ -306,12 +306,10 @@ namespace JetBrains.DotMemory.Rider.GUI.Components
     public IViewableProperty<SupportedThemes> ThemeSelected { get; } = new ViewableProperty<SupportedThemes>(SupportedThemes.Light);
     public ISimpleSignal ThemeLoaded { get; } = new SimpleSignal("ThemeLoaded");
 
-    public void LoadTheme(SupportedThemes themeType)
+    public void LoadTheme(Avalonia.Application application, SupportedThemes themeType)
     {
       IsDark = themeType == SupportedThemes.Darcula || themeType == SupportedThemes.DarkContrast;
-      var application = Avalonia.Application.Current;
-      if (application != null)
-        application.RequestedThemeVariant = themeType == SupportedThemes.Follow ? ThemeVariant.Default : IsDark ? ThemeVariant.Dark : ThemeVariant.Light;
+      application.RequestedThemeVariant = themeType == SupportedThemes.Follow ? ThemeVariant.Default : IsDark ? ThemeVariant.Dark : ThemeVariant.Light;
       ThemeLoaded.Fire();
     }
 

@@ -30,7 +30,8 @@ public class HandleThemeChangesBehavior : Behavior<Avalonia.Application>
 
     // A nested lifetime lets detaching stop the subscription without ending anything else.
     _lifetimeDef = Lifetime.Eternal.CreateNested();
-    _themeLoader.ThemeSelected.Advise(_lifetimeDef.Lifetime, selectedTheme => _themeLoader.LoadTheme(selectedTheme));
+    var application = AssociatedObject;
+    _themeLoader.ThemeSelected.Advise(_lifetimeDef.Lifetime, selectedTheme => _themeLoader.LoadTheme(application, selectedTheme));
   }
 
   protected override void OnDetaching()

@@ -18,7 +18,7 @@ public interface IThemeLoader
   bool IsDark { get; }
   IViewableProperty<SupportedThemes> ThemeSelected { get; }
   ISimpleSignal ThemeLoaded { get; }
-  void LoadTheme(SupportedThemes themeType);
+  void LoadTheme(Avalonia.Application application, SupportedThemes themeType);
   /// <summary>
   /// Returns false when the key maps to no icon; iconId is then not meaningful.
   /// </summary>
