@@ -68,9 +68,8 @@ namespace JetBrains.dotCover.Ide.Core.CoverageIndicator.VIewModel
             });
             myContinuousTestingMaintainer.LastRun.ForEachValue(controlLifetime, (counterLifetime, result) =>
             {
-                // A test run result is recorded with 0 build errors, so a failed build reported
-                // this way shows "0 build errors".
-                UpdateCounters(counterLifetime, 0, result);
+                // A test run result is recorded with the current navigatable build error count.
+                UpdateCounters(counterLifetime, mySolutionBuilderMaintainer.State.Value?.NavigatableErrorCount ?? 0, result);
             });
 
             var affectedTestsLabel = BeControls.GetLabel();
