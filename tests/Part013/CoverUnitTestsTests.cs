@@ -8,8 +8,10 @@ using JetBrains.dotCover.Workspace.Contract.SnapshotCore;
 using JetBrains.Lifetimes;
 using JetBrains.ReSharper.UnitTestFramework;
 using JetBrains.ReSharper.UnitTestFramework.Elements;
+using JetBrains.ReSharper.UnitTestFramework.Execution.Launch;
 using JetBrains.ReSharper.UnitTestFramework.Execution.Hosting;
 using JetBrains.ReSharper.UnitTestFramework.Persistence;
+using JetBrains.Rider.Backend.Features.UnitTesting.Sessions;
 using Xunit;
 
 namespace Tests.Part013
@@ -50,6 +52,10 @@ namespace Tests.Part013
       Assert.Contains(": AddsTwo Success, AddsZero Failed", output.ToString());
       Assert.Equal(new[] { "Add 0 2 1,2", "Add 1 1 1" }, Snapshot(solution).Statements.Select(s => $"{s.Method} {s.Index} {s.Hits} {string.Join(",", s.Tests)}"));
       Assert.True(SpinWait.SpinUntil(() => rawFiles.New().Length == 0, 20000));
+      // the launch has ended: its coverage analysis is no longer shown as in progress
+      var notifications = solution.GetComponent<IUnitTestSessionNotificationSinksRegistry>()
+        .GetOrCreateNotificationsSink(solution.GetComponent<RiderUnitTestSessionConductor>().ActiveSession.Value.Session);
+      Assert.True(SpinWait.SpinUntil(() => notifications.Notifications.Count == 0, 20000));
 
       var report = Path.Combine(solution.SolutionDirectory, "report.html");
       var dialogs = solution.GetComponent<FrontEndDialogs>();

@@ -494,13 +494,15 @@ namespace JetBrains.dotCover.Ide.Core.UnitTesting.Model.HostProvider
     private void ScheduleAnalysisInProgressNotification()
     {
       // The in-progress notification is shown when the launch stage reaches Disposed. It stays
-      // until its task completes, and only an Aborted launch status completes it here.
+      // until its task completes, which happens on an Aborted launch status or when the launch
+      // lifetime ends.
       var notificationTcs = new TaskCompletionSource<Missing>();
       Launch.StageStatus.When(
         Launch.Lifetime, UnitTestLaunchStageStatus.Disposed,
         _ => mySessionNotificationsSink.AddNotification("Coverage analysis is in progress", notificationTcs.Task));
       Launch.Status.When(Launch.Lifetime, status => status.Has(UnitTestLaunchStatus.Aborted),
         _ => notificationTcs.TrySetResult(Missing.Value));
+      Launch.Lifetime.OnTermination(() => notificationTcs.TrySetResult(Missing.Value));
     }
 
     /// <summary>
