@@ -52,6 +52,7 @@ namespace Tests.Part019
       Assert.Equal("Widgets.Gauge", service.GetType("Widgets.Gauge, " + name, false).FullName);
       Assert.Equal(typeof(FallbackDesignerFactory), service.GetType("Widgets.MissingDesigner", false));
       Assert.Null(service.GetType("Widgets.Missing", false));
+      Assert.Null(service.GetType("System.Collections.Generic.List`1[[Widgets.Missing]]", false));
 
       service.ReferenceAssembly(new AssemblyName(name));
       Assert.Equal(FileSystemPath.Parse(path).FullPath, Assert.Single(fired).Path);

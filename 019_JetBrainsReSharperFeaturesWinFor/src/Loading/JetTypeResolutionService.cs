@@ -175,14 +175,14 @@ namespace JetBrains.ReSharper.Features.WinForms.Designer.External.Core.Surface.S
       if (codeTypeReference.TypeArguments.Count != 0 && type != null)
       {
         var types = new List<Type>();
-        // An unresolved type argument adds null, so MakeGenericType can throw for a partly
-        // unresolvable generic.
+        // An unresolved type argument adds null, and a partly unresolvable generic then resolves
+        // to null.
         foreach (CodeTypeReference typeArg in codeTypeReference.TypeArguments)
           types.Add(TryGetFromPredefinedTypeCache(typeArg.BaseType, out var cachedTypeArg)
             ? cachedTypeArg
             : GetTypeInternal(typeArg.BaseType));
 
-        type = type.MakeGenericType(types.ToArray());
+        type = types.Contains(null) ? null : type.MakeGenericType(types.ToArray());
       }
 
       if (type == null && codeTypeReference.BaseType.EndsWith("Designer"))
