@@ -206,9 +206,9 @@ namespace JetBrains.Rider.Roslyn.Host
       });
 
 
-      // A frontend toggle also calls SetRoslynEnabled on the worker host, in addition to the
-      // two-way flow above.
-      frontendModel.RoslynAnalyzersEnabled.Advise(lifetime, workerHost.SetRoslynEnabled);
+      // A frontend toggle of the Roslyn flag calls SetRoslynEnabled on the worker host; the
+      // analyzers flag reaches the host through the two-way flow above.
+      frontendModel.RoslynEnabled.Advise(lifetime, workerHost.SetRoslynEnabled);
     }
 
 

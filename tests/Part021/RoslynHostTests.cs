@@ -37,7 +37,8 @@ namespace Tests.Part021
       myWorkerHost = mySolution.GetComponent<RiderWorkerHost>();
       myFrontend = shell.Container.GetComponent<ProtocolHost>().FrontendSolutionModel.GetCurrentSolution().GetRoslynFrontendModel();
       myProject = mySolution.GetAllProjects().Single();
-      // Enabling from the front end reaches the worker end: a worker is connected.
+      // Enabling Roslyn and its analyzers from the front end reaches the worker end: a worker is connected.
+      myFrontend.RoslynEnabled.Value = true;
       myFrontend.RoslynAnalyzersEnabled.Value = true;
     }
 
@@ -75,6 +76,15 @@ namespace Tests.Part021
       Assert.False(myFrontend.RoslynReady.Value);
       Assert.True(analysis.Paused.Value);
       Assert.True(myFrontend.StatusBarIcon.Value.IsBusy);
+    }
+
+    [Fact]
+    public void TurningAnalyzersOffInTheFrontEndLeavesTheWorkerRunning()
+    {
+      myFrontend.RoslynAnalyzersEnabled.Value = false;
+      Assert.False(myWorkerHost.RoslynAnalyzersEnabled.Value);
+      Assert.True(myWorkerHost.RoslynEnabled.Value);
+      Assert.NotNull(myWorkerHost.WorkerModel);
     }
 
     [Fact]
