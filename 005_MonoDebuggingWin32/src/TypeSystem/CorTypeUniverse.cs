@@ -48,7 +48,7 @@ public class CorTypeUniverse : TypeUniverseBase<ICorValue> {
     if (appDomainInfo == null)
       throw new InvalidOperationException($"App domain {appDomainId} is not loaded");
 
-    var resultType = this.GetType((CorAppDomainInfo) appDomainInfo, parsedTypeName, null);
+    var resultType = this.GetType(appDomainInfo, parsedTypeName, null);
     return resultType == null ? null : resultType.ToLite();
   }
 
@@ -80,11 +80,11 @@ public class CorTypeUniverse : TypeUniverseBase<ICorValue> {
 
       var currentModule = AppDomainsManager.GetOrCreateModuleInfo(corDebugModule);
 
-      var resultType = this.GetType((CorAppDomainInfo) appDomainInfo, parsedTypeName, currentModule, searchInAllModules);
+      var resultType = this.GetType(appDomainInfo, parsedTypeName, currentModule, searchInAllModules);
       return resultType == null ? null : resultType.ToLite();
 
     } else {
-      var resultType = this.GetType((CorAppDomainInfo) appDomainInfo, parsedTypeName, null, searchInAllModules);
+      var resultType = this.GetType(appDomainInfo, parsedTypeName, null, searchInAllModules);
       return resultType == null ? null : resultType.ToLite();
     }
   }
@@ -108,7 +108,7 @@ public class CorTypeUniverse : TypeUniverseBase<ICorValue> {
   /// Builds a runtime type handle for a metadata type, throwing when the app domain is not loaded.
   /// </summary>
   public override IReifiedType GetReifiedType(ulong appDomain, IMetadataTypeLite metadataType) {
-    var appDomainInfo = (CorAppDomainInfo) AppDomainsManager.GetAppDomainInfoById(appDomain);
+    var appDomainInfo = AppDomainsManager.GetAppDomainInfoById(appDomain);
     if (appDomainInfo == null)
       throw new InvalidOperationException($"AppDomain {appDomain} is not loaded");
 

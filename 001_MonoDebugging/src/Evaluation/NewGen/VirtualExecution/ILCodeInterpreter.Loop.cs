@@ -246,7 +246,7 @@ namespace Mono.Debugging.Evaluation.NewGen.VirtualExecution
       if (left is AddressStackValue leftAddress && right is AddressStackValue rightAddress) return Math.Sign(leftAddress.CompareAddresses(rightAddress));
       if (left is PrimitiveStackValue l && right is PrimitiveStackValue r) return myClrArithmetic.Compare(l.Value, r.Value, unsigned);
       if (left is NullStackValue || right is NullStackValue) return left is NullStackValue && right is NullStackValue ? 0 : left is NullStackValue ? -1 : 1;
-      return AreSameObject(left, right) ? 0 : (int?) null;
+      return AreSameObject(left, right) ? 0 : null;
     }
 
     private bool AreSameObject(IInterpreterStackValue left, IInterpreterStackValue right) =>
