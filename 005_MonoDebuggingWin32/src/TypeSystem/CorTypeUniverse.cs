@@ -98,8 +98,7 @@ public class CorTypeUniverse : TypeUniverseBase<ICorValue> {
     try {
       return parsedTypeName.Transform(new ToRealMetadataTransformer(appDomainInfo, priorityModuleToSearch, Logger, searchInAllModules));
     } catch (Exception e) {
-      var logger = Logger;
-      logger.Trace($"Type {parsedTypeName.FullName} is not found: {e.Message}");
+      Logger.Trace($"Type {parsedTypeName.FullName} is not found: {e.Message}");
       return null;
     }
   }

@@ -233,9 +233,7 @@ namespace Mono.Debugging.Evaluation.NewGen.Compilation
 
 					// Roslyn's expression evaluator can throw intermittently, so up to 5 retries
 					// follow the first attempt, 6 calls in all, before the exception is rethrown.
-					var compileResult = CompileExpressionWithRetrying(exp, evaluationContext, namespaces, aliasesVar, diagnosticBag, 5);
-
-					return compileResult;
+					return CompileExpressionWithRetrying(exp, evaluationContext, namespaces, aliasesVar, diagnosticBag, 5);
 				},
 				referencesForRoslyn => 
 				{
@@ -885,12 +883,11 @@ namespace Mono.Debugging.Evaluation.NewGen.Compilation
 
 			string GetCurrentFileCSharpFqn()
 			{
-				var typefqn = currentMethod.DeclaringType.ToClassType().ToLite().FormatCSharp(new TypeFormattingOptions()
+				return currentMethod.DeclaringType.ToClassType().ToLite().FormatCSharp(new TypeFormattingOptions()
 				{
 					UseTypeAliases = false,
 					FullyQualifiedNames = true
 				});
-				return typefqn;
 			}
 		}
 
@@ -941,8 +938,7 @@ namespace Mono.Debugging.Evaluation.NewGen.Compilation
 
 			var methodModuleVersionId = methodInfo.Module.MetadataAssembly.Id.Mvid;
 			var methodHandle = (MethodDefinitionHandle) MetadataTokens.Handle(methodInfo.MethodToken);
-			var sourceMethod = compilation.GetSourceMethod(methodModuleVersionId, methodHandle);
-			return sourceMethod;
+			return compilation.GetSourceMethod(methodModuleVersionId, methodHandle);
 		}
 
 		public TypeArguments GetTypeArguments(IStackFrame frame, MethodInfoForCompilation methodInfo, IEvaluationOptions options)

@@ -95,14 +95,12 @@ namespace Mono.Debugging.Evaluation.NewGen.VirtualExecution
 				MethodInstantiation m,
 				SZArrayStackValue szArray)
 			{
-				var method = m.MethodSpecification.Method;
 				// The reference points at element 0, with the stride taken from the element type's
 				// size.
-				var pointer = AddressStackValue.CreateArrayElementValue(szArray,
+				return AddressStackValue.CreateArrayElementValue(szArray,
 					offset: 0,
 					(int)hooks.SizeOf(szArray.ElementType),
 					hooks.myInterpreterContext);
-				return pointer;
 			}
 
 			public static IInterpreterStackValue System_IntPtr_OpExplicit(MethodHooks hooks,
@@ -113,12 +111,10 @@ namespace Mono.Debugging.Evaluation.NewGen.VirtualExecution
 				// becomes an I-typed value whose address is 4096.
 				var address = Convert.ToInt64(((PrimitiveStackValue)thisValue).Value);
 
-				var retVal = AddressStackValue.CreateValueWithAddress(
+				return AddressStackValue.CreateValueWithAddress(
 					pointerType: hooks.Interpreter.KnownTypesProvider.GetKnownType(ElementType.I),
 					hooks.myInterpreterContext,
 					address: address);
-
-				return retVal;
 			}
 
 			public static IInterpreterStackValue SystemThreadingThread_GetCurrentThread(MethodHooks methodHooks,
@@ -141,8 +137,7 @@ namespace Mono.Debugging.Evaluation.NewGen.VirtualExecution
 				// if the field name is absent from the type.
 				var field = ((IMetadataClassType)threadObject.Type).Type.GetFields().First(x => x.Name == "_managedThreadId");
 				var fieldspec = new FieldSpecification(field, (IMetadataClassType)threadObject.Type);
-				var value = (PrimitiveStackValue)threadObject.GetField(fieldspec);
-				return value;
+				return (PrimitiveStackValue)threadObject.GetField(fieldspec);
 			}
 
 			public static IInterpreterStackValue SystemThreadingThread_nativeGetSafeCulture(
@@ -222,13 +217,12 @@ namespace Mono.Debugging.Evaluation.NewGen.VirtualExecution
 				var withArgs = formatArray != null;
 				if (formatArray != null)
 				{
-					var array = formatArray;
-					argsValue = new object[array.Length];
-					for (int i = 0; i < array.Length; i++)
+					argsValue = new object[formatArray.Length];
+					for (int i = 0; i < formatArray.Length; i++)
 					{
 						// Only string format arguments are supported; any other element makes the
 						// lookup give up with null.
-						if (array.GetElementValue(i) is not StringStackValue formatArgsStackValue)
+						if (formatArray.GetElementValue(i) is not StringStackValue formatArgsStackValue)
 							return null;
 
 						argsValue[i] = formatArgsStackValue.Value;
@@ -246,10 +240,9 @@ namespace Mono.Debugging.Evaluation.NewGen.VirtualExecution
 					{
 						var rawResult = ResourcesProvider.GetResourceString(resourceName);
 
-						var result = new StringStackValue(
+						return new StringStackValue(
 							withArgs ? string.Format(CultureInfo.CurrentCulture, rawResult, argsValue) : rawResult,
 							returnType);
-						return result;
 					}
 				}
 
@@ -298,12 +291,11 @@ namespace Mono.Debugging.Evaluation.NewGen.VirtualExecution
 				if (TryHookMultiDimArrayMethods(methodInstantiation, argStackValues, out result))
 					return true;
 
-				var hooked =MethodHookingUtils.TryHook(this,
+				return MethodHookingUtils.TryHook(this,
 					myInterpreterContext.EvaluationOptions,
 					methodInstantiation,
 					argStackValues,
 					out result);
-				return hooked;
 			}
 
 			public static bool IsDfaAssemblies(IMetadataMethod method)
