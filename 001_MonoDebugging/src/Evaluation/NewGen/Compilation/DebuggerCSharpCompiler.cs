@@ -806,21 +806,21 @@ namespace Mono.Debugging.Evaluation.NewGen.Compilation
 			// candidates for syntax rewriting. Any other error ends in the final exception.
 			var diags = emitResult.Diagnostics.Where(x => x.Code is (int) ErrorCode.ERR_SingleTypeNameNotFound or (int) ErrorCode.ERR_DottedTypeNameNotFoundInNS or (int) ErrorCode.ERR_NoImplicitConv or (int) ErrorCode.ERR_BadArgType).ToArray();
 
-			var isStaticCtx = false;
-			var hasSome = false;
-			// isStaticCtx and hasSome gather the needs of every fixed tree for the second compilation.
-			foreach ((SyntaxTree s, IEnumerable<Diagnostic> v) in diags.GroupBy(x => x.Location.SourceTree))
+			var loadDFAHelperAssembly = false;
+			var addAsMethodToTracker = false;
+			// loadDFAHelperAssembly and addAsMethodToTracker gather the needs of every fixed tree for the second compilation.
+			foreach ((SyntaxTree sourceTree, IEnumerable<Diagnostic> treeDiagnostics) in diags.GroupBy(x => x.Location.SourceTree))
 			{
-				var canBeFixed = CompilationFixer.TryFix(v.ToArray(), infoForDfa, out var fixedNode, out var needToLoadDFAHelperAssembly, out var needToAddAsMethodInTracker);
-				isStaticCtx |= needToLoadDFAHelperAssembly;
-				hasSome |= needToAddAsMethodInTracker;
+				var canBeFixed = CompilationFixer.TryFix(treeDiagnostics.ToArray(), infoForDfa, out var fixedNode, out var needToLoadDFAHelperAssembly, out var needToAddAsMethodInTracker);
+				loadDFAHelperAssembly |= needToLoadDFAHelperAssembly;
+				addAsMethodToTracker |= needToAddAsMethodInTracker;
 				myLogger.WhenTrace()?.Log($"We encountered some exceptions that can be fixed after syntax tree rewriting. Can we anything after rewriting? {(canBeFixed ? "Yes" : "No")}!");
 
 				if (canBeFixed)
 				{
-					var index = trees.IndexOf(s);
-					trees.Remove(s);
-					var fixedTree = SyntaxFactory.SyntaxTree(fixedNode, s?.Options.NotNull());
+					var index = trees.IndexOf(sourceTree);
+					trees.Remove(sourceTree);
+					var fixedTree = SyntaxFactory.SyntaxTree(fixedNode, sourceTree?.Options.NotNull());
 					// Tree 0 is the current file's class. Its rewritten tree carries the annotated
 					// node whose location replaces the paused point. Single throws if that
 					// annotation is missing or repeated.
@@ -839,7 +839,7 @@ namespace Mono.Debugging.Evaluation.NewGen.Compilation
 			{
 				// A static context needs the separate DFA helper assembly, which converts values
 				// to the current type.
-				if (isStaticCtx)
+				if (loadDFAHelperAssembly)
 				{
 					myLogger.WhenTrace()?.Log("We are going to add DFAHelper assembly into compilation");
 					var currentTypeFqn = GetCurrentFileCSharpFqn();
@@ -847,7 +847,7 @@ namespace Mono.Debugging.Evaluation.NewGen.Compilation
 					allReferences.Add(peReferenceForHelperAssembly);
 				}
 
-				emitResult = EmitDfaAssembly(out var peStream1, out pdbStream, hasSome);
+				emitResult = EmitDfaAssembly(out var peStream1, out pdbStream, addAsMethodToTracker);
 				CSharpExpressionCompilerUtils.LogCompilationResult(emitResult, myLogger, "Second DFA compilation");
 				if (emitResult.Success)
 				{

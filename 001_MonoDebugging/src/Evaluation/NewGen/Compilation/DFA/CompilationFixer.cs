@@ -44,8 +44,8 @@ namespace Mono.Debugging.Evaluation.NewGen.Compilation.DFA
   {
     public const string AnnotationKey = "currentNode";
     public const string AnnotationValue = "currentNode";
-    private readonly ICollection<Diagnostic> myD246_234;
-    private readonly ICollection<Diagnostic> myDistinguishErrors;
+    private readonly ICollection<Diagnostic> myUnresolvedNameErrors;
+    private readonly ICollection<Diagnostic> myConversionErrors;
     private readonly TypeRepresentationInfoForDFA myInfoForDfa;
     private readonly ILogger myLogger;
     private bool IsFixed;
@@ -64,17 +64,17 @@ namespace Mono.Debugging.Evaluation.NewGen.Compilation.DFA
     /// before recompiling.
     /// </summary>
     public static bool TryFix(
-      ICollection<Diagnostic> d, TypeRepresentationInfoForDFA infoForDfa,
+      ICollection<Diagnostic> diagnostics, TypeRepresentationInfoForDFA infoForDfa,
       out SyntaxNode? root,
       out bool needToLoadDFAHelperAssembly,
       out bool needToAddAsMethodInTracker)
     {
-      var errors246234 = d.Where(x => x.Code is Error246 or Error234);
-      var distinguishErrors = d.Where(x => x.Code is Error29 or Error1503);
-      var fixer = new CompilationFixer(errors246234.ToArray(), distinguishErrors.ToArray(), infoForDfa,
+      var unresolvedNameErrors = diagnostics.Where(x => x.Code is Error246 or Error234);
+      var conversionErrors = diagnostics.Where(x => x.Code is Error29 or Error1503);
+      var fixer = new CompilationFixer(unresolvedNameErrors.ToArray(), conversionErrors.ToArray(), infoForDfa,
         Logger.GetLogger<CompilationFixer>());
-      // Single also throws when d is empty, so there must be at least one diagnostic.
-      var syntaxTree = d.GroupBy(x => x.Location.SourceTree).Single().Key;
+      // Single also throws when diagnostics is empty, so there must be at least one diagnostic.
+      var syntaxTree = diagnostics.GroupBy(x => x.Location.SourceTree).Single().Key;
       root = fixer.Visit(syntaxTree?.GetRoot()) ??
              throw new NullReferenceException("Not null source tree is expected here");
       needToLoadDFAHelperAssembly = fixer.myNeedToLoadDFAHelperAssembly;
@@ -82,11 +82,11 @@ namespace Mono.Debugging.Evaluation.NewGen.Compilation.DFA
       return fixer.IsFixed;
     }
 
-    public CompilationFixer(ICollection<Diagnostic> d246_234, ICollection<Diagnostic> distinguishErrors,
+    public CompilationFixer(ICollection<Diagnostic> unresolvedNameErrors, ICollection<Diagnostic> conversionErrors,
       TypeRepresentationInfoForDFA infoForDfa, ILogger logger) : base(false)
     {
-      myD246_234 = d246_234;
-      myDistinguishErrors = distinguishErrors;
+      myUnresolvedNameErrors = unresolvedNameErrors;
+      myConversionErrors = conversionErrors;
       myInfoForDfa = infoForDfa;
       myLogger = logger;
     }
@@ -95,7 +95,7 @@ namespace Mono.Debugging.Evaluation.NewGen.Compilation.DFA
     {
       // A using directive is removed when any unresolved-name error falls inside its span, so a
       // bad namespace or type import no longer blocks the rest.
-      if (node != null && myD246_234.Any(x => x.Location.IsInside(node.Location)))
+      if (node != null && myUnresolvedNameErrors.Any(x => x.Location.IsInside(node.Location)))
       {
         IsFixed = true;
         return null; // we remove using directive for namespace or type
@@ -159,7 +159,7 @@ namespace Mono.Debugging.Evaluation.NewGen.Compilation.DFA
 
       // Matches on exact location equality, so only a node whose span is the diagnostic's span is
       // rewritten, and the first such diagnostic wins.
-      var diagnostic = myDistinguishErrors.FirstOrDefault(x => x.Location == node.Location);
+      var diagnostic = myConversionErrors.FirstOrDefault(x => x.Location == node.Location);
       if (diagnostic == null)
       {
         return base.Visit(node);
