@@ -38,8 +38,8 @@ public class CorThreadPhysicalAdapter : IThreadPhysicalAdapter<ICorValue>, IFram
   /// An exception recorded by a runtime event takes precedence over the thread's current exception.
   /// </summary>
   public ICorValue GetActiveException() {
-    var exeptionFromEvent = myExceptionEventsProcessor.GetExceptionForThread(myThread.Thread.Thread);
-    var exception = exeptionFromEvent ?? myThread.Thread.Thread.GetCurrentException();
+    var exceptionFromEvent = myExceptionEventsProcessor.GetExceptionForThread(myThread.Thread.Thread);
+    var exception = exceptionFromEvent ?? myThread.Thread.Thread.GetCurrentException();
     if (exception == null) {
       return null;
     }

@@ -66,11 +66,11 @@ namespace Mono.Debugging.Evaluation.NewGen.Compilation
       var valueReferences = userObjects.GetAllObjects(options);
       foreach (var valueReference in valueReferences)
       {
-        var metadaType = valueReference?.DeclaredType;
-        if (metadaType != null)
+        var metadataType = valueReference?.DeclaredType;
+        if (metadataType != null)
         {
           var name = valueReference.DefaultName;
-          result.Add(new UserObject(name, name, metadaType.AssemblyQualifiedName!));
+          result.Add(new UserObject(name, name, metadataType.AssemblyQualifiedName!));
         }
       }
 

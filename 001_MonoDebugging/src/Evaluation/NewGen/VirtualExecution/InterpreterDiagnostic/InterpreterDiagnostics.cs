@@ -55,18 +55,18 @@ namespace Mono.Debugging.Evaluation.NewGen.VirtualExecution.InterpreterDiagnosti
 		private string CurrentMethodPrefix => NormalizeCurrentMethodTypePrefix(myTypeMethodPrefix.Peek());
 
 		/// <summary>
-		/// Pads with spaces or keeps only the last offset characters: ("ab", 4) gives "ab  " and
+		/// Pads with spaces or keeps only the last width characters: ("ab", 4) gives "ab  " and
 		/// ("abcdef", 4) gives "cdef". Keeping the tail preserves the method name at the end.
 		/// </summary>
-		private string Normalize(string s, int offset)
+		private string Normalize(string s, int width)
 		{
-			if (s.Length < offset)
+			if (s.Length < width)
 			{
-				s += new string(' ', offset - s.Length);
+				s += new string(' ', width - s.Length);
 			}
-			else if (s.Length > offset)
+			else if (s.Length > width)
 			{
-				s = s.Substring(s.Length - offset, offset);
+				s = s.Substring(s.Length - width, width);
 			}
 
 			return s;
@@ -77,11 +77,11 @@ namespace Mono.Debugging.Evaluation.NewGen.VirtualExecution.InterpreterDiagnosti
 			return Normalize(s, CurrentTypMethodPrefixOffset);
 		}
 
-		private string NormalizeCurrentPointer(int s)
+		private string NormalizeCurrentPointer(int position)
 		{
 			// Three characters fit instruction positions up to 999; longer numbers keep only their
 			// last three digits.
-			return Normalize(s.ToString(), 3);
+			return Normalize(position.ToString(), 3);
 		}
 
 		private string NormalizeStackValue(string s)

@@ -80,8 +80,8 @@ public abstract class ILInterpreterRealStackFrame<TValue> : ILInterpreterStackFr
         MethodBody = methodBody;
 
         // Instance methods reserve one extra slot at index 0 for this.
-        var macos10DbgBugGuard = method.IsStatic ? 0 : 1;
-        Args = new ArgStackValueOrigin[macos10DbgBugGuard + method.Parameters.Length];
+        var thisSlotCount = method.IsStatic ? 0 : 1;
+        Args = new ArgStackValueOrigin[thisSlotCount + method.Parameters.Length];
         Locals = new LocalVariableStackValueOrigin[methodBody.LocalVariables.Length];
     }
 
@@ -120,7 +120,7 @@ public abstract class ILInterpreterRealStackFrame<TValue> : ILInterpreterStackFr
 
     protected override ArgStackValueOrigin? CreateArgStackValue(int i)
     {
-        int macos10DbgBugGuard = MetadataMethod.IsStatic ? 0 : 1;
+        int thisSlotCount = MetadataMethod.IsStatic ? 0 : 1;
         IMetadataParameter? parameter;
         IMetadataType? argType;
         // The this argument is wrapped using the declaring type with generic substitutions
@@ -133,7 +133,7 @@ public abstract class ILInterpreterRealStackFrame<TValue> : ILInterpreterStackFr
         }
 
         // Shift past the this slot. For example, argument 1 of an instance method is parameter 0.
-        parameter = MetadataMethod.Parameters[i - macos10DbgBugGuard];
+        parameter = MetadataMethod.Parameters[i - thisSlotCount];
         argType = parameter.Type.SubstituteGenericArguments(GetSubstitutionsInternal());
         int index = i;
         TValue? physicalArgument = GetPhysicalArgument(index);
@@ -141,7 +141,7 @@ public abstract class ILInterpreterRealStackFrame<TValue> : ILInterpreterStackFr
         // ref and out arguments become pointers to the real argument address rather than copies of
         // its value.
         if (IsArgumentRefOrOut(MetadataMethod, i))
-            stackArg = new ManagedPointerToArgAddressStackValue<TValue>(parameter.Index() + macos10DbgBugGuard, argType, InterpreterContext, physicalArgument);
+            stackArg = new ManagedPointerToArgAddressStackValue<TValue>(parameter.Index() + thisSlotCount, argType, InterpreterContext, physicalArgument);
         else
             stackArg = InterpreterContext.WrapRealValue(physicalArgument, argType);
         
