@@ -210,15 +210,13 @@ public class CorTypeUniverse : TypeUniverseBase<ICorValue> {
     [CanBeNull]
     private IMetadataTypeInfo TryGetRealType(CorModuleInfo corModuleInfo, IMetadataTypeInfo classInfo) {
       if (corModuleInfo.Metadata == null) {
-        var logger = myLogger;
-        logger.Trace($"Assembly {corModuleInfo.Module.GetNameSafe()} has no loaded metadata");
+        myLogger.Trace($"Assembly {corModuleInfo.Module.GetNameSafe()} has no loaded metadata");
         return null;
       }
 
       var resultType = corModuleInfo.Metadata.MetadataAssembly.GetTypeInfoFromQualifiedName(classInfo.FullyQualifiedName, false);
       if (resultType is UnresolvedTypeInfo) {
-        var logger = myLogger;
-        logger.Trace($"Type {classInfo.AssemblyQualifiedName} is not found is assembly {corModuleInfo.Module.GetNameSafe()}");
+        myLogger.Trace($"Type {classInfo.AssemblyQualifiedName} is not found is assembly {corModuleInfo.Module.GetNameSafe()}");
         return null;
 
       } else {

@@ -464,18 +464,17 @@ namespace Mono.Debugging.Evaluation.NewGen.VirtualExecution
     /// </summary>
     public virtual TValue CreateDefaultValue(IMetadataType metadataType)
     {
-      var safeType = metadataType;
-      var elementType = safeType.ToElementType();
+      var elementType = metadataType.ToElementType();
       if (elementType.IsSimplePrimitive())
       {
         var defValue = Activator.CreateInstance(elementType.ToPrimitiveType().NotNull("elementType.ToPrimitiveType()"));
         return CreatePrimitiveValue(defValue);
       }
 
-      if (!safeType.IsValueType())
-        return CreateNullReference(safeType);
+      if (!metadataType.IsValueType())
+        return CreateNullReference(metadataType);
 
-      return NewObjectNoConstructorInternal(safeType, true);
+      return NewObjectNoConstructorInternal(metadataType, true);
     }
 
     public void SetPhysicalArgument(int index, IInterpreterStackValueOrigin value, IInterpreterStackValuesMarshaller marshaller)

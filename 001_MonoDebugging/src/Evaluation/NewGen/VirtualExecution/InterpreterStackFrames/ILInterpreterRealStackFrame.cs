@@ -135,8 +135,7 @@ public abstract class ILInterpreterRealStackFrame<TValue> : ILInterpreterStackFr
         // Shift past the this slot. For example, argument 1 of an instance method is parameter 0.
         parameter = MetadataMethod.Parameters[i - thisSlotCount];
         argType = parameter.Type.SubstituteGenericArguments(GetSubstitutionsInternal());
-        int index = i;
-        TValue? physicalArgument = GetPhysicalArgument(index);
+        TValue? physicalArgument = GetPhysicalArgument(i);
         IInterpreterStackValue stackArg;
         // ref and out arguments become pointers to the real argument address rather than copies of
         // its value.
@@ -145,7 +144,7 @@ public abstract class ILInterpreterRealStackFrame<TValue> : ILInterpreterStackFr
         else
             stackArg = InterpreterContext.WrapRealValue(physicalArgument, argType);
         
-        return new RealArgStackValueOrigin(index, argType, stackArg);
+        return new RealArgStackValueOrigin(i, argType, stackArg);
     }
 
     public override IMetadataMethod MetadataMethod { get; }
