@@ -32,7 +32,7 @@ namespace Mono.Debugging.Win32.CorMethodCalls
       // the runtime rejects it through the failed HRESULT.
       uint size = unchecked((uint) mySize);
       // Rank 1 with lower bound 0, so this always makes a zero-based single-dimension array.
-      HResultsEx.AssertSucceeded( ((ICorDebugEval) _eval).QueryInterface<ICorDebugEval>().NewArray(myElemType, myCorElemClass, 1, size, 0),
+      HResultsEx.AssertSucceeded( _eval.QueryInterface<ICorDebugEval>().NewArray(myElemType, myCorElemClass, 1, size, 0),
         $"Could not create a new array of size {mySize:N0}.");
     }
 

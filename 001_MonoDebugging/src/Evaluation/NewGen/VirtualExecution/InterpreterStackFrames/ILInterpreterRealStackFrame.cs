@@ -127,7 +127,7 @@ public abstract class ILInterpreterRealStackFrame<TValue> : ILInterpreterStackFr
         // applied.
         if (i == 0 && !MetadataMethod.IsStatic)
         {
-            var realThisValueType = ((IMetadataTypeMember) MetadataMethod).DeclaringType.ToClassType().SubstituteGenericArguments(GetSubstitutionsInternal());
+            var realThisValueType = MetadataMethod.DeclaringType.ToClassType().SubstituteGenericArguments(GetSubstitutionsInternal());
             IInterpreterStackValue realThisValue = InterpreterContext.WrapRealValue(InterpreterContext.GetPhysicalArgument(0)!, realThisValueType);
             return Args[0] = new RealArgStackValueOrigin(0, realThisValueType, realThisValue);
         }
