@@ -48,7 +48,7 @@ public class CorTypeUniverse : TypeUniverseBase<ICorValue> {
     if (appDomainInfo == null)
       throw new InvalidOperationException($"App domain {appDomainId} is not loaded");
 
-    var resultType = this.GetType((CorAppDomainInfo) appDomainInfo, parsedTypeName, null);
+    var resultType = this.GetType(appDomainInfo, parsedTypeName, null);
     return resultType == null ? null : resultType.ToLite();
   }
 
@@ -80,11 +80,11 @@ public class CorTypeUniverse : TypeUniverseBase<ICorValue> {
 
       var currentModule = AppDomainsManager.GetOrCreateModuleInfo(corDebugModule);
 
-      var resultType = this.GetType((CorAppDomainInfo) appDomainInfo, parsedTypeName, currentModule, searchInAllModules);
+      var resultType = this.GetType(appDomainInfo, parsedTypeName, currentModule, searchInAllModules);
       return resultType == null ? null : resultType.ToLite();
 
     } else {
-      var resultType = this.GetType((CorAppDomainInfo) appDomainInfo, parsedTypeName, null, searchInAllModules);
+      var resultType = this.GetType(appDomainInfo, parsedTypeName, null, searchInAllModules);
       return resultType == null ? null : resultType.ToLite();
     }
   }
@@ -98,8 +98,7 @@ public class CorTypeUniverse : TypeUniverseBase<ICorValue> {
     try {
       return parsedTypeName.Transform(new ToRealMetadataTransformer(appDomainInfo, priorityModuleToSearch, Logger, searchInAllModules));
     } catch (Exception e) {
-      var logger = Logger;
-      logger.Trace($"Type {parsedTypeName.FullName} is not found: {e.Message}");
+      Logger.Trace($"Type {parsedTypeName.FullName} is not found: {e.Message}");
       return null;
     }
   }
@@ -108,7 +107,7 @@ public class CorTypeUniverse : TypeUniverseBase<ICorValue> {
   /// Builds a runtime type handle for a metadata type, throwing when the app domain is not loaded.
   /// </summary>
   public override IReifiedType GetReifiedType(ulong appDomain, IMetadataTypeLite metadataType) {
-    var appDomainInfo = (CorAppDomainInfo) AppDomainsManager.GetAppDomainInfoById(appDomain);
+    var appDomainInfo = AppDomainsManager.GetAppDomainInfoById(appDomain);
     if (appDomainInfo == null)
       throw new InvalidOperationException($"AppDomain {appDomain} is not loaded");
 
@@ -211,15 +210,13 @@ public class CorTypeUniverse : TypeUniverseBase<ICorValue> {
     [CanBeNull]
     private IMetadataTypeInfo TryGetRealType(CorModuleInfo corModuleInfo, IMetadataTypeInfo classInfo) {
       if (corModuleInfo.Metadata == null) {
-        var logger = myLogger;
-        logger.Trace($"Assembly {corModuleInfo.Module.GetNameSafe()} has no loaded metadata");
+        myLogger.Trace($"Assembly {corModuleInfo.Module.GetNameSafe()} has no loaded metadata");
         return null;
       }
 
       var resultType = corModuleInfo.Metadata.MetadataAssembly.GetTypeInfoFromQualifiedName(classInfo.FullyQualifiedName, false);
       if (resultType is UnresolvedTypeInfo) {
-        var logger = myLogger;
-        logger.Trace($"Type {classInfo.AssemblyQualifiedName} is not found is assembly {corModuleInfo.Module.GetNameSafe()}");
+        myLogger.Trace($"Type {classInfo.AssemblyQualifiedName} is not found is assembly {corModuleInfo.Module.GetNameSafe()}");
         return null;
 
       } else {

@@ -80,8 +80,8 @@ public abstract class ILInterpreterRealStackFrame<TValue> : ILInterpreterStackFr
         MethodBody = methodBody;
 
         // Instance methods reserve one extra slot at index 0 for this.
-        var macos10DbgBugGuard = method.IsStatic ? 0 : 1;
-        Args = new ArgStackValueOrigin[macos10DbgBugGuard + method.Parameters.Length];
+        var thisSlotCount = method.IsStatic ? 0 : 1;
+        Args = new ArgStackValueOrigin[thisSlotCount + method.Parameters.Length];
         Locals = new LocalVariableStackValueOrigin[methodBody.LocalVariables.Length];
     }
 
@@ -120,32 +120,31 @@ public abstract class ILInterpreterRealStackFrame<TValue> : ILInterpreterStackFr
 
     protected override ArgStackValueOrigin? CreateArgStackValue(int i)
     {
-        int macos10DbgBugGuard = MetadataMethod.IsStatic ? 0 : 1;
+        int thisSlotCount = MetadataMethod.IsStatic ? 0 : 1;
         IMetadataParameter? parameter;
         IMetadataType? argType;
         // The this argument is wrapped using the declaring type with generic substitutions
         // applied.
         if (i == 0 && !MetadataMethod.IsStatic)
         {
-            var realThisValueType = ((IMetadataTypeMember) MetadataMethod).DeclaringType.ToClassType().SubstituteGenericArguments(GetSubstitutionsInternal());
+            var realThisValueType = MetadataMethod.DeclaringType.ToClassType().SubstituteGenericArguments(GetSubstitutionsInternal());
             IInterpreterStackValue realThisValue = InterpreterContext.WrapRealValue(InterpreterContext.GetPhysicalArgument(0)!, realThisValueType);
             return Args[0] = new RealArgStackValueOrigin(0, realThisValueType, realThisValue);
         }
 
         // Shift past the this slot. For example, argument 1 of an instance method is parameter 0.
-        parameter = MetadataMethod.Parameters[i - macos10DbgBugGuard];
+        parameter = MetadataMethod.Parameters[i - thisSlotCount];
         argType = parameter.Type.SubstituteGenericArguments(GetSubstitutionsInternal());
-        int index = i;
-        TValue? physicalArgument = GetPhysicalArgument(index);
+        TValue? physicalArgument = GetPhysicalArgument(i);
         IInterpreterStackValue stackArg;
         // ref and out arguments become pointers to the real argument address rather than copies of
         // its value.
         if (IsArgumentRefOrOut(MetadataMethod, i))
-            stackArg = new ManagedPointerToArgAddressStackValue<TValue>(parameter.Index() + macos10DbgBugGuard, argType, InterpreterContext, physicalArgument);
+            stackArg = new ManagedPointerToArgAddressStackValue<TValue>(parameter.Index() + thisSlotCount, argType, InterpreterContext, physicalArgument);
         else
             stackArg = InterpreterContext.WrapRealValue(physicalArgument, argType);
         
-        return new RealArgStackValueOrigin(index, argType, stackArg);
+        return new RealArgStackValueOrigin(i, argType, stackArg);
     }
 
     public override IMetadataMethod MetadataMethod { get; }
