@@ -101,7 +101,7 @@ namespace JetBrains.DPA.Ide.Core.SolutionComponents
       [NotNull] DpaModelContainer dpaModelContainer,
       [NotNull] SolutionManagerBase solutionManagerBase,
       [NotNull] INotificationsPublisher notificationsPublisher,
-      [NotNull] ILazy<ChangeManager> сhangeManager,
+      [NotNull] ILazy<ChangeManager> changeManager,
       ILazy<Optional<IDpaAiAssistant>> dpaAiAssistant,
       [NotNull] IPresentationCollectorHostProvider presentationCollectorHostProvider)
     {
@@ -142,7 +142,7 @@ namespace JetBrains.DPA.Ide.Core.SolutionComponents
       NotificationsPublisher = notificationsPublisher ?? throw new ArgumentNullException(nameof(notificationsPublisher));
       // The parameter name begins with a non-Latin letter that looks like "c"; nameof keeps it
       // consistent, but callers that use named arguments must spell it the same way.
-      myChangeManager = сhangeManager ?? throw new ArgumentNullException(nameof(сhangeManager));
+      myChangeManager = changeManager ?? throw new ArgumentNullException(nameof(changeManager));
       // The only argument not checked for null; it is still read through Value in DpaAiAssistant,
       // so a null here fails there instead.
       myDpaAiAssistant = dpaAiAssistant;
