@@ -15,7 +15,7 @@ namespace JetBrains.DPA.Ide.Core
     public BackendException(ExceptionText exceptionText)
       : base(exceptionText.Message) {
       this.myFullText = exceptionText.FullText;
-      this.AddSimpleData<BackendException>("BackendExceptionData", (object) this.myFullText);
+      this.AddSimpleData<BackendException>("BackendExceptionData", this.myFullText);
     }
 
     public override string ToString() {

@@ -17,7 +17,7 @@ namespace JetBrains.DPA.Ide.Core
       // Shown at most once: the flag is cleared after the first notice, so later sessions skip the
       // subscription entirely.
       if (settingsLive.GetValue<DpaSettings, bool>(DpaSettings.IsNoEtwHostNotificationEnabledExpr))
-        presentationCollectorHost.HostIsRunning.AdviseUntil<bool>(lifetime, (Func<bool, bool>) (isRunning => {
+        presentationCollectorHost.HostIsRunning.AdviseUntil<bool>(lifetime, isRunning => {
           if (!isRunning) {
             notificationsPublisher.ShowNoEtwHostNotification();
             settingsLive.SetValue<DpaSettings, bool>(DpaSettings.IsNoEtwHostNotificationEnabledExpr, false);
@@ -25,11 +25,11 @@ namespace JetBrains.DPA.Ide.Core
           // Returning true ends the subscription, so it stays alive only while the host keeps
           // reporting that it is running.
           return !isRunning;
-        }));
+        });
       // Each notice has its own setting, so disabling one never suppresses the other.
       if (!settingsLive.GetValue<DpaSettings, bool>(DpaSettings.IsInsufficientResourceEtwNotificationEnabledExpr))
         return;
-      sessionSignals.SessionStartErrorSignal.Advise(lifetime, (Action<int>) (errorCode => {
+      sessionSignals.SessionStartErrorSignal.Advise(lifetime, errorCode => {
         // Only session start error code 1450 triggers this notice; every other code is ignored.
         if (errorCode != 1450)
           return;
@@ -37,7 +37,7 @@ namespace JetBrains.DPA.Ide.Core
         // Cleared after the first matching error, but the handler stays subscribed for this
         // lifetime, so a second 1450 within the same lifetime would show it again.
         settingsLive.SetValue<DpaSettings, bool>(DpaSettings.IsInsufficientResourceEtwNotificationEnabledExpr, false);
-      }));
+      });
     }
   }
 }

@@ -21,12 +21,12 @@ namespace JetBrains.DPA.Ide.Core
       // Switching to the main thread before combining means the handler runs where the notice can
       // be shown. It fires once, only when processing has finished and at least one issue was
       // counted; a finished run with zero issues keeps waiting.
-      scopeProcessingState.State.SwitchToMainThread<ProcessingState>().Combine<ProcessingState, IndicatorIssuesCount.IssuesCounts>(indicatorIssuesCount.Count).SubscribeOnce<Pair<ProcessingState, IndicatorIssuesCount.IssuesCounts>>(lifetime, (Func<Pair<ProcessingState, IndicatorIssuesCount.IssuesCounts>, bool>) (pair => pair.First == ProcessingState.Ready && pair.Second.IssuesCount != 0), (ValueUpdatedHandler<Pair<ProcessingState, IndicatorIssuesCount.IssuesCounts>>) (pair => {
+      scopeProcessingState.State.SwitchToMainThread<ProcessingState>().Combine<ProcessingState, IndicatorIssuesCount.IssuesCounts>(indicatorIssuesCount.Count).SubscribeOnce<Pair<ProcessingState, IndicatorIssuesCount.IssuesCounts>>(lifetime, pair => pair.First == ProcessingState.Ready && pair.Second.IssuesCount != 0, pair => {
         // Each flag tells the notice which issue categories to mention; a category with a zero
         // count is left out.
         notificationsPublisher.ShowIssuesNotification(pair.Second.AllocationIssuesCount != 0, pair.Second.SqlIssuesCount != 0, pair.Second.AspIssuesCount != 0);
         settingsLive.SetValue<DpaSettings, bool>(DpaSettings.IsIssuesNotificationEnabledExpr, false);
-      }));
+      });
     }
   }
 }

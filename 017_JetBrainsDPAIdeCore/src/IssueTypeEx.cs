@@ -41,7 +41,7 @@ namespace JetBrains.DPA.Ide.Core
         case IssueType.AspViewComponentDuration:
           return Strings.IssueTypeDescription_AspViewComponentDuration;
         default:
-          throw new ArgumentOutOfRangeException(nameof (type), (object) type, (string) null);
+          throw new ArgumentOutOfRangeException(nameof (type), type, null);
       }
     }
 
@@ -71,7 +71,7 @@ namespace JetBrains.DPA.Ide.Core
         case IssueType.AspViewComponentDuration:
           return HelpId.DpaHelp_AspViewComponentDuration;
         default:
-          throw new ArgumentOutOfRangeException(nameof (type), (object) type, (string) null);
+          throw new ArgumentOutOfRangeException(nameof (type), type, null);
       }
     }
 
@@ -101,7 +101,7 @@ namespace JetBrains.DPA.Ide.Core
         case IssueType.AspViewComponentDuration:
           return DpaCoreThemedIcons.AspViewComponentDuration.Id;
         default:
-          throw new ArgumentOutOfRangeException(nameof (type), (object) type, (string) null);
+          throw new ArgumentOutOfRangeException(nameof (type), type, null);
       }
     }
   }

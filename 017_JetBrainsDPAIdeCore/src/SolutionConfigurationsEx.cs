@@ -10,8 +10,8 @@ namespace JetBrains.DPA.Ide.Core
       // A null protocol value becomes the shared missing-configuration instance rather than null,
       // so callers always get an object.
       if (configurationAndPlatform == null)
-        return (ISolutionConfigurationAndPlatform) MissingSolutionConfigurationAndPlatform.Instance;
-      return (ISolutionConfigurationAndPlatform) new SolutionConfigurationAndPlatform(configurationAndPlatform.Configuration, configurationAndPlatform.Platform);
+        return MissingSolutionConfigurationAndPlatform.Instance;
+      return new SolutionConfigurationAndPlatform(configurationAndPlatform.Configuration, configurationAndPlatform.Platform);
     }
 
     [CanBeNull]
@@ -19,7 +19,7 @@ namespace JetBrains.DPA.Ide.Core
       // Any other implementation, including the missing-configuration instance, maps back to null.
       // That makes the two conversions round-trip null and the missing value.
       if (!(configurationAndPlatform is SolutionConfigurationAndPlatform solutionConfigurationAndPlatform))
-        return (RdConfigurationAndPlatform) null;
+        return null;
       return new RdConfigurationAndPlatform(solutionConfigurationAndPlatform.Configuration, solutionConfigurationAndPlatform.Platform);
     }
   }

@@ -23,7 +23,7 @@ namespace JetBrains.DPA.Ide.Core.SolutionComponents
         // callers.
         IReadonlyCollectionEvents<string> launchedProcesses = this.CompletionSource?.LaunchedProcesses;
         // Without a source, completion yields an empty sequence instead of null.
-        return launchedProcesses == null ? (Func<string, IEnumerable<string>>) (_ => (IEnumerable<string>) EmptyArray<string>.Instance) : (Func<string, IEnumerable<string>>) (unknown => IssuesFilterLogic.FilterCompletion(unknown, (IReadOnlyCollection<string>) launchedProcesses));
+        return launchedProcesses == null ? _ => EmptyArray<string>.Instance : unknown => IssuesFilterLogic.FilterCompletion(unknown, (IReadOnlyCollection<string>) launchedProcesses);
       }
     }
   }
