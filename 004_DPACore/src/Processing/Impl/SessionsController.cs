@@ -170,7 +170,7 @@ namespace DPA.Core.Processing.Impl
           // StopMonitoringAsync in between still cancels it.
           session.ClrDataProvider.OnSessionHeader.Advise(sessionLifetime, header =>
           {
-            if (header.ErrorCode == 0)
+            if (header.ErrorCode == StatusCode.OK)
               MonitorChildren(monitoringLifetime, session.Id, header.ProcessId, flags, sessionStatistics);
           });
         });

@@ -334,7 +334,7 @@ public class ClrDataProvider : IClrDataProvider
             ILoggerEx.Verbose(myLogger, "Start process streaming");
 
             header = await GetHeaderAsync();
-            if (header != null && header.ErrorCode == 0)
+            if (header != null && header.ErrorCode == StatusCode.OK)
             {
                 myStatistics?.StreamingHeaderReceived();
 
@@ -370,7 +370,7 @@ public class ClrDataProvider : IClrDataProvider
                     ILoggerEx.Verbose(myLogger, "Proceed runtime finished, pid: {0}", header.ProcessId);
                 }
             }
-            else if (header != null && header.ErrorCode != 0)
+            else if (header != null && header.ErrorCode != StatusCode.OK)
             {
                 myStatistics?.StreamingCancelled(header.ErrorCode);
                 mySessionSignals.SessionStartErrorSignal.Fire(header.ErrorCode);
