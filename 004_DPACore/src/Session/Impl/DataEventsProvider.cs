@@ -70,7 +70,7 @@ namespace DPA.Core.Session.Impl
     {
       clrEvents.OnCompoundAllocationTick.Advise(
         lifetime,
-        _ =>
+        allocation =>
         {
           // The received count goes up for every tick, and the collected count only for ticks
           // whose stack resolves. The gap between the two measures how many allocations were
@@ -79,113 +79,113 @@ namespace DPA.Core.Session.Impl
 
           // The allocation amount is passed to the resolver together with the stack. When
           // resolution fails, the tick is counted as received but never published.
-          if (!callstackResolver.TryResolve(_.CallStack, out var callstack, _.AllocationTick.AllocationAmount))
+          if (!callstackResolver.TryResolve(allocation.CallStack, out var callstack, allocation.AllocationTick.AllocationAmount))
             return;
 
           sessionStatistics.AllocationCollected();
           OnAllocationTick.Fire(
-            new AllocationTick(_.AllocationTick, callstack)
+            new AllocationTick(allocation.AllocationTick, callstack)
           );
         });
 
       clrEvents.OnCompoundSample.Advise(
         lifetime,
-        _ =>
+        sample =>
         {
           // Sample and context-switch stacks are resolved but not republished. The result is
           // thrown away, so only the resolver's side effects matter.
-          if (!callstackResolver.TryResolve(_.CallStack, out var _))
+          if (!callstackResolver.TryResolve(sample.CallStack, out var _))
             return;
         });
 
       clrEvents.OnCompoundCSwitch.Advise(
         lifetime,
-        _ =>
+        contextSwitch =>
         {
-          if (!callstackResolver.TryResolve(_.CallStack,out var _))
+          if (!callstackResolver.TryResolve(contextSwitch.CallStack,out var _))
             return;
         });
 
       clrEvents.OnCompoundCommandExecuting.Advise(
         lifetime,
-        _ =>
+        executing =>
         {
           // Commands with an empty id are dropped before deduplication, so they never touch the
           // per-thread state.
-          if (_.CommandExecuting.CommandId == Guid.Empty)
+          if (executing.CommandExecuting.CommandId == Guid.Empty)
             return;
 
           // A false result means this thread already reported the same provider and text and has
           // not yet been reset. The repeated event is skipped.
-          if (!myDeduplicator.CheckDuplicateCommand(_.CommandExecuting.ThreadId, _.CommandExecuting.SqlProviderType, _.CommandExecuting.CommandText))
+          if (!myDeduplicator.CheckDuplicateCommand(executing.CommandExecuting.ThreadId, executing.CommandExecuting.SqlProviderType, executing.CommandExecuting.CommandText))
             return;
 
           // If the stack cannot be resolved, the event is dropped after the deduplicator has
           // already recorded it. A retry on the same thread is then treated as a duplicate until a
           // reset.
-          if (!callstackResolver.TryResolve(_.CallStack, out var comandCallstack))
+          if (!callstackResolver.TryResolve(executing.CallStack, out var comandCallstack))
             return;
 
           // The command is stored in the cache before it is fired, so listeners to
           // OnCommandExecuting can find it there. What gets fired is the value that Add returns.
           OnCommandExecuting.Fire(
             executingCommandCache.Add(
-              new CommandExecuting(comandCallstack, _.CommandExecuting.Timestamp, _.CommandExecuting.CommandId, _.CommandExecuting.CommandText)
+              new CommandExecuting(comandCallstack, executing.CommandExecuting.Timestamp, executing.CommandExecuting.CommandId, executing.CommandExecuting.CommandText)
             )
           );
         });
 
       clrEvents.OnCommandExecuted.Advise(
         lifetime,
-        _ =>
+        executed =>
         {
-          if (_.CommandId == Guid.Empty)
+          if (executed.CommandId == Guid.Empty)
             return;
 
           // Clearing the thread's state lets the next identical command on that thread be reported
           // again.
-          myDeduplicator.Reset(_.ThreadId);
-          OnCommandExecuted.Fire(_);
+          myDeduplicator.Reset(executed.ThreadId);
+          OnCommandExecuted.Fire(executed);
         });
 
       clrEvents.OnCommandDataReaderDisposing.Advise(
         lifetime,
-        _ =>
+        readerDisposing =>
         {
-          if (_.CommandId == Guid.Empty)
+          if (readerDisposing.CommandId == Guid.Empty)
             return;
 
-          myDeduplicator.Reset(_.ThreadId);
-          OnCommandDataReaderDisposing.Fire(_);
+          myDeduplicator.Reset(readerDisposing.ThreadId);
+          OnCommandDataReaderDisposing.Fire(readerDisposing);
         });
 
       clrEvents.OnCompoundConnectionOpened.Advise(
         lifetime,
-        _ =>
+        opened =>
         {
-          if (_.ConnectionOpened.ConnectionId == Guid.Empty)
+          if (opened.ConnectionOpened.ConnectionId == Guid.Empty)
             return;
 
           // This uses the same per-thread scheme as commands, keyed by provider type and
           // connection string.
-          if (!myDeduplicator.CheckDuplicateConnection(_.ConnectionOpened.ThreadId, _.ConnectionOpened.SqlProviderType, _.ConnectionOpened.ConnectionString))
+          if (!myDeduplicator.CheckDuplicateConnection(opened.ConnectionOpened.ThreadId, opened.ConnectionOpened.SqlProviderType, opened.ConnectionOpened.ConnectionString))
             return;
 
-          if (!callstackResolver.TryResolve(_.CallStack, out var connectionCallstack))
+          if (!callstackResolver.TryResolve(opened.CallStack, out var connectionCallstack))
             return;
 
-          OnConnectionOpened.Fire(new ConnectionOpened(_.ConnectionOpened, connectionCallstack));
+          OnConnectionOpened.Fire(new ConnectionOpened(opened.ConnectionOpened, connectionCallstack));
         });
 
       clrEvents.OnConnectionClosed.Advise(
         lifetime,
-        _ =>
+        closed =>
         {
-          if (_.ConnectionId == Guid.Empty)
+          if (closed.ConnectionId == Guid.Empty)
             return;
 
-          myDeduplicator.Reset(_.ThreadId);
-          OnConnectionClosed.Fire(_);
+          myDeduplicator.Reset(closed.ThreadId);
+          OnConnectionClosed.Fire(closed);
         });
 
       // This child lifetime bounds the EventsFinished relay. It is terminated when the header

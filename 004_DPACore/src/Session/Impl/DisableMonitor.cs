@@ -196,8 +196,8 @@ namespace DPA.Core.Session.Impl
           ourLogger.Verbose($"Check event, name: {name}");
           // The check runs only while the lifetime is alive, so the handle is never tested after
           // it has been closed.
-          using var _ = lifetime.UsingExecuteIfAlive();
-          if (!_.Succeed)
+          using var execution = lifetime.UsingExecuteIfAlive();
+          if (!execution.Succeed)
             break;
           if (unixEventWaitHandle.WaitOne(0))
           {
