@@ -45,20 +45,20 @@ namespace DPA.Core.Processing.Impl
       codebaseFilterService.ActiveIssues.AddRemove.Advise(lifetime,
         f =>
         {
-          var i = f.Value;
+          var issue = f.Value;
           switch (f.Action)
           {
             case AddRemove.Add:
               // While highlighting is off, additions are dropped; they come back only through the
               // full copy made when the setting turns on again.
               if (this.HighlightingsEnabled.Value)
-                this.ActiveIssues.Add(i);
+                this.ActiveIssues.Add(issue);
               return;
             case AddRemove.Remove:
               // Removals may name issues never added here because highlighting was off, so
               // presence is checked first.
-              if (this.ActiveIssues.ContainsKey(i.Key))
-                this.ActiveIssues.Remove(i.Key);
+              if (this.ActiveIssues.ContainsKey(issue.Key))
+                this.ActiveIssues.Remove(issue.Key);
               return;
             default:
               throw new ArgumentOutOfRangeException();

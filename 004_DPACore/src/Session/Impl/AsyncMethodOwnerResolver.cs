@@ -153,12 +153,12 @@ namespace DPA.Core.Session.Impl
           {
             foreach (MetadataMethod stateMachineMove in suspicion.Item2)
             {
-              string s = metadataReader.GetStateMachineAttribute(stateMachineMove.MetadataToken);
+              string stateMachineType = metadataReader.GetStateMachineAttribute(stateMachineMove.MetadataToken);
               foreach (MetadataMethod stateMachine in suspicion.Item1)
               {
                 // The owner is linked only when the attribute's type matches the state machine's
                 // declaring type.
-                if (stateMachine.Method.NameParts.NamespaceAndType == s)
+                if (stateMachine.Method.NameParts.NamespaceAndType == stateMachineType)
                 {
                   stateMachine.Method = new Method(MethodId.Empty, stateMachine.Method.Module, stateMachine.Method.NameParts, stateMachineMove.Method);
                 }

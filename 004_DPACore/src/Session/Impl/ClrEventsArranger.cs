@@ -183,12 +183,12 @@ namespace DPA.Core.Session.Impl
       if (!mySequencePoints.IsEmpty() && timestamp > mySequencePoints.Peek())
         ProcessCurrentBatch();
 
-      if (myCurrentBatch.TryGetValue(timestamp, out var x))
+      if (myCurrentBatch.TryGetValue(timestamp, out var batch))
       {
         // Events with the same timestamp keep their arrival order.
-        x.Add(fire);
+        batch.Add(fire);
         // The list is written back so the added item stays in the dictionary.
-        myCurrentBatch[timestamp] = x;
+        myCurrentBatch[timestamp] = batch;
       }
       else
       {
