@@ -16,17 +16,17 @@ namespace JetBrains.dotCover.Ide.Core.FilterManagement.Options
     {
       // Only the assembly box passes extra arguments to GetBeTextBox; each of the three boxes
       // rejects an empty value, so a filter cannot be saved with a blank mask.
-      var id = data.AssemblyName.GetBeTextBox(lifetime, false, default).WithNotEmptyValue(lifetime, Core.Resources.Strings.EditFilterDialogs_AssemblyError);
-      var cd = data.ClassName.GetBeTextBox(lifetime).WithNotEmptyValue(lifetime, Core.Resources.Strings.EditFilterDialogs_ClassError);
-      var md = data.MethodName.GetBeTextBox(lifetime).WithNotEmptyValue(lifetime, Core.Resources.Strings.EditFilterDialogs_MethodError);
+      var assemblyTextBox = data.AssemblyName.GetBeTextBox(lifetime, false, default).WithNotEmptyValue(lifetime, Core.Resources.Strings.EditFilterDialogs_AssemblyError);
+      var classTextBox = data.ClassName.GetBeTextBox(lifetime).WithNotEmptyValue(lifetime, Core.Resources.Strings.EditFilterDialogs_ClassError);
+      var methodTextBox = data.MethodName.GetBeTextBox(lifetime).WithNotEmptyValue(lifetime, Core.Resources.Strings.EditFilterDialogs_MethodError);
       // The heading label switches between the include and exclude wording; the same three fields
       // are used for both.
       return BeControls.GetAutoGrid(GridOrientation.Vertical,
         isIncludeFilter ? Core.Resources.Strings.EditFilterDialogs_AnalyzeCode.GetBeLabel() : Core.Resources.Strings.EditFilterDialogs_DontAnalyzeCode.GetBeLabel(),
         BeControls.GetGrid(GridOrientation.Horizontal,
-          (Core.Resources.Strings.EditFilterDialogs_Assembly.GetBeLabel().InAutoGrid().AddElement(id, BeSizingType.Fill), BeSizingType.Fit),
-          (Core.Resources.Strings.EditFilterDialogs_Class.GetBeLabel().InAutoGrid().AddElement(cd, BeSizingType.Fill), BeSizingType.Fit),
-          (Core.Resources.Strings.EditFilterDialogs_Method.GetBeLabel().InAutoGrid().AddElement(md, BeSizingType.Fill), BeSizingType.Fit)
+          (Core.Resources.Strings.EditFilterDialogs_Assembly.GetBeLabel().InAutoGrid().AddElement(assemblyTextBox, BeSizingType.Fill), BeSizingType.Fit),
+          (Core.Resources.Strings.EditFilterDialogs_Class.GetBeLabel().InAutoGrid().AddElement(classTextBox, BeSizingType.Fill), BeSizingType.Fit),
+          (Core.Resources.Strings.EditFilterDialogs_Method.GetBeLabel().InAutoGrid().AddElement(methodTextBox, BeSizingType.Fill), BeSizingType.Fit)
           ));
     }
 
@@ -36,8 +36,8 @@ namespace JetBrains.dotCover.Ide.Core.FilterManagement.Options
     /// </summary>
     public static BeControl GetSimpleStringDialogContent(Lifetime lifetime, IProperty<string> data, string valueDescription, string emptyValueError)
     {
-      var td = data.GetBeTextBox(lifetime).WithNotEmptyValue(lifetime, emptyValueError);
-      return td.WithDescription(valueDescription, lifetime).InAutoGrid();
+      var textBox = data.GetBeTextBox(lifetime).WithNotEmptyValue(lifetime, emptyValueError);
+      return textBox.WithDescription(valueDescription, lifetime).InAutoGrid();
     }
 
     /// <summary>
