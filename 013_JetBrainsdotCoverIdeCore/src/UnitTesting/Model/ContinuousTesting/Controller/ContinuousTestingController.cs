@@ -491,13 +491,13 @@ namespace JetBrains.dotCover.Ide.Core.UnitTesting.Model.ContinuousTesting.Contro
       IDictionary<object, object> sessionStore = boundStore.EnumIndexedValues(sessionStoreEntry);
       // Keys that do not parse as a Guid are skipped. The first saved continuous testing session
       // that has ContinuousTestingIsOn set is enough to trigger loading.
-      foreach ((object v, object k) in sessionStore)
+      foreach ((object key, object value) in sessionStore)
       {
-        if (!Guid.TryParse((string)v, out Guid id))
+        if (!Guid.TryParse((string)key, out Guid id))
           continue;
         if (ContinuousTestingExtension.IsContinuousTestingSessionId(id))
         {
-          var state = (SessionState)k;
+          var state = (SessionState)value;
           if (state.ContinuousTestingIsOn)
           {
             myLogger.Verbose("Find Continuous Testing Session from saved unit testing sessions");
