@@ -66,31 +66,31 @@ namespace JetBrains.Rider.Backend.MsClrProcessEnumerator.Worker
     /// </summary>
     public static IUserDataHolder InitUserDataHolder()
     {
-      var udh = new UserDataHolder();
+      var userDataHolder = new UserDataHolder();
 
       switch (RuntimePlatform)
       {
         case Platform.Windows:
           // Windows fills a different key than macOS and Linux; each platform's lookup reads only
           // its own key.
-          udh.GetOrCreateDataNoLock(ourPossibleDotNetProcessIdsKey,
+          userDataHolder.GetOrCreateDataNoLock(ourPossibleDotNetProcessIdsKey,
             GetDotNetProcessesFromDiagnosticPipes_Windows);
           break;
         case Platform.MacOsX:
         {
-          udh.GetOrCreateDataNoLock(ourProcessesWithUdsKey, GetProcessesWithDiagnosticUds);
+          userDataHolder.GetOrCreateDataNoLock(ourProcessesWithUdsKey, GetProcessesWithDiagnosticUds);
           break;
         }
         case Platform.Linux:
         {
-          udh.GetOrCreateDataNoLock(ourProcessesWithUdsKey, GetProcessesWithDiagnosticUds);
+          userDataHolder.GetOrCreateDataNoLock(ourProcessesWithUdsKey, GetProcessesWithDiagnosticUds);
           break;
         }
       }
 
-      udh.GetOrCreateDataNoLock(ourProcessToParentPidAndCmdKey, GetCmdLineForAllProcesses);
+      userDataHolder.GetOrCreateDataNoLock(ourProcessToParentPidAndCmdKey, GetCmdLineForAllProcesses);
 
-      return udh;
+      return userDataHolder;
     }
 
     /// <summary>
@@ -282,12 +282,12 @@ namespace JetBrains.Rider.Backend.MsClrProcessEnumerator.Worker
 
         // "app.dll" or "app.exe" maps to "app.deps.json"; an apphost such as "app" maps to
         // "app.deps.json" by suffix. A coreclr.dll beside the executable also counts.
-        var resourcesJson = IsAssemblyExtension(executablePath)
+        var depsJson = IsAssemblyExtension(executablePath)
           ? executablePath.ChangeExtension("deps.json")
           : executablePath.AddSuffix(".deps.json");
         var coreClrDll = executablePath.Parent / "coreclr.dll";
 
-        return resourcesJson.IsValidAndExistFile() || coreClrDll.IsValidAndExistFile();
+        return depsJson.IsValidAndExistFile() || coreClrDll.IsValidAndExistFile();
       }
       catch (Exception ex)
       {
@@ -376,11 +376,11 @@ namespace JetBrains.Rider.Backend.MsClrProcessEnumerator.Worker
       // Rejects negative pids before the native call.
       if (pid < 0)
         throw new ArgumentOutOfRangeException(nameof(pid));
-      const uint piderrpathmaxsize = 4096;
-      var buffer = stackalloc byte[(int) piderrpathmaxsize];
+      const uint procPidPathInfoMaxSize = 4096;
+      var buffer = stackalloc byte[(int) procPidPathInfoMaxSize];
       // proc_pidpath returns the byte length written, or 0 or less on failure; the buffer is
       // decoded as UTF-8 only up to that length.
-      var pathLength = proc_pidpath(pid, buffer, piderrpathmaxsize);
+      var pathLength = proc_pidpath(pid, buffer, procPidPathInfoMaxSize);
       if (pathLength > 0)
         return Encoding.UTF8.GetString(buffer, pathLength);
 
