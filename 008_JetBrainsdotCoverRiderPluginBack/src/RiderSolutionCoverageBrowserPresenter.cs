@@ -316,9 +316,7 @@ namespace JetBrains.dotCover.RiderPlugin.Backend.UnitTesting.SolutionCoverage
                 // child both selected. Distinct ensures each id is sent once.
                 return selection.SelectMany(id =>
                   {
-                    var unitTestElement =
-                      riderSessionViewModel.TreeHost.GetItemById<IUnitTestTreeNode>(id).Items;
-                    return unitTestElement;
+                    return riderSessionViewModel.TreeHost.GetItemById<IUnitTestTreeNode>(id).Items;
                   }).Select(x => x.Id)
                   .Distinct()
                   .Select(x => x.ToString())

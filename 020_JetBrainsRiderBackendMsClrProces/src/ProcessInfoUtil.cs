@@ -162,8 +162,7 @@ namespace JetBrains.Rider.Backend.MsClrProcessEnumerator.Worker
           var match = ourRegex.Match(line);
           if (match.Success)
           {
-            var @group = match.Groups[1];
-            var groupValue = @group.Value;
+            var groupValue = match.Groups[1].Value;
             if (!int.TryParse(groupValue, out var pid))
             {
               ourLog.Error(

@@ -53,9 +53,7 @@ namespace JetBrains.Profilers.Rider.BuildScript
         stuff = stuff.WithNamingScheme(
           new LauncherNamingScheme(stuff.LauncherConfigurations.ToDictionary(x => x, _ => "")));
 
-        var launchers = await launcherGen.EmbedInSubplatformAsync(lifetime, stuff, logger);
-
-        return launchers;
+        return await launcherGen.EmbedInSubplatformAsync(lifetime, stuff, logger);
       }
 
       return Enumerable.Empty<SubplatformFileForPackagingFast>().ToList();
