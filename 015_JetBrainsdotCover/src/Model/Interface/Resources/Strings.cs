@@ -37,7 +37,7 @@ namespace JetBrains.dotCover.Model.Interface.Resources {
       });
     }
     [EditorBrowsable(EditorBrowsableState.Advanced)]
-    public static JetResourceManager ResourceManager { get { var f = ourResourceManager; return f != null ? f.Value : (JetResourceManager)ErrorJetResourceManager.Instance;  } }
+    public static JetResourceManager ResourceManager { get { var f = ourResourceManager; return f != null ? f.Value : ErrorJetResourceManager.Instance;  } }
     
     public static string Choice(string format, params object[] args)
     {  
@@ -47,6 +47,6 @@ namespace JetBrains.dotCover.Model.Interface.Resources {
       return chFormatter == null ? "???" : String.Format(chFormatter, format, args);
     }
     
-    public static string DummyText { get { return ResourceManager.GetString("DummyText", (CultureInfo)null); } }
+    public static string DummyText { get { return ResourceManager.GetString("DummyText", null); } }
   }
 }
