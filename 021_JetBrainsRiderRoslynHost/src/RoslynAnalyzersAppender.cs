@@ -124,10 +124,8 @@ namespace JetBrains.Rider.Roslyn.Host
           if (myRiderWorkerHost.Analyzers.Value == null)
             return;
 
-          foreach ((var id, var r) in myRiderWorkerHost.Analyzers.Value!)
+          foreach ((var diagnosticId, var analyzer) in myRiderWorkerHost.Analyzers.Value!)
           {
-            var diagnosticId = id;
-            var analyzer = r;
             if (analyzer.Assembly == reference.Name)
             {
               // The analyzer's project subscription already exists, so only this newly added
@@ -371,9 +369,7 @@ namespace JetBrains.Rider.Roslyn.Host
         return false;
       }
 
-      var analyzerReferencesMarks = myProjectModelViewHost.GetChildrenItems(analyzersFolder).OfType<RoslynAnalyzerReference>();
-
-      analyzerReferences = analyzerReferencesMarks;
+      analyzerReferences = myProjectModelViewHost.GetChildrenItems(analyzersFolder).OfType<RoslynAnalyzerReference>();
       return true;
     }
 

@@ -114,8 +114,7 @@ namespace JetBrains.Profilers.Rider.Components
     /// </summary>
     private static string GetFolderPath(FileSystemPath fsPath)
     {
-      var exists = fsPath.ExistsDirectory;
-      return !exists ? fsPath.Parent.FullPath : fsPath.FullPath;
+      return !fsPath.ExistsDirectory ? fsPath.Parent.FullPath : fsPath.FullPath;
     }
 
     public FileSystemPath? BrowseForSaveFile(string windowtitle, ChooseFileType[] filetypes,
