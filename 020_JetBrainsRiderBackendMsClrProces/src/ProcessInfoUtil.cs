@@ -56,7 +56,7 @@ namespace JetBrains.Rider.Backend.MsClrProcessEnumerator.Worker
     /// Captures the decimal pid between "dotnet-diagnostic-" and the next dash, e.g.
     /// "/var/tmp/dotnet-diagnostic-35366-30398253-socket" gives 35366.
     /// </summary>
-    private static readonly Regex ourRegex = new Regex(".*dotnet-diagnostic-(\\d+)-.*");
+    private static readonly Regex ourDiagnosticSocketRegex = new Regex(".*dotnet-diagnostic-(\\d+)-.*");
 
     [DllImport("libproc", SetLastError = true)]
     private static extern unsafe int proc_pidpath(int pid, [Out] byte* buffer, uint bufferSize);
@@ -159,14 +159,14 @@ namespace JetBrains.Rider.Backend.MsClrProcessEnumerator.Worker
 
         foreach (var line in lines)
         {
-          var match = ourRegex.Match(line);
+          var match = ourDiagnosticSocketRegex.Match(line);
           if (match.Success)
           {
             var groupValue = match.Groups[1].Value;
             if (!int.TryParse(groupValue, out var pid))
             {
               ourLog.Error(
-                $"Unable to parse group value as int, please make sure that {nameof(ourRegex)} is valid. Unable to parse value '{groupValue}'");
+                $"Unable to parse group value as int, please make sure that {nameof(ourDiagnosticSocketRegex)} is valid. Unable to parse value '{groupValue}'");
             }
             else
             {
