@@ -59,7 +59,7 @@ namespace Fantomas
                 {
                     // Diagonal step costs nothing when the characters match, otherwise one
                     // substitution.
-                    var order =
+                    var substitution =
                         left[leftIndex - 1] == right[rightIndex - 1]
                             ? lastRow[rightIndex - 1]
                             : lastRow[rightIndex - 1] + 1;
@@ -67,15 +67,15 @@ namespace Fantomas
                     current[rightIndex] =
                         Math.Min(
                             Math.Min(current[rightIndex - 1] + 1, lastRow[rightIndex] + 1),
-                            order);
+                            substitution);
                 }
 
                 // Swaps the rows instead of allocating; after the swap lastRow holds the finished
                 // row.
-                var already = lastRow;
+                var previous = lastRow;
 
                 lastRow = current;
-                current = already;
+                current = previous;
             }
 
             // An empty left string leaves the first row, so the distance equals the right length.
