@@ -2,7 +2,7 @@ using Microsoft.FSharp.Core;
 
 namespace FSComp
 {
-    [global::Microsoft.FSharp.Core.CompilationMappingAttribute((global::Microsoft.FSharp.Core.SourceConstructFlags)3)]
+    [global::Microsoft.FSharp.Core.CompilationMappingAttribute(global::Microsoft.FSharp.Core.SourceConstructFlags.ObjectType)]
     [global::System.Serializable]
     internal partial class CompilerMessages
     {
