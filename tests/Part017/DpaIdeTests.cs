@@ -111,7 +111,7 @@ namespace Tests.Part017
       myFrontend.Statistics.Value.ReportDpaCancelled.Fire(new DpaCancelledArgs(RunType.Run, JetBrains.Rider.Model.DpaCancelReason.UserRequest));
 
       Assert.Equal(new[] { "IssuesNotificationShown()", "DpaRunCancelled(Debug, EtwSessionIsNoMoreAvailable)", "DpaRunCancelled(Run, UserRequest)" },
-        ((Recorder) (object) collector).Calls);
+        ((Recorder) collector).Calls);
     }
 
     private sealed class HighlightingSettings : IHighlightingSettingsService
@@ -192,7 +192,7 @@ namespace Tests.Part017
       state.Value = ProcessingState.Ready;
       new DpaNotificationsService(settings, new ScopeProcessingState(issues), counts, publisher, myLifetime.Lifetime);
 
-      Assert.Equal(new[] { "ShowIssuesNotification(False, True, False)" }, ((Recorder) (object) publisher).Calls);
+      Assert.Equal(new[] { "ShowIssuesNotification(False, True, False)" }, ((Recorder) publisher).Calls);
     }
 
     [Fact]
@@ -209,7 +209,7 @@ namespace Tests.Part017
       collector.Running.Value = true;
       collector.Running.Value = false;
 
-      Assert.Equal(new[] { "ShowInsufficientResourceEtwNotification()", "ShowNoEtwHostNotification()" }, ((Recorder) (object) publisher).Calls);
+      Assert.Equal(new[] { "ShowInsufficientResourceEtwNotification()", "ShowNoEtwHostNotification()" }, ((Recorder) publisher).Calls);
     }
 
     [Fact]

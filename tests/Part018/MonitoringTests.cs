@@ -65,7 +65,7 @@ namespace Tests.Part018
       var facade = mySolution.GetComponent<MonitoringProcessorFacadeProvider>().ProcessorFacade.Value;
       var parameters = facade.SessionStarting(new MediatorSessionId(id), new BuildConfigurationInfo { Name = "Debug | Any CPU" }, new ProcessInfo("/app/App.dll", 42),
         underDebug, isChild, true, events ?? new ClrEvents(), control ?? new ControlEvents(), statistics).Result;
-      return (parameters, ((Statistics) (object) statistics).Filtered);
+      return (parameters, ((Statistics) statistics).Filtered);
     }
 
     [Fact]
