@@ -253,7 +253,7 @@ namespace FSComp {
         }
         
         public static Tuple<int,Fantomas.FCS.Text.RichText> reprStateMachineNotCompilable(Fantomas.FCS.Text.RichText a0) {
-            return Fantomas.FCS.Text.RichMessage.numbered(new CompilerMessages.RichTextHolder(a0));
+            return Fantomas.FCS.Text.RichMessage.numbered(new CompilerMessages.StateMachineNotCompilableMessage(a0));
         }
         
         public static Tuple<int,Fantomas.FCS.Text.RichText> reprStateMachineNotCompilableNoAlternative(string a0) {

@@ -677,7 +677,7 @@ namespace FSComp {
     }
 
     [global::System.Serializable]
-    internal sealed partial class RichTextHolder : global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.FSharpFunc<global::Fantomas.FCS.Text.RichText, string>, global::System.Tuple<int, global::Fantomas.FCS.Text.RichText>> {
+    internal sealed partial class StateMachineNotCompilableMessage : global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.FSharpFunc<global::Fantomas.FCS.Text.RichText, string>, global::System.Tuple<int, global::Fantomas.FCS.Text.RichText>> {
       /// <summary>
       /// A single public, writable part. It is declared here so the class keeps the same function
       /// type as the other tuple-returning builders.

@@ -5,14 +5,14 @@ namespace FSComp
 {
   internal partial class CompilerMessages
   {
-    internal sealed partial class RichTextHolder : FSharpFunc<FSharpFunc<Fantomas.FCS.Text.RichText,string>,Tuple<int,Fantomas.FCS.Text.RichText>>
+    internal sealed partial class StateMachineNotCompilableMessage : FSharpFunc<FSharpFunc<Fantomas.FCS.Text.RichText,string>,Tuple<int,Fantomas.FCS.Text.RichText>>
     {
       /// <summary>
       /// Under Just My Code the debugger steps over this constructor, as it does for every
       /// constructor marked DebuggerNonUserCode in this file.
       /// </summary>
       [DebuggerNonUserCode]
-      internal RichTextHolder(Fantomas.FCS.Text.RichText text)
+      internal StateMachineNotCompilableMessage(Fantomas.FCS.Text.RichText text)
       {
         this.Text = text;
       }
