@@ -221,9 +221,8 @@ namespace Mono.Debugging.Win32.RuntimeEventProcessing
         return;
       }
 
-      var (tempThrowIp, mappingResult) = exceptionFrame.GetIPAndMappingResult();
-      ourLogger.Trace()?.Log($"Exception frame throw ip: {tempThrowIp}, mapping result: {mappingResult}");
-      var throwIp = tempThrowIp;
+      var (throwIp, mappingResult) = exceptionFrame.GetIPAndMappingResult();
+      ourLogger.Trace()?.Log($"Exception frame throw ip: {throwIp}, mapping result: {mappingResult}");
 
       // Only a non-exact IL mapping triggers the search; an exact mapping is used as the throw
       // offset unchanged.

@@ -347,16 +347,15 @@ public class CorRuntimeEventProcessor : ICorDebugManagedCallbacks, IContinueHand
 
     var module = e.Module;
 
-    var corDebugModule = module;
     var appDomain = e.AppDomain;
     uint id = appDomain.GetID();
     string applicationDomainName = appDomain.GetName();
-    var fsPathModuleName = FileSystemPath.TryParse(corDebugModule.GetNameSafe());
+    var fsPathModuleName = FileSystemPath.TryParse(module.GetNameSafe());
 
     if ((Session.Options.DebugKind == DebuggerOptions.DebugKind.COM) &&
         Session.Options.DisableJitOptimizationOnModuleLoad)
     {
-      var hr = corDebugModule.QueryInterface<ICorDebugModule2>()
+      var hr = module.QueryInterface<ICorDebugModule2>()
         .SetJITCompilerFlags(CorDebugJITCompilerFlags.CORDEBUG_JIT_ENABLE_ENC);
       if (hr.FAILED())
       {
@@ -395,7 +394,7 @@ public class CorRuntimeEventProcessor : ICorDebugManagedCallbacks, IContinueHand
     if ((Session.Options.DebugKind == DebuggerOptions.DebugKind.COM))
     {
       // Just My Code is turned on only for modules whose symbols were found.
-      corDebugModule.SetJustMyCode(symbolsLoaded);
+      module.SetJustMyCode(symbolsLoaded);
     }
 
     var metadata = moduleInfo.Metadata;
@@ -438,7 +437,7 @@ public class CorRuntimeEventProcessor : ICorDebugManagedCallbacks, IContinueHand
       }
       else
       {
-        Logger.Warn($"Unable to get assembly full name for {corDebugModule} module");
+        Logger.Warn($"Unable to get assembly full name for {module} module");
       }
 
       //try to fetch symbols if they are inmemory
