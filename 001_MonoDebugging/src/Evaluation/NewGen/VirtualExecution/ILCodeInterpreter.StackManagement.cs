@@ -71,17 +71,17 @@ namespace Mono.Debugging.Evaluation.NewGen.VirtualExecution
       if (instruction.Code == Opcodes.Shr || instruction.Code == Opcodes.Shr_un || instruction.Code == Opcodes.Shl)
         return;
 
-      ElementType v1t = value1Primitive.GetType().ToElementType();
-      ElementType v2t = value2Primitive.GetType().ToElementType();
+      ElementType value1Type = value1Primitive.GetType().ToElementType();
+      ElementType value2Type = value2Primitive.GetType().ToElementType();
       // Mixed integral operands are widened to the larger of the two sizes before evaluation, so
       // an Int32 combined with an Int64 is evaluated as Int64. Equal sizes convert the first
       // operand to the type of the second.
-      if (v1t.IsIntegral() && v2t.IsIntegral() && v1t != v2t)
+      if (value1Type.IsIntegral() && value2Type.IsIntegral() && value1Type != value2Type)
       {
-        if (v1t.Size() > v2t.Size())
-          value2Primitive = myClrArithmetic.Conv(value2Primitive, v1t);
+        if (value1Type.Size() > value2Type.Size())
+          value2Primitive = myClrArithmetic.Conv(value2Primitive, value1Type);
         else
-          value1Primitive = myClrArithmetic.Conv(value1Primitive, v2t);
+          value1Primitive = myClrArithmetic.Conv(value1Primitive, value2Type);
       }
     }
 

@@ -62,11 +62,11 @@ public class AddressStackValue : PrimitiveStackValue, ISideEffectsApplier
 
   public AddressStackValue ConvertToType(IMetadataType type) => new(OriginValue, type, myContext);
 
-  public virtual IInterpreterStackValue CheckNullReferenceException(IInterpreterKnownTypesProvider context2)
+  public virtual IInterpreterStackValue CheckNullReferenceException(IInterpreterKnownTypesProvider knownTypesProvider)
   {
     // Both a missing origin and an explicit numeric zero address count as null.
     return OriginValue is null or UnknownAddressOrigin { Address: 0 }
-      ? ThrownExceptionStackValue.CreateNullReferenceException(context2)
+      ? ThrownExceptionStackValue.CreateNullReferenceException(knownTypesProvider)
       : null;
   }
 
@@ -306,18 +306,18 @@ public class AddressStackValue : PrimitiveStackValue, ISideEffectsApplier
   {
     // The special cases are tried in order before falling back to numeric subtraction. Each TrySub
     // returns null when it does not apply.
-    if (OriginValue is StringElementValueOrigin leftOrigin4 && addressStackValue.OriginValue is StringElementValueOrigin rightOrigin5)
+    if (OriginValue is StringElementValueOrigin leftStringOrigin && addressStackValue.OriginValue is StringElementValueOrigin rightStringOrigin)
     {
-      return leftOrigin4.Sub(rightOrigin5, knownTypesProvider);
+      return leftStringOrigin.Sub(rightStringOrigin, knownTypesProvider);
     }
     if (OriginValue is StringElementValueOrigin leftOrigin && addressStackValue.OriginValue is InstanceFieldStackValueOrigin rightOrigin)
     {
       AddressStackValue res = leftOrigin.TrySub(rightOrigin, knownTypesProvider);
       if (res is not null) return res;
     }
-    if (addressStackValue.OriginValue is ArrayElementValueOrigin rightOrigin2)
+    if (addressStackValue.OriginValue is ArrayElementValueOrigin rightArrayOrigin)
     {
-      AddressStackValue res = rightOrigin2.TrySub(this, knownTypesProvider);
+      AddressStackValue res = rightArrayOrigin.TrySub(this, knownTypesProvider);
       if (res is not null) return res;
     }
     // The numeric fallback requires both addresses to be resolvable, which fails for

@@ -32,7 +32,7 @@ namespace Mono.Debugging.Evaluation.NewGen.VirtualExecution.InterpreterStackValu
       Written ?? InterpreterContext.WrapRealValue(InterpreterContext.DereferenceByRef(PhysicalValue), asType);
 
     public override void SetByRef(IInterpreterStackValue newValue) => Written = newValue;
-    public override IInterpreterStackValue CheckNullReferenceException(IInterpreterKnownTypesProvider context2) => null;
+    public override IInterpreterStackValue CheckNullReferenceException(IInterpreterKnownTypesProvider knownTypesProvider) => null;
   }
 
   public class ManagedPointerToArgAddressStackValue<TValue> : RealSlotAddressStackValue<TValue> where TValue : class
@@ -78,7 +78,7 @@ namespace Mono.Debugging.Evaluation.NewGen.VirtualExecution.InterpreterStackValu
     public override bool IsDefaultValue => Address == 0;
     public override decimal Address => Convert.ToDecimal(ClrArithmetic.ToLong(myContext.AsPrimitive(RealValue, out _)));
     public override IInterpreterStackValue Dereference(IMetadataType asType) => myContext.WrapRealValue(myContext.DereferenceByRef(RealValue), asType);
-    public override IInterpreterStackValue CheckNullReferenceException(IInterpreterKnownTypesProvider context2) =>
-      Address == 0 ? ThrownExceptionStackValue.CreateNullReferenceException(context2) : null;
+    public override IInterpreterStackValue CheckNullReferenceException(IInterpreterKnownTypesProvider knownTypesProvider) =>
+      Address == 0 ? ThrownExceptionStackValue.CreateNullReferenceException(knownTypesProvider) : null;
   }
 }
