@@ -282,8 +282,8 @@ namespace JetBrains.ReSharper.Features.WinForms.Designer.External.Core.Surface.S
         return false;
 
       // For type "Foo.Bar" mapped to "MyAsm" the lookup string becomes "Foo.Bar, MyAsm".
-      var nameWithAplc = name + ", " + myTypeNameToAssemblyCache[name];
-      type = GetTypeInternal(nameWithAplc);
+      var assemblyQualifiedName = name + ", " + myTypeNameToAssemblyCache[name];
+      type = GetTypeInternal(assemblyQualifiedName);
 
       return type != null;
     }
