@@ -372,7 +372,7 @@ namespace JetBrains.dotCover.Ide.Core.UnitTesting.Model.HostProvider
     private async Task<ICoverageConfiguration> EditConfigurationIfRequested(ICoverageConfiguration configuration)
     {
       await myThreading.Tasks.YieldToIfNeeded(
-        (Lifetime)Launch.Lifetime, Scheduling.MainGuard);
+        Launch.Lifetime, Scheduling.MainGuard);
 
       if (!myConfiguratorFacade.IsAdditionalConfigurationRequested())
         return null;
