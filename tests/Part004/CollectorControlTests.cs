@@ -5,6 +5,7 @@ using System.IO.Pipes;
 using System.Text;
 using System.Threading.Tasks;
 using DPA.Core.DataCollector;
+using DPA.Core.DataCollector.Dal;
 using DPA.Core.DataCollector.Etw;
 using DPA.Core.Processing;
 using JetBrains.Collections.Viewable;
@@ -139,6 +140,12 @@ namespace Tests.Part004
       var started = new ProcessInfo("/work/app/App.exe", 4244, DateTime.UtcNow);
       new DisableMonitor(definition.Lifetime, started, null);
       Assert.True(new DisableMonitor(definition.Lifetime, started, null).IsDpaDisabled);
+
+      // A session's header and end, with no disable request, leave analysis enabled.
+      var storage = new StreamingStorage(definition.Lifetime);
+      new SessionStream(definition.Lifetime, storage).Event(100, EventType.Finished).Publish().Header(42, CollectFlags.RuntimeMetadata);
+      var provider = StreamDecodingTests.Decode(definition.Lifetime, storage, new ClrEvents());
+      Assert.False(new DisableMonitor(definition.Lifetime, new ProcessInfo("/work/app/App.exe", 4245, DateTime.UtcNow), provider).IsDpaDisabled);
     }
   }
 }

@@ -89,16 +89,15 @@ namespace DPA.Core.Session.Impl
 
     /// <summary>
     /// Can be called from the event task or from provider callbacks. The signal fires at most once
-    /// because it is cleared after firing. IsDpaDisabled is set on every call, including calls from
-    /// the rundown and header callbacks.
+    /// because it is cleared after firing. IsDpaDisabled is set only once a disable was requested.
     /// </summary>
     private void TryRaise()
     {
-      IsDpaDisabled = true;
       // The signal fires only after a disable request, and after rundown too when the header asked
       // to wait for it.
       if (myDisableRequested)
       {
+        IsDpaDisabled = true;
         if(myRundownWaitRequired)
         {
           if(myRundownFinished)
