@@ -6,6 +6,7 @@ using DPA.Core.Assembler;
 using DPA.Core.ControllerScope;
 using DPA.Core.Model;
 using DPA.Core.Processing;
+using DPA.Core.Session;
 using DPA.Core.Settings;
 using DPA.Core.Session.Impl;
 using DPA.Core.SolutionComponents;
@@ -124,6 +125,19 @@ namespace Tests.Part004
       Assert.Empty(Build<IActiveSessionsEvents>(solution).Sessions);
       var filtered = Assert.Single(shell.Container.GetComponent<FeatureUsageLogger>().Records, r => r.EventId == "DpaProcessFiltered");
       Assert.Equal("ProcessFilter", filtered.Data["reason"]);
+    }
+
+    [Fact]
+    public void NavigatingFromAStackTraceIsCountedApartFromExcludingAnIssue()
+    {
+      using var definition = Lifetime.Define();
+      var (shell, solution, _, _) = Open(definition.Lifetime);
+
+      solution.GetComponent<ISolutionStatistics>().NavigateFromStacktraceAction(IssueType.SqlRecordCount);
+
+      var records = shell.Container.GetComponent<FeatureUsageLogger>().Records;
+      Assert.Single(records, r => r.EventId == "NavigateFromStacktraceAction");
+      Assert.DoesNotContain(records, r => r.EventId == "IgnoreByFilterAction");
     }
   }
 }

@@ -84,6 +84,7 @@ namespace DPA.Core.ShellComponents
     private readonly EventId2<IssueType, long> mySetThresholdFromToolWindow;
     private readonly EventId2<IssueType, long> myIgnoreByThresholdAction;
     private readonly EventId1<IssueType> myIgnoreByFilterAction;
+    private readonly EventId1<IssueType> myNavigateFromStacktraceAction;
     private readonly EventId1<IssueType> mySelectIssueAction;
     private readonly EventId1<IssueType> myShowIssueHelpAction;
 
@@ -262,6 +263,7 @@ namespace DPA.Core.ShellComponents
       myIgnoreByThresholdAction      = myGroup.RegisterEvent("IgnoreByThresholdAction", "\"Ignore->Set New Threshold\" action from issues grid menu",
                                                              issueTypeIdField, thresholdValueField);
       myIgnoreByFilterAction         = myGroup.RegisterEvent("IgnoreByFilterAction", "\"Ignore->Exclude from Issue list\" action from issues grid menu", issueTypeIdField);
+      myNavigateFromStacktraceAction = myGroup.RegisterEvent("NavigateFromStacktraceAction", "Navigation from the issue's call stack", issueTypeIdField);
       mySelectIssueAction            = myGroup.RegisterEvent("SelectIssueAction", "Select issue in grid", issueTypeIdField);
       myShowIssueHelpAction          = myGroup.RegisterEvent("ShowIssueHelpAction", "Show issue help from details view", issueTypeIdField);
 
@@ -839,13 +841,9 @@ namespace DPA.Core.ShellComponents
       myIgnoreByFilterAction.Log(issueType);
     }
 
-    /// <summary>
-    /// Logs to the IgnoreByFilterAction event, so its records cannot be told apart from that action
-    /// in the data.
-    /// </summary>
     public void NavigateFromStacktraceAction(IssueType issueType)
     {
-      myIgnoreByFilterAction.Log(issueType);
+      myNavigateFromStacktraceAction.Log(issueType);
     }
 
     public void SelectIssueAction(IssueType issueType)
