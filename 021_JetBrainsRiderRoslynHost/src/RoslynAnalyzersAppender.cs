@@ -61,23 +61,28 @@ namespace JetBrains.Rider.Roslyn.Host
       // ending terminates every nested per-analyzer lifetime too.
       riderWorkerHost.RoslynEnabled.WhenTrue(lifetime, enabledLifetime =>
       {
+          var mapLifetimes = new SequentialLifetimes(enabledLifetime);
           riderWorkerHost.Analyzers.Change.Advise(enabledLifetime, args =>
           {
             if (args is { HasNew: true })
             {
-              // A new analyzer map replaces the old one; a null new value with a non-null old one
-              // means the map went away, so its diagnostics are removed.
-              if (args.New != null)
-                SubscribeAnalyzersChanges(enabledLifetime, args.New);
-              else if (args.HasOld && args.Old != null)
+              // A new analyzer map replaces the old one: the old map's subscriptions end and its
+              // diagnostics are removed, whether or not a new map follows.
+              if (args.HasOld && args.Old != null)
                 UnsubscribeAnalyzersChangesAndCleanup(args.Old);
+              if (args.New != null)
+                SubscribeAnalyzersChanges(mapLifetimes.Next(), args.New);
+              else
+                mapLifetimes.TerminateCurrent();
             }
           });
       });
-      // Switching the service off removes every diagnostic item from the tree, not just those
-      // tracked in the advise map.
+      // Switching the service off ends every per-analyzer subscription, so re-enabling subscribes
+      // afresh, and removes every diagnostic item from the tree, not just those tracked in the
+      // advise map.
       riderWorkerHost.RoslynEnabled.WhenFalse(lifetime, _ =>
       {
+        CleanAnalyzerToProjectsAdvises();
         CleanAllAnalyzerReferences();
       });
       changeManager.Changed2.Advise(lifetime, change =>

@@ -143,6 +143,13 @@ namespace Tests.Part021
       Assert.Empty(Diagnostics());
       session.Analyzers.Add("Checks:CHK001", Analyzer());
       Assert.Equal(new[] { "CHK001" }, Diagnostics());
+      // A new worker session replaces the map: the old map's diagnostics go, its key is free again,
+      // and the old map is no longer followed.
+      var next = OpenWorkerSession();
+      Assert.Empty(Diagnostics());
+      next.Analyzers.Add("Checks:CHK001", Analyzer());
+      session.Analyzers.Remove("Checks:CHK001");
+      Assert.Equal(new[] { "CHK001" }, Diagnostics());
       // Switching the worker off removes every diagnostic from the tree.
       myWorkerHost.SetRoslynEnabled(false);
       Assert.Empty(Diagnostics());
@@ -155,8 +162,9 @@ namespace Tests.Part021
       analyzer.Projects.Add(new RoslynProjectToTargetFramework(myProject.Guid, "App", "net8.0"));
       OpenWorkerSession().Analyzers.Add("Style:STY001", analyzer);
       File.WriteAllText(myProject.Location, File.ReadAllText(myProject.Location).Replace("</ItemGroup>", "<Analyzer Include='lib/Style.dll' /></ItemGroup>"));
-      // A new session has the solution read its projects: the added reference is announced.
-      myHost.Run("worker session");
+      // The solution reads its projects again while the worker's map holds the analyzer: the added
+      // reference is announced and gets its diagnostic.
+      mySolution.GetComponent<SolutionProjects>().Reload();
       var reference = myProject.GetAnalyzerReferences().Single(r => r.Name == "Style");
       Assert.Equal(new[] { "STY001" }, mySolution.GetComponent<ProjectModelViewHost>().GetChildrenItems(reference).OfType<IRoslynAnalyzerDiagnostic>().Select(d => d.Name));
     }
